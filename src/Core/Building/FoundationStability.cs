@@ -1,0 +1,11 @@
+namespace Core.Building
+{
+    public class FoundationStability : AbstractStability
+    {
+        public override float GetStability()
+        {
+            // A foundation always reports full stability.
+            return 100;
+        }
+    }
+}

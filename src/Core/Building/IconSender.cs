@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Core.Building
+{
+    /// <summary>
+    /// Holds no members of its own.
+    /// </summary>
+    public class IconSender : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,244 @@
+using System;
+using System.IO;
+using System.Net;
+using UnityEngine;
+
+public class Ftp
+{
+    private readonly string _host;
+
+    private readonly string _user;
+
+    private readonly string _pass;
+
+    private FtpWebRequest _ftpRequest;
+
+    private FtpWebResponse _ftpResponse;
+
+    private Stream _ftpStream;
+
+    private const int _bufferSize = 2048;
+
+    public Ftp(string hostIP, string userName, string password)
+    {
+        _host = hostIP;
+        _user = userName;
+        _pass = password;
+    }
+
+    public void CreateDirectory(string newDirectory)
+    {
+        try
+        {
+            _ftpRequest = (FtpWebRequest)WebRequest.Create(_host + "/" + newDirectory);
+            _ftpRequest.Credentials = new NetworkCredential(_user, _pass);
+            _ftpRequest.UseBinary = true;
+            _ftpRequest.UsePassive = true;
+            // KeepAlive lets later calls reuse the same control connection.
+            _ftpRequest.KeepAlive = true;
+            _ftpRequest.Method = "MKD";
+            _ftpResponse = (FtpWebResponse)_ftpRequest.GetResponse();
+            _ftpResponse.Close();
+            _ftpRequest = null;
+        }
+        catch (Exception ex)
+        {
+            Console.WriteLine(ex.ToString());
+        }
+    }
+
+    public void Download(string remoteFile, string localFile)
+    {
+        try
+        {
+            _ftpRequest = (FtpWebRequest)WebRequest.Create(_host + "/" + remoteFile);
+            _ftpRequest.Credentials = new NetworkCredential(_user, _pass);
+            _ftpRequest.UseBinary = true;
+            _ftpRequest.UsePassive = true;
+            _ftpRequest.KeepAlive = true;
+            _ftpRequest.Method = "RETR";
+            _ftpResponse = (FtpWebResponse)_ftpRequest.GetResponse();
+            _ftpStream = _ftpResponse.GetResponseStream();
+            // FileMode.Create overwrites an existing local file.
+            FileStream fileStream = new FileStream(localFile, FileMode.Create);
+            byte[] array = new byte[2048];
+            // Copies in 2048-byte chunks until Read returns 0 at end of stream. A failure mid-copy
+            // is logged, and the bytes already written stay in the file.
+            int num = _ftpStream.Read(array, 0, 2048);
+            try
+            {
+                while (num > 0)
+                {
+                    fileStream.Write(array, 0, num);
+                    num = _ftpStream.Read(array, 0, 2048);
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.ToString());
+            }
+
+            fileStream.Close();
+            _ftpStream.Close();
+            _ftpResponse.Close();
+            _ftpRequest = null;
+        }
+        catch (Exception ex2)
+        {
+            Console.WriteLine(ex2.ToString());
+        }
+    }
+
+    public void Upload(string remoteFile, string localFile)
+    {
+        Debug.Log(string.Format("Create an FTP Request {0}", _host + "/" + remoteFile));
+        _ftpRequest = (FtpWebRequest)WebRequest.Create(_host + "/" + remoteFile);
+
+        Debug.Log("Log in to the FTP Server with the User Name and Password Provided");
+        _ftpRequest.Credentials = new NetworkCredential(_user, _pass);
+        _ftpRequest.UseBinary = true;
+        // Upload alone uses active mode and has no outer try, so request and file-open exceptions
+        // reach the caller.
+        _ftpRequest.UsePassive = false;
+        _ftpRequest.KeepAlive = true;
+        _ftpRequest.Method = "STOR";
+        _ftpStream = _ftpRequest.GetRequestStream();
+        FileStream fileStream = File.Open(localFile, FileMode.Open);
+        byte[] array = new byte[2048];
+        int num = fileStream.Read(array, 0, 2048);
+        Debug.LogWarning(string.Format("$$$$$$$$$$$$$ byteBuffer.Length  {0}", array.Length));
+        try
+        {
+            // A zero-byte read marks the end of the local file.
+            while (num != 0)
+            {
+                _ftpStream.Write(array, 0, num);
+                num = fileStream.Read(array, 0, 2048);
+            }
+        }
+        catch (Exception ex)
+        {
+            Console.WriteLine(ex.ToString());
+        }
+
+        fileStream.Close();
+        _ftpStream.Close();
+        _ftpRequest = null;
+    }
+
+    public void Delete(string deleteFile)
+    {
+        try
+        {
+            _ftpRequest = (FtpWebRequest)WebRequest.Create(_host + "/" + deleteFile);
+            _ftpRequest.Credentials = new NetworkCredential(_user, _pass);
+            _ftpRequest.UseBinary = true;
+            _ftpRequest.UsePassive = true;
+            _ftpRequest.KeepAlive = true;
+            _ftpRequest.Method = "DELE";
+            _ftpResponse = (FtpWebResponse)_ftpRequest.GetResponse();
+            _ftpResponse.Close();
+            _ftpRequest = null;
+        }
+        catch (Exception ex)
+        {
+            Console.WriteLine(ex.ToString());
+        }
+    }
+
+    /// <summary>
+    /// Returns the response text, null when the stream is empty, and string.Empty when the request
+    /// fails.
+    /// </summary>
+    public string GetFileSize(string fileName)
+    {
+        try
+        {
+            _ftpRequest = (FtpWebRequest)WebRequest.Create(_host + "/" + fileName);
+            _ftpRequest.Credentials = new NetworkCredential(_user, _pass);
+            _ftpRequest.UseBinary = true;
+            _ftpRequest.UsePassive = true;
+            _ftpRequest.KeepAlive = true;
+            _ftpRequest.Method = "SIZE";
+            _ftpResponse = (FtpWebResponse)_ftpRequest.GetResponse();
+            _ftpStream = _ftpResponse.GetResponseStream();
+            StreamReader streamReader = new StreamReader(_ftpStream);
+            string result = null;
+            try
+            {
+                while (streamReader.Peek() != -1)
+                {
+                    // ReadToEnd drains the stream, so this loop runs at most once.
+                    result = streamReader.ReadToEnd();
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.ToString());
+            }
+
+            streamReader.Close();
+            _ftpStream.Close();
+            _ftpResponse.Close();
+            _ftpRequest = null;
+            return result;
+        }
+        catch (Exception ex2)
+        {
+            Console.WriteLine(ex2.ToString());
+        }
+
+        return string.Empty;
+    }
+
+    public string[] DirectoryListSimple(string directory)
+    {
+        try
+        {
+            _ftpRequest = (FtpWebRequest)WebRequest.Create(_host + "/" + directory);
+            _ftpRequest.Credentials = new NetworkCredential(_user, _pass);
+            _ftpRequest.UseBinary = true;
+            _ftpRequest.UsePassive = true;
+            _ftpRequest.KeepAlive = true;
+            _ftpRequest.Method = "NLST";
+            _ftpResponse = (FtpWebResponse)_ftpRequest.GetResponse();
+            _ftpStream = _ftpResponse.GetResponseStream();
+            StreamReader streamReader = new StreamReader(_ftpStream);
+            string text = null;
+            try
+            {
+                while (streamReader.Peek() != -1)
+                {
+                    // Each name gets a trailing '|', so "a" and "b" split into ["a", "b", ""].
+                    text = text + streamReader.ReadLine() + "|";
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.ToString());
+            }
+
+            streamReader.Close();
+            _ftpStream.Close();
+            _ftpResponse.Close();
+            _ftpRequest = null;
+            try
+            {
+                // With an empty listing, text is still null, and Split throws; that exception is
+                // logged and control falls through.
+                return text.Split("|".ToCharArray());
+            }
+            catch (Exception ex2)
+            {
+                Console.WriteLine(ex2.ToString());
+            }
+        }
+        catch (Exception ex3)
+        {
+            Console.WriteLine(ex3.ToString());
+        }
+
+        // Failure gives a one-element array holding an empty string, not an empty array.
+        return new string[1] { string.Empty };
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace GALMEZA
+{
+	public class AsyncProcessor : MonoBehaviour
+	{
+	}
+}

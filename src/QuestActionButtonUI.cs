@@ -1,0 +1,14 @@
+using ConcreteSharedLogic.src;
+using UnityEngine;
+
+public class QuestActionButtonUI : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+        
+    }
+}

@@ -1,0 +1,16 @@
+using ConcreteSharedLogic.src.Modules;
+using ConcreteSharedLogic.src.Items;
+using MessagePack;
+using SharedLogic.Events;
+using SharedLogic.Core;
+using ConcreteClientLogic;
+using SharedLogic.ConcreteClientLogic.Modules;
+
+namespace SharedLogic.ConcreteSharedLogic.src.Modules
+{
+    //EVENT
+    public class ArmorChangeEvent
+    {
+       
+    }
+}

@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+
+using ConcreteSharedLogic.src;
+using SharedLogic.ConcreteSharedLogic.src.Items;
+using SharedLogic.ConcreteSharedLogic.Items;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
+
+namespace SimpleUI.Inventory
+{
+    /// <summary>
+    /// Wraps one storage of the StoragesModule by id and forwards its change notifications to
+    /// OnUpdate.
+    /// </summary>
+    public class InventoryStorage : IInventoryStorage
+    {
+        public Action OnUpdate { get; set; }
+
+        public int ElementsOffset { get; }
+
+        public int StorageId { get; }
+
+        private Func<List<GameItemsStack>> _getElements;
+
+        private StoragesModule _storageModule;
+
+        /// <summary>
+        /// When getElements is given, it replaces the module's element list for this storage.
+        /// </summary>
+        public InventoryStorage(int storageId, int elementsOffset = 0, Func<List< GameItemsStack>> getElements = null)
+        {
+            _storageModule = SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.Get<StoragesModule>();
+            StorageId = storageId;
+            // Starts as a no-op so the change callback can call OnUpdate without a null check.
+            OnUpdate = () => { };
+
+            _storageModule.SubscribeToChange(() =>
+            {
+                OnUpdate();
+            },
+                StorageId );
+
+            ElementsOffset = elementsOffset;
+            _getElements = getElements;
+        }
+
+        public int GetStorageStacksCount()
+        {
+            var array = GetAllStorageStacksItems();
+            if (array != null)
+            {
+                return array.Count;
+            } 
+
+            return 0;
+        }
+
+        public List<GameItemsStack> GetAllStorageStacksItems()
+        {
+            if (_getElements != null)
+                return _getElements();
+            return _storageModule.GetAllElements(StorageId);
+        }
+
+        public void Swap(IInventoryStorage from, int fromIndex, IInventoryStorage to, int toIndex)
+        {
+            _storageModule.Swap(from.StorageId, to.StorageId, fromIndex, toIndex);
+        }
+
+        public void RemoveAt(int index)
+        {
+            _storageModule.RemoveAt(StorageId, index, false);
+        }
+
+        public int GetFreeStacksCount()
+        {
+            return _storageModule.GetFreeStacksCount(StorageId);
+        }
+
+        public void Separate(int index)
+        {
+            _storageModule.Separate(StorageId, index);
+        }
+
+        ~InventoryStorage()
+        {
+            // This passes a new lambda, not the one given in the constructor.
+            _storageModule.UnsubscribeToChange(() => { OnUpdate(); }, StorageId);
+        }
+    }
+}

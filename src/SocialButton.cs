@@ -1,0 +1,90 @@
+using ConcreteSharedLogic.Modules;
+using ModelShared;
+using ModelShared.InApp;
+using ModelShared.Requests;
+using ModelShared.Responses;
+using ModelShared.Tables;
+using ModelShared.Upgrades;
+using Modules.UI;
+using PlayFab;
+using PlayFab.ClientModels;
+using PlayFab.MultiplayerModels;
+using SimpleUI;
+using SimpleUI.YesNoDialog;
+using Anal;
+using ConcreteSharedLogic.src;
+using DarkTonic.MasterAudio;
+using LiteNetLib;
+using Modules.Battle;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
+using TMPro;
+using UI.UIViews;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Logger = Common.Logger;
+
+public class SocialButton : MonoBehaviour
+{
+    [SerializeField] private Button _connectButton;
+    [SerializeField] private TextMeshProUGUI _socialConnectedText;
+    [SerializeField] private TextMeshProUGUI _userLabelText;
+    [SerializeField] private WaitingPopUp _waitingPopUp;
+
+    public const string SocialConnected = "gp_title_connected";
+    public const string SocialDisconnected = "gp_title_disconnected";
+
+    private void OnEnable()
+    {
+        UpdateInfo();
+        GameLocalization.OnLocalizationChanged += OnLocalizationChangedHandler;
+    }
+
+    private void OnDisable()
+    {
+        GameLocalization.OnLocalizationChanged -= OnLocalizationChangedHandler;
+    }
+
+    private void OnLocalizationChangedHandler()
+    {
+        UpdateInfo();
+    }
+
+    private void Start()
+    {
+        _connectButton.onClick.RemoveAllListeners();
+        _connectButton.onClick.AddListener(OnConnectButtonClick);
+        _connectButton.onClick.AddListener(PlayGUISound);
+    }
+
+    void UpdateInfo()
+    {
+    }
+
+    private void PlayGUISound()
+    {
+        MasterAudio.PlaySound("GUI (1)");
+    }
+
+    
+    private void OnConnectButtonClick()
+    {
+        if (SingletonMonoBehaviour<ConcreteSharedLogic.src.UnitySharedLogic>.Instance.GetConnectionState() !=
+            ConnectionState.Connected)
+        {
+            NoInternetDialog.Show(_connectButton.onClick.Invoke);
+            return;
+        }
+        Debug.Log("Authenticate");
+        _waitingPopUp = SingletonMonoBehaviour<SimpleUI.SimpleUI>.Instance.GetOrCreate<WaitingPopUp>();
+        
+        _waitingPopUp.ShowAndWait();
+        SingletonMonoBehaviour<ConcreteSharedLogic.src.UnitySharedLogic>.Instance.Save();
+        SingletonMonoBehaviour<ConcreteSharedLogic.src.UnitySharedLogic>.Instance.CanSave = false;
+        
+        AnalManager.OnGPClick();
+    }
+}
