@@ -1,5 +1,4 @@
 using System;
-using ConcreteSharedLogic.Config;
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Items;

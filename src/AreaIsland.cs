@@ -3,7 +3,6 @@ using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Items;
 using Core.GlobalMap;
-using Core.IslandMeta;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using UnityEngine;
 

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using ConcreteSharedLogic.Modules.GlobalMapRegionModule;
+using static ConcreteSharedLogic.Modules.GlobalMapRegionModule;
 
 [Serializable]
 public class AreaModel

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ConcreteSharedLogic.src.Items;
 using DG.Tweening;
-using Handlers;
 using UnityEngine;
 
 /// <summary>

@@ -7,7 +7,6 @@ using ConcreteSharedLogic.src.Items;
 using ConcreteSharedLogic.src.Modules;
 using Core;
 using DG.Tweening;
-using SaveLoad;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SharedLogic.SharedLogic.src.Core;

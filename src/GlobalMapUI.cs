@@ -1,9 +1,7 @@
-using Core.SimpleUi.src;
 using ConcreteSharedLogic.src;
 using DarkTonic.MasterAudio;
 using SimpleUI;
 using SimpleUI.Inventory;
-using src;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;

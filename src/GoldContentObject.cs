@@ -5,9 +5,7 @@ using ConcreteSharedLogic.src.Items;
 using ConcreteSharedLogic.src.Modules;
 using DarkTonic.MasterAudio;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
-using src;
 using TMPro;
-using Tutorial.Modules;
 using UnityEngine;
 using UnityEngine.UI;
 

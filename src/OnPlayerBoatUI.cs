@@ -1,7 +1,6 @@
 using ConcreteSharedLogic;
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src;
-using Core.BoatStore;
 using TMPro;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using Core.Character;
 using DarkTonic.MasterAudio;
-using GameUi;
 using UnityEngine;
 
 public class PanelHolder : MonoBehaviour

@@ -1,5 +1,5 @@
 using System.Collections;
-using ConcreteSharedLogic.Modules.QuestModule;
+using static ConcreteSharedLogic.Modules.QuestModule;
 using ConcreteSharedLogic.src.Items;
 using TMPro;
 using UnityEngine;

@@ -1,5 +1,5 @@
 using ConcreteSharedLogic.Modules;
-using ConcreteSharedLogic.Modules.QuestModule;
+using static ConcreteSharedLogic.Modules.QuestModule;
 using ConcreteSharedLogic.src.Items;
 using SimpleUI.HintShower;
 using TMPro;

@@ -1,6 +1,6 @@
 using System;
 using ConcreteSharedLogic.Modules;
-using ConcreteSharedLogic.Modules.QuestModule;
+using static ConcreteSharedLogic.Modules.QuestModule;
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Items;
 using SharedLogic.ConcreteSharedLogic.src.Modules;

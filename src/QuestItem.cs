@@ -1,10 +1,8 @@
 using System;
 using ConcreteSharedLogic.Modules;
-using ConcreteSharedLogic.Modules.QuestModule;
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Items;
 using DarkTonic.MasterAudio;
-using PixelCrushers.DialogueSystem;
 using UnityEngine;
 using UnityEngine.UI;
 

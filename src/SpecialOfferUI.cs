@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AnalyticsShared.Events.Ads;
-using AnalyticsShared.Events.Shop;
 using ConcreteSharedLogic;
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Items;
 using DarkTonic.MasterAudio;
-using ExperienceModul;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SimpleUI.HintShower;
 using SimpleUI.Reward;

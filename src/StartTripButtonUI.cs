@@ -1,4 +1,3 @@
-using States;
 using SimpleUI.HintShower;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using System;
 using SimpleUI;
-using SimpleUI.Core;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using EnhancedArchitecture.Prefs.BaseManager;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SharedLogic.Extensions;

@@ -1,6 +1,5 @@
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Items;
-using SharedLogic.ConcreteSharedLogic.src.Items.Logic;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SimpleUI.Inventory;
 using UnityEngine;

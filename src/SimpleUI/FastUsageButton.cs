@@ -1,5 +1,4 @@
 using ConcreteSharedLogic.src.Items;
-using ConcreteSharedLogic.src.UnitySharedLogic;
 using DarkTonic.MasterAudio;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using TMPro;

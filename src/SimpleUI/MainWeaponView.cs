@@ -1,4 +1,3 @@
-using ConcreteSharedLogic.src.UnitySharedLogic;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using UnityEngine;
 using DarkTonic.MasterAudio;
 using UnityEngine.UI;
 using ConcreteSharedLogic.src.Modules;
-using ConcreteSharedLogic.src.UnitySharedLogic;
 using ConcreteSharedLogic.Modules;
 using TMPro;
 using Anal;

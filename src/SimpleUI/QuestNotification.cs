@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using ConcreteSharedLogic.Modules.QuestModule;
+using static ConcreteSharedLogic.Modules.QuestModule;
 using ConcreteSharedLogic.src.Items;
 using UI.PlayerControls;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ConcreteSharedLogic.Modules.QuestModule;
 using UI.PlayerControls;
 
 namespace SimpleUI

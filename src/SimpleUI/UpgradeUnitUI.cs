@@ -1,4 +1,3 @@
-using ConcreteSharedLogic.src.GameObjects;
 using ConcreteSharedLogic.src.Items;
 using System.Collections.Generic;
 using TMPro;

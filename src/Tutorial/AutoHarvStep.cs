@@ -6,7 +6,6 @@ using SimpleUI;
 using System.Collections;
 using ConcreteSharedLogic.src;
 using Core.Interactions.Concrete;
-using SimpleUI.Footstool;
 using UI.PlayerControls;
 
 namespace Tutorial

@@ -7,7 +7,6 @@ using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SimpleUI;
 using SimpleUI.Craft;
-using SimpleUI.Craft.Models;
 
 namespace Tutorial
 {

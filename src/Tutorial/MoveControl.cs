@@ -4,7 +4,6 @@ using SharedLogic.ConcreteSharedLogic.src.Modules;
 
 using SimpleUI;
 
-using UI.MainMenu;
 using UI.PlayerControls;
 
 

@@ -1,10 +1,8 @@
-using BuildSystem.Placeholder;
 using Core.Character.FirstPersonHands;
 using CustomInput;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SimpleUI;
 
-using UI.MainMenu;
 using UI.PlayerControls;
 
 namespace Tutorial

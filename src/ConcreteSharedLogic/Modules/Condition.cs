@@ -1,4 +1,4 @@
-using ConfigUtils;
+using static ConfigUtils;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 
 namespace ConcreteSharedLogic.Modules

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ConcreteSharedLogic.src.Items;
 using SharedLogic.Core;
-using SharedLogic.SharedLogic.Configs;
 using SharedLogic.SharedLogic.src.Core;
 
 namespace ConcreteSharedLogic.Modules

@@ -5,7 +5,6 @@ using ConcreteSharedLogic.src.Items;
 using SharedLogic;
 using SharedLogic.ConcreteSharedLogic.Items;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
-using SharedLogic.ConcreteSharedLogic.src.Modules.PotionsGame;
 using System;
 using UnityEngine;
 

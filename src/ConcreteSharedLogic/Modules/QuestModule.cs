@@ -11,8 +11,6 @@ using Debug = UnityEngine.Debug;
 using CompareType = SharedLogic.ConcreteSharedLogic.src.Items.ConfigUtils.CompareType;
 using SharedLogic.Core;
 using SharedLogic.Extensions;
-using SharedLogic.SharedLogic.src.Analytics;
-using SharedLogic.SharedLogic.src.Analytics.ReadHelper;
 
 namespace ConcreteSharedLogic.Modules
 {

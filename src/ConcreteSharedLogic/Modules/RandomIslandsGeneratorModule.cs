@@ -1,10 +1,9 @@
-using Items;
 using SharedLogic;
 using SharedLogic.Core;
 using SharedLogic.SharedLogic.src.Core;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
-using StartTripUI;
+using static StartTripUI;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Items;
 using ConcreteSharedLogic.src.Items;
 using JetBrains.Annotations;
 using MessagePack;

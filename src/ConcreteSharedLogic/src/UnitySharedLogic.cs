@@ -13,14 +13,12 @@ using BsDiff;
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src;
 using Core;
-using GoogleServices;
 using SharedLogic;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SharedLogic.Core;
 using SharedLogic.Extensions;
 using SharedLogic.SharedLogic.src.Core;
 using SimpleUI;
-using src.SimpleUI;
 using SimpleUI.YesNoDialog;
 
 namespace ConcreteSharedLogic.src

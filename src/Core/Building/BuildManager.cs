@@ -6,10 +6,8 @@ namespace Core.Building
     using ConcreteSharedLogic.src.Items;
     using CustomInput;
     using DarkTonic.MasterAudio;
-    using Game.Progress;
     using SharedLogic.ConcreteSharedLogic.src.Modules;
     using SimpleUI;
-    using SSS;
     using UI.PlayerControls;
     using UnityEngine;
     using UnityEngine.Events;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using WeldeRel;
 
 namespace Core.Building {
 	public class Stability : MonoBehaviour {

@@ -1,4 +1,4 @@
-using Core.AI;
+using Core.Character.AI;
 using Core.Audio;
 using MiniMap;
 using Pathfinding;

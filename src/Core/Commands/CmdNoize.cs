@@ -1,6 +1,5 @@
 using Core.Noize;
 using UnityEngine;
-using SharedLogic.ConcreteSharedLogic.src.Actions;
 
 namespace Core.Commands {
 /// <summary>

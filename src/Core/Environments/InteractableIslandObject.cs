@@ -6,7 +6,6 @@ using Core.Audio;
 using Core.Character;
 using Core.Interactions.Concrete;
 using MiniMap;
-using SharedLogic.ConcreteSharedLogic.src.Actions;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SharedLogic.SharedLogic.src.Core;

@@ -10,7 +10,6 @@ using UI.PlayerControls;
 using UnityEngine;
 using Core.Audio;
 using Core.Character.FirstPersonHands;
-using Core.Effects;
 using DarkTonic.MasterAudio;
 using Object = UnityEngine.Object;
 

@@ -1,4 +1,4 @@
-using ConcreteSharedLogic.Modules.QuestModule;
+using static ConcreteSharedLogic.Modules.QuestModule;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Items;
-using ConcreteSharedLogic.src.Items.GameActions;
 using ConcreteSharedLogic.src.Modules;
 using DarkTonic.MasterAudio;
 using SharedLogic.ConcreteSharedLogic.src.Items;

@@ -1,6 +1,5 @@
 using MessagePack;
 using SharedLogic.ConcreteSharedLogic.Items;
-using src.Serialisables;
 
 namespace ConcreteSharedLogic.src.Items
 {

@@ -1,6 +1,5 @@
 using System;
 using FSM;
-using ModestTree;
 using UnityEngine;
 
 namespace Core.Character.AI

@@ -6,7 +6,6 @@ using MiniMap;
 using SharedLogic.ConcreteSharedLogic.src;
 using SimpleUI;
 using UnityEngine;
-using Zenject;
 
 namespace Core.Character.FirstPersonHands
 {

@@ -1,6 +1,5 @@
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Items;
-using Core.Analytics;
 using CustomInput;
 using JM.LinqFaster;
 using SharedLogic.ConcreteSharedLogic.Items;
@@ -10,7 +9,6 @@ using SimpleUI;
 using SimpleUI.Inventory;
 using System;
 using System.Linq;
-using UI.BaseControls;
 using UI.PlayerControls;
 using UnityEngine;
 

@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using GALMEZA.Extensions;
 
 namespace GALMEZA.Billing.Verification
 {

@@ -3,8 +3,6 @@ using ConcreteSharedLogic.src.Items;
 using MessagePack;
 using SharedLogic.Events;
 using SharedLogic.Core;
-using ConcreteClientLogic;
-using SharedLogic.ConcreteClientLogic.Modules;
 
 namespace SharedLogic.ConcreteSharedLogic.src.Modules
 {

@@ -1,5 +1,4 @@
 using SharedLogic.Core;
-using SharedLogic.Core.Data;
 
 namespace SharedLogic.ConcreteSharedLogic.src.Modules
 {

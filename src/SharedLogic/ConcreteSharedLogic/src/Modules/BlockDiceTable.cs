@@ -1,4 +1,3 @@
-using SpecialOffers;
 
 namespace SharedLogic.ConcreteSharedLogic.src.Modules
 {

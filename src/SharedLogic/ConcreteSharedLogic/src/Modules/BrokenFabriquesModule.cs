@@ -1,7 +1,5 @@
 using System;
-using SharedLogic.Core.Data;
 using SharedLogic.Core;
-using SharedLogic.DefenitionProviders.Providers;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using JM.LinqFaster;
 using ConcreteSharedLogic.src.Items;

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SharedLogic.ConcreteLogic;
 using SharedLogic.Core;
 using MessagePack;
 using SharedLogic.ConcreteSharedLogic;
-using SharedLogic.Packet;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using ConcreteSharedLogic.src.Items;
 

@@ -2,7 +2,6 @@ using System;
 using MessagePack;
 using SharedLogic.ConcreteSharedLogic;
 using SharedLogic.Core;
-using SharedLogic.Packet;
 
 namespace SharedLogic.ConcreteSharedLogic.src.Modules
 {

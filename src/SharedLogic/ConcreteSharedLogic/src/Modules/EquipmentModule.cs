@@ -1,4 +1,3 @@
-using ConcreteSharedLogic.Behaviors.LogicBehaviorComponents;
 using ConcreteSharedLogic.src.Items;
 using ConcreteSharedLogic.src.Modules;
 using MessagePack;

@@ -8,7 +8,6 @@ using SharedLogic.ConcreteSharedLogic.Items;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.Core;
 using SharedLogic.SharedLogic.src.Core;
-using SharedLogic.SharedLogic.src.Core.Module;
 using Items = SharedLogic.ConcreteSharedLogic.src.Items;
 
 namespace SharedLogic.ConcreteSharedLogic.src.Modules

@@ -4,14 +4,10 @@ using System.Linq;
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src.Items;
 using ConcreteSharedLogic.src.Modules;
-using ConcreteSharedLogic.src.Serialization;
 using MessagePack;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.Core;
-using SharedLogic.Modules;
 using SharedLogic.SharedLogic.src.Core;
-using SharedLogic.SharedLogic.src.Runtime;
-using SharedLogic.SharedLogic.src.Runtime.LogicGameObject;
 using UnityEngine;
 
 namespace SharedLogic.ConcreteSharedLogic.src.Modules

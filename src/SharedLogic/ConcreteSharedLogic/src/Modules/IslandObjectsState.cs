@@ -1,5 +1,4 @@
 using MessagePack;
-using SharedLogic.SharedLogic.src.Core.Module;
 using System.Collections.Generic;
 
 namespace SharedLogic.ConcreteSharedLogic.src.Modules

@@ -4,7 +4,6 @@ using ConcreteSharedLogic.src.Items;
 using SharedLogic;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.Core;
-using SharedLogic.Modules;
 
 namespace SharedLogic.ConcreteSharedLogic.src.Modules
 {

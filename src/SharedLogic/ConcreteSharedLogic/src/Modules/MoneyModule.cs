@@ -1,7 +1,5 @@
 using MessagePack;
 using SharedLogic.Core;
-using SharedLogic.Modules;
-using SharedLogic.SharedLogic.src.Runtime;
 
 namespace SharedLogic.ConcreteSharedLogic.src.Modules
 {

@@ -1,5 +1,4 @@
 using MessagePack;
-using SharedLogic.SharedLogic.src.Runtime;
 
 namespace SharedLogic.ConcreteSharedLogic.src.Modules
 {

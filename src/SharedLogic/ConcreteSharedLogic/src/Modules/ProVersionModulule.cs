@@ -4,7 +4,6 @@ using ConcreteSharedLogic.src.Items;
 using MessagePack;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.Core;
-using SharedLogic.Modules;
 using Definitions = ConcreteSharedLogic.src.Items.Definitions;
 
 namespace SharedLogic.ConcreteSharedLogic.src.Modules

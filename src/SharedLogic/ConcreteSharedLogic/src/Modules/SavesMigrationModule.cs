@@ -2,7 +2,6 @@ using System.Collections.Concurrent;
 using MessagePack;
 using SharedLogic.ConcreteSharedLogic.src.Modules.SavesMigrationsData;
 using SharedLogic.Core;
-using SharedLogic.Modules;
 
 namespace SharedLogic.ConcreteSharedLogic.src.Modules
 {

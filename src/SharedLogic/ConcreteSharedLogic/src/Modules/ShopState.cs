@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 using ConcreteSharedLogic.src.Items;
-using ConcreteSharedLogic.src.Items.src;
 using MessagePack;
 using SharedLogic.Core;
 using SharedLogic.Extensions;
-using SharedLogic.Modules;
 using SharedLogic.SharedLogic.src.Core;
 
 namespace SharedLogic.ConcreteSharedLogic.src.Modules

@@ -1,6 +1,5 @@
 using System;
 using ConcreteSharedLogic.Modules;
-using Evmetix.SharedLogic;
 using MessagePack;
 using Newtonsoft.Json;
 using SharedLogic.Core;

@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
-using ConcreteSharedLogic.Items;
 using ConcreteSharedLogic.src.Items;
-using ConcreteSharedLogic.src.Items.Events;
 using ConcreteSharedLogic.src.Modules;
-using Evmetix.SharedLogic;
-using Evmetix.SharedLogic.Logger;
 using MessagePack;
 using Newtonsoft.Json;
 using SharedLogic.Core;

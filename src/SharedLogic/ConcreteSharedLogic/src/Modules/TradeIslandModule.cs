@@ -4,7 +4,6 @@ using System.Linq;
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src.Items;
 using ConcreteSharedLogic.src.Modules;
-using Evmetix.SharedLogic;
 using MessagePack;
 using Newtonsoft.Json;
 using SharedLogic.Core;

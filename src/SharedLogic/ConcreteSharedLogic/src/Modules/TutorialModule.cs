@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ConcreteSharedLogic.ConcreteSLCreater;
 using MessagePack;
 using Newtonsoft.Json;
 using SharedLogic.Core;

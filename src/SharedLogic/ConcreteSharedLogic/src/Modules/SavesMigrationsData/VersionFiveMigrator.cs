@@ -1,8 +1,5 @@
 using System.Collections.Concurrent;
-using ConcreteSharedLogic.ConcreteSLCreater;
 using ConcreteSharedLogic.Modules;
-using SharedLogic.ConcreteSharedLogic.src.Modules.Save;
-using SharedLogic.Saves;
 using UnityEngine;
 
 namespace SharedLogic.ConcreteSharedLogic.src.Modules.SavesMigrationsData

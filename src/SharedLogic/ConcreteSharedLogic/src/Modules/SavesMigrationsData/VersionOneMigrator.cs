@@ -5,7 +5,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using Utility;
 
 namespace SharedLogic.ConcreteSharedLogic.src.Modules.SavesMigrationsData
 {
