@@ -204,6 +204,12 @@ namespace UnityEngine
 
         public void CombineMeshes(CombineInstance[] combine)
         {
+            CombineMeshes(combine, true, true);
+        }
+
+        // Sub-meshes are not kept apart here: there is one vertex and index list.
+        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
+        {
             var verts = new List<Vector3>();
             var tris = new List<int>();
             var uvs = new List<Vector2>();
@@ -216,7 +222,7 @@ namespace UnityEngine
                 var offset = verts.Count;
                 foreach (var v in part.mesh.vertices)
                 {
-                    verts.Add(part.transform.MultiplyPoint3x4(v));
+                    verts.Add(useMatrices ? part.transform.MultiplyPoint3x4(v) : v);
                 }
                 foreach (var t in part.mesh.triangles)
                 {
@@ -510,7 +516,13 @@ namespace UnityEngine
         }
 
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layerMask,
-            QueryTriggerInteraction queryTriggerInteraction)
+            QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        {
+            return new RaycastHit[0];
+        }
+
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask,
+            QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             return new RaycastHit[0];
         }
@@ -599,8 +611,10 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) => _values[StringToHash(name)] = value;
         public void SetBool(int id, bool value) => _values[id] = value;
+        public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => _values.TryGetValue(id, out var v) && v is bool b && b;
         public void SetFloat(string name, float value) => _values[StringToHash(name)] = value;
+        public void SetFloat(string name, float value, float dampTime, float deltaTime) => _values[StringToHash(name)] = value;
         public void SetFloat(int id, float value) => _values[id] = value;
         public void SetFloat(int id, float value, float dampTime, float deltaTime) => _values[id] = value;
         public float GetFloat(string name) => GetFloat(StringToHash(name));
@@ -643,6 +657,10 @@ namespace UnityEngine
         }
 
         public void SetLookAtWeight(float weight)
+        {
+        }
+
+        public void SetLookAtWeight(float weight, float bodyWeight, float headWeight, float eyesWeight, float clampWeight)
         {
         }
     }

@@ -513,9 +513,17 @@ namespace UnityEngine
     {
         public Type m_Type0;
 
+        public Type m_Type1;
+
         public RequireComponent(Type requiredComponent)
         {
             m_Type0 = requiredComponent;
+        }
+
+        public RequireComponent(Type requiredComponent, Type requiredComponent2)
+        {
+            m_Type0 = requiredComponent;
+            m_Type1 = requiredComponent2;
         }
     }
 

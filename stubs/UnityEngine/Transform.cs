@@ -202,6 +202,18 @@ namespace UnityEngine
         public Vector3 up
         {
             get { return rotation * Vector3.up; }
+            set { rotation = FromToRotation(Vector3.up, value); }
+        }
+
+        private static Quaternion FromToRotation(Vector3 from, Vector3 to)
+        {
+            var axis = Vector3.Cross(from, to);
+            var angle = Vector3.Angle(from, to);
+            if (axis.sqrMagnitude < 1E-10f)
+            {
+                return angle < 90f ? Quaternion.identity : Quaternion.AngleAxis(180f, Vector3.right);
+            }
+            return Quaternion.AngleAxis(angle, axis);
         }
 
         public Matrix4x4 localToWorldMatrix
@@ -216,10 +228,20 @@ namespace UnityEngine
 
         public void LookAt(Vector3 worldPosition)
         {
+            LookAt(worldPosition, Vector3.up);
+        }
+
+        public void LookAt(Transform target, Vector3 worldUp)
+        {
+            LookAt(target.position, worldUp);
+        }
+
+        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        {
             var direction = worldPosition - position;
             if (direction != Vector3.zero)
             {
-                rotation = Quaternion.LookRotation(direction);
+                rotation = Quaternion.LookRotation(direction, worldUp);
             }
         }
 

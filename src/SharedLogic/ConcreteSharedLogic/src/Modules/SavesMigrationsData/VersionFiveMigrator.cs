@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using static ConcreteSharedLogic.ConcreteSLCreater;
 using ConcreteSharedLogic.Modules;
 using UnityEngine;
 
