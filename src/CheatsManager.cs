@@ -13,7 +13,6 @@ using SharedLogic.SharedLogic.src.Core;
 using Tutorial;
 using UnityEngine;
 using UnityEngine.UI;
-using NotificationModule = Core.NotificationModule;
 
 // ReSharper disable RedundantDelegateCreation
 // ReSharper disable RedundantNameQualifier

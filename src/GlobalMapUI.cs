@@ -3,7 +3,6 @@ using DarkTonic.MasterAudio;
 using SimpleUI;
 using SimpleUI.Inventory;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 
 public class GlobalMapUI : MonoBehaviour

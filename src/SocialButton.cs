@@ -13,7 +13,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Logger = Common.Logger;
 
 public class SocialButton : MonoBehaviour
 {

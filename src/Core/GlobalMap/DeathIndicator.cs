@@ -2,7 +2,6 @@ using ConcreteSharedLogic.src;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Networking;
 
 namespace Core.GlobalMap
 {

@@ -15,7 +15,6 @@ using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using UI.PlayerControls;
 using UnityEngine;
-using UnityEngine.Animations;
 
 namespace Core.Interactions.Concrete
 {
