@@ -1,0 +1,6 @@
+/// <summary>
+/// The app versions the config servers report as supported for one platform.
+/// </summary>
+public class AppVersions
+{
+}

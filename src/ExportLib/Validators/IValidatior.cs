@@ -1,0 +1,7 @@
+namespace ExportLib.Validators
+{
+    public interface IValidatior
+    {
+        bool IsValid(object value);
+    }
+}

@@ -1,0 +1,7 @@
+namespace GALMEZA.Billing.Verification
+{
+    public interface IVerificator
+    {
+        StoreType StoreType { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace GALMEZA.Billing.Verification
+{
+    public enum PurchaseType
+    {
+        Consumable,
+        Subscription,
+    }
+}

@@ -1,0 +1,7 @@
+namespace GALMEZA.Billing.Verification
+{
+    public enum StoreType
+    {
+        GooglePlay,
+    }
+}

@@ -1,0 +1,7 @@
+namespace GALMEZA
+{
+	public interface IDiceUnit
+	{
+		float Weight { get; }
+	}
+}
