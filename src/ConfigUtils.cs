@@ -3,7 +3,7 @@ using System;
 public class ConfigUtils
 {
     /// <summary>
-    /// Comparison kinds that configs can name. None is not accepted by CompareByType.
+    /// Comparison kinds that configs can name. None and Never are not accepted by CompareByType.
     /// </summary>
     public enum CompareType
     {
@@ -14,6 +14,7 @@ public class ConfigUtils
         Greater = 4,
         GreaterEqual = 5,
         NotEqual = 6,
+        Never = 7,
     }
     
     /// <summary>

@@ -5,10 +5,9 @@ using JM.LinqFaster;
 using SharedLogic;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using ConcreteSharedLogic.src.Items;
-using ConfigUtils = SharedLogic.ConcreteSharedLogic.src.Items.ConfigUtils;
 using ActionType = SharedLogic.ConcreteSharedLogic.src.Modules.ActionType;
 using Debug = UnityEngine.Debug;
-using CompareType = SharedLogic.ConcreteSharedLogic.src.Items.ConfigUtils.CompareType;
+using CompareType = ConfigUtils.CompareType;
 using SharedLogic.Core;
 using SharedLogic.Extensions;
 

@@ -236,7 +236,7 @@ namespace ConcreteSharedLogic.Modules
         {
             // Never overrides every condition type, including the types that would otherwise
             // throw.
-            if (cond.CompareType == CompareType.Never)
+            if (cond.CompareType == ConfigUtils.CompareType.Never)
                 return false;
 
             switch (cond.ConditionType)

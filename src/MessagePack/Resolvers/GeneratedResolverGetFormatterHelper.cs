@@ -105,7 +105,7 @@ namespace MessagePack.Resolvers
                 {typeof(global::ConcreteSharedLogic.Modules.MailStorageObject), 71 },
                 {typeof(global::SharedLogic.SafeLong), 72 },
                 {typeof(global::SharedLogic.ConcreteSharedLogic.src.Modules.MoneyModuleState), 73 },
-                {typeof(global::ConcreteSharedLogic.src.Modules.PlayInventoryInfo), 74 },
+                {typeof(global::ConcreteSharedLogic.src.Items.PlayInventoryInfo), 74 },
                 {typeof(global::ConcreteSharedLogic.Modules.PlayerStats), 75 },
                 {typeof(global::SharedLogic.ConcreteSharedLogic.src.Modules.ProVersionState), 76 },
                 {typeof(global::ConcreteSharedLogic.Modules.QuestContainerObj), 77 },
@@ -248,7 +248,7 @@ namespace MessagePack.Resolvers
                 case 71: return new global::MessagePack.Formatters.ConcreteSharedLogic.Modules.MailStorageObjectFormatter();
                 case 72: return new global::MessagePack.Formatters.SharedLogic.SafeLongFormatter();
                 case 73: return new global::MessagePack.Formatters.SharedLogic.ConcreteSharedLogic.src.Modules.MoneyModuleStateFormatter();
-                case 74: return new global::MessagePack.Formatters.ConcreteSharedLogic.src.Modules.PlayInventoryInfoFormatter();
+                case 74: return new global::MessagePack.Formatters.ConcreteSharedLogic.src.Items.PlayInventoryInfoFormatter();
                 case 75: return new global::MessagePack.Formatters.ConcreteSharedLogic.Modules.PlayerStatsFormatter();
                 case 76: return new global::MessagePack.Formatters.SharedLogic.ConcreteSharedLogic.src.Modules.ProVersionStateFormatter();
                 case 77: return new global::MessagePack.Formatters.ConcreteSharedLogic.Modules.QuestContainerObjFormatter();

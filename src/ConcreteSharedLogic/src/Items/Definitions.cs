@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using ConcreteSharedLogic;
 using ConcreteSharedLogic.src.Items;
+using ExportLib.Exporters;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SharedLogic.ConcreteSharedLogic.src.Items;
@@ -56,7 +57,7 @@ namespace ConcreteSharedLogic.src.Items
             _inIslandSpawnable = new Dictionary<string, IIslandSpawnable>();
             AllDefinitionsByType = new Dictionary<Type, List<object>>();
 
-            var collections = JsonConvert.DeserializeObject<ConcreteDefinitionCollection[]>(rawData);
+            var collections = JsonConvert.DeserializeObject<DefCollection[]>(rawData);
          
              foreach (var definitionCollection in collections)
              {

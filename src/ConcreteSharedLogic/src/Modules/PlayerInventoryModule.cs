@@ -8,7 +8,6 @@ using SharedLogic.ConcreteSharedLogic.Items;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SharedLogic.Core;
-using UnityEngine.Profiling;
 
 namespace ConcreteSharedLogic.src.Modules
 {

@@ -139,7 +139,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
                     // have changed since Craft checked it.
                     _inventoryModule.Remove(req.Key, req.Value);
                 }
-                _inventoryModule.Add(recipe.ProductId, recipe.Count, slotId: 0, durability: 1f);
+                _inventoryModule.Add(recipe.ProductId, recipe.Count, collectedCount: 0, durabilityMult: 1f);
                 OnCompleteCraft.Invoke();
                 SharedLogic.Get<StatisticModule>().StoreStatitic(ActionType.Craft, recipe.ProductId, recipe.Count);
             }

@@ -146,7 +146,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
                     ((IGameItemStackInternal) storageItems[2]).ItemId = availableReciepe.ProductId;
 
                     SharedLogic.Get<StatisticModule>().StoreStatitic(ActionType.StartRecipeCraft,
-                        availableReciepe.RecipeId);
+                        availableReciepe.RecipeId, 1);
                     return;
                 }
 
@@ -263,7 +263,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
                             _storagesModule.RemoveAt(concreteFabriqueState.InventoryId, 1, false);
 
                         SharedLogic.Get<StatisticModule>().StoreStatitic(ActionType.StartRecipeCraft,
-                            availableReciepe.RecipeId);
+                            availableReciepe.RecipeId, 1);
 
                         return;
                     }
@@ -540,9 +540,9 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
             if (State.Fabriques[indxOfFabrique].StateOfFabrique != FabriqueState.Normal)
             {
                 SharedLogic.Get<StatisticModule>().StoreStatitic(ActionType.Build,
-                    State.Fabriques[indxOfFabrique].FactoryId);
+                    State.Fabriques[indxOfFabrique].FactoryId, 1);
                 SharedLogic.Get<StatisticModule>().StoreStatitic(ActionType.PrebuildRecovery,
-                    State.Fabriques[indxOfFabrique].FactoryId);
+                    State.Fabriques[indxOfFabrique].FactoryId, 1);
 
                 State.Fabriques[indxOfFabrique].StateOfFabrique = FabriqueState.Normal;
 

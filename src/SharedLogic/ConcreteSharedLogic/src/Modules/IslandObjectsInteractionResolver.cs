@@ -87,7 +87,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
 
             // Interact is recorded and the finish event is pushed even when nothing fitted into
             // the inventory.
-            SharedLogic.Get<StatisticModule>().StoreStatitic(ActionType.Interact, id);
+            SharedLogic.Get<StatisticModule>().StoreStatitic(ActionType.Interact, id, 1);
             SharedLogic.EventManager.PushEvent(new FinishInteractEvent(id));
         }
 

@@ -57,7 +57,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
             }
             else if (type == typeof(LootBoxItem))
             {
-                SharedLogic.Get<MailStorageModule>().AddLootbox(itemId, 1, "LootboxFromInventory");
+                SharedLogic.Get<MailStorageModule>().AddLootbox(itemId, 1, "LootboxFromInventory", true);
                 SharedLogic.Get<StoragesModule>().RemoveOneAt(inventorySource, slotId);
             }
             else

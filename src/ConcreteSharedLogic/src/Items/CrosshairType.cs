@@ -1,0 +1,8 @@
+namespace ConcreteSharedLogic.src.Items
+{
+    public enum CrosshairType
+    {
+        Melee = 0,
+        Ranged
+    }
+}

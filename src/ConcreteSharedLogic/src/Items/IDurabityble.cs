@@ -1,0 +1,7 @@
+namespace ConcreteSharedLogic.src.Items
+{
+    public interface IDurabityble
+    {
+        int GetDurability();
+    }
+}

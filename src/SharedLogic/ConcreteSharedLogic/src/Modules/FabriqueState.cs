@@ -1,0 +1,8 @@
+namespace SharedLogic.ConcreteSharedLogic.src.Modules
+{
+    public enum FabriqueState
+    {
+        Normal,
+        Broken
+    }
+}

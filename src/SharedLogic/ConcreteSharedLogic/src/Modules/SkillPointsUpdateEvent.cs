@@ -1,0 +1,9 @@
+namespace SharedLogic.ConcreteSharedLogic.src.Modules
+{
+    /// <summary>
+    /// Carries no data; listeners reread SkillpointsModule.
+    /// </summary>
+    public class SkillPointsUpdateEvent
+    {
+    }
+}

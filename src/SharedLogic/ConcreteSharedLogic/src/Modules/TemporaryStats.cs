@@ -1,0 +1,9 @@
+namespace SharedLogic.ConcreteSharedLogic.src.Modules
+{
+    public enum TemporaryStats : byte
+    {
+        None,
+        LastIsland,
+        IsDeadLastTime
+    }
+}
