@@ -4,6 +4,7 @@ using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Items;
 using Core.GlobalMap;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
+using SharedLogic.ConcreteSharedLogic.src.Items;
 using UnityEngine;
 
 /// <summary>

@@ -18,12 +18,12 @@ public class ChestVFX : MonoBehaviour
     {
         switch (properEffect)
         {
-            case VisualEffects.None:
+            case VisualEffects.Norarity:
                 _vfxObject.SetActive(false);
                 break;
-            case VisualEffects.Earth:
-            case VisualEffects.Thunder:
-            case VisualEffects.Fire:
+            case VisualEffects.Uncommon:
+            case VisualEffects.Rare:
+            case VisualEffects.Mythical:
                 // First throws if no list entry matches the effect. Assigning through .material
                 // gives this renderer its own material copy. The object's active state is left as
                 // it is.

@@ -1,6 +1,7 @@
 using System.Collections;
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src;
+using ConcreteClient.Logic.UI;
 using Core;
 using SharedLogic;
 using SharedLogic.ConcreteSharedLogic.src.Modules;

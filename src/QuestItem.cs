@@ -28,7 +28,7 @@ public class QuestItem : MonoBehaviour
     /// </summary>
     public bool IsChosenQuest => _highlightFrame.isActiveAndEnabled;
     
-    public void SetQuest(string questImageName, string questName, bool isSeen, Action[] buttonAction)
+    public void SetQuest(string questImageName, string questName, bool isSeen, params Action[] buttonAction)
     {
         _questImage.sprite = GameItem.LoadIcon(questImageName);
         _questName.text = GameLocalization.Localize(questName);

@@ -1,5 +1,6 @@
 using Pathfinding;
 using ConcreteSharedLogic.Modules;
+using ConcreteSharedLogic.src;
 using UnityEngine;
 using System.Collections;
 using Localization;

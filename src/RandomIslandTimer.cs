@@ -2,6 +2,7 @@ using System.Collections;
 using UnityEngine;
 using TMPro;
 using ConcreteSharedLogic.Modules;
+using ConcreteSharedLogic.src;
 
 public class RandomIslandTimer : MonoBehaviour
 {

@@ -19,7 +19,15 @@ public class ShopContentObject : MonoBehaviour
         Limited,
         Hot,
         Sale,
-        None
+        None,
+        Special,
+        SpecialBlack,
+        BestOffer,
+        MostPopular,
+        Promotional,
+        Discount,
+        HalfPrice,
+        FirstBuy
     }
 
     private readonly List<DropModule.DropObject> _allDrop = new List<DropModule.DropObject>();

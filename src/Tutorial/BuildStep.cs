@@ -2,6 +2,7 @@ using System.Collections;
 using System.Linq;
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Modules;
+using ConcreteClient.Logic.UI;
 using Core.Building;
 using Core.Character.FirstPersonHands;
 using Core.Interactions;

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Linq;
+using ConcreteClient.Logic.UI;
 using CustomInput;
 using Core.Character.FirstPersonHands;
 using Core.Interactions;

@@ -2,6 +2,7 @@ using SimpleUI;
 using SimpleUI.Inventory;
 using DG.Tweening;
 using FSM;
+using ConcreteSharedLogic.src;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using UnityEngine;
 using Core.Character.FirstPersonHands;

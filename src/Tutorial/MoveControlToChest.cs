@@ -1,4 +1,5 @@
 using Core.Character.FirstPersonHands;
+using ConcreteClient.Logic.UI;
 using CustomInput;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SimpleUI;

@@ -3,6 +3,7 @@ using Core.Character.AI;
 
 using SimpleUI;
 using UnityEngine;
+using static Core.Character.FirstPersonHands.FirstPersonControl;
 
 namespace Tutorial
 {

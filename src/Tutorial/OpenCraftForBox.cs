@@ -38,7 +38,7 @@ namespace Tutorial
         private IEnumerator InitDialogsAfterFrame()
         {
             yield return null;
-            _simpleUICanvasGroup = SingletonMonoBehaviour<SimpleUI.SimpleUI>.Instance.gameObject.AddComponent<CanvasGroup>();
+            _simpleUICanvasGroup = SingletonMonoBehaviour<global::SimpleUI.SimpleUI>.Instance.gameObject.AddComponent<CanvasGroup>();
             DialogOpen();
         }
         
@@ -86,9 +86,9 @@ namespace Tutorial
 
             // The view must exist, be active in the hierarchy and be active itself before the step
             // moves on.
-            if (SingletonMonoBehaviour<SimpleUI.SimpleUI>.Instance.Get<CraftView>() &&
-                SingletonMonoBehaviour<SimpleUI.SimpleUI>.Instance.Get<CraftView>().gameObject.activeInHierarchy &&
-                    SingletonMonoBehaviour<SimpleUI.SimpleUI>.Instance.Get<CraftView>().gameObject.activeSelf)
+            if (SingletonMonoBehaviour<global::SimpleUI.SimpleUI>.Instance.Get<CraftView>() &&
+                SingletonMonoBehaviour<global::SimpleUI.SimpleUI>.Instance.Get<CraftView>().gameObject.activeInHierarchy &&
+                    SingletonMonoBehaviour<global::SimpleUI.SimpleUI>.Instance.Get<CraftView>().gameObject.activeSelf)
             {
                 _entity.ChangeStep(SharedLogic.ConcreteSharedLogic.src.Modules.TutorialStep.CraftBox);
             }

@@ -675,7 +675,7 @@ namespace ConcreteSharedLogic.src
             var otherSl = ((byte[])loadedData).CreateNewSharedLogic();
             var otherLvl = otherSl.Get<ExperienceModule>().GetLvl();
             var currentLvl = SharedLogic.Get<ExperienceModule>().GetLvl();
-            SaveDifferenceGP.ShowInformation(SharedLogic, otherSl);
+            SaveDifferenceGP.ShowInformation(SharedLogic, otherSl, true);
             return;
         }
         

@@ -205,7 +205,7 @@ namespace Core.Building
                     var item = _actualItem;
                     furnUnit.Build(item);
                     UnitySharedLogic.Instance.SharedLogic.Get<StatisticModule>()
-                        .StoreStatitic(ActionType.Build, furnUnit.GetID());
+                        .StoreStatitic(ActionType.Build, furnUnit.GetID(), 1);
                     // The placed piece keeps no placement logic, and clearing _actualObject stops
                     // it being destroyed as a preview.
                     furnUnit.enabled = false;

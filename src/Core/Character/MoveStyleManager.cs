@@ -1,4 +1,5 @@
 using UnityEngine;
+using static Core.Character.FirstPersonHands.FirstPersonControl;
 
 namespace Core.Character
 {

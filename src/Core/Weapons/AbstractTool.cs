@@ -4,6 +4,7 @@ using ConcreteSharedLogic.src.Modules;
 using Core.Character;
 using Core.Character.FirstPersonHands;
 using Core.Environments;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -1,6 +1,7 @@
 using System;
 using FSM;
 using UnityEngine;
+using static Core.Character.FirstPersonHands.FirstPersonControl;
 
 namespace Core.Character.AI
 {

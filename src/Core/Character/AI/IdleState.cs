@@ -5,6 +5,7 @@ using System;
 
 using UnityEngine;
 using UnityEngine.UI;
+using static Core.Character.FirstPersonHands.FirstPersonControl;
 namespace Core.Character.AI
 {
     /// <summary>

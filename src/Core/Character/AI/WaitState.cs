@@ -2,6 +2,7 @@ namespace Core.Character.AI
 {
     using FSM;
     using UnityEngine;
+    using static Core.Character.FirstPersonHands.FirstPersonControl;
 
     /// <summary>
     /// Roaming state: walks to a random nav point within _walkRadius, then falls back to Idle, or

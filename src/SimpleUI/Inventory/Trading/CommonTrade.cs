@@ -113,7 +113,7 @@ namespace SimpleUI.Inventory.Trading
 							SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.Get<ExperienceModule>()
 								.GetLvl(), SceneNames.CurrentScene);
 						
-						SingletonMonoBehaviour<SimpleUI.SimpleUI>.Instance.Hide<InventoryView>();
+						SingletonMonoBehaviour<global::SimpleUI.SimpleUI>.Instance.Hide<InventoryView>();
 					}
 				} );
 			}

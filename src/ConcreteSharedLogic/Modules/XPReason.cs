@@ -1,0 +1,7 @@
+namespace ConcreteSharedLogic.Modules
+{
+    public enum XPReason
+    {
+        Default
+    }
+}

@@ -1,0 +1,11 @@
+namespace Core.Audio
+{
+    public enum SoundType
+    {
+        None,
+        Attack,
+        Death,
+        Extract,
+        Hited
+    }
+}

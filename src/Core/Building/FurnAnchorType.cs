@@ -1,0 +1,7 @@
+namespace Core.Building
+{
+    public enum FurnAnchorType : byte
+    {
+        Default
+    }
+}

@@ -1,0 +1,7 @@
+namespace Core.Building
+{
+    public interface IRemovable
+    {
+        void Remove();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Core.Environments
+{
+    public interface IDestoryable
+    {
+        void DestroyThis();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Core
+{
+    public interface IExtractable
+    {
+        void Extract();
+    }
+}

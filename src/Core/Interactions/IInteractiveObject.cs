@@ -1,0 +1,6 @@
+namespace Core.Interactions
+{
+    public interface IInteractiveObject
+    {
+    }
+}

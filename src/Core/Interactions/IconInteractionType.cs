@@ -1,0 +1,7 @@
+namespace Core.Interactions
+{
+    public enum IconInteractionType
+    {
+        Default
+    }
+}

@@ -1,0 +1,7 @@
+namespace Core.Noize
+{
+    public interface INoizable
+    {
+        void Listen();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Core.Stats
+{
+    public interface IArmorable
+    {
+        float GetDamage(float value);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Effects
+{
+    public enum EffectType
+    {
+        AnimalHit,
+        StoneHit,
+        TreeHit
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IImpactEffect
+{
+    void Impact(Vector3 pos, Vector3 rot);
+}

@@ -1,0 +1,7 @@
+public enum EventNotificationType
+{
+    EnergyRecovery,
+    EndTravel,
+    FoodChest,
+    ResourcesRecovered
+}

@@ -1,0 +1,8 @@
+namespace SimpleUI
+{
+    public enum BuildingUIState
+    {
+        Hide,
+        Show
+    }
+}

@@ -1,0 +1,11 @@
+namespace SimpleUI.Craft
+{
+    public enum CraftElementState
+    {
+        Unavailable,
+        CanOpen,
+        Opened,
+        Empty,
+        CantOpen
+    }
+}

@@ -1,0 +1,11 @@
+namespace SimpleUI.Inventory
+{
+	public enum InventoryViewContext
+	{
+		PlayerDoll,
+		OtherStorage,
+		CommonTrade,
+		Fabrique,
+		TradingView
+	}
+}

@@ -1,0 +1,10 @@
+namespace UI
+{
+    public interface INotifController
+    {
+        NotifType NotifType { get; }
+        bool ShowsAny { get; }
+        bool Show(NotifSettings settings);
+        void CancelAll();
+    }
+}
