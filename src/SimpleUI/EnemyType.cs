@@ -1,8 +1,16 @@
 namespace SimpleUI
 {
+    /// <summary>
+    /// The callers name the two kinds in several spellings; each spelling stands for one of the two values.
+    /// </summary>
     public enum EnemyType
     {
         Neutral,
-        Aggressive
+        Aggressive,
+        neutral = Neutral,
+        Animal = Neutral,
+        hostile = Aggressive,
+        Agressive = Aggressive,
+        Mob = Aggressive
     }
 }

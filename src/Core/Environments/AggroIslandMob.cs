@@ -82,7 +82,7 @@ namespace Core.Environments
             value -= Armor * value;
             float dmg = value;
             Health = Mathf.Clamp(Health - value, 0, float.MaxValue);
-            DamageShower.Notify(GameLocalization.Localize(_def.GetNameKey()),Health,_def.HP,dmg,_def.DMG > 0 ? EnemyType.Aggressive : EnemyType.Neutral);
+            DamageShower.Notify(GameLocalization.Localize(_def.GetNameKey()),Health,_def.HP,dmg,_def.DMG > 0 ? EnemyType.Mob : EnemyType.Animal);
             // IsDead makes kill statistics, experience and analytics fire only once.
             if (Health <= 0 && !IsDead)
             {

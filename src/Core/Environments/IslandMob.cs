@@ -190,7 +190,7 @@ public class IslandMob : AbstractMob, IslandGeneration.IIslandObject, IDamageabl
             }
         }
 
-        DamageShower.Notify(GameLocalization.Localize(_def.GetNameKey()), Health, _def.HP, deltaDamage, _def.DMG > 0 ? EnemyType.Aggressive : EnemyType.Neutral);
+        DamageShower.Notify(GameLocalization.Localize(_def.GetNameKey()), Health, _def.HP, deltaDamage, _def.DMG > 0 ? EnemyType.hostile : EnemyType.neutral);
         // The IsDead check makes the death rewards, statistics and loot run only once, even if
         // hits keep arriving.
         if (Health <= 0 && !IsDead) {

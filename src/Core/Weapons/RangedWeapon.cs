@@ -72,7 +72,7 @@ namespace Core.Weapons
 
                 if (Physics.Raycast(dir, oppDir, out _hit, OverridedRange, _aimLayers, QueryTriggerInteraction.Ignore))
                 {
-                    DamageShower.ShowPanel(GameLocalization.Localize(mobDef.GetNameKey()), mob.GetHealth() / mobDef.HP, mobDef.DMG > 0 ? EnemyType.Aggressive : EnemyType.Neutral);
+                    DamageShower.ShowPanel(GameLocalization.Localize(mobDef.GetNameKey()), mob.GetHealth() / mobDef.HP, mobDef.DMG > 0 ? EnemyType.Agressive : EnemyType.Neutral);
                     // The match is by object name, so another object with the same name as the mob
                     // also counts as a clear shot.
                     _canHit = _hit.transform.name == mob.name;
