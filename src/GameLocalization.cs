@@ -59,7 +59,7 @@ public static class GameLocalization
 		RaiseOnLocalizationChanged();
 	}
 
-	public static string Localize(string key)
+	public static string Localize(this string key)
 	{
 		// The first call loads the language from settings but returns string.Empty for that call.
 		if (!IsInitialized())
