@@ -1,4 +1,5 @@
 using ConcreteSharedLogic.src.Items;
+using ConcreteSharedLogic.src;
 using DarkTonic.MasterAudio;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using TMPro;

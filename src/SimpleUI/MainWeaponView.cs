@@ -1,3 +1,4 @@
+using ConcreteSharedLogic.src;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,6 +2,7 @@ using UnityEngine;
 using DarkTonic.MasterAudio;
 using UnityEngine.UI;
 using ConcreteSharedLogic.src.Modules;
+using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.Modules;
 using TMPro;
 using Anal;
