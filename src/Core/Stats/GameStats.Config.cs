@@ -1,0 +1,7 @@
+namespace Core.Stats
+{
+    public partial class GameStats
+    {
+        private void FetchConfigValues() { throw new System.NotImplementedException(); }
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DeadPopUp : MonoBehaviour
+{
+    public void Show() { throw new System.NotImplementedException(); }
+}

@@ -1,0 +1,8 @@
+namespace SimpleUI.Inventory
+{
+    public interface IStoragableSlot
+    {
+        int StorageIndex { get; }
+        int IndexOfStack { get; }
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+namespace SimpleUI
+{
+    public class SettingsUI : MonoBehaviour
+    {
+    }
+}

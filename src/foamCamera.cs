@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class foamCamera : MonoBehaviour
+{
+    public static bool NeedUpdate;
+}
