@@ -26,10 +26,10 @@ namespace MessagePack.Resolvers
 
         static GeneratedResolverGetFormatterHelper()
         {
-            // The capacity of 110 equals the number of entries, keys 0 to 109, so the table is
+            // The capacity of 111 equals the number of entries, keys 0 to 110, so the table is
             // filled without resizing. Adding a type means adding both an entry here and a
             // matching case below.
-            lookup = new global::System.Collections.Generic.Dictionary<Type, int>(110)
+            lookup = new global::System.Collections.Generic.Dictionary<Type, int>(111)
             {
                 {typeof(global::System.Collections.Generic.List<global::SharedLogic.ConcreteSharedLogic.Items.GameItemsStack>), 0 },
                 {typeof(global::System.Collections.Generic.Dictionary<int, int>), 1 },
@@ -141,6 +141,7 @@ namespace MessagePack.Resolvers
                 {typeof(global::ConcreteSharedLogic.src.SaveDeltaStruct), 107 },
                 {typeof(global::SharedLogic.Core.CommandData), 108 },
                 {typeof(global::SharedLogic.Core.SaveData), 109 },
+                {typeof(object[]), 110 },
             };
         }
 
@@ -287,6 +288,8 @@ namespace MessagePack.Resolvers
                 case 107: return new global::MessagePack.Formatters.ConcreteSharedLogic.src.SaveDeltaStructFormatter();
                 case 108: return new global::MessagePack.Formatters.SharedLogic.Core.CommandDataFormatter();
                 case 109: return new global::MessagePack.Formatters.SharedLogic.Core.SaveDataFormatter();
+                // A command's arguments travel as an object array (ProcessCommand).
+                case 110: return new global::MessagePack.Formatters.ArrayFormatter<object>();
                 // Reached only if a dictionary value has no matching case. It then returns null
                 // just like an unregistered type.
                 default: return null;

@@ -1,0 +1,41 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using ConcreteSharedLogic;
+using ConcreteSharedLogic.Modules;
+using SharedLogic;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
+using SharedLogic.Core;
+using SharedLogic.Exceptions;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class SharedLogicCoreTests
+    {
+        [Fact]
+        public void AGeneratedCommandWrapperRunsItsModuleMethodByCode()
+        {
+            var code = new ConcreteSLCreater().GenerateCodeForSharedCommands();
+            var wrapper = code[nameof(ExampleModule)];
+            Assert.Contains("public static int Sum(int arg0,int arg1)", wrapper);
+            var commandCode = int.Parse(Regex.Match(wrapper, @"SL\.ProcessCommand\((\d+),").Groups[1].Value);
+            var core = ConcreteSLCreater.CreateNewSharedLogic();
+
+            var result = core.ProcessCommand(commandCode, Serializer.Serialize(new object[] { 2, 3 }));
+
+            Assert.Equal(5, result);
+            Assert.Equal(new[] { 5 }, core.Get<ExampleModule>().GetSums());
+            Assert.Equal(core.HashMaps.MethodNameToMethdoCode["ExampleModule.Sum"], commandCode);
+        }
+
+        [Fact]
+        public void AnUnknownCommandCodeOrModuleIsRefused()
+        {
+            var core = ConcreteSLCreater.CreateNewSharedLogic();
+            var unknownCode = core.HashMaps.MethodCodeToMethdoInfo.Keys.Max() + 1;
+
+            Assert.Throws<MethodNotFoundException>(() => core.ProcessCommand(unknownCode, Serializer.Serialize(new object[0])));
+            Assert.Throws<ModuleNotFoundException>(() => new SharedLogicCore(new[] { typeof(SavesMigrationModule) }).Get<ExampleModule>());
+        }
+    }
+}
