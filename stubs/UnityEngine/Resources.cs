@@ -196,6 +196,11 @@ namespace UnityEngine
         internal static void Fill(object target, int depth)
         {
             var owner = (target as Component)?.gameObject;
+            // A button or toggle made in the editor draws with an Image beside it.
+            if (target is UnityEngine.UI.Selectable selectable && selectable.targetGraphic == null)
+            {
+                selectable.targetGraphic = owner.AddComponent<UnityEngine.UI.Image>();
+            }
             foreach (var field in Engine.SerializedFields(target.GetType()))
             {
                 if (field.DeclaringType.Assembly == typeof(Object).Assembly)
