@@ -26,7 +26,7 @@ public class DelayedActionManager : SingletonMonoBehaviour<DelayedActionManager>
 
     private float _currentTimer = 0;
 
-    void Start()
+    protected override void OnAwake()
     {
         _actionsToDelay = new List<DelayedAction>();
     }

@@ -26,6 +26,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> LiveObjects = new List<GameObject>();
         private static readonly HashSet<Component> Awoken = new HashSet<Component>();
         private static readonly HashSet<Component> Started = new HashSet<Component>();
+        private static readonly HashSet<Component> Enabled = new HashSet<Component>();
         private static readonly List<Coroutine> Coroutines = new List<Coroutine>();
         private static readonly List<InvokeEntry> Invokes = new List<InvokeEntry>();
         private static readonly List<KeyValuePair<Object, float>> DestroyQueue = new List<KeyValuePair<Object, float>>();
@@ -274,9 +275,21 @@ namespace UnityEngine
             {
                 SendMessage(component, "Awake");
             }
-            if (behaviour.enabled && !component.Destroyed && component.gameObject.activeInHierarchy)
+            if (behaviour.enabled && !component.Destroyed && component.gameObject.activeInHierarchy && Enabled.Add(component))
             {
                 SendMessage(component, "OnEnable");
+            }
+        }
+
+        private static void Deactivate(Component component)
+        {
+            if (component is MonoBehaviour behaviour)
+            {
+                StopCoroutines(behaviour, c => true);
+            }
+            if (Enabled.Remove(component))
+            {
+                SendMessage(component, "OnDisable");
             }
         }
 
@@ -294,10 +307,9 @@ namespace UnityEngine
                     {
                         Activate(component);
                     }
-                    else if (component is MonoBehaviour b && b.enabled && Awoken.Contains(b))
+                    else
                     {
-                        StopCoroutines(b, c => true);
-                        SendMessage(b, "OnDisable");
+                        Deactivate(component);
                     }
                 }
             }
@@ -325,7 +337,7 @@ namespace UnityEngine
             {
                 Activate(behaviour);
             }
-            else if (Awoken.Contains(behaviour))
+            else if (Enabled.Remove(behaviour))
             {
                 SendMessage(behaviour, "OnDisable");
             }
@@ -389,10 +401,7 @@ namespace UnityEngine
             }
             else if (obj is Component component && !(obj is Transform))
             {
-                if (component is Behaviour b && b.enabled && Awoken.Contains(component) && component.gameObject.activeInHierarchy)
-                {
-                    SendMessage(component, "OnDisable");
-                }
+                Deactivate(component);
                 DestroyComponent(component);
                 component.gameObject.Components.Remove(component);
             }
@@ -413,6 +422,7 @@ namespace UnityEngine
                 SendMessage(component, "OnDestroy");
             }
             Started.Remove(component);
+            Enabled.Remove(component);
             component.Destroyed = true;
             if (component is MonoBehaviour mono)
             {

@@ -4,6 +4,7 @@
 // that is not shipped loads as a blank placeholder GameObject carrying the component named by the
 // path's last segment (where such a type exists), its serialized engine references filled with blank
 // placeholders and its serialized arrays and lists empty, as Unity's deserializer leaves them.
+// A view that is shipped (path.prefab, see Prefabs.cs) loads as the hierarchy it describes.
 // Scenes are not written: a scene holds what Engine.SceneContents makes for it, else nothing.
 using System;
 using System.Collections;
@@ -92,6 +93,12 @@ namespace UnityEngine
 
         private static Object LoadAsset(string path, Type type)
         {
+            var prefab = Path.Combine(Root, path + ".prefab");
+            if (File.Exists(prefab) && (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
+            {
+                var go = Prefabs.Build(File.ReadAllText(prefab), Path.GetFileName(path));
+                return type == typeof(Object) || type == typeof(GameObject) ? go : (Object)go.GetComponent(type);
+            }
             var file = TextExtensions.Select(e => Path.Combine(Root, path + e)).FirstOrDefault(File.Exists);
             if (file != null)
             {
@@ -116,7 +123,7 @@ namespace UnityEngine
             return Placeholders.Asset(type);
         }
 
-        private static Type ComponentType(string path)
+        internal static Type ComponentType(string path)
         {
             if (_componentTypes == null)
             {
@@ -138,6 +145,7 @@ namespace UnityEngine
                         {
                             _componentTypes[t.Name] = t;
                         }
+                        _componentTypes[t.FullName] = t;
                     }
                 }
             }
