@@ -69,7 +69,7 @@ namespace Tutorial
             _wayNotifObj = Object.Instantiate(Resources.Load<GameObject>("WayNotifier"));
             _wayNotif = _wayNotifObj.GetComponent<WayNotifier>();
             // Draws the walking path from the player's current position to the first build spot.
-            _wayNotif.ShowWay(_playerObj.transform.position, _buildingPlaceObj.transform.position, 3f, 10f, isClean: true);
+            _wayNotif.ShowWay(_playerObj.transform.position, _buildingPlaceObj.transform.position, 3f, 10f, loop: true);
 
             _playerObj.GetComponent<FPTargetFinder>().enabled = false;
             _playerInput = _playerObj.GetComponent<FirstPersonControl>();

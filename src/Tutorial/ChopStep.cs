@@ -150,7 +150,7 @@ namespace Tutorial
         {
             _wayNotifObj = Object.Instantiate(Resources.Load<GameObject>("WayNotifier"));
             _wayNotif = _wayNotifObj.GetComponent<WayNotifier>();
-            _wayNotif.ShowWay(_playerObj.transform.position, target.transform.position, 3f, 10f, isClean: true);
+            _wayNotif.ShowWay(_playerObj.transform.position, target.transform.position, 3f, 10f, loop: true);
         }
 
         public override void Execute()

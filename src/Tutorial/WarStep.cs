@@ -44,7 +44,7 @@ namespace Tutorial
             mobObj.transform.rotation *= Quaternion.Euler(Vector3.up * 180);
             _mobInput.IsActive = false;
             
-            prefabResource.transform.position = _entity.GetTargetManager().GetTargetObj("EnemySpawnPlace").transform.position;
+            mobObj.transform.position = _entity.GetTargetManager().GetTargetObj("EnemySpawnPlace").transform.position;
 
             _entity.GetTargetManager().AddUnit("Pirate_Tutor", mobObj);
 
@@ -65,9 +65,9 @@ namespace Tutorial
             var text = GameLocalization.Localize("tutorial_mentor_name2");
             var description = GameLocalization.Localize("tutorial_mentor_useinstrument_after");
             var sprite = Resources.Load<Sprite>("Tutorial/amulet");
-            Dialog.Show(text, description, sprite, onLeftButton: () => { DialogOpen(); },
-                onRightButton: () => { DialogOpen(); },
-                onCloseButton: () => { DialogOpen(); });
+            Dialog.Show(text, description, sprite, onClick: () => { DialogOpen(); },
+                onClose: () => { DialogOpen(); },
+                onClickBackground: () => { DialogOpen(); });
         }
 
         private IEnumerator OpenDialogAfterDelay(float delay)
@@ -84,9 +84,9 @@ namespace Tutorial
             var text = GameLocalization.Localize("tutorial_mentor_name2");
             var description = GameLocalization.Localize("tutorial_mentor_fighting_intro");
             var sprite = Resources.Load<Sprite>("Tutorial/amulet");
-            Dialog.Show(text, description, sprite, onLeftButton: () => { DialogClosed(); },
-                onRightButton: () => { DialogClosed(); },
-                onCloseButton: () => { DialogClosed(); });
+            Dialog.Show(text, description, sprite, onClick: () => { DialogClosed(); },
+                onClose: () => { DialogClosed(); },
+                onClickBackground: () => { DialogClosed(); });
         }
 
         private void DialogClosed()
