@@ -98,6 +98,14 @@ namespace Store
 
         private void AfterVerify(ReceiptVerificationStatus status, PurchaseEventArgs evnts)
         {
+            if (status == ReceiptVerificationStatus.ReceiptValid)
+            {
+                OnPurchaseComplete();
+            }
+            else
+            {
+                onPurchaseFailed(evnts.purchasedProduct.definition.id);
+            }
         }
 
         public void OnPurchaseFailed(Product i, PurchaseFailureReason p)
@@ -108,7 +116,7 @@ namespace Store
 
         public void Purchase(string id)
         {
-            OnPurchaseComplete();
+            StartCoroutine(WaitForInitialize(id));
         }
 
         private IEnumerator WaitForInitialize(string id)
