@@ -37,6 +37,18 @@ namespace Game.Tests
             loaded.UpdateSerializedState();
         }
 
+        [Fact]
+        public void ASaveHookMayBringInAModuleNotCreatedYet()
+        {
+            var core = ConcreteSLCreater.CreateNewSharedLogic();
+            core.Get<IslandObjectsModule>().ExitIsland("HomeLocation");
+
+            core.UpdateSerializedState();
+
+            var loaded = ConcreteSLCreater.CreateNewSharedLogic(core.SerializedState);
+            Assert.True(loaded.Get<IslandObjectsModule>().IsFirstIslandExitted());
+        }
+
         private static int Hash<T>()
         {
             return ConcreteSLCreater.ConcretHashMaps.TypeToHashMap[typeof(T)];

@@ -826,7 +826,7 @@ namespace UnityEngine
             {
                 Call(content);
             }
-            SceneManager.RaiseActiveSceneChanged(previous, new Scene(name));
+            Call(() => SceneManager.RaiseActiveSceneChanged(previous, new Scene(name)));
         }
 
         #endregion

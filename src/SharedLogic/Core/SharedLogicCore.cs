@@ -120,7 +120,7 @@ namespace SharedLogic.Core
         /// </summary>
         internal void UpdateSerializedState()
         {
-            foreach (var item in _modules)
+            foreach (var item in _modules.ToArray())
             {
                 item.Value.BeforeGetState();
             }
