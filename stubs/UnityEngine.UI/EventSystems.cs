@@ -63,7 +63,6 @@ namespace UnityEngine.EventSystems
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Camera pressEventCamera { get; set; }
-        public int pointerId { get; set; }
     }
 
     public struct RaycastResult

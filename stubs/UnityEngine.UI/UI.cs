@@ -31,11 +31,6 @@ namespace UnityEngine.UI
         {
             get { return (RectTransform)transform; }
         }
-
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
-        {
-            m_Color.a = alpha;
-        }
     }
 
     public class MaskableGraphic : Graphic
@@ -44,24 +39,10 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type
-        {
-            Simple,
-            Sliced,
-            Tiled,
-            Filled
-        }
-
         public Sprite sprite;
-        public Type type;
         public float fillAmount = 1f;
         public bool fillClockwise = true;
         public bool preserveAspect;
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        public Texture texture;
     }
 
     public class Text : MaskableGraphic
@@ -147,15 +128,10 @@ namespace UnityEngine.UI
         public bool isOn
         {
             get { return m_IsOn; }
-            set { Set(value, true); }
+            set { Set(value); }
         }
 
-        public void SetIsOnWithoutNotify(bool value)
-        {
-            Set(value, false);
-        }
-
-        private void Set(bool value, bool notify)
+        private void Set(bool value)
         {
             if (m_IsOn == value)
             {
@@ -170,17 +146,14 @@ namespace UnityEngine.UI
             {
                 m_Group?.NotifyToggleOn(this);
             }
-            if (notify)
-            {
-                onValueChanged.Invoke(value);
-            }
+            onValueChanged.Invoke(value);
         }
     }
 
     public class ToggleGroup : UIBehaviour
     {
         private readonly List<Toggle> _toggles = new List<Toggle>();
-        public bool allowSwitchOff;
+        internal bool allowSwitchOff;
 
         public void RegisterToggle(Toggle toggle)
         {
@@ -216,7 +189,7 @@ namespace UnityEngine.UI
             return _toggles.Any(t => t.isOn);
         }
 
-        public IEnumerable<Toggle> ActiveToggles()
+        internal IEnumerable<Toggle> ActiveToggles()
         {
             return _toggles.Where(t => t.isOn);
         }
@@ -305,7 +278,6 @@ namespace UnityEngine.UI
 
         public void AddOptions(List<OptionData> options) => _options.AddRange(options);
         public void AddOptions(List<string> options) => _options.AddRange(options.Select(o => new OptionData(o)));
-        public void ClearOptions() => _options.Clear();
     }
 
     public class InputField : Selectable

@@ -400,12 +400,6 @@ namespace UnityEngine
         public Vector3 size = Vector3.one;
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f;
-    }
-
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh;
@@ -420,7 +414,6 @@ namespace UnityEngine
         public float stepOffset = 0.3f;
         public float skinWidth = 0.08f;
         public float minMoveDistance = 0.001f;
-        public bool isGrounded;
         public Vector3 velocity;
 
         // Nothing to collide with: the character moves the whole way.
@@ -450,8 +443,6 @@ namespace UnityEngine
         public Vector3 velocity;
         public Vector3 angularVelocity;
         public float maxAngularVelocity = 7f;
-        public bool isKinematic;
-        public bool useGravity = true;
 
         public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
         {
@@ -575,7 +566,6 @@ namespace UnityEngine
     {
         internal int NameHash;
         public float length;
-        public float normalizedTime;
 
         public bool IsName(string name) => Animator.StringToHash(name) == NameHash;
         public bool IsTag(string tag) => false;
@@ -668,10 +658,6 @@ namespace UnityEngine
     public abstract class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
-        {
-        }
-
-        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
         {
         }
     }

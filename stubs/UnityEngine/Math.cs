@@ -18,7 +18,6 @@ namespace UnityEngine
         public static Vector2 zero => new Vector2(0f, 0f);
         public static Vector2 one => new Vector2(1f, 1f);
         public static Vector2 up => new Vector2(0f, 1f);
-        public static Vector2 right => new Vector2(1f, 0f);
 
         public float sqrMagnitude => x * x + y * y;
         public float magnitude => (float)Math.Sqrt(sqrMagnitude);
@@ -91,9 +90,7 @@ namespace UnityEngine
         public static Vector3 up => new Vector3(0f, 1f, 0f);
         public static Vector3 down => new Vector3(0f, -1f, 0f);
         public static Vector3 forward => new Vector3(0f, 0f, 1f);
-        public static Vector3 back => new Vector3(0f, 0f, -1f);
         public static Vector3 right => new Vector3(1f, 0f, 0f);
-        public static Vector3 left => new Vector3(-1f, 0f, 0f);
 
         public float sqrMagnitude => x * x + y * y + z * z;
         public float magnitude => (float)Math.Sqrt(sqrMagnitude);
@@ -343,8 +340,6 @@ namespace UnityEngine
             return new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n);
         }
 
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => Lerp(a, b, t);
-
         public override bool Equals(object other) => other is Quaternion q && x == q.x && y == q.y && z == q.z && w == q.w;
         public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
         public override string ToString() => $"({x:F5}, {y:F5}, {z:F5}, {w:F5})";
@@ -365,8 +360,6 @@ namespace UnityEngine
         {
             return _position + _rotation * Vector3.Scale(_scale, point);
         }
-
-        public Vector3 MultiplyPoint(Vector3 point) => MultiplyPoint3x4(point);
     }
 
     public static class Mathf
@@ -394,15 +387,12 @@ namespace UnityEngine
         public static float Round(float f) => (float)Math.Round(f, MidpointRounding.ToEven);
         public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
         public static int FloorToInt(float f) => (int)Math.Floor(f);
-        public static int CeilToInt(float f) => (int)Math.Ceiling(f);
         public static float Floor(float f) => (float)Math.Floor(f);
-        public static float Sign(float f) => f >= 0f ? 1f : -1f;
 
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
         public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
         public static float Clamp01(float value) => Clamp(value, 0f, 1f);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static float InverseLerp(float a, float b, float value) => a != b ? Clamp01((value - a) / (b - a)) : 0f;
         public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
 
         public static float PingPong(float t, float length)
@@ -421,23 +411,11 @@ namespace UnityEngine
         {
             return a + DeltaAngle(a, b) * Clamp01(t);
         }
-
-        public static bool Approximately(float a, float b)
-        {
-            return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
-        }
     }
 
     public static class Random
     {
-        private static System.Random _random = new System.Random();
-
-        public static void InitState(int seed)
-        {
-            _random = new System.Random(seed);
-        }
-
-        public static float value => (float)_random.NextDouble();
+        private static readonly System.Random _random = new System.Random();
 
         // Both bounds are inclusive for floats, the upper one exclusive for ints, as in Unity.
         public static float Range(float min, float max) => min + (float)_random.NextDouble() * (max - min);
@@ -456,15 +434,6 @@ namespace UnityEngine
                         return v;
                     }
                 }
-            }
-        }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                var v = insideUnitSphere;
-                return new Vector2(v.x, v.y);
             }
         }
     }
@@ -546,19 +515,6 @@ namespace UnityEngine
             Color32 c = color;
             return $"{c.r:X2}{c.g:X2}{c.b:X2}{c.a:X2}";
         }
-
-        public static bool TryParseHtmlString(string htmlString, out Color color)
-        {
-            color = Color.white;
-            var hex = htmlString.TrimStart('#');
-            if (hex.Length != 6 && hex.Length != 8)
-            {
-                return false;
-            }
-            var v = Convert.ToUInt32(hex.Length == 6 ? hex + "FF" : hex, 16);
-            color = new Color32((byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v);
-            return true;
-        }
     }
 
     public struct Rect
@@ -582,13 +538,6 @@ namespace UnityEngine
 
         public Vector2 size => new Vector2(width, height);
         public Vector2 center => new Vector2(x + width / 2f, y + height / 2f);
-        public Vector2 position => new Vector2(x, y);
-        public float xMin => x;
-        public float yMin => y;
-        public float xMax => x + width;
-        public float yMax => y + height;
-
-        public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
     }
 
     [Serializable]
@@ -651,7 +600,6 @@ namespace UnityEngine
         public static implicit operator LayerMask(int intVal) => new LayerMask { _mask = intVal };
 
         public static int GetMask(params string[] layerNames) => 0;
-        public static int NameToLayer(string layerName) => -1;
     }
 
     [Serializable]
@@ -683,7 +631,7 @@ namespace UnityEngine
                 {
                     var a = keys[i - 1];
                     var b = keys[i];
-                    return Mathf.Lerp(a.value, b.value, Mathf.InverseLerp(a.time, b.time, time));
+                    return Mathf.Lerp(a.value, b.value, a.time == b.time ? 0f : (time - a.time) / (b.time - a.time));
                 }
             }
             return keys[keys.Length - 1].value;

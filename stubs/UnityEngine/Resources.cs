@@ -300,12 +300,6 @@ namespace UnityEngine.SceneManagement
         }
     }
 
-    public enum LoadSceneMode
-    {
-        Single,
-        Additive
-    }
-
     public static class SceneManager
     {
         public static event UnityEngine.Events.UnityAction<Scene, Scene> activeSceneChanged;

@@ -104,11 +104,6 @@ namespace UnityEngine
             Write(LogType.Log, message, null);
         }
 
-        public static void LogFormat(string format, params object[] args)
-        {
-            Write(LogType.Log, string.Format(format, args), null);
-        }
-
         public static void LogWarning(object message)
         {
             Write(LogType.Warning, message, null);
@@ -127,11 +122,6 @@ namespace UnityEngine
         public static void LogError(object message, Object context)
         {
             Write(LogType.Error, message, null);
-        }
-
-        public static void LogErrorFormat(string format, params object[] args)
-        {
-            Write(LogType.Error, string.Format(format, args), null);
         }
 
         public static void LogException(Exception exception)
@@ -303,7 +293,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
         public Vector2 deltaPosition;
         public TouchPhase phase;

@@ -85,7 +85,7 @@ namespace UnityEngine
             return _parent == null ? 0 : _parent.Children.IndexOf(this);
         }
 
-        public void SetSiblingIndex(int index)
+        private void SetSiblingIndex(int index)
         {
             if (_parent == null)
             {
@@ -243,16 +243,6 @@ namespace UnityEngine
             {
                 rotation = Quaternion.LookRotation(direction, worldUp);
             }
-        }
-
-        public void Rotate(Vector3 eulers)
-        {
-            m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers);
-        }
-
-        public void Rotate(float x, float y, float z)
-        {
-            Rotate(new Vector3(x, y, z));
         }
     }
 
