@@ -68,6 +68,7 @@ namespace Game.Tests
             var folder = NewFolder();
             var exceptions = 0;
             Application.logMessageReceived += (condition, stackTrace, type) => exceptions += type == LogType.Exception ? 1 : 0;
+            SingletonMonoBehaviours.DestroyAll();
             Assert.True(Program.Start(folder));
             UnitySharedLogic.Instance.Save();
             var before = UnitySharedLogic.Instance.SharedLogic;
