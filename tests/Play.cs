@@ -1,0 +1,52 @@
+using System;
+using System.IO;
+using ConcreteSharedLogic.src;
+using Core;
+using IslandGeneration;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Starts the game in this process as example/ does, and starts it again from its save.</summary>
+    internal static class Play
+    {
+        public static string Folder;
+
+        public static UnitySharedLogic Start()
+        {
+            Folder = Path.Combine(Path.GetTempPath(), "raft-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Folder);
+            return Restart();
+        }
+
+        /// <summary>Quits as the engine does (the game saves), then starts again from the same folder.</summary>
+        public static UnitySharedLogic Restart()
+        {
+            Engine.Quit();
+            SingletonMonoBehaviours.DestroyAll();
+            Engine.DestroyAll();
+            Assert.True(Program.Start(Folder));
+            return UnitySharedLogic.Instance;
+        }
+
+        /// <summary>
+        /// Enters an island as the game does (SceneLoader.Load). The engine's part: the scene's own
+        /// objects that the code finds there, its spawn points, main camera and IslandMapTool.
+        /// </summary>
+        public static void Island(string scene)
+        {
+            Engine.SceneContents[scene] = () =>
+            {
+                new GameObject("PlayerSpawn") { tag = "PlayerSpawn" };
+                new GameObject("RaftSpawn") { tag = "RaftSpawn" };
+                new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
+                new GameObject("IslandMapTool", typeof(IslandMapTool));
+            };
+            SceneLoader.Load(scene);
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == scene, 3000));
+            Engine.Frame();
+        }
+    }
+}
