@@ -195,6 +195,16 @@ namespace UnityEngine
             var go = new GameObject(name, false);
             if (componentType != null)
             {
+                // A prefab made in the editor carries the components its [RequireComponent] names.
+                foreach (var required in componentType.GetCustomAttributes<RequireComponent>(true)
+                    .SelectMany(r => new[] { r.m_Type0, r.m_Type1 })
+                    .Where(t => t != null && !t.IsAbstract && !t.IsInterface && typeof(Component).IsAssignableFrom(t)))
+                {
+                    if (go.GetComponent(required) == null)
+                    {
+                        Fill(go.AddComponent(required), 0);
+                    }
+                }
                 Fill(go.AddComponent(componentType), 0);
             }
             return go;
