@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Core.PrivacyPolicy
 {
@@ -18,6 +19,7 @@ namespace Core.PrivacyPolicy
         {
             // Created in Awake so the view lookup happens before Start shows the dialog.
             _director = new PrivacyPolicyDirector();
+            OnAgreement += isSuccess => SceneManager.LoadScene("SceneLoader");
         }
 
         private void Start()
