@@ -2,8 +2,9 @@
 // of the hierarchy Unity would deserialize: { "name", "active", "components": { "Type": { "field":
 // value } }, "children": [ … ] }. A field that holds an engine object takes the path of an object in
 // the prefab ("" is the root, "A/B" a descendant) and gets that GameObject, its transform or its
-// component of the field's type (added when missing); a list takes an array; a serializable class an
-// object. Fields the file doesn't name are filled as a blank placeholder's are.
+// component of the field's type (added when missing); a field that holds an asset (a TextAsset, …)
+// takes its Resources path; a list takes an array; a serializable class an object. Fields the file
+// doesn't name are filled as a blank placeholder's are.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -60,6 +61,10 @@ namespace UnityEngine
             if (typeof(Object).IsAssignableFrom(type))
             {
                 var path = (string)value;
+                if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
+                {
+                    return Resources.Load(path, type);
+                }
                 var target = path.Length == 0 ? root.transform : root.transform.Find(path) ?? throw new ArgumentException("No object " + path);
                 if (type == typeof(GameObject))
                 {
