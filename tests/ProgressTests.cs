@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+using ConcreteSharedLogic.Modules;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
+using ConcreteSharedLogic.src.Modules;
+using SimpleUI;
+using UI.PlayerControls;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Quests = ConcreteSharedLogic.Modules.QuestModule.QuestParameterType;
+
+namespace Game.Tests
+{
+    public class ProgressTests
+    {
+        private static List<string> Exceptions()
+        {
+            var list = new List<string>();
+            Application.logMessageReceived += (condition, stackTrace, type) =>
+            {
+                if (type == LogType.Exception) list.Add(condition + "\n" + stackTrace);
+            };
+            return list;
+        }
+
+        private static void Click(Component view, string path)
+        {
+            view.transform.Find(path).GetComponent<Button>().onClick.Invoke();
+            Engine.RunUntil(() => false, 5);
+        }
+
+        [Fact]
+        public void AQuestIsTakenProgressesFromHarvestAndPaysItsReward()
+        {
+            var errors = Exceptions();
+            var game = Play.Start();
+            Play.Island("HomeLocation");
+            errors.Clear();
+            var quests = game.SharedLogic.Get<QuestModule>();
+            var hud = SimpleUI.SimpleUI.Instance.Get<HUDView>();
+            Engine.RunUntil(() => false, 100);
+            Assert.True(quests.GetQuestState(Quests.IsTracked, "home_island_start_quest"));
+            Assert.True(hud.transform.Find("QuestPanel/Conditions").childCount > 0);
+
+            Click(hud, "Quest");
+            var view = SimpleUI.SimpleUI.Instance.Get<QuestManagerUI>();
+            Assert.True(view.gameObject.activeSelf);
+            Assert.True(quests.GetQuestState(Quests.IsSeen, "home_island_start_quest"));
+            Assert.False(view.transform.Find("_collectRewardButton").gameObject.activeSelf);
+            game.SharedLogic.Get<IslandObjectsInteractionResolver>().OnFinishInteractWith("tree_palm");
+            game.SharedLogic.Get<IslandObjectsInteractionResolver>().OnFinishInteractWith("tree_palm");
+            Click(view, "_exitButton");
+            Click(hud, "Quest");
+            Assert.True(quests.GetQuestState(Quests.IsCompleted, "home_island_start_quest"));
+            var money = game.SharedLogic.Get<MoneyModule>().GetMoneyAmount();
+            var xp = game.SharedLogic.Get<ExperienceModule>().GetXP();
+            Click(view, "_collectRewardButton");
+            Click(view, "_exitButton");
+
+            Assert.Equal(money + 20, game.SharedLogic.Get<MoneyModule>().GetMoneyAmount());
+            Assert.Equal(xp + 50, game.SharedLogic.Get<ExperienceModule>().GetXP());
+            Assert.Equal(2, game.SharedLogic.Get<PlayerInventoryModule>().Count("res_rope"));
+            var shown = UI.NotificationsManager.Instance.transform.Find("Controllers/QuestCompleted/Root").GetComponentInChildren<QuestNotification>(true);
+            var name = GameLocalization.Localize(quests.GetQuestByID("home_island_start_quest").QuestKeyName);
+            Assert.True(Engine.RunUntil(() => shown.transform.Find("_questName").GetComponent<Text>().text == name, 150), string.Join("\n----\n", errors));
+            Assert.True(quests.GetQuestState(Quests.IsTaken, "quest_craft_axe"));
+            Assert.True(errors.Count == 0, string.Join("\n----\n", errors));
+            quests = Play.Restart().SharedLogic.Get<QuestModule>();
+            Assert.True(quests.GetQuestState(Quests.IsRewardTaken, "home_island_start_quest"));
+            Assert.True(quests.GetQuestState(Quests.IsTaken, "quest_craft_axe"));
+        }
+    }
+}
