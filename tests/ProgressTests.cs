@@ -69,5 +69,39 @@ namespace Game.Tests
             Assert.True(quests.GetQuestState(Quests.IsRewardTaken, "home_island_start_quest"));
             Assert.True(quests.GetQuestState(Quests.IsTaken, "quest_craft_axe"));
         }
+
+        [Fact]
+        public void ADailyRewardIsTakenOnceAndTheNextWaitsForItsDay()
+        {
+            var errors = Exceptions();
+            var game = Play.Start();
+            Play.Island("HomeLocation");
+            errors.Clear();
+            var hud = SimpleUI.SimpleUI.Instance.Get<HUDView>();
+            Click(hud, "Quest");
+            var view = SimpleUI.SimpleUI.Instance.Get<QuestManagerUI>();
+            Click(view, "_dailyToggleButton");
+            var days = view.transform.Find("Daily/Days");
+            Assert.Equal(System.DateTime.DaysInMonth(System.DateTime.UtcNow.Year, System.DateTime.UtcNow.Month), days.childCount);
+            var claim = view.transform.Find("Daily/_claimRewardButton").gameObject;
+            var money = game.SharedLogic.Get<MoneyModule>();
+            var coins = money.GetMoneyAmount();
+
+            Click(days.GetChild(0), "_getRewardButton");
+            Assert.True(claim.activeSelf);
+            Click(view.transform, "Daily/_claimRewardButton");
+            Assert.False(claim.activeSelf);
+            Assert.Equal(coins + 20, money.GetMoneyAmount());
+            Click(days.GetChild(1), "_getRewardButton");
+            Assert.False(claim.activeSelf);
+            Assert.NotEqual("", view.transform.Find("Daily/_resultStatusText").GetComponent<Text>().text);
+            Assert.True(errors.Count == 0, string.Join("\n----\n", errors));
+
+            var daily = Play.Restart().SharedLogic.Get<DailyRewardsModule>();
+            Assert.True(daily.IsRewardGetted(1));
+            Assert.False(daily.CanGetReward(1));
+            Assert.False(daily.CanGetReward(2));
+            Assert.True(daily.TimeToNextReward() > 0);
+        }
     }
 }

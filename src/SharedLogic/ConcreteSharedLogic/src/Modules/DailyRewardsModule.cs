@@ -21,9 +21,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
             DateTime now = SharedTime.DateTimeFromMs(SharedTime.GetTimestamp());
 
             var nextDate = new DateTime(now.Year, now.Month, now.Day, 0, 0, 0);
-            // Compares only day of month; a claim on the same day number in an earlier month also
-            // reads as claimed today.
-            if (now.Day != lastDate.Day) return 0;
+            if (now.Date != lastDate.Date) return 0;
             nextDate = nextDate.AddDays(1);
             var timeMs = (long)(nextDate - now).TotalMilliseconds;
             return timeMs;
