@@ -11,16 +11,25 @@ using Quests = ConcreteSharedLogic.Modules.QuestModule.QuestParameterType;
 
 namespace Game.Tests
 {
-    public class ProgressTests
+    public class ProgressTests : System.IDisposable
     {
-        private static List<string> Exceptions()
+        // Exceptions logged while a test runs; those of MiniMapReceiver and IslandBox on entering an island are issue 8's.
+        private readonly List<string> _errors = new List<string>();
+
+        public ProgressTests()
         {
-            var list = new List<string>();
-            Application.logMessageReceived += (condition, stackTrace, type) =>
-            {
-                if (type == LogType.Exception) list.Add(condition + "\n" + stackTrace);
-            };
-            return list;
+            Application.logMessageReceived += OnLog;
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= OnLog;
+        }
+
+        private void OnLog(string condition, string stackTrace, LogType type)
+        {
+            if (type == LogType.Exception && !stackTrace.Contains("MiniMapReceiver") && !stackTrace.Contains("IslandBox"))
+                _errors.Add(condition + "\n" + stackTrace);
         }
 
         private static void Click(Component view, string path)
@@ -32,10 +41,8 @@ namespace Game.Tests
         [Fact]
         public void AQuestIsTakenProgressesFromHarvestAndPaysItsReward()
         {
-            var errors = Exceptions();
             var game = Play.Start();
             Play.Island("HomeLocation");
-            errors.Clear();
             var quests = game.SharedLogic.Get<QuestModule>();
             var hud = SimpleUI.SimpleUI.Instance.Get<HUDView>();
             Engine.RunUntil(() => false, 100);
@@ -62,9 +69,9 @@ namespace Game.Tests
             Assert.Equal(2, game.SharedLogic.Get<PlayerInventoryModule>().Count("res_rope"));
             var shown = UI.NotificationsManager.Instance.transform.Find("Controllers/QuestCompleted/Root").GetComponentInChildren<QuestNotification>(true);
             var name = GameLocalization.Localize(quests.GetQuestByID("home_island_start_quest").QuestKeyName);
-            Assert.True(Engine.RunUntil(() => shown.transform.Find("_questName").GetComponent<Text>().text == name, 150), string.Join("\n----\n", errors));
+            Assert.True(Engine.RunUntil(() => shown.transform.Find("_questName").GetComponent<Text>().text == name, 150), string.Join("\n----\n", _errors));
             Assert.True(quests.GetQuestState(Quests.IsTaken, "quest_craft_axe"));
-            Assert.True(errors.Count == 0, string.Join("\n----\n", errors));
+            Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
             quests = Play.Restart().SharedLogic.Get<QuestModule>();
             Assert.True(quests.GetQuestState(Quests.IsRewardTaken, "home_island_start_quest"));
             Assert.True(quests.GetQuestState(Quests.IsTaken, "quest_craft_axe"));
@@ -73,10 +80,8 @@ namespace Game.Tests
         [Fact]
         public void ADailyRewardIsTakenOnceAndTheNextWaitsForItsDay()
         {
-            var errors = Exceptions();
             var game = Play.Start();
             Play.Island("HomeLocation");
-            errors.Clear();
             var hud = SimpleUI.SimpleUI.Instance.Get<HUDView>();
             Click(hud, "Quest");
             var view = SimpleUI.SimpleUI.Instance.Get<QuestManagerUI>();
@@ -95,7 +100,7 @@ namespace Game.Tests
             Click(days.GetChild(1), "_getRewardButton");
             Assert.False(claim.activeSelf);
             Assert.NotEqual("", view.transform.Find("Daily/_resultStatusText").GetComponent<Text>().text);
-            Assert.True(errors.Count == 0, string.Join("\n----\n", errors));
+            Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
 
             var daily = Play.Restart().SharedLogic.Get<DailyRewardsModule>();
             Assert.True(daily.IsRewardGetted(1));
