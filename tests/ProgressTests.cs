@@ -1,0 +1,112 @@
+using System.Collections.Generic;
+using ConcreteSharedLogic.Modules;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
+using ConcreteSharedLogic.src.Modules;
+using SimpleUI;
+using UI.PlayerControls;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Quests = ConcreteSharedLogic.Modules.QuestModule.QuestParameterType;
+
+namespace Game.Tests
+{
+    public class ProgressTests : System.IDisposable
+    {
+        // Exceptions logged while a test runs; those of MiniMapReceiver and IslandBox on entering an island are issue 8's.
+        private readonly List<string> _errors = new List<string>();
+
+        public ProgressTests()
+        {
+            Application.logMessageReceived += OnLog;
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= OnLog;
+        }
+
+        private void OnLog(string condition, string stackTrace, LogType type)
+        {
+            if (type == LogType.Exception && !stackTrace.Contains("MiniMapReceiver") && !stackTrace.Contains("IslandBox"))
+                _errors.Add(condition + "\n" + stackTrace);
+        }
+
+        private static void Click(Component view, string path)
+        {
+            view.transform.Find(path).GetComponent<Button>().onClick.Invoke();
+            Engine.RunUntil(() => false, 5);
+        }
+
+        [Fact]
+        public void AQuestIsTakenProgressesFromHarvestAndPaysItsReward()
+        {
+            var game = Play.Start();
+            Play.Island("HomeLocation");
+            var quests = game.SharedLogic.Get<QuestModule>();
+            var hud = SimpleUI.SimpleUI.Instance.Get<HUDView>();
+            Engine.RunUntil(() => false, 100);
+            Assert.True(quests.GetQuestState(Quests.IsTracked, "home_island_start_quest"));
+            Assert.True(hud.transform.Find("QuestPanel/Conditions").childCount > 0);
+
+            Click(hud, "Quest");
+            var view = SimpleUI.SimpleUI.Instance.Get<QuestManagerUI>();
+            Assert.True(view.gameObject.activeSelf);
+            Assert.True(quests.GetQuestState(Quests.IsSeen, "home_island_start_quest"));
+            Assert.False(view.transform.Find("_collectRewardButton").gameObject.activeSelf);
+            game.SharedLogic.Get<IslandObjectsInteractionResolver>().OnFinishInteractWith("tree_palm");
+            game.SharedLogic.Get<IslandObjectsInteractionResolver>().OnFinishInteractWith("tree_palm");
+            Click(view, "_exitButton");
+            Click(hud, "Quest");
+            Assert.True(quests.GetQuestState(Quests.IsCompleted, "home_island_start_quest"));
+            var money = game.SharedLogic.Get<MoneyModule>().GetMoneyAmount();
+            var xp = game.SharedLogic.Get<ExperienceModule>().GetXP();
+            Click(view, "_collectRewardButton");
+            Click(view, "_exitButton");
+
+            Assert.Equal(money + 20, game.SharedLogic.Get<MoneyModule>().GetMoneyAmount());
+            Assert.Equal(xp + 50, game.SharedLogic.Get<ExperienceModule>().GetXP());
+            Assert.Equal(2, game.SharedLogic.Get<PlayerInventoryModule>().Count("res_rope"));
+            var shown = UI.NotificationsManager.Instance.transform.Find("Controllers/QuestCompleted/Root").GetComponentInChildren<QuestNotification>(true);
+            var name = GameLocalization.Localize(quests.GetQuestByID("home_island_start_quest").QuestKeyName);
+            Assert.True(Engine.RunUntil(() => shown.transform.Find("_questName").GetComponent<Text>().text == name, 150), string.Join("\n----\n", _errors));
+            Assert.True(quests.GetQuestState(Quests.IsTaken, "quest_craft_axe"));
+            Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
+            quests = Play.Restart().SharedLogic.Get<QuestModule>();
+            Assert.True(quests.GetQuestState(Quests.IsRewardTaken, "home_island_start_quest"));
+            Assert.True(quests.GetQuestState(Quests.IsTaken, "quest_craft_axe"));
+        }
+
+        [Fact]
+        public void ADailyRewardIsTakenOnceAndTheNextWaitsForItsDay()
+        {
+            var game = Play.Start();
+            Play.Island("HomeLocation");
+            var hud = SimpleUI.SimpleUI.Instance.Get<HUDView>();
+            Click(hud, "Quest");
+            var view = SimpleUI.SimpleUI.Instance.Get<QuestManagerUI>();
+            Click(view, "_dailyToggleButton");
+            var days = view.transform.Find("Daily/Days");
+            Assert.Equal(System.DateTime.DaysInMonth(System.DateTime.UtcNow.Year, System.DateTime.UtcNow.Month), days.childCount);
+            var claim = view.transform.Find("Daily/_claimRewardButton").gameObject;
+            var money = game.SharedLogic.Get<MoneyModule>();
+            var coins = money.GetMoneyAmount();
+
+            Click(days.GetChild(0), "_getRewardButton");
+            Assert.True(claim.activeSelf);
+            Click(view.transform, "Daily/_claimRewardButton");
+            Assert.False(claim.activeSelf);
+            Assert.Equal(coins + 20, money.GetMoneyAmount());
+            Click(days.GetChild(1), "_getRewardButton");
+            Assert.False(claim.activeSelf);
+            Assert.NotEqual("", view.transform.Find("Daily/_resultStatusText").GetComponent<Text>().text);
+            Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
+
+            var daily = Play.Restart().SharedLogic.Get<DailyRewardsModule>();
+            Assert.True(daily.IsRewardGetted(1));
+            Assert.False(daily.CanGetReward(1));
+            Assert.False(daily.CanGetReward(2));
+            Assert.True(daily.TimeToNextReward() > 0);
+        }
+    }
+}
