@@ -31,6 +31,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
 				return true;
 			}
 
+			SharedLogic.EventManager.PushEvent(new SpendMoneyFalseEvent(amount));
 			return false;
 		}
 
