@@ -32,6 +32,15 @@ namespace Game.Tests
                 _errors.Add(condition + "\n" + stackTrace);
         }
 
+        // Play.Island returns at once when the game already stands on HomeLocation (SceneLoader's scene to load
+        // outlives Play.Restart), before its new load ends; this waits for that load.
+        private static void EnterHome()
+        {
+            Play.Island("HomeLocation");
+            Assert.True(Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "HomeLocation", 3000));
+            Engine.Frame();
+        }
+
         private static void Click(Component view, string path)
         {
             view.transform.Find(path).GetComponent<Button>().onClick.Invoke();
@@ -42,7 +51,7 @@ namespace Game.Tests
         public void AQuestIsTakenProgressesFromHarvestAndPaysItsReward()
         {
             var game = Play.Start();
-            Play.Island("HomeLocation");
+            EnterHome();
             var quests = game.SharedLogic.Get<QuestModule>();
             var hud = SimpleUI.SimpleUI.Instance.Get<HUDView>();
             Engine.RunUntil(() => false, 100);
@@ -81,13 +90,13 @@ namespace Game.Tests
         public void ADailyRewardIsTakenOnceAndTheNextWaitsForItsDay()
         {
             var game = Play.Start();
-            Play.Island("HomeLocation");
+            EnterHome();
             var hud = SimpleUI.SimpleUI.Instance.Get<HUDView>();
             Click(hud, "Quest");
             var view = SimpleUI.SimpleUI.Instance.Get<QuestManagerUI>();
             Click(view, "_dailyToggleButton");
             var days = view.transform.Find("Daily/Days");
-            Assert.Equal(System.DateTime.DaysInMonth(System.DateTime.UtcNow.Year, System.DateTime.UtcNow.Month), days.childCount);
+            Assert.True(System.DateTime.DaysInMonth(System.DateTime.UtcNow.Year, System.DateTime.UtcNow.Month) == days.childCount, string.Join("\n----\n", _errors));
             var claim = view.transform.Find("Daily/_claimRewardButton").gameObject;
             var money = game.SharedLogic.Get<MoneyModule>();
             var coins = money.GetMoneyAmount();
@@ -107,6 +116,55 @@ namespace Game.Tests
             Assert.False(daily.CanGetReward(1));
             Assert.False(daily.CanGetReward(2));
             Assert.True(daily.TimeToNextReward() > 0);
+        }
+
+        // The tutorial is an object of the HomeLocation scene (the engine's part); its StartChest is a place in that scene.
+        private static Tutorial.TutorialManager EnterHomeWithTutorial()
+        {
+            EnterHome();
+            var tutorial = Object.Instantiate(Resources.Load<GameObject>("TutorialManager")).GetComponent<Tutorial.TutorialManager>();
+            tutorial.GetTargetManager().AddUnit("StartChest", new GameObject("StartChest"));
+            Engine.RunUntil(() => false, 3);
+            return tutorial;
+        }
+
+        [Fact]
+        public void TheTutorialStartsOnHomeLocationAndALookAroundEndsItsFirstStep()
+        {
+            var game = Play.Start();
+            var tutorial = EnterHomeWithTutorial();
+            var steps = game.SharedLogic.Get<TutorialModule>();
+            var hud = SimpleUI.SimpleUI.Instance.Get<HUDView>();
+            Assert.Equal(TutorialStep.EyeСontrol, steps.GetStep());
+            Assert.False(hud.transform.Find("Inventory").GetComponent<CanvasGroup>().interactable);
+            Assert.False(hud.Joystick.activeSelf);
+
+            var pad = hud.Touchpad.GetComponent<CustomInput.CustomTouchPad>();
+            Assert.True(Engine.RunUntil(() =>
+            {
+                pad.OnDrag(new UnityEngine.EventSystems.PointerEventData(null) { delta = new Vector2(20, 0) });
+                return steps.GetStep() == TutorialStep.MoveControl;
+            }, 60));
+            Assert.True(hud.Joystick.activeSelf);
+            Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
+            Assert.Equal(TutorialStep.MoveControl, Play.Restart().SharedLogic.Get<TutorialModule>().GetStep());
+        }
+
+        [Fact]
+        public void ACompletedTutorialHandsOutTheFirstQuestAndIsNotEnteredAgain()
+        {
+            var game = Play.Start();
+            var tutorial = EnterHomeWithTutorial();
+            tutorial.ChangeStep(TutorialStep.Completed);
+            Engine.Frame();
+            Assert.True(tutorial == null);
+            Assert.True(game.SharedLogic.Get<QuestModule>().GetQuestState(Quests.IsTaken, "home_island_start_quest"));
+            Assert.True(SimpleUI.SimpleUI.Instance.Get<HUDView>().transform.Find("Quest").GetComponent<CanvasGroup>().interactable);
+
+            Assert.True(Play.Restart().SharedLogic.Get<TutorialModule>().IsTutorialCompleted());
+            tutorial = EnterHomeWithTutorial();
+            Assert.True(tutorial == null);
+            Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
         }
     }
 }
