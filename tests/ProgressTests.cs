@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using ConcreteSharedLogic;
 using ConcreteSharedLogic.Modules;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using ConcreteSharedLogic.src.Modules;
@@ -114,7 +115,7 @@ namespace Game.Tests
             var daily = Play.Restart().SharedLogic.Get<DailyRewardsModule>();
             Assert.True(daily.IsRewardGetted(1));
             Assert.False(daily.CanGetReward(1));
-            Assert.False(daily.CanGetReward(2));
+            Assert.False(daily.GetReward(2));
             Assert.True(daily.TimeToNextReward() > 0);
         }
 
@@ -165,6 +166,36 @@ namespace Game.Tests
             tutorial = EnterHomeWithTutorial();
             Assert.True(tutorial == null);
             Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
+        }
+
+        [Fact]
+        public void AQuestWaitsForItsRequirementsCountsFromItsStartAndPaysOnce()
+        {
+            var logic = ConcreteSLCreater.CreateNewSharedLogic();
+            var quests = logic.Get<QuestModule>();
+            var stats = logic.Get<StatisticModule>();
+            var money = logic.Get<MoneyModule>();
+            stats.StoreStatitic(ActionType.Harvest, "res_wood", 3);
+            stats.StoreStatitic(ActionType.PrebuildRecovery, "furniture_smelter", 1);
+            var active = quests.GetActiveQuests().ConvertAll(q => q.QuestId);
+            Assert.Equal(new[] { "home_island_start_quest" }, active);
+
+            var start = quests.GetQuestByID("home_island_start_quest");
+            stats.StoreStatitic(ActionType.Harvest, "res_wood", 4);
+            Assert.False(quests.CheckQuestCompleted(start));
+            var coins = money.GetMoneyAmount();
+            quests.CollectReward(start.QuestId);
+            Assert.Equal(coins, money.GetMoneyAmount());
+            stats.StoreStatitic(ActionType.Harvest, "res_wood", 1);
+            Assert.True(quests.CheckQuestCompleted(start));
+            quests.CollectReward(start.QuestId);
+            Assert.Equal(coins + 20, money.GetMoneyAmount());
+
+            logic.Get<ExperienceModule>().AddExp(50);
+            active = quests.GetActiveQuests().ConvertAll(q => q.QuestId);
+            Assert.Equal(new[] { "quest_craft_axe", "quest_repair_smelter" }, active);
+            Assert.Null(quests.GetTrackedQuest());
+            Assert.True(quests.CheckQuestCompleted(quests.GetQuestByID("quest_repair_smelter")));
         }
     }
 }
