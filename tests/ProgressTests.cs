@@ -25,6 +25,8 @@ namespace Game.Tests
         public void Dispose()
         {
             Application.logMessageReceived -= OnLog;
+            // A new process starts with no scene to load; Play.Restart leaves the last one (HomeLocation) for the next test's start.
+            typeof(Core.SceneLoader).GetField("_sceneToLoad", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         }
 
         private void OnLog(string condition, string stackTrace, LogType type)
