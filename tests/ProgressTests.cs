@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using ConcreteSharedLogic;
 using ConcreteSharedLogic.Modules;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using ConcreteSharedLogic.src.Modules;
@@ -24,12 +25,23 @@ namespace Game.Tests
         public void Dispose()
         {
             Application.logMessageReceived -= OnLog;
+            // A new process starts with no scene to load; Play.Restart leaves the last one (HomeLocation) for the next test's start.
+            typeof(Core.SceneLoader).GetField("_sceneToLoad", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         }
 
         private void OnLog(string condition, string stackTrace, LogType type)
         {
             if (type == LogType.Exception && !stackTrace.Contains("MiniMapReceiver") && !stackTrace.Contains("IslandBox"))
                 _errors.Add(condition + "\n" + stackTrace);
+        }
+
+        // Play.Island returns at once when the game already stands on HomeLocation (SceneLoader's scene to load
+        // outlives Play.Restart), before its new load ends; this waits for that load.
+        private static void EnterHome()
+        {
+            Play.Island("HomeLocation");
+            Assert.True(Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "HomeLocation", 3000));
+            Engine.Frame();
         }
 
         private static void Click(Component view, string path)
@@ -42,7 +54,7 @@ namespace Game.Tests
         public void AQuestIsTakenProgressesFromHarvestAndPaysItsReward()
         {
             var game = Play.Start();
-            Play.Island("HomeLocation");
+            EnterHome();
             var quests = game.SharedLogic.Get<QuestModule>();
             var hud = SimpleUI.SimpleUI.Instance.Get<HUDView>();
             Engine.RunUntil(() => false, 100);
@@ -81,13 +93,13 @@ namespace Game.Tests
         public void ADailyRewardIsTakenOnceAndTheNextWaitsForItsDay()
         {
             var game = Play.Start();
-            Play.Island("HomeLocation");
+            EnterHome();
             var hud = SimpleUI.SimpleUI.Instance.Get<HUDView>();
             Click(hud, "Quest");
             var view = SimpleUI.SimpleUI.Instance.Get<QuestManagerUI>();
             Click(view, "_dailyToggleButton");
             var days = view.transform.Find("Daily/Days");
-            Assert.Equal(System.DateTime.DaysInMonth(System.DateTime.UtcNow.Year, System.DateTime.UtcNow.Month), days.childCount);
+            Assert.True(System.DateTime.DaysInMonth(System.DateTime.UtcNow.Year, System.DateTime.UtcNow.Month) == days.childCount, string.Join("\n----\n", _errors));
             var claim = view.transform.Find("Daily/_claimRewardButton").gameObject;
             var money = game.SharedLogic.Get<MoneyModule>();
             var coins = money.GetMoneyAmount();
@@ -105,8 +117,87 @@ namespace Game.Tests
             var daily = Play.Restart().SharedLogic.Get<DailyRewardsModule>();
             Assert.True(daily.IsRewardGetted(1));
             Assert.False(daily.CanGetReward(1));
-            Assert.False(daily.CanGetReward(2));
+            Assert.False(daily.GetReward(2));
             Assert.True(daily.TimeToNextReward() > 0);
+        }
+
+        // The tutorial is an object of the HomeLocation scene (the engine's part); its StartChest is a place in that scene.
+        private static Tutorial.TutorialManager EnterHomeWithTutorial()
+        {
+            EnterHome();
+            var tutorial = Object.Instantiate(Resources.Load<GameObject>("TutorialManager")).GetComponent<Tutorial.TutorialManager>();
+            tutorial.GetTargetManager().AddUnit("StartChest", new GameObject("StartChest"));
+            Engine.RunUntil(() => false, 3);
+            return tutorial;
+        }
+
+        [Fact]
+        public void TheTutorialStartsOnHomeLocationAndALookAroundEndsItsFirstStep()
+        {
+            var game = Play.Start();
+            var tutorial = EnterHomeWithTutorial();
+            var steps = game.SharedLogic.Get<TutorialModule>();
+            var hud = SimpleUI.SimpleUI.Instance.Get<HUDView>();
+            Assert.Equal(TutorialStep.EyeСontrol, steps.GetStep());
+            Assert.False(hud.transform.Find("Inventory").GetComponent<CanvasGroup>().interactable);
+            Assert.False(hud.Joystick.activeSelf);
+
+            var pad = hud.Touchpad.GetComponent<CustomInput.CustomTouchPad>();
+            Assert.True(Engine.RunUntil(() =>
+            {
+                pad.OnDrag(new UnityEngine.EventSystems.PointerEventData(null) { delta = new Vector2(20, 0) });
+                return steps.GetStep() == TutorialStep.MoveControl;
+            }, 60));
+            Assert.True(hud.Joystick.activeSelf);
+            Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
+            Assert.Equal(TutorialStep.MoveControl, Play.Restart().SharedLogic.Get<TutorialModule>().GetStep());
+        }
+
+        [Fact]
+        public void ACompletedTutorialHandsOutTheFirstQuestAndIsNotEnteredAgain()
+        {
+            var game = Play.Start();
+            var tutorial = EnterHomeWithTutorial();
+            tutorial.ChangeStep(TutorialStep.Completed);
+            Engine.Frame();
+            Assert.True(tutorial == null);
+            Assert.True(game.SharedLogic.Get<QuestModule>().GetQuestState(Quests.IsTaken, "home_island_start_quest"));
+            Assert.True(SimpleUI.SimpleUI.Instance.Get<HUDView>().transform.Find("Quest").GetComponent<CanvasGroup>().interactable);
+
+            Assert.True(Play.Restart().SharedLogic.Get<TutorialModule>().IsTutorialCompleted());
+            tutorial = EnterHomeWithTutorial();
+            Assert.True(tutorial == null);
+            Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
+        }
+
+        [Fact]
+        public void AQuestWaitsForItsRequirementsCountsFromItsStartAndPaysOnce()
+        {
+            var logic = ConcreteSLCreater.CreateNewSharedLogic();
+            var quests = logic.Get<QuestModule>();
+            var stats = logic.Get<StatisticModule>();
+            var money = logic.Get<MoneyModule>();
+            stats.StoreStatitic(ActionType.Harvest, "res_wood", 3);
+            stats.StoreStatitic(ActionType.PrebuildRecovery, "furniture_smelter", 1);
+            var active = quests.GetActiveQuests().ConvertAll(q => q.QuestId);
+            Assert.Equal(new[] { "home_island_start_quest" }, active);
+
+            var start = quests.GetQuestByID("home_island_start_quest");
+            stats.StoreStatitic(ActionType.Harvest, "res_wood", 4);
+            Assert.False(quests.CheckQuestCompleted(start));
+            var coins = money.GetMoneyAmount();
+            quests.CollectReward(start.QuestId);
+            Assert.Equal(coins, money.GetMoneyAmount());
+            stats.StoreStatitic(ActionType.Harvest, "res_wood", 1);
+            Assert.True(quests.CheckQuestCompleted(start));
+            quests.CollectReward(start.QuestId);
+            Assert.Equal(coins + 20, money.GetMoneyAmount());
+
+            logic.Get<ExperienceModule>().AddExp(50);
+            active = quests.GetActiveQuests().ConvertAll(q => q.QuestId);
+            Assert.Equal(new[] { "quest_craft_axe", "quest_repair_smelter" }, active);
+            Assert.Null(quests.GetTrackedQuest());
+            Assert.True(quests.CheckQuestCompleted(quests.GetQuestByID("quest_repair_smelter")));
         }
     }
 }
