@@ -163,6 +163,7 @@ namespace ConcreteSharedLogic.src
                     IsInitialized = false;
 
                     //По идее может и не успеть
+                    SetServerIpAndPort();
                     _network.Init();
 
                     //Ждём пока не подключимся к серверу
