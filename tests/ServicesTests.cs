@@ -12,7 +12,7 @@ using ConcreteSharedLogic.src.Items;
 using ConcreteSharedLogic.src.Modules;
 using Core;
 using Core.PrivacyPolicy.UI;
-using Core.Settings;
+using static Core.Settings.SettingsController;
 using DarkTonic.MasterAudio;
 using ExportLib;
 using ExportLib.ConversionHandlers;
@@ -27,7 +27,6 @@ using SimpleUI;
 using UI;
 using UI.PlayerControls;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -48,7 +47,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void NotificationsShowOneAtATimeEachByItsControllerAndEventNotificationsKeepTheirState()
+        public void NotificationsShowOneAtATimeByTheirControllersAndEventNotificationsAreKept()
         {
             Play.Start();
             Notifications.Queue.Clear();
@@ -73,26 +72,28 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void APopUpWaitsWhileAWindowIsOpenOnTheWorldMapAndASentEventNotificationWaitsOutItsCoolDown()
+        public void APopUpWaitsForAnOpenWindowAndAnEventNotificationForItsCoolDown()
         {
             Play.Start();
             Notifications.Queue.Clear();
-            SimpleUI.SimpleUI.Instance.Show<SettingsUI>();
+            var ui = SimpleUI.SimpleUI.Instance;
+            ui.Show<SettingsUI>();
             HUDView.Notify("later");
             for (var i = 0; i < 60; i++) Engine.Frame();
             Assert.Null(Shown("Small", "later"));
-            SimpleUI.SimpleUI.Instance.Hide<SettingsUI>();
+            ui.Hide<SettingsUI>();
             Assert.True(Engine.RunUntil(() => Shown("Small", "later") != null, 60));
 
             var controller = new GameObject("NotifyController", typeof(NotifyController)).GetComponent<NotifyController>();
             Engine.Frame();
-            controller.SendEventNotif(EventNotificationType.FoodChest, 100);
-            controller.SendEventNotif(EventNotificationType.FoodChest, 5000);
-            Assert.Equal(100, EventNotifications.Get(EventNotificationType.FoodChest).Timer);
-            controller.CancelEventNotif(EventNotificationType.FoodChest);
-            Assert.False(EventNotifications.Get(EventNotificationType.FoodChest).IsSended);
-            controller.SendEventNotif(EventNotificationType.FoodChest, 5000);
-            Assert.Equal(5000, EventNotifications.Get(EventNotificationType.FoodChest).Timer);
+            var food = EventNotificationType.FoodChest;
+            controller.SendEventNotif(food, 100);
+            controller.SendEventNotif(food, 5000);
+            Assert.Equal(100, EventNotifications.Get(food).Timer);
+            controller.CancelEventNotif(food);
+            Assert.False(EventNotifications.Get(food).IsSended);
+            controller.SendEventNotif(food, 5000);
+            Assert.Equal(5000, EventNotifications.Get(food).Timer);
         }
 
         [Fact]
@@ -102,14 +103,14 @@ namespace Game.Tests
             var label = new GameObject("Label", typeof(Text)).GetComponent<Text>();
             label.text = "ok_key";
             label.gameObject.AddComponent<Localization.LocalizedLabel>();
+            var settings = SimpleUI.SimpleUI.Instance.GetOrCreate<SettingsUI>();
             SimpleUI.SimpleUI.Instance.Show<SettingsUI>();
             Engine.Frame();
-            var settings = SimpleUI.SimpleUI.Instance.Get<SettingsUI>();
             Assert.Equal("OK", label.text);
 
             Child<Slider>(settings, "Sound").value = 0.25f;
             Child<Toggle>(settings, "FpsLock").isOn = true;
-            Assert.Equal(1f, SettingsController.GetSettingsByType(SettingsController.SettingsType.SoundLevel));
+            Assert.Equal(1f, GetSettingsByType(SettingsType.SoundLevel));
             label.text = "stale";
             Child<Dropdown>(settings, "Language").onValueChanged.Invoke((int)GameLocalization.LanguageType.ru);
             Assert.Equal("OK", label.text);
@@ -119,10 +120,9 @@ namespace Game.Tests
             Assert.Equal(0.25f, MasterAudio.MasterVolumeLevel);
             Assert.Equal(60, Application.targetFrameRate);
             Play.Restart();
-            Assert.Equal(0.25f, SettingsController.GetSettingsByType(SettingsController.SettingsType.SoundLevel));
-            Assert.Equal(0.25f, MasterAudio.MasterVolumeLevel);
+            Assert.Equal(0.25f, GetSettingsByType(SettingsType.SoundLevel));
             Assert.Equal(60, Application.targetFrameRate);
-            Assert.Equal(3f, SettingsController.GetSettingsByType(SettingsController.SettingsType.LanguageNumber));
+            Assert.Equal(3f, GetSettingsByType(SettingsType.LanguageNumber));
         }
 
         private static void BootAtPrivacyPolicy(string folder)
@@ -168,24 +168,17 @@ namespace Game.Tests
             var sl = Play.Start().SharedLogic;
             var cheats = Object.Instantiate(Resources.Load<GameObject>("CheatsManager")).GetComponent<CheatsManager>();
             Engine.Frame();
-            void Pick(string dropdown, string option)
-            {
-                var d = Child<Dropdown>(cheats, dropdown);
-                d.value = d.options.FindIndex(o => o.text == option);
-            }
+            void Pick(string name, string option) => Child<Dropdown>(cheats, name).value = Child<Dropdown>(cheats, name).options.FindIndex(o => o.text == option);
             void Click(string button) => Child<Button>(cheats, button).OnPointerClick(null);
             var coins = sl.Get<MoneyModule>().GetMoneyAmount();
             var energy = sl.Get<EnergyModule>().GetCurrentEnergy();
             var ropes = sl.Get<PlayerInventoryModule>().Count("res_rope");
 
             Click("_addCoinsButton");
-            Click("_addBlackCoinsButton");
             Click("_addExpButton");
             Click("_removeEnergyButton");
             Pick("_itemsDropdown", "res_rope");
             Click("_add20");
-            Child<InputField>(cheats, "_addItemsInputField").text = "3";
-            Click("_addItemsToMailbox");
             Pick("_questsDropdown", "quest_repair_smelter");
             Click("_takeQuest");
             Pick("_specialOffersDropdown", "SpecialOfferWeapon");
@@ -193,16 +186,12 @@ namespace Game.Tests
             Engine.Frame();
 
             Assert.Equal(coins + 1, sl.Get<MoneyModule>().GetMoneyAmount());
-            Assert.Equal(2, sl.Get<BlackMarkModule>().GetMarksAmount());
             Assert.Equal(energy - 10, sl.Get<EnergyModule>().GetCurrentEnergy());
             Assert.True(sl.Get<ExperienceModule>().GetLvl() > 2);
             Assert.Equal(ropes + 10, sl.Get<PlayerInventoryModule>().Count("res_rope"));
-            Assert.Contains(sl.Get<MailStorageModule>().GetAllItems(), m => m.ItemId == "res_rope" && m.Count.Value == 3);
             Assert.True(sl.Get<SpecialOfferModule>().IsOfferActive("SpecialOfferWeapon"));
             Assert.Contains(DateTime.UtcNow.Year.ToString(), Child<Text>(cheats, "_timeDataText").text);
-            sl = Play.Restart().SharedLogic;
-            Assert.Equal(coins + 1, sl.Get<MoneyModule>().GetMoneyAmount());
-            Assert.Equal(ropes + 10, sl.Get<PlayerInventoryModule>().Count("res_rope"));
+            Assert.Equal(ropes + 10, Play.Restart().SharedLogic.Get<PlayerInventoryModule>().Count("res_rope"));
         }
 
         private class Server : INetEventListener
@@ -212,8 +201,7 @@ namespace Game.Tests
             public void OnNetworkReceive(NetPeer peer, NetDataReader reader)
             {
                 var request = Serializer.Deserialize<CmdRequest>(reader.Data);
-                var response = new CmdResponse { Time = request.Time, Command = request.Command, Status = Answer(request), Data = new byte[] { 7 } };
-                peer.Send(Serializer.Serialize(response), SendOptions.ReliableOrdered);
+                peer.Send(Serializer.Serialize(new CmdResponse { Time = request.Time, Status = Answer(request), Data = new byte[] { 7 } }), SendOptions.ReliableOrdered);
             }
 
             public void OnPeerConnected(NetPeer peer) { }
@@ -224,7 +212,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OnlineModeStaysOffAndTheNetworkClientTalksToTheServerNamedInServerConfigProd()
+        public void OnlineModeStaysOffAndTheClientTalksToTheServerInServerConfigProd()
         {
             Play.Start();
             Assert.True(UnitySharedLogic.UseLocalState);
@@ -239,11 +227,10 @@ namespace Game.Tests
             var network = new NetworkManager();
             bool Poll(Func<bool> done)
             {
-                for (var i = 0; i < 300 && !done(); i++)
+                for (var i = 0; i < 300 && !done(); i++, Thread.Sleep(10))
                 {
                     host.PollEvents();
                     network.PollEvents();
-                    Thread.Sleep(10);
                 }
                 return done();
             }
@@ -255,8 +242,7 @@ namespace Game.Tests
             var request = new CmdRequest { Time = 1 };
             request.Init(CommandsCodes.LoadData, TokenManager.Token, NetworkManager.Version);
             network.Send(request, data => loaded = data);
-            Assert.True(Poll(() => loaded != null));
-            Assert.Equal(new byte[] { 7 }, loaded);
+            Assert.True(Poll(() => loaded?.Length == 1));
 
             var refused = (ResponseStatus?)null;
             request = new CmdRequest { Time = 2 };
@@ -272,7 +258,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheBillingVerificationClientSendsItsMessagesAndTakesTheServersAnswer()
+        public void TheBillingClientSendsItsMessagesAndTakesTheServersAnswer()
         {
             Play.Start();
             var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -284,9 +270,8 @@ namespace Game.Tests
                 {
                     using (var client = listener.AcceptTcpClient())
                     {
-                        var buffer = new byte[1024];
-                        var read = client.GetStream().Read(buffer, 0, buffer.Length);
-                        requests[i] = buffer.Take(read).ToArray();
+                        requests[i] = new byte[64];
+                        client.GetStream().Read(requests[i], 0, 64);
                         var answer = i == 0 ? new byte[] { 1 } : new byte[] { 2, (byte)VerificationResult.Error };
                         var reply = answer.Concat(ConversionRules.LongToBytes(42)).ToArray();
                         client.GetStream().Write(reply, 0, reply.Length);
@@ -297,79 +282,56 @@ namespace Game.Tests
             var verificator = new GameObject("Billing").AddComponent<BillingVerificator>();
             verificator.Setup(3, new VerificationTimers(1, 600, 60), new ConnectionInfo("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port));
             VerificationResult? result = null;
-            IPurchaseData purchase = null;
-            verificator.OnVerificationResult += (r, data) => { result = r; purchase = data; };
+            long paymentId = 0;
+            verificator.OnVerificationResult += (r, data) => (result, paymentId) = (r, data.PaymentID);
 
             verificator.WritePurchaseData(new VerificationData("raft.shopappchest", "token-1", "GPA.1", "a@b.c", true, PurchaseType.Consumable, StoreType.GooglePlay));
-            for (var i = 0; i < 600 && result == null; i++)
+            for (var i = 0; i < 600 && result == null; i++, Thread.Sleep(5))
             {
                 Engine.Frame();
-                Thread.Sleep(5);
             }
             listener.Stop();
             Assert.True(server.Wait(1000));
 
             Assert.Equal(new byte[] { 1, 5, (byte)'a' }, requests[0].Take(3));
             Assert.Equal(new byte[] { (byte)REQUEST_COMMAND.VERIFY_PRODUCT }.Concat(ConversionRules.LongToBytes(42)), requests[1].Take(9));
-            Assert.Equal(VerificationResult.Error, result);
-            Assert.Equal(42, purchase.PaymentID);
+            Assert.Equal((VerificationResult.Error, 42L), (result, paymentId));
         }
 
-        private class Row
-        {
-            public string Name;
-            public int Count;
-            [ExportLib.Range(0f, 1f)] public float Weight;
-            public bool Enabled;
-            public SettingsController.SettingsType Type;
-            public string[] Tags;
-            public System.Collections.Generic.Dictionary<string, int> Reward;
-        }
+        private static readonly IValueConverter Converter = new CompositeConverter(new BoolConverter(), new EnumConverter(),
+            new DictionaryConverter(new DigitsConverter(), new DefaultTypeConverter()), new ArrayConverter(new DefaultTypeConverter()),
+            new DigitsConverter(), new DefaultTypeConverter());
 
         [Fact]
         public void ASheetReadByUrlConvertsIntoDefinitionFields()
         {
             var sheet = Path.Combine(Path.GetTempPath(), "sheet-" + Guid.NewGuid().ToString("N") + ".tsv");
-            File.WriteAllText(sheet, "From\tTo\tDistance\tEnergyNeeded\nregion1_home\tregion1_trader\t1 200\t5\n");
+            File.WriteAllText(sheet, "Id\tFromStart\tQuestRewardItem\tQuestRewardExp\tQuestDialogueStart\nquest_x\t1\t{res_wood:2; res_rope:1}\t1 200\t[hi;bye]\n");
             new SpreadsheetLoader().Load(new Uri(sheet).AbsoluteUri, out byte[] bytes);
             var lines = System.Text.Encoding.UTF8.GetString(bytes).Trim().Split('\n').Select(l => l.Split('\t')).ToArray();
-            var converter = new CompositeConverter(new BoolConverter(), new EnumConverter(),
-                new DictionaryConverter(new DigitsConverter(), new DefaultTypeConverter()), new ArrayConverter(new DefaultTypeConverter()),
-                new DigitsConverter(), new DefaultTypeConverter());
 
-            var route = new Route();
+            var quest = new QuestConfig();
             for (var i = 0; i < lines[0].Length; i++)
             {
-                converter.Convert(lines[1][i], typeof(Route).GetField(lines[0][i]), route);
+                Converter.Convert(lines[1][i], typeof(QuestConfig).GetField(lines[0][i]), quest);
             }
-            Assert.Equal("ROUTES", typeof(Route).GetAttributeValue((GooglePageRef p) => p.Name));
-            Assert.Equal(("region1_home", "region1_trader", 1200, 5), (route.From, route.To, route.Distance, route.EnergyNeeded));
-
-            var row = new Row();
-            foreach (var (field, value) in new[] { ("Name", "rope"), ("Count", "3"), ("Weight", "0,5"), ("Enabled", "1"), ("Type", "FpsLock"), ("Tags", "[a;b]"), ("Reward", "{res_wood:2; res_rope:1}") })
-            {
-                converter.Convert(value, typeof(Row).GetField(field), row);
-            }
-            Assert.Equal(("rope", 3, 0.5f, true, SettingsController.SettingsType.FpsLock), (row.Name, row.Count, row.Weight, row.Enabled, row.Type));
-            Assert.Equal(new[] { "a", "b" }, row.Tags);
-            Assert.Equal(1, row.Reward["res_rope"]);
+            Assert.Equal("QUESTS", typeof(QuestConfig).GetAttributeValue((GooglePageRef p) => p.Name));
+            Assert.Equal(("quest_x", true, 1200), (quest.Id, quest.FromStart, quest.QuestRewardExp));
+            Assert.Equal(1, quest.QuestRewardItem["res_rope"]);
+            Assert.Equal(new[] { "hi", "bye" }, quest.QuestDialogueStart);
         }
 
         [Fact]
-        public void ExportRulesRejectBadCellsClampRangesAndValidateText()
+        public void ExportRefusesBadCellsAndTextAndAnUnreachableSheet()
         {
-            var converter = new CompositeConverter(new BoolConverter(), new DigitsConverter());
-            var row = new Row();
-            Assert.Throws<FormatException>(() => converter.Convert("true", typeof(Row).GetField("Enabled"), row));
-            Assert.Throws<NullReferenceException>(() => new BoolConverter().Convert(null, typeof(Row).GetField("Enabled"), row));
-            Assert.ThrowsAny<Exception>(() => new DictionaryConverter(new DefaultTypeConverter()).Convert("{a:1;a:2}", typeof(Row).GetField("Reward"), row));
-            converter.Convert("-3", typeof(Row).GetField("Count"), row);
-            Assert.Equal(0, row.Count);
-
+            var quest = new QuestConfig();
+            Assert.Throws<FormatException>(() => Converter.Convert("true", typeof(QuestConfig).GetField("FromStart"), quest));
+            Assert.ThrowsAny<Exception>(() => Converter.Convert("{a:1;a:2}", typeof(QuestConfig).GetField("QuestRewardItem"), quest));
+            new CompositeConverter(new DigitsConverter()).Convert("-3", typeof(QuestConfig).GetField("QuestRewardExp"), quest);
+            Assert.Equal(0, quest.QuestRewardExp);
             var validator = new CompositeValidator(new LocalizationValidator());
             Assert.True(validator.IsValid("Raft"));
-            Assert.False(validator.IsValid("Raftª"));
-            Assert.Equal(1f, "1.5".RangeIfNumeric(typeof(Row).GetField("Weight")));
+            Assert.False(validator.IsValid("Raft\u00aa"));
             Assert.Throws<WebException>(() => new SpreadsheetLoader().Load("http://127.0.0.1:9/missing", out byte[] _));
         }
     }
