@@ -43,7 +43,7 @@ namespace Game.Tests
         private static NotificationView Shown(string controller, string text)
         {
             return NotificationsManager.Instance.transform.Find("Controllers/" + controller + "/Root").GetComponentsInChildren<NotificationView>(true)
-                .FirstOrDefault(v => v.IsShowing && Child<Text>(v, "_label").text == text);
+                .FirstOrDefault(v => v.IsShowing && v.gameObject.activeInHierarchy && Child<Text>(v, "_label").text == text);
         }
 
         [Fact]
