@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using ConcreteSharedLogic.src;
 using Core;
 using IslandGeneration;
@@ -25,6 +26,8 @@ namespace Game.Tests
         public static UnitySharedLogic Restart()
         {
             Engine.Quit();
+            // A new process starts with no scene chosen yet.
+            typeof(SceneLoader).GetField("_sceneToLoad", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             SingletonMonoBehaviours.DestroyAll();
             Engine.DestroyAll();
             Assert.True(Program.Start(Folder));
@@ -45,6 +48,7 @@ namespace Game.Tests
                 new GameObject("IslandMapTool", typeof(IslandMapTool));
             };
             SceneLoader.Load(scene);
+            Engine.Frame();
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == scene, 3000));
             Engine.Frame();
         }

@@ -25,23 +25,12 @@ namespace Game.Tests
         public void Dispose()
         {
             Application.logMessageReceived -= OnLog;
-            // A new process starts with no scene to load; Play.Restart leaves the last one (HomeLocation) for the next test's start.
-            typeof(Core.SceneLoader).GetField("_sceneToLoad", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         }
 
         private void OnLog(string condition, string stackTrace, LogType type)
         {
             if (type == LogType.Exception && !stackTrace.Contains("MiniMapReceiver") && !stackTrace.Contains("IslandBox"))
                 _errors.Add(condition + "\n" + stackTrace);
-        }
-
-        // Play.Island returns at once when the game already stands on HomeLocation (SceneLoader's scene to load
-        // outlives Play.Restart), before its new load ends; this waits for that load.
-        private static void EnterHome()
-        {
-            Play.Island("HomeLocation");
-            Assert.True(Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "HomeLocation", 3000));
-            Engine.Frame();
         }
 
         private static void Click(Component view, string path)
@@ -54,7 +43,7 @@ namespace Game.Tests
         public void AQuestIsTakenProgressesFromHarvestAndPaysItsReward()
         {
             var game = Play.Start();
-            EnterHome();
+            Play.Island("HomeLocation");
             var quests = game.SharedLogic.Get<QuestModule>();
             var hud = SimpleUI.SimpleUI.Instance.Get<HUDView>();
             Engine.RunUntil(() => false, 100);
@@ -93,7 +82,7 @@ namespace Game.Tests
         public void ADailyRewardIsTakenOnceAndTheNextWaitsForItsDay()
         {
             var game = Play.Start();
-            EnterHome();
+            Play.Island("HomeLocation");
             var hud = SimpleUI.SimpleUI.Instance.Get<HUDView>();
             Click(hud, "Quest");
             var view = SimpleUI.SimpleUI.Instance.Get<QuestManagerUI>();
@@ -124,7 +113,7 @@ namespace Game.Tests
         // The tutorial is an object of the HomeLocation scene (the engine's part); its StartChest is a place in that scene.
         private static Tutorial.TutorialManager EnterHomeWithTutorial()
         {
-            EnterHome();
+            Play.Island("HomeLocation");
             var tutorial = Object.Instantiate(Resources.Load<GameObject>("TutorialManager")).GetComponent<Tutorial.TutorialManager>();
             tutorial.GetTargetManager().AddUnit("StartChest", new GameObject("StartChest"));
             Engine.RunUntil(() => false, 3);
