@@ -397,13 +397,13 @@ namespace UnityEngine
                     g.Destroyed = true;
                     LiveObjects.Remove(g);
                 }
-                go.transform.parent?.Children.Remove(go.transform);
+                go.transform.parent?.Children.RemoveAll(t => ReferenceEquals(t, go.transform));
             }
             else if (obj is Component component && !(obj is Transform))
             {
                 Deactivate(component);
                 DestroyComponent(component);
-                component.gameObject.Components.Remove(component);
+                component.gameObject.Components.RemoveAll(c => ReferenceEquals(c, component));
             }
             else
             {
