@@ -1,0 +1,321 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using ConcreteSharedLogic.Modules;
+using ConcreteSharedLogic.src;
+using ConcreteSharedLogic.src.Items;
+using Core.GlobalMap;
+using SharedLogic.ConcreteSharedLogic.src.Items;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Game.Tests
+{
+    /// <summary>J22 travel, J23 energy, J24 regions and random islands, on the world map scene.</summary>
+    public class WorldMapTests
+    {
+        private readonly ITestOutputHelper _out;
+
+        public WorldMapTests(ITestOutputHelper output)
+        {
+            _out = output;
+        }
+
+        /// <summary>The engine's part: globalMap_1's authored objects, one map island per Island row.</summary>
+        private static void MapScene()
+        {
+            new GameObject("Main Camera", typeof(Camera), typeof(CameraMover)) { tag = "MainCamera" };
+            new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
+            var ui = Place<GlobalMapUI>();
+            Set(Get(ui, "_startTripUi"), "_islandRequirementPrefab", Resources.Load<GameObject>("ResourceUIElement"));
+            var travel = new GameObject("TravelManager").AddComponent<TravelManager>();
+            travel.AllIslands = new List<AreaIsland>();
+            var icon = Prefab("OnIslandIcon", typeof(Image), typeof(Button), typeof(OnIslandIcon));
+            Set(icon.GetComponent<OnIslandIcon>(), "_images", new[] { new Sprite(), new Sprite(), new Sprite() });
+            var random = Definitions.GetAll<RandomIslandConfig>().Select(c => c.IslandName).ToList();
+            var x = 0;
+            foreach (var row in Definitions.GetAll<Island>())
+            {
+                var go = new GameObject(row.Id) { tag = "Island" };
+                go.SetActive(false);
+                go.transform.position = new Vector3(x += 30, 0, 0);
+                var island = (AreaIsland)go.AddComponent(random.Contains(row.Id) ? typeof(AreaIslandRandom) : typeof(AreaIsland));
+                island.nameKey = row.Id;
+                island._islandModel = new GameObject("model");
+                island._islandModel.transform.SetParent(go.transform, false);
+                island._islandModel.SetActive(!random.Contains(row.Id));
+                if (random.Contains(row.Id))
+                {
+                    Set(island._islandModel.AddComponent<RandomIslandTimer>(), "_timerPrefab", Resources.Load<GameObject>("OnIslandTimer"));
+                }
+                Set(island, "_region", Enum.Parse<GlobalMapRegionModule.Areas>(row.Region));
+                Set(island, "_onIslandIcon", icon);
+                travel.AllIslands.Add(island);
+                go.SetActive(true);
+            }
+            ((LineRenderer)Get(Place<RaftMover>(), "_renderer")).materials = new[] { new Material() };
+            Place<EnergyManager>();
+            Place<EnergyUI>();
+            Place<DestinationTitleUI>();
+            Set(Place<AreaManager>(), "_areas", new List<AreaModel>
+            {
+                new AreaModel(GlobalMapRegionModule.Areas.FirstRegion, 200, 0, 50, -50) { AreaEnabled = true, _regionMaterial = new Material() },
+                new AreaModel(GlobalMapRegionModule.Areas.SecondRegion, 400, 200, 50, -50) { NeededLighthouse = "region1_lighthouse", _regionMaterial = new Material() }
+            });
+            var events = Place<GlobalMapEventsController>();
+            Set(events, "_randomIslandGenerator", events.gameObject.AddComponent<RandomIslandGenerator>());
+        }
+
+        /// <summary>A scene object as authored: its references to other parts of it are set.</summary>
+        private static T Place<T>() where T : Component
+        {
+            return Object.Instantiate(Resources.Load<GameObject>(typeof(T).Name)).GetComponent<T>();
+        }
+
+        private static FieldInfo Field(object target, string name)
+        {
+            var type = target.GetType();
+            while (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) == null)
+            {
+                type = type.BaseType;
+            }
+            return type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+        }
+
+        private static object Get(object target, string field) => Field(target, field).GetValue(target);
+
+        private static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
+
+        /// <summary>A prefab the scene refers to: kept under an inactive holder, so only its copies run.</summary>
+        private static GameObject Prefab(string name, params Type[] components)
+        {
+            var holder = new GameObject("prefabs");
+            holder.SetActive(false);
+            var go = new GameObject(name);
+            go.transform.SetParent(holder.transform, false);
+            foreach (var type in components)
+            {
+                go.AddComponent(type);
+            }
+            return go;
+        }
+
+        private static RaftTravelModule Travel => UnitySharedLogic.Instance.SharedLogic.Get<RaftTravelModule>();
+
+        /// <summary>Starts a new game on the world map, running its objects' Start.</summary>
+        private static void StartOnMap()
+        {
+            Engine.SceneContents["globalMap_1"] = MapScene;
+            Engine.SceneContents["Lighthouse"] = () =>
+            {
+                new GameObject("PlayerSpawn") { tag = "PlayerSpawn" };
+                new GameObject("RaftSpawn") { tag = "RaftSpawn" };
+                new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
+                new GameObject("IslandMapTool", typeof(IslandGeneration.IslandMapTool));
+            };
+            Restarted(Play.Start);
+            Assert.Equal("globalMap_1", SceneManager.GetActiveScene().name);
+            Engine.RunUntil(() => false, 3);
+        }
+
+        /// <summary>A new process: SceneLoader's static scene name starts empty, as after the app is closed.</summary>
+        private static void Restarted(Func<UnitySharedLogic> start)
+        {
+            typeof(Core.SceneLoader).GetField("_sceneToLoad", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            start();
+        }
+
+        /// <summary>The player taps an island's icon (or an event island's timer) on the map.</summary>
+        private static void Tap(string island)
+        {
+            Object.FindObjectsOfType<MonoBehaviour>().Where(b => b is OnIslandIcon || b is OnIslandTimer)
+                .First(i => ((AreaIsland)Get(i, "_currentIsland")).nameKey == island).GetComponent<Button>().onClick.Invoke();
+        }
+
+        private static void Click(object view, string button)
+        {
+            ((Button)Get(view, button)).onClick.Invoke();
+        }
+
+        private static EnergyModule Energy => UnitySharedLogic.Instance.SharedLogic.Get<EnergyModule>();
+
+        private static RandomIslandsGeneratorModule Random => UnitySharedLogic.Instance.SharedLogic.Get<RandomIslandsGeneratorModule>();
+
+        /// <summary>Time passes: a module's saved timestamp moves back by the given seconds.</summary>
+        private static void Ago(object state, string field, long seconds)
+        {
+            Set(state, field, (long)Get(state, field) - seconds * 1000);
+        }
+
+        private static void Map(Action play)
+        {
+            var exceptions = new List<string>();
+            Application.LogCallback log = (m, s, t) =>
+            {
+                if (t == LogType.Exception && !s.Contains("MiniMapReceiver.Start") && !s.Contains("IslandBox.SetState"))
+                {
+                    exceptions.Add(m + s);
+                }
+            };
+            Application.logMessageReceived += log;
+            try
+            {
+                StartOnMap();
+                play();
+                Assert.Empty(exceptions);
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+                Engine.SceneContents.Remove("globalMap_1");
+                Engine.SceneContents.Remove("Lighthouse");
+            }
+        }
+
+        private static StartTripUI Trip => Object.FindObjectOfType<StartTripUI>();
+
+        [Fact]
+        public void ChooseAnIslandSailThereAndLand()
+        {
+            Map(() =>
+            {
+                Tap("region1_lighthouse");
+                Assert.True(((GameObject)Get(Trip, "_startTripPanel")).activeSelf);
+                Click(Trip, "_startTripButton");
+                Assert.True(Travel.GetIsTravel());
+                Assert.Equal("region1_lighthouse", Travel.GetToTravel());
+                Assert.InRange(Travel.GetTimeLeft(), 59, 60);
+                Ago(Get(Travel, "State"), "StartTime", 30);
+                Assert.InRange(Travel.GetTimeLeft(), 29, 30);
+
+                Restarted(Play.Restart);
+                Assert.True(Travel.GetIsTravel());
+                Assert.True(Engine.RunUntil(() => Travel.GetFromTravel() == "region1_lighthouse", 1000));
+                Assert.False(Travel.GetIsTravel());
+                Assert.Equal(50, Energy.GetCurrentEnergy());
+                Engine.Frame();
+                Click(Object.FindObjectOfType<OnIslandButtonUI>(), "_button");
+                Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Lighthouse", 3000));
+            });
+        }
+
+        [Fact]
+        public void FastTravelSpendsEnergyAndArrivesAtOnce()
+        {
+            Map(() =>
+            {
+                Tap("region1_lighthouse");
+                Click(Trip, "_startFastTripButton");
+                Assert.Equal(45, Energy.GetCurrentEnergy());
+                Assert.True(Engine.RunUntil(() => Travel.GetFromTravel() == "region1_lighthouse", 5));
+
+                // Back home at normal speed; halfway the on-island button finishes the trip for half the energy.
+                Tap("region1_home");
+                Click(Trip, "_startTripButton");
+                Ago(Get(Travel, "State"), "StartTime", 30);
+                Engine.Frame();
+                Click(Object.FindObjectOfType<OnIslandButtonUI>(), "_button");
+                Assert.True(Travel.GetIsFastTravel());
+                Assert.InRange(Energy.GetCurrentEnergy(), 42, 43);
+                Assert.True(Engine.RunUntil(() => Travel.GetFromTravel() == "region1_home", 5));
+            });
+        }
+
+        [Fact]
+        public void ATripIsRefusedForWantOfItemsOrEnergy()
+        {
+            Map(() =>
+            {
+                var inventory = UnitySharedLogic.Instance.SharedLogic.Get<ConcreteSharedLogic.src.Modules.PlayerInventoryModule>();
+                Tap("region1_reef");
+                Click(Trip, "_startTripButton");
+                Assert.NotNull(Object.FindObjectOfType<SimpleUI.YesNoDialog.YesNoDialog>());
+                Assert.False(Travel.GetIsTravel());
+
+                Energy.SpendEnergy(45);
+                Click(Trip, "_startFastTripButton");
+                Assert.True(((Component)Get(Trip, "_energyRecoveryPanel")).gameObject.activeSelf);
+                Assert.Equal(5, Energy.GetCurrentEnergy());
+
+                inventory.Add("res_rope", 3);
+                Click(Trip, "_startTripButton");
+                Assert.Equal("region1_reef", Travel.GetToTravel());
+                Assert.Equal(1, inventory.Count("res_rope"));
+            });
+        }
+
+        [Fact]
+        public void EnergyRecoversOverTimeAndIsBoughtWithCoinsOrAnAd()
+        {
+            Map(() =>
+            {
+                var money = UnitySharedLogic.Instance.SharedLogic.Get<SharedLogic.ConcreteSharedLogic.src.Modules.MoneyModule>();
+                Energy.SpendEnergy(40);
+                Ago(Get(Energy, "State"), "StartEnergyRefreshTime", 601);
+                Assert.Equal(12, EnergyManager.instance.GetEnergyCount());
+
+                var recovery = (EnergyRecovery)Get(Trip, "_energyRecoveryPanel");
+                recovery.Show();
+                Click(recovery, "_buyButton");
+                Assert.Equal(50, Energy.GetCurrentEnergy());
+                Assert.Equal(5, money.GetMoneyAmount());
+                Click(recovery, "_buyButton");
+                Assert.Equal(5, money.GetMoneyAmount());
+
+                Energy.SpendEnergy(50);
+                recovery.Show();
+                Click(recovery, "_watchAdButton");
+                Assert.Equal(50, Energy.GetCurrentEnergy());
+                Energy.SpendEnergy(20);
+
+                Restarted(Play.Restart);
+                Assert.Equal(30, Energy.GetCurrentEnergy());
+                Assert.Equal(1, (int)Get(Get(Energy, "State"), "EnergyRewardCount"));
+            });
+        }
+
+        [Fact]
+        public void ARegionOpensAndEventIslandsAppearAndExpire()
+        {
+            Map(() =>
+            {
+                var regions = UnitySharedLogic.Instance.SharedLogic.Get<GlobalMapRegionModule>();
+                Assert.False(regions.IsRegionActive("SecondRegion"));
+                Tap("region1_lighthouse");
+                Click(Trip, "_startFastTripButton");
+                Assert.True(Engine.RunUntil(() => regions.IsRegionActive("SecondRegion"), 100));
+                Engine.Frame();
+                Click(Object.FindObjectOfType<OnIslandButtonUI>(), "_button");
+                Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Lighthouse", 3000));
+
+                // Back on the map, having visited the lighthouse with energy to spare: the wreck appears.
+                Restarted(Play.Restart);
+                Engine.RunUntil(() => false, 3);
+                Assert.True(regions.IsRegionActive("SecondRegion"));
+                Assert.Contains(Object.FindObjectsOfType<OnIslandIcon>(), i => ((AreaIsland)Get(i, "_currentIsland")).nameKey == "region2_volcano");
+                Assert.True(Random.GetIslandActive("region1_wreck"));
+                Assert.NotNull(Object.FindObjectOfType<EventIslandShow>());
+                var wreck = TravelManager.instance.GetIslandByName("region1_wreck");
+                Assert.True(wreck._islandModel.activeSelf);
+                Assert.InRange(Random.GetTimeLeft("region1_wreck"), 71, 72);
+
+                // Its time is shorter than the normal trip: only fast travel reaches it.
+                Tap("region1_wreck");
+                Click(Trip, "_startTripButton");
+                Assert.False(Travel.GetIsTravel());
+
+                var state = ((Dictionary<int, RandomGenIsland>)Get(Get(Random, "State"), "AllRandomIslands")).Values.First(i => i.Name == "region1_wreck");
+                state.StartTime -= 73000;
+                Assert.True(Engine.RunUntil(() => !wreck._islandModel.activeSelf, 300));
+                Assert.False(Random.GetIslandActive("region1_wreck"));
+                Restarted(Play.Restart);
+                Assert.False(Random.GetIslandActive("region1_wreck"));
+            });
+        }
+    }
+}
