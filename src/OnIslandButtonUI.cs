@@ -79,7 +79,7 @@ public class OnIslandButtonUI : MonoBehaviour
         ButtonState(islandName == CURRENT_HOME_ISLAND ? false : true);
     }
 
-    const string CURRENT_HOME_ISLAND = "region1_lighthouse";
+    const string CURRENT_HOME_ISLAND = "region1_home";
     bool _stateButton = true;
     private void ButtonState(bool state)
     {

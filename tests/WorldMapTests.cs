@@ -139,7 +139,9 @@ namespace Game.Tests
 
         private static void Click(object view, string button)
         {
-            ((Button)Get(view, button)).onClick.Invoke();
+            var b = (Button)Get(view, button);
+            Assert.True(b.gameObject.activeInHierarchy);
+            b.onClick.Invoke();
         }
 
         private static EnergyModule Energy => UnitySharedLogic.Instance.SharedLogic.Get<EnergyModule>();
@@ -214,15 +216,18 @@ namespace Game.Tests
                 Assert.Equal(45, Energy.GetCurrentEnergy());
                 Assert.True(Engine.RunUntil(() => Travel.GetFromTravel() == "region1_lighthouse", 5));
 
-                // Back home at normal speed; halfway the on-island button finishes the trip for half the energy.
-                Tap("region1_home");
+                // On to the reef at normal speed; halfway the on-island button finishes the trip for half the energy.
+                UnitySharedLogic.Instance.SharedLogic.Get<ConcreteSharedLogic.src.Modules.PlayerInventoryModule>().Add("res_rope", 2);
+                Tap("region1_reef");
                 Click(Trip, "_startTripButton");
-                Ago(Get(Travel, "State"), "StartTime", 30);
+                Ago(Get(Travel, "State"), "StartTime", 60);
                 Engine.Frame();
                 Click(Object.FindObjectOfType<OnIslandButtonUI>(), "_button");
                 Assert.True(Travel.GetIsFastTravel());
-                Assert.InRange(Energy.GetCurrentEnergy(), 42, 43);
-                Assert.True(Engine.RunUntil(() => Travel.GetFromTravel() == "region1_home", 5));
+                Assert.Equal(41, Energy.GetCurrentEnergy());
+                // Half of the 1.3 s fast trip is behind.
+                Assert.InRange(Travel.GetTimeLeft(), 0, 1);
+                Assert.True(Engine.RunUntil(() => Travel.GetFromTravel() == "region1_reef", 100));
             });
         }
 

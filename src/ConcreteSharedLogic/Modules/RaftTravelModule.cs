@@ -110,13 +110,13 @@ namespace ConcreteSharedLogic.Modules
                 {
                     // This shifts StartTime so that the time already elapsed on the normal route
                     // maps to the same fraction on the fast one. The shift is elapsed times 1000
-                    // times 91/90. For example, with a distance of 900 and 600 seconds left,
-                    // elapsed is 300, so StartTime moves by 300000 + 3333 ms. GetTotalTime then
-                    // reports 10 seconds.
+                    // times 89/90. For example, with a distance of 900 and 600 seconds left,
+                    // elapsed is 300, so StartTime moves by 300000 - 3333 ms. GetTotalTime then
+                    // reports 10 seconds, of which 6.7 are left.
                     var diff = ((GetRoute(GetFromTravel(), GetToTravel()).Distance) -
                                 GetTimeLeft()) * 1000;
                     State.StartTime += diff;
-                    State.StartTime += (diff / FAST_TRAVEL_MULTIPLIER);
+                    State.StartTime -= (diff / FAST_TRAVEL_MULTIPLIER);
                 }
 
 
