@@ -12,20 +12,13 @@ using Object = UnityEngine.Object;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Game.Tests
 {
     /// <summary>J22 travel, J23 energy, J24 regions and random islands, on the world map scene.</summary>
-    public class WorldMapTests
+    public class WorldMapTests : IDisposable
     {
-        private readonly ITestOutputHelper _out;
-
-        public WorldMapTests(ITestOutputHelper output)
-        {
-            _out = output;
-        }
-
+        private readonly List<string> _exceptions = new List<string>();
         /// <summary>The engine's part: globalMap_1's authored objects, one map island per Island row.</summary>
         private static void MapScene()
         {
@@ -35,7 +28,13 @@ namespace Game.Tests
             Set(Get(ui, "_startTripUi"), "_islandRequirementPrefab", Resources.Load<GameObject>("ResourceUIElement"));
             var travel = new GameObject("TravelManager").AddComponent<TravelManager>();
             travel.AllIslands = new List<AreaIsland>();
-            var icon = Prefab("OnIslandIcon", typeof(Image), typeof(Button), typeof(OnIslandIcon));
+            // A prefab the scene refers to: under an inactive holder, so only its copies run.
+            var icon = new GameObject("OnIslandIcon");
+            icon.transform.SetParent(new GameObject("prefabs").transform, false);
+            icon.transform.parent.gameObject.SetActive(false);
+            icon.AddComponent<Image>();
+            icon.AddComponent<Button>();
+            icon.AddComponent<OnIslandIcon>();
             Set(icon.GetComponent<OnIslandIcon>(), "_images", new[] { new Sprite(), new Sprite(), new Sprite() });
             var random = Definitions.GetAll<RandomIslandConfig>().Select(c => c.IslandName).ToList();
             var x = 0;
@@ -58,7 +57,7 @@ namespace Game.Tests
                 travel.AllIslands.Add(island);
                 go.SetActive(true);
             }
-            ((LineRenderer)Get(Place<RaftMover>(), "_renderer")).materials = new[] { new Material() };
+            Get<LineRenderer>(Place<RaftMover>(), "_renderer").materials = new[] { new Material() };
             Place<EnergyManager>();
             Place<EnergyUI>();
             Place<DestinationTitleUI>();
@@ -79,37 +78,29 @@ namespace Game.Tests
 
         private static FieldInfo Field(object target, string name)
         {
-            var type = target.GetType();
-            while (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) == null)
+            for (var type = target.GetType(); ; type = type.BaseType)
             {
-                type = type.BaseType;
+                if (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) is FieldInfo field)
+                {
+                    return field;
+                }
             }
-            return type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
         }
 
         private static object Get(object target, string field) => Field(target, field).GetValue(target);
 
+        private static T Get<T>(object target, string field) => (T)Get(target, field);
+
         private static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
 
-        /// <summary>A prefab the scene refers to: kept under an inactive holder, so only its copies run.</summary>
-        private static GameObject Prefab(string name, params Type[] components)
-        {
-            var holder = new GameObject("prefabs");
-            holder.SetActive(false);
-            var go = new GameObject(name);
-            go.transform.SetParent(holder.transform, false);
-            foreach (var type in components)
-            {
-                go.AddComponent(type);
-            }
-            return go;
-        }
+        private static T Module<T>() where T : class, SharedLogic.ISharedModule => UnitySharedLogic.Instance.SharedLogic.Get<T>();
 
-        private static RaftTravelModule Travel => UnitySharedLogic.Instance.SharedLogic.Get<RaftTravelModule>();
+        private static RaftTravelModule Travel => Module<RaftTravelModule>();
 
         /// <summary>Starts a new game on the world map, running its objects' Start.</summary>
-        private static void StartOnMap()
+        private void StartOnMap()
         {
+            Application.logMessageReceived += Log;
             Engine.SceneContents["globalMap_1"] = MapScene;
             Engine.SceneContents["Lighthouse"] = () =>
             {
@@ -134,19 +125,22 @@ namespace Game.Tests
         private static void Tap(string island)
         {
             Object.FindObjectsOfType<MonoBehaviour>().Where(b => b is OnIslandIcon || b is OnIslandTimer)
-                .First(i => ((AreaIsland)Get(i, "_currentIsland")).nameKey == island).GetComponent<Button>().onClick.Invoke();
+                .First(i => Get<AreaIsland>(i, "_currentIsland").nameKey == island).GetComponent<Button>().onClick.Invoke();
         }
 
         private static void Click(object view, string button)
         {
-            var b = (Button)Get(view, button);
+            var b = Get<Button>(view, button);
             Assert.True(b.gameObject.activeInHierarchy);
             b.onClick.Invoke();
         }
 
-        private static EnergyModule Energy => UnitySharedLogic.Instance.SharedLogic.Get<EnergyModule>();
+        /// <summary>The button over the raft's island: Enter when docked, finish fast while sailing.</summary>
+        private static void IslandButton() => Click(Object.FindObjectOfType<OnIslandButtonUI>(), "_button");
 
-        private static RandomIslandsGeneratorModule Random => UnitySharedLogic.Instance.SharedLogic.Get<RandomIslandsGeneratorModule>();
+        private static EnergyModule Energy => Module<EnergyModule>();
+
+        private static RandomIslandsGeneratorModule Random => Module<RandomIslandsGeneratorModule>();
 
         /// <summary>Time passes: a module's saved timestamp moves back by the given seconds.</summary>
         private static void Ago(object state, string field, long seconds)
@@ -154,29 +148,20 @@ namespace Game.Tests
             Set(state, field, (long)Get(state, field) - seconds * 1000);
         }
 
-        private static void Map(Action play)
+        private void Log(string message, string stack, LogType type)
         {
-            var exceptions = new List<string>();
-            Application.LogCallback log = (m, s, t) =>
+            if (type == LogType.Exception && !stack.Contains("MiniMapReceiver.Start") && !stack.Contains("IslandBox.SetState"))
             {
-                if (t == LogType.Exception && !s.Contains("MiniMapReceiver.Start") && !s.Contains("IslandBox.SetState"))
-                {
-                    exceptions.Add(m + s);
-                }
-            };
-            Application.logMessageReceived += log;
-            try
-            {
-                StartOnMap();
-                play();
-                Assert.Empty(exceptions);
+                _exceptions.Add(message + stack);
             }
-            finally
-            {
-                Application.logMessageReceived -= log;
-                Engine.SceneContents.Remove("globalMap_1");
-                Engine.SceneContents.Remove("Lighthouse");
-            }
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= Log;
+            Engine.SceneContents.Remove("globalMap_1");
+            Engine.SceneContents.Remove("Lighthouse");
+            Assert.Empty(_exceptions);
         }
 
         private static StartTripUI Trip => Object.FindObjectOfType<StartTripUI>();
@@ -184,143 +169,138 @@ namespace Game.Tests
         [Fact]
         public void ChooseAnIslandSailThereAndLand()
         {
-            Map(() =>
-            {
-                Tap("region1_lighthouse");
-                Assert.True(((GameObject)Get(Trip, "_startTripPanel")).activeSelf);
-                Click(Trip, "_startTripButton");
-                Assert.True(Travel.GetIsTravel());
-                Assert.Equal("region1_lighthouse", Travel.GetToTravel());
-                Assert.InRange(Travel.GetTimeLeft(), 59, 60);
-                Ago(Get(Travel, "State"), "StartTime", 30);
-                Assert.InRange(Travel.GetTimeLeft(), 29, 30);
+            StartOnMap();
+            Tap("region1_lighthouse");
+            Assert.True(Get<GameObject>(Trip, "_startTripPanel").activeSelf);
+            Assert.Equal("Lighthouse", Get<Text>(Trip, "_islandName").text);
+            Assert.Equal("1m 0s", Get<TMPro.TextMeshProUGUI>(Trip, "_travelTime").text);
+            Click(Trip, "_startTripButton");
+            Assert.True(Travel.GetIsTravel());
+            Assert.Equal("region1_lighthouse", Travel.GetToTravel());
+            Assert.InRange(Travel.GetTimeLeft(), 59, 60);
+            Ago(Get(Travel, "State"), "StartTime", 30);
+            Assert.InRange(Travel.GetTimeLeft(), 29, 30);
 
-                Restarted(Play.Restart);
-                Assert.True(Travel.GetIsTravel());
-                Assert.True(Engine.RunUntil(() => Travel.GetFromTravel() == "region1_lighthouse", 1000));
-                Assert.False(Travel.GetIsTravel());
-                Assert.Equal(50, Energy.GetCurrentEnergy());
-                Engine.Frame();
-                Click(Object.FindObjectOfType<OnIslandButtonUI>(), "_button");
-                Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Lighthouse", 3000));
-            });
+            Restarted(Play.Restart);
+            Assert.True(Travel.GetIsTravel());
+            Assert.True(Engine.RunUntil(() => Travel.GetFromTravel() == "region1_lighthouse", 1000));
+            Assert.False(Travel.GetIsTravel());
+            Assert.Equal(50, Energy.GetCurrentEnergy());
+            Engine.Frame();
+            IslandButton();
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Lighthouse", 3000));
         }
 
         [Fact]
         public void FastTravelSpendsEnergyAndArrivesAtOnce()
         {
-            Map(() =>
-            {
-                Tap("region1_lighthouse");
-                Click(Trip, "_startFastTripButton");
-                Assert.Equal(45, Energy.GetCurrentEnergy());
-                Assert.True(Engine.RunUntil(() => Travel.GetFromTravel() == "region1_lighthouse", 5));
+            StartOnMap();
+            Tap("region1_lighthouse");
+            Click(Trip, "_startFastTripButton");
+            Assert.Equal(45, Energy.GetCurrentEnergy());
+            Assert.True(Engine.RunUntil(() => Travel.GetFromTravel() == "region1_lighthouse", 5));
 
-                // On to the reef at normal speed; halfway the on-island button finishes the trip for half the energy.
-                UnitySharedLogic.Instance.SharedLogic.Get<ConcreteSharedLogic.src.Modules.PlayerInventoryModule>().Add("res_rope", 2);
-                Tap("region1_reef");
-                Click(Trip, "_startTripButton");
-                Ago(Get(Travel, "State"), "StartTime", 60);
-                Engine.Frame();
-                Click(Object.FindObjectOfType<OnIslandButtonUI>(), "_button");
-                Assert.True(Travel.GetIsFastTravel());
-                Assert.Equal(41, Energy.GetCurrentEnergy());
-                // Half of the 1.3 s fast trip is behind.
-                Assert.InRange(Travel.GetTimeLeft(), 0, 1);
-                Assert.True(Engine.RunUntil(() => Travel.GetFromTravel() == "region1_reef", 100));
-            });
+            // On to the reef at normal speed; halfway the on-island button finishes the trip for half the energy.
+            Module<ConcreteSharedLogic.src.Modules.PlayerInventoryModule>().Add("res_rope", 2);
+            Tap("region1_reef");
+            Click(Trip, "_startTripButton");
+            Ago(Get(Travel, "State"), "StartTime", 60);
+            Engine.Frame();
+            IslandButton();
+            Assert.True(Travel.GetIsFastTravel());
+            Assert.Equal(41, Energy.GetCurrentEnergy());
+            // Half of the 1.3 s fast trip is behind.
+            Assert.InRange(Travel.GetTimeLeft(), 0, 1);
+            Assert.True(Engine.RunUntil(() => Travel.GetFromTravel() == "region1_reef", 100));
         }
 
         [Fact]
         public void ATripIsRefusedForWantOfItemsOrEnergy()
         {
-            Map(() =>
-            {
-                var inventory = UnitySharedLogic.Instance.SharedLogic.Get<ConcreteSharedLogic.src.Modules.PlayerInventoryModule>();
-                Tap("region1_reef");
-                Click(Trip, "_startTripButton");
-                Assert.NotNull(Object.FindObjectOfType<SimpleUI.YesNoDialog.YesNoDialog>());
-                Assert.False(Travel.GetIsTravel());
+            StartOnMap();
+            var inventory = Module<ConcreteSharedLogic.src.Modules.PlayerInventoryModule>();
+            Tap("region1_reef");
+            Click(Trip, "_startTripButton");
+            Assert.NotNull(Object.FindObjectOfType<SimpleUI.YesNoDialog.YesNoDialog>());
+            Assert.False(Travel.GetIsTravel());
 
-                Energy.SpendEnergy(45);
-                Click(Trip, "_startFastTripButton");
-                Assert.True(((Component)Get(Trip, "_energyRecoveryPanel")).gameObject.activeSelf);
-                Assert.Equal(5, Energy.GetCurrentEnergy());
+            Energy.SpendEnergy(45);
+            Click(Trip, "_startFastTripButton");
+            Assert.True(Get<Component>(Trip, "_energyRecoveryPanel").gameObject.activeSelf);
+            Assert.Equal(5, Energy.GetCurrentEnergy());
 
-                inventory.Add("res_rope", 3);
-                Click(Trip, "_startTripButton");
-                Assert.Equal("region1_reef", Travel.GetToTravel());
-                Assert.Equal(1, inventory.Count("res_rope"));
-            });
+            inventory.Add("res_rope", 3);
+            Click(Trip, "_startTripButton");
+            Assert.Equal("region1_reef", Travel.GetToTravel());
+            Assert.Equal(1, inventory.Count("res_rope"));
         }
 
         [Fact]
         public void EnergyRecoversOverTimeAndIsBoughtWithCoinsOrAnAd()
         {
-            Map(() =>
-            {
-                var money = UnitySharedLogic.Instance.SharedLogic.Get<SharedLogic.ConcreteSharedLogic.src.Modules.MoneyModule>();
-                Energy.SpendEnergy(40);
-                Ago(Get(Energy, "State"), "StartEnergyRefreshTime", 601);
-                Assert.Equal(12, EnergyManager.instance.GetEnergyCount());
+            StartOnMap();
+            var money = Module<SharedLogic.ConcreteSharedLogic.src.Modules.MoneyModule>();
+            Energy.SpendEnergy(40);
+            Ago(Get(Energy, "State"), "StartEnergyRefreshTime", 601);
+            Assert.Equal(12, EnergyManager.instance.GetEnergyCount());
+            Engine.RunUntil(() => false, 5);
+            Assert.Equal("12/50", Get<TMPro.TextMeshProUGUI>(Object.FindObjectOfType<EnergyUI>(), "_counter").text);
 
-                var recovery = (EnergyRecovery)Get(Trip, "_energyRecoveryPanel");
-                recovery.Show();
-                Click(recovery, "_buyButton");
-                Assert.Equal(50, Energy.GetCurrentEnergy());
-                Assert.Equal(5, money.GetMoneyAmount());
-                Click(recovery, "_buyButton");
-                Assert.Equal(5, money.GetMoneyAmount());
+            var recovery = Get<EnergyRecovery>(Trip, "_energyRecoveryPanel");
+            recovery.Show();
+            Click(recovery, "_buyButton");
+            Assert.Equal(50, Energy.GetCurrentEnergy());
+            Assert.Equal(5, money.GetMoneyAmount());
+            Click(recovery, "_buyButton");
+            Assert.Equal(5, money.GetMoneyAmount());
 
-                Energy.SpendEnergy(50);
-                recovery.Show();
-                Click(recovery, "_watchAdButton");
-                Assert.Equal(50, Energy.GetCurrentEnergy());
-                Energy.SpendEnergy(20);
+            Energy.SpendEnergy(50);
+            recovery.Show();
+            Click(recovery, "_watchAdButton");
+            Assert.Equal(50, Energy.GetCurrentEnergy());
+            Energy.SpendEnergy(20);
 
-                Restarted(Play.Restart);
-                Assert.Equal(30, Energy.GetCurrentEnergy());
-                Assert.Equal(1, (int)Get(Get(Energy, "State"), "EnergyRewardCount"));
-            });
+            Restarted(Play.Restart);
+            Assert.Equal(30, Energy.GetCurrentEnergy());
+            Assert.Equal(1, Get<int>(Get(Energy, "State"), "EnergyRewardCount"));
         }
 
         [Fact]
         public void ARegionOpensAndEventIslandsAppearAndExpire()
         {
-            Map(() =>
-            {
-                var regions = UnitySharedLogic.Instance.SharedLogic.Get<GlobalMapRegionModule>();
-                Assert.False(regions.IsRegionActive("SecondRegion"));
-                Tap("region1_lighthouse");
-                Click(Trip, "_startFastTripButton");
-                Assert.True(Engine.RunUntil(() => regions.IsRegionActive("SecondRegion"), 100));
-                Engine.Frame();
-                Click(Object.FindObjectOfType<OnIslandButtonUI>(), "_button");
-                Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Lighthouse", 3000));
+            StartOnMap();
+            var regions = Module<GlobalMapRegionModule>();
+            Assert.False(regions.IsRegionActive("SecondRegion"));
+            Tap("region1_lighthouse");
+            Click(Trip, "_startFastTripButton");
+            Assert.True(Engine.RunUntil(() => regions.IsRegionActive("SecondRegion"), 100));
+            Engine.Frame();
+            IslandButton();
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Lighthouse", 3000));
 
-                // Back on the map, having visited the lighthouse with energy to spare: the wreck appears.
-                Restarted(Play.Restart);
-                Engine.RunUntil(() => false, 3);
-                Assert.True(regions.IsRegionActive("SecondRegion"));
-                Assert.Contains(Object.FindObjectsOfType<OnIslandIcon>(), i => ((AreaIsland)Get(i, "_currentIsland")).nameKey == "region2_volcano");
-                Assert.True(Random.GetIslandActive("region1_wreck"));
-                Assert.NotNull(Object.FindObjectOfType<EventIslandShow>());
-                var wreck = TravelManager.instance.GetIslandByName("region1_wreck");
-                Assert.True(wreck._islandModel.activeSelf);
-                Assert.InRange(Random.GetTimeLeft("region1_wreck"), 71, 72);
+            // Back on the map, having visited the lighthouse with energy to spare: the wreck appears.
+            Restarted(Play.Restart);
+            Engine.RunUntil(() => false, 3);
+            Assert.True(regions.IsRegionActive("SecondRegion"));
+            Assert.Contains(Object.FindObjectsOfType<OnIslandIcon>(), i => Get<AreaIsland>(i, "_currentIsland").nameKey == "region2_volcano");
+            Assert.True(Random.GetIslandActive("region1_wreck"));
+            Assert.NotNull(Object.FindObjectOfType<EventIslandShow>());
+            var wreck = TravelManager.instance.GetIslandByName("region1_wreck");
+            Assert.True(wreck._islandModel.activeSelf);
+            Assert.InRange(Random.GetTimeLeft("region1_wreck"), 71, 72);
+            Assert.Matches("00:01:1[12]", Get<TMPro.TextMeshProUGUI>(Object.FindObjectOfType<OnIslandTimer>(), "_text").text);
 
-                // Its time is shorter than the normal trip: only fast travel reaches it.
-                Tap("region1_wreck");
-                Click(Trip, "_startTripButton");
-                Assert.False(Travel.GetIsTravel());
+            // Its time is shorter than the normal trip: only fast travel reaches it.
+            Tap("region1_wreck");
+            Click(Trip, "_startTripButton");
+            Assert.False(Travel.GetIsTravel());
 
-                var state = ((Dictionary<int, RandomGenIsland>)Get(Get(Random, "State"), "AllRandomIslands")).Values.First(i => i.Name == "region1_wreck");
-                state.StartTime -= 73000;
-                Assert.True(Engine.RunUntil(() => !wreck._islandModel.activeSelf, 300));
-                Assert.False(Random.GetIslandActive("region1_wreck"));
-                Restarted(Play.Restart);
-                Assert.False(Random.GetIslandActive("region1_wreck"));
-            });
+            var state = Get<Dictionary<int, RandomGenIsland>>(Get(Random, "State"), "AllRandomIslands").Values.First(i => i.Name == "region1_wreck");
+            state.StartTime -= 73000;
+            Assert.True(Engine.RunUntil(() => !wreck._islandModel.activeSelf, 300));
+            Assert.False(Random.GetIslandActive("region1_wreck"));
+            Restarted(Play.Restart);
+            Assert.False(Random.GetIslandActive("region1_wreck"));
         }
     }
 }
