@@ -19,6 +19,7 @@ namespace Game.Tests
     public class WorldMapTests : IDisposable
     {
         private readonly List<string> _exceptions = new List<string>();
+
         /// <summary>The engine's part: globalMap_1's authored objects, one map island per Island row.</summary>
         private static void MapScene()
         {
@@ -114,7 +115,7 @@ namespace Game.Tests
             Engine.RunUntil(() => false, 3);
         }
 
-        /// <summary>A new process: SceneLoader's static scene name starts empty, as after the app is closed.</summary>
+        /// <summary>A new process: SceneLoader's static scene name starts empty, as after the app is closed (Play doesn't clear it).</summary>
         private static void Restarted(Func<UnitySharedLogic> start)
         {
             typeof(Core.SceneLoader).GetField("_sceneToLoad", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
@@ -161,6 +162,7 @@ namespace Game.Tests
             Application.logMessageReceived -= Log;
             Engine.SceneContents.Remove("globalMap_1");
             Engine.SceneContents.Remove("Lighthouse");
+            Restarted(() => null);
             Assert.Empty(_exceptions);
         }
 
