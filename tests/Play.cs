@@ -34,11 +34,21 @@ namespace Game.Tests
             return UnitySharedLogic.Instance;
         }
 
-        /// <summary>
-        /// Enters an island as the game does (SceneLoader.Load). The engine's part: the scene's own
-        /// objects that the code finds there, its spawn points, main camera and IslandMapTool.
-        /// </summary>
+        /// <summary>Enters an island as the game does (SceneLoader.Load).</summary>
         public static void Island(string scene)
+        {
+            SceneContents(scene);
+            SceneLoader.Load(scene);
+            Engine.Frame();
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == scene, 3000));
+            Engine.Frame();
+        }
+
+        /// <summary>
+        /// The engine's part of an island scene: its own objects that the code finds there, its spawn
+        /// points, main camera and IslandMapTool.
+        /// </summary>
+        public static void SceneContents(string scene)
         {
             Engine.SceneContents[scene] = () =>
             {
@@ -47,10 +57,6 @@ namespace Game.Tests
                 new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
                 new GameObject("IslandMapTool", typeof(IslandMapTool));
             };
-            SceneLoader.Load(scene);
-            Engine.Frame();
-            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == scene, 3000));
-            Engine.Frame();
         }
     }
 }

@@ -103,23 +103,10 @@ namespace Game.Tests
         {
             Application.logMessageReceived += Log;
             Engine.SceneContents["globalMap_1"] = MapScene;
-            Engine.SceneContents["Lighthouse"] = () =>
-            {
-                new GameObject("PlayerSpawn") { tag = "PlayerSpawn" };
-                new GameObject("RaftSpawn") { tag = "RaftSpawn" };
-                new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
-                new GameObject("IslandMapTool", typeof(IslandGeneration.IslandMapTool));
-            };
-            Restarted(Play.Start);
+            Play.SceneContents("Lighthouse");
+            Play.Start();
             Assert.Equal("globalMap_1", SceneManager.GetActiveScene().name);
             Engine.RunUntil(() => false, 3);
-        }
-
-        /// <summary>A new process: SceneLoader's static scene name starts empty, as after the app is closed (Play doesn't clear it).</summary>
-        private static void Restarted(Func<UnitySharedLogic> start)
-        {
-            typeof(Core.SceneLoader).GetField("_sceneToLoad", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-            start();
         }
 
         /// <summary>The player taps an island's icon (or an event island's timer) on the map.</summary>
@@ -162,7 +149,6 @@ namespace Game.Tests
             Application.logMessageReceived -= Log;
             Engine.SceneContents.Remove("globalMap_1");
             Engine.SceneContents.Remove("Lighthouse");
-            Restarted(() => null);
             Assert.Empty(_exceptions);
         }
 
@@ -183,7 +169,7 @@ namespace Game.Tests
             Ago(Get(Travel, "State"), "StartTime", 30);
             Assert.InRange(Travel.GetTimeLeft(), 29, 30);
 
-            Restarted(Play.Restart);
+            Play.Restart();
             Assert.True(Travel.GetIsTravel());
             Assert.True(Engine.RunUntil(() => Travel.GetFromTravel() == "region1_lighthouse", 1000));
             Assert.False(Travel.GetIsTravel());
@@ -262,7 +248,7 @@ namespace Game.Tests
             Assert.Equal(50, Energy.GetCurrentEnergy());
             Energy.SpendEnergy(20);
 
-            Restarted(Play.Restart);
+            Play.Restart();
             Assert.Equal(30, Energy.GetCurrentEnergy());
             Assert.Equal(1, Get<int>(Get(Energy, "State"), "EnergyRewardCount"));
         }
@@ -281,7 +267,7 @@ namespace Game.Tests
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Lighthouse", 3000));
 
             // Back on the map, having visited the lighthouse with energy to spare: the wreck appears.
-            Restarted(Play.Restart);
+            Play.Restart();
             Engine.RunUntil(() => false, 3);
             Assert.True(regions.IsRegionActive("SecondRegion"));
             Assert.Contains(Object.FindObjectsOfType<OnIslandIcon>(), i => Get<AreaIsland>(i, "_currentIsland").nameKey == "region2_volcano");
@@ -301,7 +287,7 @@ namespace Game.Tests
             state.StartTime -= 73000;
             Assert.True(Engine.RunUntil(() => !wreck._islandModel.activeSelf, 300));
             Assert.False(Random.GetIslandActive("region1_wreck"));
-            Restarted(Play.Restart);
+            Play.Restart();
             Assert.False(Random.GetIslandActive("region1_wreck"));
         }
     }
