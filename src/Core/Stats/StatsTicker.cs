@@ -40,5 +40,43 @@ namespace Core.Stats
             _thirstTime = _thirstTimeStep;
             _damageTime = _damageTimeStep;
         }
+
+        void Update()
+        {
+            // Hunger and thirst stay full while the tutorial runs.
+            if (!_tutorialModule.IsTutorialCompleted())
+            {
+                return;
+            }
+
+            _hungerTimer -= Time.deltaTime;
+            if (_hungerTimer <= 0)
+            {
+                _hungerTimer = _hungerTimeStep;
+                _playerStats.AddHunger(-_hungerValueStep);
+            }
+
+            _thirstTime -= Time.deltaTime;
+            if (_thirstTime <= 0)
+            {
+                _thirstTime = _thirstTimeStep;
+                _playerStats.AddThirst(-_thirstValueStep);
+            }
+
+            // A starved or dehydrated player loses health every damage step.
+            if (!_playerStatsModule.IsStarved() && !_playerStatsModule.IsDehydrated())
+            {
+                _damageTime = _damageTimeStep;
+                return;
+            }
+
+            _damageTime -= Time.deltaTime;
+            if (_damageTime <= 0)
+            {
+                _damageTime = _damageTimeStep;
+                var damage = (_playerStatsModule.IsStarved() ? _damageOnStarved : 0) + (_playerStatsModule.IsDehydrated() ? _damageOnDegyDrated : 0);
+                _playerStats.ProceedDamage(damage, gameObject);
+            }
+        }
     }
 }

@@ -23,5 +23,10 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
         {
             _rnd = new(_rnd.Seed, step);
         }
+
+        protected override float GetRandomValue(float totalWeight)
+        {
+            return _rnd.NextFloat(0, totalWeight);
+        }
     }
 }
