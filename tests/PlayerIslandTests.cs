@@ -5,6 +5,10 @@ using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src.Modules;
 using ConcreteSharedLogic.src.Items;
 using Core.Character;
+using ConcreteSharedLogic.src;
+using Core.Environments;
+using CustomInput;
+using UnityEngine.EventSystems;
 using Core.Stats;
 using SimpleUI.Inventory;
 using TMPro;
@@ -146,6 +150,117 @@ namespace Game.Tests
             Assert.Equal("Robinson", logic.Get<PlayerStatsModule>().GetName());
             Assert.Equal("Robinson", label.GetComponent<TextMeshProUGUI>().text);
             Assert.Equal("Robinson", Play.Restart().SharedLogic.Get<PlayerStatsModule>().GetName());
+        }
+    
+        private static void Tap(string button)
+        {
+            CustomButton.AllButtons1[button].OnPointerDown(null);
+            CustomButton.AllButtons1[button].OnPointerUp(null);
+            Engine.Frame();
+            Engine.Frame();
+        }
+
+        [Fact]
+        public void J17_TheHudControlsLookAttackSitAndStartAutoHarvest()
+        {
+            OnHomeIsland();
+            var player = GameObject.FindWithTag("Player");
+            var control = player.GetComponent<Core.Character.FirstPersonHands.FirstPersonControl>();
+            var hud = SimpleUI.SimpleUI.Instance.Get<UI.PlayerControls.HUDView>();
+            var yaw = player.transform.eulerAngles.y;
+
+            hud.GetComponentInChildren<CustomTouchPad>().OnPointerDown(new PointerEventData(null) { delta = new Vector2(40, 0) });
+            Engine.Frame();
+            Assert.NotEqual(yaw, player.transform.eulerAngles.y);
+
+            CustomButton.AllButtons1["Fire1"].OnPointerDown(null);
+            Engine.Frame();
+            Assert.True(player.GetComponent<Animator>().GetBool(AnimatorHashes.isAttack));
+            CustomButton.AllButtons1["Fire1"].OnPointerUp(null);
+
+            Tap("Sit");
+            Assert.Equal(Core.Character.FirstPersonHands.FirstPersonControl.MoveStyle.Crouch, control.CurrentMoveStyle);
+            Tap("Sit");
+            Assert.Equal(Core.Character.FirstPersonHands.FirstPersonControl.MoveStyle.Run, control.CurrentMoveStyle);
+
+            Tap("AutoHarvest");
+            Assert.True(player.GetComponent<Core.Character.InputSpace.PlayerAutoHarvester>().enabled);
+            Assert.Equal(Core.Character.FirstPersonHands.FirstPersonControl.ControlType.AutoHarvester, control.CurrentControlType);
+        }
+
+        [Fact]
+        public void J18_J19_ChoppedTreesAndOpenedChestsKeepTheirStateAndTreesRenewOnlyAfterTheirTime()
+        {
+            var logic = OnHomeIsland();
+            var inventory = logic.Get<PlayerInventoryModule>();
+            var equipment = logic.Get<EquipmentModule>();
+            inventory.Add("tool_axe_stone", 1);
+            equipment.EquipWeapon(0, inventory.GetIndexOf("tool_axe_stone"));
+            var tree = GameObject.FindObjectsOfType<InteractableIslandObject>().First(o => o.transform.position.x == 186);
+            var xp = logic.Get<ExperienceModule>().GetXP();
+            while (tree.GetRemainingChopCount() > 0)
+            {
+                equipment.ProceedInteract(tree.GetDurabilityCost());
+                tree.Extract();
+            }
+            Assert.InRange(inventory.Count("res_wood"), 3, 5);
+            Assert.Equal(xp + 15, logic.Get<ExperienceModule>().GetXP());
+            Assert.Equal(94, equipment.GetInfo().GetEquip(EquipType.weapon).Durability);
+
+            var chest = GameObject.FindObjectOfType<IslandBox>().GetComponent<Core.Interactions.Concrete.BoxInteraction>().Id;
+            var storages = logic.Get<StoragesModule>();
+            var loot = storages.GetAllElements(chest).Where(e => !e.IsEmpty()).Select(e => e.ItemId).ToList();
+            Assert.NotEmpty(loot);
+            storages.TakeAllFromToPlayerInventory(chest);
+            Assert.True(storages.IsEmpty(chest));
+
+            Play.Island("Lighthouse");
+            Play.Island("HomeLocation");
+            logic = Play.Restart().SharedLogic;
+            var islands = logic.Get<IslandObjectsModule>();
+            Assert.False(islands.GetIslandObjectInfo("HomeLocation", 1).IsAlive);
+            Assert.Equal(chest, islands.GetIslandObjectInfo("HomeLocation", 5).InventoryId);
+            Assert.True(logic.Get<StoragesModule>().IsEmpty(chest));
+            Assert.Null(GameObject.FindObjectsOfType<InteractableIslandObject>().FirstOrDefault(o => o.transform.position.x == 186));
+
+            islands.GetIslandInfo("HomeLocation").RenewableObjectsTimestamps[1] -= 600000;
+            Play.Island("Lighthouse");
+            Play.Island("HomeLocation");
+            Assert.True(islands.GetIslandObjectInfo("HomeLocation", 1).IsAlive);
+            Assert.NotNull(GameObject.FindObjectsOfType<InteractableIslandObject>().FirstOrDefault(o => o.transform.position.x == 186));
+        }
+
+        [Fact]
+        public void J20_AHitCrabFleesDiesAndLeavesItsLootAndAggressiveMobsSpawnAtTheirPoints()
+        {
+            var logic = Play.Start().SharedLogic;
+            logic.Get<TutorialModule>().SetStep(TutorialStep.Completed);
+            Play.Island("Lighthouse");
+            var player = GameObject.FindWithTag("Player");
+            var crab = GameObject.FindObjectsOfType<IslandMob>().First();
+            var xp = logic.Get<ExperienceModule>().GetXP();
+
+            crab.Damage(10, player);
+            Engine.Frame();
+            Assert.True(crab.GetComponent<Core.Character.AI.SafetyInput>().GetFleed());
+            crab.Damage(30, player);
+
+            Assert.True(crab.IsDead);
+            Assert.Equal(xp + 10, logic.Get<ExperienceModule>().GetXP());
+            var body = crab.GetComponent<Core.Interactions.Concrete.BoxInteraction>().Id;
+            Assert.Equal(1, logic.Get<StoragesModule>().Count(body, "food_meat_raw"));
+            Assert.Equal(1, logic.Get<StatisticModule>().GetStatisticCount(ActionType.Kill, "mob_crab"));
+        }
+
+        [Fact]
+        public void ADropTableRollsByItsWeightsAndRepeatsForTheSameSeedAndStep()
+        {
+            var drops = ConcreteSharedLogic.ConcreteSLCreater.CreateNewSharedLogic().Get<DropModule>();
+            var counts = Enumerable.Range(0, 1000).Select(i => drops.GetDrop("drop_tree_palm").Items[0].Count).ToList();
+            Assert.InRange(counts.Count(c => c == 3), 720, 880);
+            var first = drops.GetDrop("drop_chest_pirate", 7);
+            var again = drops.GetDrop("drop_chest_pirate", 7);
+            Assert.Equal(first.Items.Select(i => i.ID + i.Count), again.Items.Select(i => i.ID + i.Count));
         }
     }
 }

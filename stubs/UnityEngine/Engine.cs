@@ -484,7 +484,11 @@ namespace UnityEngine
                 t.position = position.Value;
                 t.rotation = rotation.Value;
             }
-            MakeLive(clone);
+            // Parenting under a live object has already made it live.
+            if (!clone.Live)
+            {
+                MakeLive(clone);
+            }
             return (Object)map[original];
         }
 
