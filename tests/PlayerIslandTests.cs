@@ -231,7 +231,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J20_AHitCrabFleesDiesAndLeavesItsLootAndAggressiveMobsSpawnAtTheirPoints()
+        public void J20_AHitCrabFleesDiesAndLeavesItsLoot()
         {
             var logic = Play.Start().SharedLogic;
             logic.Get<TutorialModule>().SetStep(TutorialStep.Completed);
