@@ -1,35 +1,266 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ConcreteSharedLogic.Modules;
+using ConcreteSharedLogic.src.Modules;
+using ConcreteSharedLogic.src.Items;
+using Core.Character;
+using ConcreteSharedLogic.src;
+using Core.Environments;
+using CustomInput;
+using UnityEngine.EventSystems;
+using Core.Stats;
+using SimpleUI.Inventory;
+using TMPro;
+using UnityEngine.UI;
+using SharedLogic.ConcreteSharedLogic.src.Items;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
 using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
 
 namespace Game.Tests
 {
-    public class PlayerIslandTests
+    public class PlayerIslandTests : IDisposable
     {
+        // A new process starts with SceneLoader's static scene name empty; the tests share one process.
+        public void Dispose()
+        {
+            typeof(Core.SceneLoader).GetField("_sceneToLoad", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        }
+
         private readonly ITestOutputHelper _out;
         public PlayerIslandTests(ITestOutputHelper o) { _out = o; }
 
-        [Fact]
-        public void EnteringAnIslandLogsNoException()
+        private List<string> Exceptions(Action action)
         {
             var errors = new List<string>();
-            Application.LogCallback log = (c, s, t) => { if (t == LogType.Exception) errors.Add(c + "\n" + s); };
-            Play.Start();
+            Application.LogCallback log = (c, s, t) => { if (t == LogType.Exception) errors.Add(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + ": " + c + "\n" + s); };
             Application.logMessageReceived += log;
-            try
-            {
-                Play.Island("HomeLocation");
-                Engine.Frame();
-            }
-            finally
-            {
-                Application.logMessageReceived -= log;
-            }
+            try { action(); }
+            finally { Application.logMessageReceived -= log; }
             foreach (var e in errors) _out.WriteLine(e);
-            Assert.Empty(errors);
+            return errors;
+        }
+
+        [Fact]
+        public void EveryIslandSceneTheDataNamesIsEnteredWithItsObjects()
+        {
+            var logic = Play.Start();
+            foreach (var scene in Definitions.GetAll<Island>().Select(i => i.SceneName))
+            {
+                Assert.Empty(Exceptions(() => { Play.Island(scene); Engine.Frame(); }));
+                var map = InslandsMapping.GetMap(scene);
+                var state = logic.SharedLogic.Get<IslandObjectsModule>().GetIslandInfo(scene);
+                Assert.Equal(map.Objects.Keys.OrderBy(k => k), state.Objects.Keys.OrderBy(k => k));
+            }
+        }
+    
+        private static T Field<T>(object target, string name)
+        {
+            return (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
+        }
+
+        private SharedLogic.Core.SharedLogicCore OnHomeIsland()
+        {
+            var logic = Play.Start().SharedLogic;
+            logic.Get<TutorialModule>().SetStep(TutorialStep.Completed);
+            Assert.Empty(Exceptions(() => Play.Island("HomeLocation")));
+            return logic;
+        }
+
+        [Fact]
+        public void J14_StatsFallArmorReducesDamageAndDeathLeavesTheInventoryInACorpse()
+        {
+            var logic = OnHomeIsland();
+            var stats = logic.Get<PlayerStatsModule>();
+            var player = GameObject.FindWithTag("Player");
+            var starved = 0;
+            player.GetComponent<SharedLogicPlayerStats>().OnStarved.AddListener(() => starved++);
+
+            Assert.True(Engine.RunUntil(() => stats.GetHunger() < 100, 600));
+            Assert.Equal(99, stats.GetHunger());
+            Assert.Equal(99, stats.GetThirst());
+            stats.AddHunger(-200);
+            Assert.Equal(1, starved);
+            Assert.True(Engine.RunUntil(() => stats.GetHealth() < 100, 600));
+            Assert.Equal(99, stats.GetHealth());
+
+            var pirate = new GameObject("Pirate") { tag = "Enemy" };
+            var receiver = player.GetComponent<DamageReceiver>();
+            receiver.Damage(30, pirate);
+            Assert.Equal(69, stats.GetHealth());
+            var inventory = logic.Get<PlayerInventoryModule>();
+            inventory.Add("armor_shirt_copper", 1);
+            logic.Get<EquipmentModule>().EquipArmor(0, inventory.GetIndexOf("armor_shirt_copper"), EquipType.shirt);
+            receiver.Damage(30, pirate);
+            Assert.Equal(44, stats.GetHealth());
+
+            inventory.Add("res_wood", 5);
+            receiver.Damage(100, pirate);
+            Engine.Frame();
+            var islands = logic.Get<IslandObjectsModule>();
+            Assert.True(islands.GetDieInfo().NotFinished);
+            Assert.Equal("HomeLocation", islands.GetDieInfo().IslandName);
+
+            var popUp = SimpleUI.SimpleUI.Instance.GetOrCreate<DeadPopUp>();
+            popUp.Show();
+            Field<Button>(popUp, "_respawnButton").onClick.Invoke();
+            Assert.True(Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "HomeLocation" && GameObject.FindObjectOfType<DeadPlayer>() != null, 3000));
+            var corpse = islands.GetDieInfo().InventoryId;
+            Assert.Equal(5, logic.Get<StoragesModule>().Count(corpse, "res_wood"));
+            Assert.Equal(1, logic.Get<StoragesModule>().Count(corpse, "armor_shirt_copper"));
+            Assert.Equal(0, inventory.Count("res_wood"));
+            Assert.Equal(100, stats.GetHealth());
+
+            logic = Play.Restart().SharedLogic;
+            Assert.Equal(corpse, logic.Get<IslandObjectsModule>().GetDieInfo().InventoryId);
+            Assert.Equal(5, logic.Get<StoragesModule>().Count(corpse, "res_wood"));
+        }
+
+        [Fact]
+        public void J15_ExperienceRaisesTheLevelGrantsASkillPointAndTheHudFollows()
+        {
+            var logic = OnHomeIsland();
+            var points = logic.Get<SkillpointsModule>().GetPoints();
+            var hud = SimpleUI.SimpleUI.Instance.Get<UI.PlayerControls.HUDView>();
+            var indicator = hud.GetComponentInChildren<XPIndicator>();
+
+            logic.Get<ExperienceModule>().AddXPByReason(120);
+            Engine.Frame();
+
+            Assert.Equal(2, logic.Get<ExperienceModule>().GetLvl());
+            Assert.Equal(points + 1, logic.Get<SkillpointsModule>().GetPoints());
+            Assert.Equal("Lvl. 2", Field<TextMeshProUGUI>(indicator, "_text").text);
+            logic = Play.Restart().SharedLogic;
+            Assert.Equal(120, logic.Get<ExperienceModule>().GetXP());
+            Assert.Equal(points + 1, logic.Get<SkillpointsModule>().GetPoints());
+        }
+
+        [Fact]
+        public void J16_TheNameTypedInTheFieldIsSavedAndShownByTheViews()
+        {
+            var logic = Play.Start().SharedLogic;
+            var field = new GameObject("NameField", typeof(TMP_InputField), typeof(ChangeName));
+            var label = new GameObject("NameLabel", typeof(TextMeshProUGUI), typeof(ChangeName));
+            Engine.Frame();
+
+            field.GetComponent<TMP_InputField>().text = "Robinson";
+
+            Assert.Equal("Robinson", logic.Get<PlayerStatsModule>().GetName());
+            Assert.Equal("Robinson", label.GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("Robinson", Play.Restart().SharedLogic.Get<PlayerStatsModule>().GetName());
+        }
+    
+        private static void Tap(string button)
+        {
+            CustomButton.AllButtons1[button].OnPointerDown(null);
+            CustomButton.AllButtons1[button].OnPointerUp(null);
+            Engine.Frame();
+            Engine.Frame();
+        }
+
+        [Fact]
+        public void J17_TheHudControlsLookAttackSitAndStartAutoHarvest()
+        {
+            OnHomeIsland();
+            var player = GameObject.FindWithTag("Player");
+            var control = player.GetComponent<Core.Character.FirstPersonHands.FirstPersonControl>();
+            var hud = SimpleUI.SimpleUI.Instance.Get<UI.PlayerControls.HUDView>();
+            var yaw = player.transform.eulerAngles.y;
+
+            hud.GetComponentInChildren<CustomTouchPad>().OnPointerDown(new PointerEventData(null) { delta = new Vector2(40, 0) });
+            Engine.Frame();
+            Assert.NotEqual(yaw, player.transform.eulerAngles.y);
+
+            CustomButton.AllButtons1["Fire1"].OnPointerDown(null);
+            Engine.Frame();
+            Assert.True(player.GetComponent<Animator>().GetBool(AnimatorHashes.isAttack));
+            CustomButton.AllButtons1["Fire1"].OnPointerUp(null);
+
+            Tap("Sit");
+            Assert.Equal(Core.Character.FirstPersonHands.FirstPersonControl.MoveStyle.Crouch, control.CurrentMoveStyle);
+            Tap("Sit");
+            Assert.Equal(Core.Character.FirstPersonHands.FirstPersonControl.MoveStyle.Run, control.CurrentMoveStyle);
+
+            Tap("AutoHarvest");
+            Assert.True(player.GetComponent<Core.Character.InputSpace.PlayerAutoHarvester>().enabled);
+            Assert.Equal(Core.Character.FirstPersonHands.FirstPersonControl.ControlType.AutoHarvester, control.CurrentControlType);
+        }
+
+        [Fact]
+        public void J18_J19_ChoppedTreesAndOpenedChestsKeepTheirStateAndTreesRenewOnlyAfterTheirTime()
+        {
+            var logic = OnHomeIsland();
+            var inventory = logic.Get<PlayerInventoryModule>();
+            var equipment = logic.Get<EquipmentModule>();
+            inventory.Add("tool_axe_stone", 1);
+            equipment.EquipWeapon(0, inventory.GetIndexOf("tool_axe_stone"));
+            var tree = GameObject.FindObjectsOfType<InteractableIslandObject>().First(o => o.transform.position.x == 186);
+            var xp = logic.Get<ExperienceModule>().GetXP();
+            while (tree.GetRemainingChopCount() > 0)
+            {
+                equipment.ProceedInteract(tree.GetDurabilityCost());
+                tree.Extract();
+            }
+            Assert.InRange(inventory.Count("res_wood"), 3, 5);
+            Assert.Equal(xp + 15, logic.Get<ExperienceModule>().GetXP());
+            Assert.Equal(94, equipment.GetInfo().GetEquip(EquipType.weapon).Durability);
+
+            var chest = GameObject.FindObjectOfType<IslandBox>().GetComponent<Core.Interactions.Concrete.BoxInteraction>().Id;
+            var storages = logic.Get<StoragesModule>();
+            var loot = storages.GetAllElements(chest).Where(e => !e.IsEmpty()).Select(e => e.ItemId).ToList();
+            Assert.NotEmpty(loot);
+            storages.TakeAllFromToPlayerInventory(chest);
+            Assert.True(storages.IsEmpty(chest));
+
+            Play.Island("Lighthouse");
+            Play.Island("HomeLocation");
+            logic = Play.Restart().SharedLogic;
+            var islands = logic.Get<IslandObjectsModule>();
+            Assert.False(islands.GetIslandObjectInfo("HomeLocation", 1).IsAlive);
+            Assert.Equal(chest, islands.GetIslandObjectInfo("HomeLocation", 5).InventoryId);
+            Assert.True(logic.Get<StoragesModule>().IsEmpty(chest));
+            Assert.Null(GameObject.FindObjectsOfType<InteractableIslandObject>().FirstOrDefault(o => o.transform.position.x == 186));
+
+            islands.GetIslandInfo("HomeLocation").RenewableObjectsTimestamps[1] -= 600000;
+            Play.Island("Lighthouse");
+            Play.Island("HomeLocation");
+            Assert.True(islands.GetIslandObjectInfo("HomeLocation", 1).IsAlive);
+            Assert.NotNull(GameObject.FindObjectsOfType<InteractableIslandObject>().FirstOrDefault(o => o.transform.position.x == 186));
+        }
+
+        [Fact]
+        public void J20_AHitCrabFleesDiesAndLeavesItsLoot()
+        {
+            var logic = Play.Start().SharedLogic;
+            logic.Get<TutorialModule>().SetStep(TutorialStep.Completed);
+            Play.Island("Lighthouse");
+            var player = GameObject.FindWithTag("Player");
+            var crab = GameObject.FindObjectsOfType<IslandMob>().First();
+            var xp = logic.Get<ExperienceModule>().GetXP();
+
+            crab.Damage(10, player);
+            Engine.Frame();
+            Assert.True(crab.GetComponent<Core.Character.AI.SafetyInput>().GetFleed());
+            crab.Damage(30, player);
+
+            Assert.True(crab.IsDead);
+            Assert.Equal(xp + 10, logic.Get<ExperienceModule>().GetXP());
+            var body = crab.GetComponent<Core.Interactions.Concrete.BoxInteraction>().Id;
+            Assert.Equal(1, logic.Get<StoragesModule>().Count(body, "food_meat_raw"));
+            Assert.Equal(1, logic.Get<StatisticModule>().GetStatisticCount(ActionType.Kill, "mob_crab"));
+        }
+
+        [Fact]
+        public void ADropTableRollsByItsWeightsAndRepeatsForTheSameSeedAndStep()
+        {
+            var drops = ConcreteSharedLogic.ConcreteSLCreater.CreateNewSharedLogic().Get<DropModule>();
+            var counts = Enumerable.Range(0, 1000).Select(i => drops.GetDrop("drop_tree_palm").Items[0].Count).ToList();
+            Assert.InRange(counts.Count(c => c == 3), 720, 880);
+            var first = drops.GetDrop("drop_chest_pirate", 7);
+            var again = drops.GetDrop("drop_chest_pirate", 7);
+            Assert.Equal(first.Items.Select(i => i.ID + i.Count), again.Items.Select(i => i.ID + i.Count));
         }
     }
 }

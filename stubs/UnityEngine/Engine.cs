@@ -394,8 +394,9 @@ namespace UnityEngine
                     {
                         DestroyComponent(component);
                     }
-                    g.Destroyed = true;
+                    // Removed while still alive: a destroyed object equals every other destroyed one.
                     LiveObjects.Remove(g);
+                    g.Destroyed = true;
                 }
                 go.transform.parent?.Children.RemoveAll(t => ReferenceEquals(t, go.transform));
             }
@@ -483,7 +484,11 @@ namespace UnityEngine
                 t.position = position.Value;
                 t.rotation = rotation.Value;
             }
-            MakeLive(clone);
+            // Parenting under a live object has already made it live.
+            if (!clone.Live)
+            {
+                MakeLive(clone);
+            }
             return (Object)map[original];
         }
 
