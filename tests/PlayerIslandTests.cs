@@ -21,14 +21,8 @@ using Xunit.Abstractions;
 
 namespace Game.Tests
 {
-    public class PlayerIslandTests : IDisposable
+    public class PlayerIslandTests
     {
-        // A new process starts with SceneLoader's static scene name empty; the tests share one process.
-        public void Dispose()
-        {
-            typeof(Core.SceneLoader).GetField("_sceneToLoad", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-        }
-
         private readonly ITestOutputHelper _out;
         public PlayerIslandTests(ITestOutputHelper o) { _out = o; }
 
