@@ -65,11 +65,11 @@ namespace Game.Tests
         [Fact]
         public void DeletingTheSaveStartsAFreshState()
         {
-            var folder = NewFolder();
             var exceptions = 0;
-            Application.logMessageReceived += (condition, stackTrace, type) => exceptions += type == LogType.Exception ? 1 : 0;
-            SingletonMonoBehaviours.DestroyAll();
-            Assert.True(Program.Start(folder));
+            Application.LogCallback count = (condition, stackTrace, type) => exceptions += type == LogType.Exception ? 1 : 0;
+            Play.Start();
+            var folder = Play.Folder;
+            Application.logMessageReceived += count;
             UnitySharedLogic.Instance.Save();
             var before = UnitySharedLogic.Instance.SharedLogic;
             before.Get<MoneyModule>().AddMoney(500);
@@ -83,6 +83,7 @@ namespace Game.Tests
             Assert.Equal(ConcreteSLCreater.CreateNewSharedLogic().Get<MoneyModule>().GetMoneyAmount(), after.Get<MoneyModule>().GetMoneyAmount());
             Engine.Quit();
             Assert.True(File.Exists(Path.Combine(folder, "save.bin")));
+            Application.logMessageReceived -= count;
             Assert.Equal(0, exceptions);
         }
     }
