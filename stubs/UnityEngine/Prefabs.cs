@@ -1,5 +1,5 @@
 // Part of the Resources stand-in: a view shipped in src/Resources as path.prefab, a JSON description
-// of the hierarchy Unity would deserialize: { "name", "active", "components": { "Type": { "field":
+// of the hierarchy Unity would deserialize: { "name", "active", "tag", "components": { "Type": { "field":
 // value } }, "children": [ … ] }. A field that holds an engine object takes the path of an object in
 // the prefab ("" is the root, "A/B" a descendant) and gets that GameObject, its transform or its
 // component of the field's type (added when missing); a list takes an array; a serializable class an
@@ -38,6 +38,7 @@ namespace UnityEngine
         {
             var go = new GameObject((string)description["name"] ?? name, false);
             go.ActiveSelf = (bool?)description["active"] ?? true;
+            go.tag = (string)description["tag"] ?? go.tag;
             go.transform.SetParent(parent, false);
             foreach (var component in (description["components"] as JObject)?.Properties() ?? Enumerable.Empty<JProperty>())
             {

@@ -2,7 +2,7 @@ namespace Core.Building
 {
     /// <summary>
     /// Saved as a byte in FurnitureContainer.ID; each name is the furniture item id and the prefab's
-    /// name under Resources/Furnitures. FurnitureModule's default layout fixes 0, 4, 6 and 7.
+    /// name under Resources/Furnitures. FurnitureModule's default layout fixes 0, 4, 6, 7 and 13.
     /// </summary>
     public enum FurnIDEnum : byte
     {
@@ -10,6 +10,7 @@ namespace Core.Building
         furniture_box_wood = 1,
         furniture_garden = 4,
         furniture_sawmill = 6,
-        furniture_smelter = 7
+        furniture_smelter = 7,
+        furniture_decor = 13
     }
 }
