@@ -7,6 +7,10 @@ using ConcreteSharedLogic.src.Modules;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SimpleUI;
 using SimpleUI.Craft;
+using SimpleUI.Inventory.Fabriques;
+using SimpleUI.Inventory.Trading;
+using Core.Building;
+using Core.Interactions.Concrete;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -61,6 +65,62 @@ namespace Game.Tests
             Assert.False(sl.Get<CraftModule>().IsRecipeOpened("tool_pickaxe_stone"));
             Assert.Equal(1u, sl.Get<SkillpointsModule>().GetPoints());
             Assert.Equal(coins - 5, sl.Get<MoneyModule>().GetMoneyAmount());
+        }
+        private static GameObject Furniture(string id)
+        {
+            return Array.Find(GameObject.FindGameObjectsWithTag("Furniture"), f => f.GetComponent<FurnUnit>().GetID() == id);
+        }
+
+        [Fact]
+        public void J13_J9_TheBrokenSmeltersBuildSiteTakesItsItemsThenSmeltsOnFuelAndSpeedsUp()
+        {
+            var logs = new List<string>();
+            Application.LogCallback cb = (c, s, t) => { if (t == LogType.Exception && !s.Contains("MiniMapReceiver") && !s.Contains("IslandBox")) logs.Add(c + "\n" + s); };
+            Application.logMessageReceived += cb;
+            var sl = Play.Start().SharedLogic;
+            Play.Island("HomeLocation");
+            var fabriques = sl.Get<FabriquesModule>();
+            var smelter = Furniture("furniture_smelter").GetComponent<BoxInteraction>();
+            Assert.Equal(FabriqueState.Broken, fabriques.GetConcreteFabriqueinfo(smelter.Id).StateOfFabrique);
+
+            smelter.Run(null);
+            var trade = UnityEngine.Object.FindObjectOfType<CommonTrade>();
+            Assert.NotNull(trade);
+            var inventory = sl.Get<PlayerInventoryModule>();
+            inventory.Add("res_scrap_copper", 5);
+            inventory.Add("res_rope", 2);
+            var trades = sl.Get<ItemsTradeModule>();
+            trades.AddItemsFromPlayerInvetory(trade.CurrentTradeIndex, inventory.GetIndexOf("res_scrap_copper"));
+            trades.AddItemsFromPlayerInvetory(trade.CurrentTradeIndex, inventory.GetIndexOf("res_rope"));
+            Engine.Frame();
+            Click(trade, "_completeButton");
+            Assert.Equal(FabriqueState.Normal, fabriques.GetConcreteFabriqueinfo(smelter.Id).StateOfFabrique);
+            Assert.Equal(2, inventory.Count("res_scrap_copper"));
+
+            smelter.Run(null);
+            var view = UnityEngine.Object.FindObjectOfType<FabriqueView>();
+            Assert.Equal(smelter.Id, view.Fabriqueindex);
+            var storages = sl.Get<StoragesModule>();
+            var oven = fabriques.GetConcreteFabriqueinfo(smelter.Id);
+            storages.Swap(0, oven.InventoryId, inventory.GetIndexOf("res_scrap_copper"), 0);
+            Engine.Frame();
+            Assert.Null(oven.CurrentReciepeInProgress);
+            inventory.Add("res_wood", 1);
+            storages.Swap(0, oven.InventoryId, inventory.GetIndexOf("res_wood"), 1);
+            Engine.Frame();
+            Assert.Equal("smelt_ingot_copper", oven.CurrentReciepeInProgress);
+            var coins = sl.Get<MoneyModule>().GetMoneyAmount();
+            Click(view, "_speedUpButton");
+            Assert.True(sl.Get<MoneyModule>().GetMoneyAmount() < coins);
+            Assert.Equal(1, storages.Count(oven.InventoryId, "res_ingot_copper"));
+            storages.TakeAllFromConcreteStackToPlayerInventory(oven.InventoryId, 2);
+            Assert.Equal(1, inventory.Count("res_ingot_copper"));
+
+            sl = Play.Restart().SharedLogic;
+            Assert.Equal(FabriqueState.Normal, sl.Get<FabriquesModule>().GetConcreteFabriqueinfo(smelter.Id).StateOfFabrique);
+            Assert.Equal(1, sl.Get<PlayerInventoryModule>().Count("res_ingot_copper"));
+            Application.logMessageReceived -= cb;
+            Assert.Empty(logs);
         }
     }
 }
