@@ -7,11 +7,13 @@ using ConcreteSharedLogic.src.Modules;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SimpleUI;
 using SimpleUI.Craft;
+using CustomInput;
 using SimpleUI.Inventory.Fabriques;
 using SimpleUI.Inventory.Trading;
 using Core.Building;
 using Core.Interactions.Concrete;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -66,9 +68,17 @@ namespace Game.Tests
             Assert.Equal(1u, sl.Get<SkillpointsModule>().GetPoints());
             Assert.Equal(coins - 5, sl.Get<MoneyModule>().GetMoneyAmount());
         }
+        // SceneLoader keeps the last scene it loaded (static) across starts: a start may already
+        // land on the island, and Play.Island then loads it once more.
+        private static void EnterHome()
+        {
+            Play.Island("HomeLocation");
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "HomeLocation" && Furniture("furniture_smelter") != null, 3000));
+        }
+
         private static GameObject Furniture(string id)
         {
-            return Array.Find(GameObject.FindGameObjectsWithTag("Furniture"), f => f.GetComponent<FurnUnit>().GetID() == id);
+            return Array.Find(GameObject.FindGameObjectsWithTag("Furniture"), f => f.GetComponent<FurnUnit>() != null && f.GetComponent<FurnUnit>().GetID() == id);
         }
 
         [Fact]
@@ -78,7 +88,7 @@ namespace Game.Tests
             Application.LogCallback cb = (c, s, t) => { if (t == LogType.Exception && !s.Contains("MiniMapReceiver") && !s.Contains("IslandBox")) logs.Add(c + "\n" + s); };
             Application.logMessageReceived += cb;
             var sl = Play.Start().SharedLogic;
-            Play.Island("HomeLocation");
+            EnterHome();
             var fabriques = sl.Get<FabriquesModule>();
             var smelter = Furniture("furniture_smelter").GetComponent<BoxInteraction>();
             Assert.Equal(FabriqueState.Broken, fabriques.GetConcreteFabriqueinfo(smelter.Id).StateOfFabrique);
@@ -121,6 +131,52 @@ namespace Game.Tests
             Assert.Equal(1, sl.Get<PlayerInventoryModule>().Count("res_ingot_copper"));
             Application.logMessageReceived -= cb;
             Assert.Empty(logs);
+        }
+
+        [Fact]
+        public void J12_PlaceAChestFromTheInventoryAndRemoveItOnlyWhenEmpty()
+        {
+            var sl = Play.Start().SharedLogic;
+            EnterHome();
+            sl.Get<PlayerInventoryModule>().Add("furniture_box_wood", 1);
+            var panel = Field<GameObject>(UnityEngine.Object.FindObjectOfType<BuildingShower>(), "_buildingPanel");
+            panel.SetActive(true);
+            Engine.Frame();
+            var window = Array.Find(panel.GetComponentsInChildren<FurnUnitUI>(), w => w.GetID() == "furniture_box_wood");
+            window.GetToggle().isOn = true;
+            var preview = Array.Find(UnityEngine.Object.FindObjectsOfType<FurnUnit>(), f => f.enabled);
+            // The engine's physics finds no anchor here: the test gives the placement check what a free anchor gives it.
+            typeof(FurnUnit).GetField("_correct", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(preview, true);
+            CustomButton.AllButtons1["Build"].Release();
+            Engine.Frame();
+            typeof(FurnUnit).GetField("_correct", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(preview, true);
+            Engine.Frame();
+            Engine.Frame();
+            Engine.Frame();
+            Assert.Equal(0, sl.Get<PlayerInventoryModule>().Count("furniture_box_wood"));
+            Assert.Equal(6, sl.Get<FurnitureModule>().GetContainers().Length);
+            var chest = preview.FurnitureId;
+            Assert.True(sl.Get<StoragesModule>().Contains(chest));
+
+            // The game starts again on the island it was left on.
+            sl = Play.Restart().SharedLogic;
+            Assert.True(Engine.RunUntil(() => Furniture("furniture_box_wood") != null, 100));
+            var placed = Furniture("furniture_box_wood");
+            Assert.Equal(chest, placed.GetComponent<BoxInteraction>().Id);
+            sl.Get<StoragesModule>().Add(chest, "res_wood", 1);
+            // FurnUnit refuses (it notifies the player, then throws, as the engine logs it).
+            Assert.Throws<Exception>(() => placed.GetComponent<FurnRemoveInteraction>().Run(null));
+            Engine.Frame();
+            Assert.NotNull(Furniture("furniture_box_wood"));
+            sl.Get<StoragesModule>().Remove(chest, "res_wood", 1);
+            placed.GetComponent<FurnRemoveInteraction>().Run(null);
+            Engine.Frame();
+            Engine.Frame();
+            Engine.Frame();
+            Assert.Null(Furniture("furniture_box_wood"));
+            Assert.Equal(1, sl.Get<PlayerInventoryModule>().Count("furniture_box_wood"));
+            Assert.False(sl.Get<StoragesModule>().Contains(chest));
+            Assert.Equal(5, sl.Get<FurnitureModule>().GetContainers().Length);
         }
     }
 }

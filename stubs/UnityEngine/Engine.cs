@@ -394,8 +394,9 @@ namespace UnityEngine
                     {
                         DestroyComponent(component);
                     }
-                    g.Destroyed = true;
+                    // Removed while still alive: a destroyed object equals every other destroyed one.
                     LiveObjects.Remove(g);
+                    g.Destroyed = true;
                 }
                 go.transform.parent?.Children.Remove(go.transform);
             }
