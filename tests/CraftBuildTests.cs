@@ -19,8 +19,29 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class CraftBuildTests
+    public class CraftBuildTests : IDisposable
     {
+        // Exceptions the game logs, but those issue 8 mends (MiniMapReceiver.Start, IslandBox.SetState).
+        private readonly List<string> _exceptions = new List<string>();
+
+        public CraftBuildTests()
+        {
+            Application.logMessageReceived += Log;
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= Log;
+        }
+
+        private void Log(string condition, string stackTrace, LogType type)
+        {
+            if (type == LogType.Exception && !stackTrace.Contains("MiniMapReceiver") && !stackTrace.Contains("IslandBox"))
+            {
+                _exceptions.Add(condition + "\n" + stackTrace);
+            }
+        }
+
         private static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
@@ -67,6 +88,7 @@ namespace Game.Tests
             Assert.False(sl.Get<CraftModule>().IsRecipeOpened("tool_pickaxe_stone"));
             Assert.Equal(1u, sl.Get<SkillpointsModule>().GetPoints());
             Assert.Equal(coins - 5, sl.Get<MoneyModule>().GetMoneyAmount());
+            Assert.Empty(_exceptions);
         }
         // SceneLoader keeps the last scene it loaded (static) across starts: a start may already
         // land on the island, and Play.Island then loads it once more.
@@ -84,9 +106,6 @@ namespace Game.Tests
         [Fact]
         public void J13_J9_TheBrokenSmeltersBuildSiteTakesItsItemsThenSmeltsOnFuelAndSpeedsUp()
         {
-            var logs = new List<string>();
-            Application.LogCallback cb = (c, s, t) => { if (t == LogType.Exception && !s.Contains("MiniMapReceiver") && !s.Contains("IslandBox")) logs.Add(c + "\n" + s); };
-            Application.logMessageReceived += cb;
             var sl = Play.Start().SharedLogic;
             EnterHome();
             var fabriques = sl.Get<FabriquesModule>();
@@ -129,8 +148,7 @@ namespace Game.Tests
             sl = Play.Restart().SharedLogic;
             Assert.Equal(FabriqueState.Normal, sl.Get<FabriquesModule>().GetConcreteFabriqueinfo(smelter.Id).StateOfFabrique);
             Assert.Equal(1, sl.Get<PlayerInventoryModule>().Count("res_ingot_copper"));
-            Application.logMessageReceived -= cb;
-            Assert.Empty(logs);
+            Assert.Empty(_exceptions);
         }
 
         [Fact]
@@ -177,6 +195,69 @@ namespace Game.Tests
             Assert.Equal(1, sl.Get<PlayerInventoryModule>().Count("furniture_box_wood"));
             Assert.False(sl.Get<StoragesModule>().Contains(chest));
             Assert.Equal(5, sl.Get<FurnitureModule>().GetContainers().Length);
+            Assert.Empty(_exceptions);
+        }
+
+        [Fact]
+        public void J11_PlaceUpgradeAndRemoveRaftBlocksAndTheLayoutIsRebuiltOnTheNextStart()
+        {
+            var sl = Play.Start().SharedLogic;
+            EnterHome();
+            var saver = UnityEngine.Object.FindObjectOfType<BuildSaver>();
+            Assert.Equal(41, saver.GetComponentsInChildren<BuildUnit>().Length);
+            var inventory = sl.Get<PlayerInventoryModule>();
+            inventory.Add("res_wood", 5);
+            inventory.Add("res_plank", 2);
+            inventory.Add("res_rope", 1);
+            var containers = sl.Get<BuildModule>();
+
+            var found = Array.Find(saver.GetComponentsInChildren<BuildUnit>(), u => u.transform.parent == saver.transform && u.GetLevel() == 1);
+            found.GetComponent<BuildUpgradeInteraction>().Run(null);
+            Engine.Frame();
+            Engine.Frame();
+            Engine.Frame();
+            Assert.Equal(2, found.GetLevel());
+            Assert.Equal(0, inventory.Count("res_rope"));
+            Assert.Equal(2, Array.Find(containers.GetContainers(), c => c.BuildID == found.GetBuildID()).Level);
+
+            var leaf = Array.Find(saver.GetComponentsInChildren<BuildUnit>(), u => u.GetComponentsInChildren<BuildUnit>().Length == 1 && u.transform.parent != saver.transform);
+            leaf.GetComponent<BuildRemoveInteraction>().Run(null);
+            Engine.Frame();
+            Engine.Frame();
+            Engine.Frame();
+            Assert.Equal(40, containers.GetContainers().Length);
+
+            var panel = Field<GameObject>(UnityEngine.Object.FindObjectOfType<BuildingShower>(), "_buildingPanel");
+            panel.SetActive(true);
+            Engine.Frame();
+            panel.GetComponentInChildren<BuildManager>().GetFound(true);
+            Engine.Frame();
+            Engine.Frame();
+            var preview = Array.Find(UnityEngine.Object.FindObjectsOfType<BuildUnit>(), u => u.GetLevel() == 0);
+            // The engine's physics finds no support here: the test gives the stability check what the
+            // upgraded foundation beside it gives.
+            Action support = () =>
+            {
+                preview.SetStability(found.GetStability() * 0.5f);
+                typeof(StabilityUnit).GetField("_parentTrans", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(preview.GetStabilityUnit(), found.transform);
+            };
+            support();
+            CustomButton.AllButtons1["Build"].Release();
+            Engine.Frame();
+            support();
+            Engine.Frame();
+            Engine.Frame();
+            Engine.Frame();
+            Assert.Equal(1, preview.GetLevel());
+            Assert.Equal(4, inventory.Count("res_wood"));
+            Assert.Equal(41, containers.GetContainers().Length);
+
+            sl = Play.Restart().SharedLogic;
+            Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<BuildSaver>() != null && UnityEngine.Object.FindObjectOfType<BuildUnit>() != null, 100));
+            var units = UnityEngine.Object.FindObjectOfType<BuildSaver>().GetComponentsInChildren<BuildUnit>();
+            Assert.Equal(41, units.Length);
+            Assert.Equal(Array.FindAll(containers.GetContainers(), c => c.Level == 2).Length, Array.FindAll(units, u => u.GetLevel() == 2).Length);
+            Assert.Empty(_exceptions);
         }
     }
 }
