@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using ConcreteSharedLogic;
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Modules;
@@ -258,6 +259,40 @@ namespace Game.Tests
             Assert.Equal(41, units.Length);
             Assert.Equal(Array.FindAll(containers.GetContainers(), c => c.Level == 2).Length, Array.FindAll(units, u => u.GetLevel() == 2).Length);
             Assert.Empty(_exceptions);
+        }
+
+        [Fact]
+        public void ARecipeIsNeitherOpenedWithoutSkillPointsNorCraftedWithoutItsItems()
+        {
+            var sl = Play.Start().SharedLogic;
+            SimpleUI.SimpleUI.Instance.Show<CraftView>();
+            Engine.Frame();
+            var view = SimpleUI.SimpleUI.Instance.Get<CraftView>();
+            var recipe = Field<RecipeView>(view, "_recipeView");
+            Field<Toggle>(view.GetRectOf("tool_pickaxe_stone").GetComponent<CraftElement>(), "_toggle").isOn = true;
+            Click(recipe, "_openButton");
+            Assert.False(sl.Get<CraftModule>().IsRecipeOpened("tool_pickaxe_stone"));
+            Assert.Throws<Exception>(() => sl.Get<CraftModule>().OpenRecipe("tool_pickaxe_stone"));
+
+            Field<Toggle>(view.GetRectOf("tool_axe_stone").GetComponent<CraftElement>(), "_toggle").isOn = true;
+            Click(recipe, "_craftButton");
+            sl.Get<CraftModule>().Craft("tool_axe_stone");
+            Assert.Null(sl.Get<CraftModule>().GetState().ActiveProcess);
+            Assert.Empty(_exceptions);
+        }
+
+        [Fact]
+        public void AnOvenDoesNotStartWithoutSomethingThatBurns()
+        {
+            var sl = ConcreteSLCreater.CreateNewSharedLogic();
+            var fabriques = sl.Get<FabriquesModule>();
+            var storages = sl.Get<StoragesModule>();
+            var oven = fabriques.GetConcreteFabriqueinfo(fabriques.RegisterNew("furniture_smelter", FabriqueState.Normal));
+            storages.Add(oven.InventoryId, "res_scrap_copper", 2);
+            Assert.Null(oven.CurrentReciepeInProgress);
+            storages.Add(oven.InventoryId, "res_stone", 1);
+            Assert.Equal("res_stone", storages.GetAt(oven.InventoryId, 1).ItemId);
+            Assert.Null(oven.CurrentReciepeInProgress);
         }
     }
 }
