@@ -130,6 +130,10 @@ namespace Game.Tests
             smelter.Run(null);
             var view = UnityEngine.Object.FindObjectOfType<FabriqueView>();
             Assert.Equal(smelter.Id, view.Fabriqueindex);
+            Click(view, "_reciepeButton");
+            var recipes = SimpleUI.SimpleUI.Instance.Get<SimpleUI.Recipies.ReciepesView>();
+            Assert.True(recipes.gameObject.activeSelf);
+            Assert.Equal(2, recipes.transform.Find("Content").childCount);
             var storages = sl.Get<StoragesModule>();
             var oven = fabriques.GetConcreteFabriqueinfo(smelter.Id);
             storages.Swap(0, oven.InventoryId, inventory.GetIndexOf("res_scrap_copper"), 0);
