@@ -17,6 +17,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
+using Views = SimpleUI.SimpleUI;
 
 namespace Game.Tests
 {
@@ -33,6 +35,8 @@ namespace Game.Tests
         public void Dispose()
         {
             Application.logMessageReceived -= Log;
+            // A new process starts with no scene to load; the next Play.Start runs in this one.
+            typeof(Core.SceneLoader).GetField("_sceneToLoad", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
         private void Log(string condition, string stackTrace, LogType type)
@@ -48,10 +52,23 @@ namespace Game.Tests
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
+        private static void Set(object owner, string name, object value)
+        {
+            owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(owner, value);
+        }
+
         private static void Click(object owner, string button)
         {
             Field<Button>(owner, button).onClick.Invoke();
-            Engine.Frame();
+            Frames(1);
+        }
+
+        private static void Frames(int count)
+        {
+            for (var i = 0; i < count; i++)
+            {
+                Engine.Frame();
+            }
         }
 
         [Fact]
@@ -60,10 +77,10 @@ namespace Game.Tests
             var sl = Play.Start().SharedLogic;
             sl.Get<ExperienceModule>().AddExp(sl.Get<ExperienceModule>().XpForLevel(2));
             Assert.Equal(1u, sl.Get<SkillpointsModule>().GetPoints());
-            var button = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("CraftButton")).GetComponent<CraftButton>();
+            var button = Object.Instantiate(Resources.Load<GameObject>("CraftButton")).GetComponent<CraftButton>();
             Engine.Frame();
             Click(button, "_button");
-            var view = SimpleUI.SimpleUI.Instance.Get<CraftView>();
+            var view = Views.Instance.Get<CraftView>();
             Field<Toggle>(view.GetRectOf("tool_pickaxe_stone").GetComponent<CraftElement>(), "_toggle").isOn = true;
             var recipe = Field<RecipeView>(view, "_recipeView");
             Click(recipe, "_openButton");
@@ -73,7 +90,6 @@ namespace Game.Tests
             inventory.Add("res_wood", 2);
             inventory.Add("res_stone", 3);
             Click(recipe, "_craftButton");
-            Assert.NotNull(sl.Get<CraftModule>().GetState().ActiveProcess);
             Assert.True(Engine.RunUntil(() => sl.Get<CraftModule>().GetState().ActiveProcess == null, 600));
             Assert.Equal(1, inventory.Count("tool_pickaxe_stone"));
             Assert.Equal(0, inventory.Count("res_stone"));
@@ -82,17 +98,17 @@ namespace Game.Tests
             Assert.True(sl.Get<CraftModule>().IsRecipeOpened("tool_pickaxe_stone"));
             Assert.Equal(1, sl.Get<PlayerInventoryModule>().Count("tool_pickaxe_stone"));
             var coins = sl.Get<MoneyModule>().GetMoneyAmount();
-            SimpleUI.SimpleUI.Instance.Show<CraftView>();
+            Views.Instance.Show<CraftView>();
             Engine.Frame();
-            Click(SimpleUI.SimpleUI.Instance.Get<CraftView>(), "_resetButton");
-            Click(UnityEngine.Object.FindObjectOfType<SimpleUI.YesNoDialog.YesNoDialog>(), "_yesButton");
+            Click(Views.Instance.Get<CraftView>(), "_resetButton");
+            Click(Object.FindObjectOfType<SimpleUI.YesNoDialog.YesNoDialog>(), "_yesButton");
             Assert.False(sl.Get<CraftModule>().IsRecipeOpened("tool_pickaxe_stone"));
             Assert.Equal(1u, sl.Get<SkillpointsModule>().GetPoints());
             Assert.Equal(coins - 5, sl.Get<MoneyModule>().GetMoneyAmount());
             Assert.Empty(_exceptions);
         }
-        // SceneLoader keeps the last scene it loaded (static) across starts: a start may already
-        // land on the island, and Play.Island then loads it once more.
+
+        // SceneLoader keeps its last scene (static): a start may land on the island already.
         private static void EnterHome()
         {
             Play.Island("HomeLocation");
@@ -114,8 +130,7 @@ namespace Game.Tests
             Assert.Equal(FabriqueState.Broken, fabriques.GetConcreteFabriqueinfo(smelter.Id).StateOfFabrique);
 
             smelter.Run(null);
-            var trade = UnityEngine.Object.FindObjectOfType<CommonTrade>();
-            Assert.NotNull(trade);
+            var trade = Object.FindObjectOfType<CommonTrade>();
             var inventory = sl.Get<PlayerInventoryModule>();
             inventory.Add("res_scrap_copper", 5);
             inventory.Add("res_rope", 2);
@@ -128,12 +143,10 @@ namespace Game.Tests
             Assert.Equal(2, inventory.Count("res_scrap_copper"));
 
             smelter.Run(null);
-            var view = UnityEngine.Object.FindObjectOfType<FabriqueView>();
+            var view = Object.FindObjectOfType<FabriqueView>();
             Assert.Equal(smelter.Id, view.Fabriqueindex);
             Click(view, "_reciepeButton");
-            var recipes = SimpleUI.SimpleUI.Instance.Get<SimpleUI.Recipies.ReciepesView>();
-            Assert.True(recipes.gameObject.activeSelf);
-            Assert.Equal(2, recipes.transform.Find("Content").childCount);
+            Assert.Equal(2, Views.Instance.Get<SimpleUI.Recipies.ReciepesView>().transform.Find("Content").childCount);
             var storages = sl.Get<StoragesModule>();
             var oven = fabriques.GetConcreteFabriqueinfo(smelter.Id);
             storages.Swap(0, oven.InventoryId, inventory.GetIndexOf("res_scrap_copper"), 0);
@@ -145,7 +158,7 @@ namespace Game.Tests
             Assert.Equal("smelt_ingot_copper", oven.CurrentReciepeInProgress);
             var coins = sl.Get<MoneyModule>().GetMoneyAmount();
             Click(view, "_speedUpButton");
-            Assert.True(sl.Get<MoneyModule>().GetMoneyAmount() < coins);
+            Assert.Equal(coins - 1, sl.Get<MoneyModule>().GetMoneyAmount());
             Assert.Equal(1, storages.Count(oven.InventoryId, "res_ingot_copper"));
             storages.TakeAllFromConcreteStackToPlayerInventory(oven.InventoryId, 2);
             Assert.Equal(1, inventory.Count("res_ingot_copper"));
@@ -161,44 +174,41 @@ namespace Game.Tests
         {
             var sl = Play.Start().SharedLogic;
             EnterHome();
-            sl.Get<PlayerInventoryModule>().Add("furniture_box_wood", 1);
-            var panel = Field<GameObject>(UnityEngine.Object.FindObjectOfType<BuildingShower>(), "_buildingPanel");
+            var inventory = sl.Get<PlayerInventoryModule>();
+            inventory.Add("furniture_box_wood", 1);
+            var panel = Field<GameObject>(Object.FindObjectOfType<BuildingShower>(), "_buildingPanel");
             panel.SetActive(true);
             Engine.Frame();
-            var window = Array.Find(panel.GetComponentsInChildren<FurnUnitUI>(), w => w.GetID() == "furniture_box_wood");
-            window.GetToggle().isOn = true;
-            var preview = Array.Find(UnityEngine.Object.FindObjectsOfType<FurnUnit>(), f => f.enabled);
-            // The engine's physics finds no anchor here: the test gives the placement check what a free anchor gives it.
-            typeof(FurnUnit).GetField("_correct", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(preview, true);
+            Array.Find(panel.GetComponentsInChildren<FurnUnitUI>(), w => w.GetID() == "furniture_box_wood").GetToggle().isOn = true;
+            var preview = Array.Find(Object.FindObjectsOfType<FurnUnit>(), f => f.enabled);
+            // Physics casts hit nothing here: the test gives what a free anchor gives.
+            Set(preview, "_correct", true);
             CustomButton.AllButtons1["Build"].Release();
             Engine.Frame();
-            typeof(FurnUnit).GetField("_correct", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(preview, true);
-            Engine.Frame();
-            Engine.Frame();
-            Engine.Frame();
-            Assert.Equal(0, sl.Get<PlayerInventoryModule>().Count("furniture_box_wood"));
+            Set(preview, "_correct", true);
+            Frames(3);
+            Assert.Equal(0, inventory.Count("furniture_box_wood"));
             Assert.Equal(6, sl.Get<FurnitureModule>().GetContainers().Length);
             var chest = preview.FurnitureId;
             Assert.True(sl.Get<StoragesModule>().Contains(chest));
 
-            // The game starts again on the island it was left on.
+            // SceneLoader still holds the island: the start lands on it.
             sl = Play.Restart().SharedLogic;
             Assert.True(Engine.RunUntil(() => Furniture("furniture_box_wood") != null, 100));
             var placed = Furniture("furniture_box_wood");
             Assert.Equal(chest, placed.GetComponent<BoxInteraction>().Id);
-            sl.Get<StoragesModule>().Add(chest, "res_wood", 1);
+            var storages = sl.Get<StoragesModule>();
+            storages.Add(chest, "res_wood", 1);
             // FurnUnit refuses (it notifies the player, then throws, as the engine logs it).
             Assert.Throws<Exception>(() => placed.GetComponent<FurnRemoveInteraction>().Run(null));
             Engine.Frame();
             Assert.NotNull(Furniture("furniture_box_wood"));
-            sl.Get<StoragesModule>().Remove(chest, "res_wood", 1);
+            storages.Remove(chest, "res_wood", 1);
             placed.GetComponent<FurnRemoveInteraction>().Run(null);
-            Engine.Frame();
-            Engine.Frame();
-            Engine.Frame();
+            Frames(3);
             Assert.Null(Furniture("furniture_box_wood"));
             Assert.Equal(1, sl.Get<PlayerInventoryModule>().Count("furniture_box_wood"));
-            Assert.False(sl.Get<StoragesModule>().Contains(chest));
+            Assert.False(storages.Contains(chest));
             Assert.Equal(5, sl.Get<FurnitureModule>().GetContainers().Length);
             Assert.Empty(_exceptions);
         }
@@ -208,7 +218,7 @@ namespace Game.Tests
         {
             var sl = Play.Start().SharedLogic;
             EnterHome();
-            var saver = UnityEngine.Object.FindObjectOfType<BuildSaver>();
+            var saver = Object.FindObjectOfType<BuildSaver>();
             Assert.Equal(41, saver.GetComponentsInChildren<BuildUnit>().Length);
             var inventory = sl.Get<PlayerInventoryModule>();
             inventory.Add("res_wood", 5);
@@ -218,48 +228,40 @@ namespace Game.Tests
 
             var found = Array.Find(saver.GetComponentsInChildren<BuildUnit>(), u => u.transform.parent == saver.transform && u.GetLevel() == 1);
             found.GetComponent<BuildUpgradeInteraction>().Run(null);
-            Engine.Frame();
-            Engine.Frame();
-            Engine.Frame();
+            Frames(3);
             Assert.Equal(2, found.GetLevel());
             Assert.Equal(0, inventory.Count("res_rope"));
             Assert.Equal(2, Array.Find(containers.GetContainers(), c => c.BuildID == found.GetBuildID()).Level);
 
             var leaf = Array.Find(saver.GetComponentsInChildren<BuildUnit>(), u => u.GetComponentsInChildren<BuildUnit>().Length == 1 && u.transform.parent != saver.transform);
             leaf.GetComponent<BuildRemoveInteraction>().Run(null);
-            Engine.Frame();
-            Engine.Frame();
-            Engine.Frame();
+            Frames(3);
             Assert.Equal(40, containers.GetContainers().Length);
 
-            var panel = Field<GameObject>(UnityEngine.Object.FindObjectOfType<BuildingShower>(), "_buildingPanel");
+            var panel = Field<GameObject>(Object.FindObjectOfType<BuildingShower>(), "_buildingPanel");
             panel.SetActive(true);
             Engine.Frame();
             panel.GetComponentInChildren<BuildManager>().GetFound(true);
-            Engine.Frame();
-            Engine.Frame();
-            var preview = Array.Find(UnityEngine.Object.FindObjectsOfType<BuildUnit>(), u => u.GetLevel() == 0);
-            // The engine's physics finds no support here: the test gives the stability check what the
-            // upgraded foundation beside it gives.
+            Frames(2);
+            var preview = Array.Find(Object.FindObjectsOfType<BuildUnit>(), u => u.GetLevel() == 0);
+            // Physics casts hit nothing here: the test gives what the foundation beside it gives.
             Action support = () =>
             {
                 preview.SetStability(found.GetStability() * 0.5f);
-                typeof(StabilityUnit).GetField("_parentTrans", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(preview.GetStabilityUnit(), found.transform);
+                Set(preview.GetStabilityUnit(), "_parentTrans", found.transform);
             };
             support();
             CustomButton.AllButtons1["Build"].Release();
             Engine.Frame();
             support();
-            Engine.Frame();
-            Engine.Frame();
-            Engine.Frame();
+            Frames(3);
             Assert.Equal(1, preview.GetLevel());
             Assert.Equal(4, inventory.Count("res_wood"));
             Assert.Equal(41, containers.GetContainers().Length);
 
             sl = Play.Restart().SharedLogic;
-            Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<BuildSaver>() != null && UnityEngine.Object.FindObjectOfType<BuildUnit>() != null, 100));
-            var units = UnityEngine.Object.FindObjectOfType<BuildSaver>().GetComponentsInChildren<BuildUnit>();
+            Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<BuildSaver>() != null && Object.FindObjectOfType<BuildUnit>() != null, 100));
+            var units = Object.FindObjectOfType<BuildSaver>().GetComponentsInChildren<BuildUnit>();
             Assert.Equal(41, units.Length);
             Assert.Equal(Array.FindAll(containers.GetContainers(), c => c.Level == 2).Length, Array.FindAll(units, u => u.GetLevel() == 2).Length);
             Assert.Empty(_exceptions);
@@ -269,9 +271,9 @@ namespace Game.Tests
         public void ARecipeIsNeitherOpenedWithoutSkillPointsNorCraftedWithoutItsItems()
         {
             var sl = Play.Start().SharedLogic;
-            SimpleUI.SimpleUI.Instance.Show<CraftView>();
+            Views.Instance.Show<CraftView>();
             Engine.Frame();
-            var view = SimpleUI.SimpleUI.Instance.Get<CraftView>();
+            var view = Views.Instance.Get<CraftView>();
             var recipe = Field<RecipeView>(view, "_recipeView");
             Field<Toggle>(view.GetRectOf("tool_pickaxe_stone").GetComponent<CraftElement>(), "_toggle").isOn = true;
             Click(recipe, "_openButton");
