@@ -108,7 +108,8 @@ namespace Game.Tests
             Assert.Empty(_exceptions);
         }
 
-        // SceneLoader keeps its last scene (static): a start may land on the island already.
+        // A start may already land on the island (SceneLoader keeps its last scene): then Play.Island
+        // loads it once more.
         private static void EnterHome()
         {
             Play.Island("HomeLocation");
@@ -192,9 +193,8 @@ namespace Game.Tests
             var chest = preview.FurnitureId;
             Assert.True(sl.Get<StoragesModule>().Contains(chest));
 
-            // SceneLoader still holds the island: the start lands on it.
             sl = Play.Restart().SharedLogic;
-            Assert.True(Engine.RunUntil(() => Furniture("furniture_box_wood") != null, 100));
+            EnterHome();
             var placed = Furniture("furniture_box_wood");
             Assert.Equal(chest, placed.GetComponent<BoxInteraction>().Id);
             var storages = sl.Get<StoragesModule>();
@@ -260,7 +260,7 @@ namespace Game.Tests
             Assert.Equal(41, containers.GetContainers().Length);
 
             sl = Play.Restart().SharedLogic;
-            Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<BuildSaver>() != null && Object.FindObjectOfType<BuildUnit>() != null, 100));
+            EnterHome();
             var units = Object.FindObjectOfType<BuildSaver>().GetComponentsInChildren<BuildUnit>();
             Assert.Equal(41, units.Length);
             Assert.Equal(Array.FindAll(containers.GetContainers(), c => c.Level == 2).Length, Array.FindAll(units, u => u.GetLevel() == 2).Length);
