@@ -24,7 +24,7 @@ namespace Game.Tests
 {
     public class CraftBuildTests : IDisposable
     {
-        // Exceptions the game logs, but those issue 8 mends (MiniMapReceiver.Start, IslandBox.SetState).
+        // Logged exceptions, but those issue 8 mends.
         private readonly List<string> _exceptions = new List<string>();
 
         public CraftBuildTests()
@@ -219,21 +219,22 @@ namespace Game.Tests
             var sl = Play.Start().SharedLogic;
             EnterHome();
             var saver = Object.FindObjectOfType<BuildSaver>();
-            Assert.Equal(41, saver.GetComponentsInChildren<BuildUnit>().Length);
+            var units = saver.GetComponentsInChildren<BuildUnit>();
+            Assert.Equal(41, units.Length);
             var inventory = sl.Get<PlayerInventoryModule>();
             inventory.Add("res_wood", 5);
             inventory.Add("res_plank", 2);
             inventory.Add("res_rope", 1);
             var containers = sl.Get<BuildModule>();
 
-            var found = Array.Find(saver.GetComponentsInChildren<BuildUnit>(), u => u.transform.parent == saver.transform && u.GetLevel() == 1);
+            var found = Array.Find(units, u => u.transform.parent == saver.transform && u.GetLevel() == 1);
             found.GetComponent<BuildUpgradeInteraction>().Run(null);
             Frames(3);
             Assert.Equal(2, found.GetLevel());
             Assert.Equal(0, inventory.Count("res_rope"));
             Assert.Equal(2, Array.Find(containers.GetContainers(), c => c.BuildID == found.GetBuildID()).Level);
 
-            var leaf = Array.Find(saver.GetComponentsInChildren<BuildUnit>(), u => u.GetComponentsInChildren<BuildUnit>().Length == 1 && u.transform.parent != saver.transform);
+            var leaf = Array.Find(units, u => u.GetComponentsInChildren<BuildUnit>().Length == 1 && u.transform.parent != saver.transform);
             leaf.GetComponent<BuildRemoveInteraction>().Run(null);
             Frames(3);
             Assert.Equal(40, containers.GetContainers().Length);
@@ -261,7 +262,7 @@ namespace Game.Tests
 
             sl = Play.Restart().SharedLogic;
             EnterHome();
-            var units = Object.FindObjectOfType<BuildSaver>().GetComponentsInChildren<BuildUnit>();
+            units = Object.FindObjectOfType<BuildSaver>().GetComponentsInChildren<BuildUnit>();
             Assert.Equal(41, units.Length);
             Assert.Equal(Array.FindAll(containers.GetContainers(), c => c.Level == 2).Length, Array.FindAll(units, u => u.GetLevel() == 2).Length);
             Assert.Empty(_exceptions);
@@ -299,6 +300,19 @@ namespace Game.Tests
             storages.Add(oven.InventoryId, "res_stone", 1);
             Assert.Equal("res_stone", storages.GetAt(oven.InventoryId, 1).ItemId);
             Assert.Null(oven.CurrentReciepeInProgress);
+        }
+
+        [Fact]
+        public void ABuildSiteTakesTheQuestItemsItNeedsFromTheMailboxAndIsNotCompletedShort()
+        {
+            var sl = ConcreteSLCreater.CreateNewSharedLogic();
+            var trades = sl.Get<ItemsTradeModule>();
+            var mail = sl.Get<MailStorageModule>();
+            mail.AddItem("quest_message_bottle", 2, "test");
+            var trade = trades.RegisterTrade("trade_level_4");
+            trades.AutoAddItemsFromMailStorage(trade);
+            Assert.Equal(1, mail.GetItemCountByID("quest_message_bottle"));
+            Assert.False(trades.CompleteTrade(trade));
         }
     }
 }
