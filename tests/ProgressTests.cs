@@ -14,7 +14,7 @@ namespace Game.Tests
 {
     public class ProgressTests : System.IDisposable
     {
-        // Exceptions logged while a test runs; those of MiniMapReceiver and IslandBox on entering an island are issue 8's.
+        // Exceptions logged while a test runs.
         private readonly List<string> _errors = new List<string>();
 
         public ProgressTests()
@@ -29,7 +29,7 @@ namespace Game.Tests
 
         private void OnLog(string condition, string stackTrace, LogType type)
         {
-            if (type == LogType.Exception && !stackTrace.Contains("MiniMapReceiver") && !stackTrace.Contains("IslandBox"))
+            if (type == LogType.Exception)
                 _errors.Add(condition + "\n" + stackTrace);
         }
 

@@ -138,7 +138,7 @@ namespace Game.Tests
 
         private void Log(string message, string stack, LogType type)
         {
-            if (type == LogType.Exception && !stack.Contains("MiniMapReceiver.Start") && !stack.Contains("IslandBox.SetState"))
+            if (type == LogType.Exception)
             {
                 _exceptions.Add(message + stack);
             }

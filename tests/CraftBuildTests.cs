@@ -1,0 +1,316 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using ConcreteSharedLogic;
+using ConcreteSharedLogic.Modules;
+using ConcreteSharedLogic.src;
+using ConcreteSharedLogic.src.Modules;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
+using SimpleUI;
+using SimpleUI.Craft;
+using CustomInput;
+using SimpleUI.Inventory.Fabriques;
+using SimpleUI.Inventory.Trading;
+using Core.Building;
+using Core.Interactions.Concrete;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+using Views = SimpleUI.SimpleUI;
+
+namespace Game.Tests
+{
+    public class CraftBuildTests : IDisposable
+    {
+        // Logged exceptions.
+        private readonly List<string> _exceptions = new List<string>();
+
+        public CraftBuildTests()
+        {
+            Application.logMessageReceived += Log;
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= Log;
+        }
+
+        private void Log(string condition, string stackTrace, LogType type)
+        {
+            if (type == LogType.Exception)
+            {
+                _exceptions.Add(condition + "\n" + stackTrace);
+            }
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        private static void Set(object owner, string name, object value)
+        {
+            owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(owner, value);
+        }
+
+        private static void Click(object owner, string button)
+        {
+            Field<Button>(owner, button).onClick.Invoke();
+            Frames(1);
+        }
+
+        private static void Frames(int count)
+        {
+            for (var i = 0; i < count; i++)
+            {
+                Engine.Frame();
+            }
+        }
+
+        [Fact]
+        public void J8_OpenARecipeForASkillPointCraftItAndResetForCoins()
+        {
+            var sl = Play.Start().SharedLogic;
+            sl.Get<ExperienceModule>().AddExp(sl.Get<ExperienceModule>().XpForLevel(2));
+            Assert.Equal(1u, sl.Get<SkillpointsModule>().GetPoints());
+            var button = Object.Instantiate(Resources.Load<GameObject>("CraftButton")).GetComponent<CraftButton>();
+            Engine.Frame();
+            Click(button, "_button");
+            var view = Views.Instance.Get<CraftView>();
+            Field<Toggle>(view.GetRectOf("tool_pickaxe_stone").GetComponent<CraftElement>(), "_toggle").isOn = true;
+            var recipe = Field<RecipeView>(view, "_recipeView");
+            Click(recipe, "_openButton");
+            Assert.True(sl.Get<CraftModule>().IsRecipeOpened("tool_pickaxe_stone"));
+            Assert.Equal(0u, sl.Get<SkillpointsModule>().GetPoints());
+            var inventory = sl.Get<PlayerInventoryModule>();
+            inventory.Add("res_wood", 2);
+            inventory.Add("res_stone", 3);
+            Click(recipe, "_craftButton");
+            Assert.True(Engine.RunUntil(() => sl.Get<CraftModule>().GetState().ActiveProcess == null, 600));
+            Assert.Equal(1, inventory.Count("tool_pickaxe_stone"));
+            Assert.Equal(0, inventory.Count("res_stone"));
+
+            sl = Play.Restart().SharedLogic;
+            Assert.True(sl.Get<CraftModule>().IsRecipeOpened("tool_pickaxe_stone"));
+            Assert.Equal(1, sl.Get<PlayerInventoryModule>().Count("tool_pickaxe_stone"));
+            var coins = sl.Get<MoneyModule>().GetMoneyAmount();
+            Views.Instance.Show<CraftView>();
+            Engine.Frame();
+            Click(Views.Instance.Get<CraftView>(), "_resetButton");
+            Click(Object.FindObjectOfType<SimpleUI.YesNoDialog.YesNoDialog>(), "_yesButton");
+            Assert.False(sl.Get<CraftModule>().IsRecipeOpened("tool_pickaxe_stone"));
+            Assert.Equal(1u, sl.Get<SkillpointsModule>().GetPoints());
+            Assert.Equal(coins - 5, sl.Get<MoneyModule>().GetMoneyAmount());
+            Assert.Empty(_exceptions);
+        }
+
+        // A start may already land on the island (SceneLoader keeps its last scene): then Play.Island
+        // loads it once more.
+        private static void EnterHome()
+        {
+            Play.Island("HomeLocation");
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "HomeLocation" && Furniture("furniture_smelter") != null, 3000));
+        }
+
+        private static GameObject Furniture(string id)
+        {
+            return Array.Find(GameObject.FindGameObjectsWithTag("Furniture"), f => f.GetComponent<FurnUnit>() != null && f.GetComponent<FurnUnit>().GetID() == id);
+        }
+
+        [Fact]
+        public void J13_J9_TheBrokenSmeltersBuildSiteTakesItsItemsThenSmeltsOnFuelAndSpeedsUp()
+        {
+            var sl = Play.Start().SharedLogic;
+            EnterHome();
+            var fabriques = sl.Get<FabriquesModule>();
+            var smelter = Furniture("furniture_smelter").GetComponent<BoxInteraction>();
+            Assert.Equal(FabriqueState.Broken, fabriques.GetConcreteFabriqueinfo(smelter.Id).StateOfFabrique);
+
+            smelter.Run(null);
+            var trade = Object.FindObjectOfType<CommonTrade>();
+            var inventory = sl.Get<PlayerInventoryModule>();
+            inventory.Add("res_scrap_copper", 5);
+            inventory.Add("res_rope", 2);
+            var trades = sl.Get<ItemsTradeModule>();
+            trades.AddItemsFromPlayerInvetory(trade.CurrentTradeIndex, inventory.GetIndexOf("res_scrap_copper"));
+            trades.AddItemsFromPlayerInvetory(trade.CurrentTradeIndex, inventory.GetIndexOf("res_rope"));
+            Engine.Frame();
+            Click(trade, "_completeButton");
+            Assert.Equal(FabriqueState.Normal, fabriques.GetConcreteFabriqueinfo(smelter.Id).StateOfFabrique);
+            Assert.Equal(2, inventory.Count("res_scrap_copper"));
+
+            smelter.Run(null);
+            var view = Object.FindObjectOfType<FabriqueView>();
+            Assert.Equal(smelter.Id, view.Fabriqueindex);
+            Click(view, "_reciepeButton");
+            Assert.Equal(2, Views.Instance.Get<SimpleUI.Recipies.ReciepesView>().transform.Find("Content").childCount);
+            var storages = sl.Get<StoragesModule>();
+            var oven = fabriques.GetConcreteFabriqueinfo(smelter.Id);
+            storages.Swap(0, oven.InventoryId, inventory.GetIndexOf("res_scrap_copper"), 0);
+            Engine.Frame();
+            Assert.Null(oven.CurrentReciepeInProgress);
+            inventory.Add("res_wood", 1);
+            storages.Swap(0, oven.InventoryId, inventory.GetIndexOf("res_wood"), 1);
+            Engine.Frame();
+            Assert.Equal("smelt_ingot_copper", oven.CurrentReciepeInProgress);
+            var coins = sl.Get<MoneyModule>().GetMoneyAmount();
+            Click(view, "_speedUpButton");
+            Assert.Equal(coins - 1, sl.Get<MoneyModule>().GetMoneyAmount());
+            Assert.Equal(1, storages.Count(oven.InventoryId, "res_ingot_copper"));
+            storages.TakeAllFromConcreteStackToPlayerInventory(oven.InventoryId, 2);
+            Assert.Equal(1, inventory.Count("res_ingot_copper"));
+
+            sl = Play.Restart().SharedLogic;
+            Assert.Equal(FabriqueState.Normal, sl.Get<FabriquesModule>().GetConcreteFabriqueinfo(smelter.Id).StateOfFabrique);
+            Assert.Equal(1, sl.Get<PlayerInventoryModule>().Count("res_ingot_copper"));
+            Assert.Empty(_exceptions);
+        }
+
+        [Fact]
+        public void J12_PlaceAChestFromTheInventoryAndRemoveItOnlyWhenEmpty()
+        {
+            var sl = Play.Start().SharedLogic;
+            EnterHome();
+            var inventory = sl.Get<PlayerInventoryModule>();
+            inventory.Add("furniture_box_wood", 1);
+            var panel = Field<GameObject>(Object.FindObjectOfType<BuildingShower>(), "_buildingPanel");
+            panel.SetActive(true);
+            Engine.Frame();
+            Array.Find(panel.GetComponentsInChildren<FurnUnitUI>(), w => w.GetID() == "furniture_box_wood").GetToggle().isOn = true;
+            var preview = Array.Find(Object.FindObjectsOfType<FurnUnit>(), f => f.enabled);
+            // Physics casts hit nothing here: the test gives what a free anchor gives.
+            Set(preview, "_correct", true);
+            CustomButton.AllButtons1["Build"].Release();
+            Engine.Frame();
+            Set(preview, "_correct", true);
+            Frames(3);
+            Assert.Equal(0, inventory.Count("furniture_box_wood"));
+            Assert.Equal(6, sl.Get<FurnitureModule>().GetContainers().Length);
+            var chest = preview.FurnitureId;
+            Assert.True(sl.Get<StoragesModule>().Contains(chest));
+
+            sl = Play.Restart().SharedLogic;
+            EnterHome();
+            var placed = Furniture("furniture_box_wood");
+            Assert.Equal(chest, placed.GetComponent<BoxInteraction>().Id);
+            var storages = sl.Get<StoragesModule>();
+            storages.Add(chest, "res_wood", 1);
+            // FurnUnit refuses (it notifies the player, then throws, as the engine logs it).
+            Assert.Throws<Exception>(() => placed.GetComponent<FurnRemoveInteraction>().Run(null));
+            Engine.Frame();
+            Assert.NotNull(Furniture("furniture_box_wood"));
+            storages.Remove(chest, "res_wood", 1);
+            placed.GetComponent<FurnRemoveInteraction>().Run(null);
+            Frames(3);
+            Assert.Null(Furniture("furniture_box_wood"));
+            Assert.Equal(1, sl.Get<PlayerInventoryModule>().Count("furniture_box_wood"));
+            Assert.False(storages.Contains(chest));
+            Assert.Equal(5, sl.Get<FurnitureModule>().GetContainers().Length);
+            Assert.Empty(_exceptions);
+        }
+
+        [Fact]
+        public void J11_PlaceUpgradeAndRemoveRaftBlocksAndTheLayoutIsRebuiltOnTheNextStart()
+        {
+            var sl = Play.Start().SharedLogic;
+            EnterHome();
+            var saver = Object.FindObjectOfType<BuildSaver>();
+            var units = saver.GetComponentsInChildren<BuildUnit>();
+            Assert.Equal(41, units.Length);
+            var inventory = sl.Get<PlayerInventoryModule>();
+            inventory.Add("res_wood", 5);
+            inventory.Add("res_plank", 2);
+            inventory.Add("res_rope", 1);
+            var containers = sl.Get<BuildModule>();
+
+            var found = Array.Find(units, u => u.transform.parent == saver.transform && u.GetLevel() == 1);
+            found.GetComponent<BuildUpgradeInteraction>().Run(null);
+            Frames(3);
+            Assert.Equal(2, found.GetLevel());
+            Assert.Equal(0, inventory.Count("res_rope"));
+            Assert.Equal(2, Array.Find(containers.GetContainers(), c => c.BuildID == found.GetBuildID()).Level);
+
+            var leaf = Array.Find(units, u => u.GetComponentsInChildren<BuildUnit>().Length == 1 && u.transform.parent != saver.transform);
+            leaf.GetComponent<BuildRemoveInteraction>().Run(null);
+            Frames(3);
+            Assert.Equal(40, containers.GetContainers().Length);
+
+            var panel = Field<GameObject>(Object.FindObjectOfType<BuildingShower>(), "_buildingPanel");
+            panel.SetActive(true);
+            Engine.Frame();
+            panel.GetComponentInChildren<BuildManager>().GetFound(true);
+            Frames(2);
+            var preview = Array.Find(Object.FindObjectsOfType<BuildUnit>(), u => u.GetLevel() == 0);
+            // Physics casts hit nothing here: the test gives what the foundation beside it gives.
+            Action support = () =>
+            {
+                preview.SetStability(found.GetStability() * 0.5f);
+                Set(preview.GetStabilityUnit(), "_parentTrans", found.transform);
+            };
+            support();
+            CustomButton.AllButtons1["Build"].Release();
+            Engine.Frame();
+            support();
+            Frames(3);
+            Assert.Equal(1, preview.GetLevel());
+            Assert.Equal(4, inventory.Count("res_wood"));
+            Assert.Equal(41, containers.GetContainers().Length);
+
+            sl = Play.Restart().SharedLogic;
+            EnterHome();
+            units = Object.FindObjectOfType<BuildSaver>().GetComponentsInChildren<BuildUnit>();
+            Assert.Equal(41, units.Length);
+            Assert.Equal(Array.FindAll(containers.GetContainers(), c => c.Level == 2).Length, Array.FindAll(units, u => u.GetLevel() == 2).Length);
+            Assert.Empty(_exceptions);
+        }
+
+        [Fact]
+        public void ARecipeIsNeitherOpenedWithoutSkillPointsNorCraftedWithoutItsItems()
+        {
+            var sl = Play.Start().SharedLogic;
+            Views.Instance.Show<CraftView>();
+            Engine.Frame();
+            var view = Views.Instance.Get<CraftView>();
+            var recipe = Field<RecipeView>(view, "_recipeView");
+            Field<Toggle>(view.GetRectOf("tool_pickaxe_stone").GetComponent<CraftElement>(), "_toggle").isOn = true;
+            Click(recipe, "_openButton");
+            Assert.False(sl.Get<CraftModule>().IsRecipeOpened("tool_pickaxe_stone"));
+            Assert.Throws<Exception>(() => sl.Get<CraftModule>().OpenRecipe("tool_pickaxe_stone"));
+
+            Field<Toggle>(view.GetRectOf("tool_axe_stone").GetComponent<CraftElement>(), "_toggle").isOn = true;
+            Click(recipe, "_craftButton");
+            sl.Get<CraftModule>().Craft("tool_axe_stone");
+            Assert.Null(sl.Get<CraftModule>().GetState().ActiveProcess);
+            Assert.Empty(_exceptions);
+        }
+
+        [Fact]
+        public void AnOvenDoesNotStartWithoutSomethingThatBurns()
+        {
+            var sl = ConcreteSLCreater.CreateNewSharedLogic();
+            var fabriques = sl.Get<FabriquesModule>();
+            var storages = sl.Get<StoragesModule>();
+            var oven = fabriques.GetConcreteFabriqueinfo(fabriques.RegisterNew("furniture_smelter", FabriqueState.Normal));
+            storages.Add(oven.InventoryId, "res_scrap_copper", 2);
+            Assert.Null(oven.CurrentReciepeInProgress);
+            storages.Add(oven.InventoryId, "res_stone", 1);
+            Assert.Equal("res_stone", storages.GetAt(oven.InventoryId, 1).ItemId);
+            Assert.Null(oven.CurrentReciepeInProgress);
+        }
+
+        [Fact]
+        public void ABuildSiteTakesTheQuestItemsItNeedsFromTheMailboxAndIsNotCompletedShort()
+        {
+            var sl = ConcreteSLCreater.CreateNewSharedLogic();
+            var trades = sl.Get<ItemsTradeModule>();
+            var mail = sl.Get<MailStorageModule>();
+            mail.AddItem("quest_message_bottle", 2, "test");
+            var trade = trades.RegisterTrade("trade_level_4");
+            trades.AutoAddItemsFromMailStorage(trade);
+            Assert.Equal(1, mail.GetItemCountByID("quest_message_bottle"));
+            Assert.False(trades.CompleteTrade(trade));
+        }
+    }
+}
