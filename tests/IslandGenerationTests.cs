@@ -1,0 +1,41 @@
+using System.Linq;
+using IslandGeneration;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class IslandGenerationTests
+    {
+        // The generator scene's object: its Start runs heights, mesh, textures and objects.
+        private static (float[,] heights, Mesh mesh, Vector3[] palms) Generate()
+        {
+            var island = Object.Instantiate(Resources.Load<GameObject>("IslandGeneration/IslandGenerator"));
+            var palms = island.transform.Find("Trees");
+            // The heights and mesh are worked out on threads while frames go on.
+            Assert.True(Engine.RunUntil(() => palms.Find("Palms") != null, 1000000));
+            var grass = island.GetComponent<IslandTexturesGenerator>().GetGrassMap();
+            Assert.Contains(grass.Cast<float>(), g => g == 0f);
+            Assert.Contains(grass.Cast<float>(), g => g == 1f);
+            return (island.GetComponent<IslandHeightsGenerator>().GetHeights(), island.GetComponent<MeshFilter>().sharedMesh,
+                palms.Find("Palms").Cast<Transform>().Select(t => t.position).ToArray());
+        }
+
+        [Fact]
+        public void J21_AnIslandIsGeneratedFromNoiseAndTheSameSeedGivesTheSameIsland()
+        {
+            Play.Start();
+            var first = Generate();
+            Assert.Equal(256, first.heights.GetLength(0));
+            Assert.Contains(first.heights.Cast<float>(), h => h > 0.5f);
+            Assert.Equal(256 * 256, first.mesh.vertices.Length);
+            Assert.NotEmpty(first.mesh.triangles);
+            Assert.NotEmpty(first.palms);
+
+            var again = Generate();
+            Assert.Equal(first.heights.Cast<float>(), again.heights.Cast<float>());
+            Assert.Equal(first.mesh.vertices, again.mesh.vertices);
+            Assert.Equal(first.palms, again.palms);
+        }
+    }
+}
