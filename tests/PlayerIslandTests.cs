@@ -246,6 +246,72 @@ namespace Game.Tests
             Assert.Equal(1, logic.Get<StatisticModule>().GetStatisticCount(ActionType.Kill, "mob_crab"));
         }
 
+        // An animation event: the engine calls the method the event names.
+        private static object Event(object target, string method, params object[] args)
+        {
+            return target.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public, null, args.Select(a => a.GetType()).ToArray(), null).Invoke(target, args);
+        }
+
+        private static T Wield<T>(SharedLogic.Core.SharedLogicCore logic, GameObject player, string item) where T : Core.Weapons.AbstractTool
+        {
+            var inventory = logic.Get<PlayerInventoryModule>();
+            inventory.Add(item, 1);
+            logic.Get<EquipmentModule>().EquipWeapon(0, inventory.GetIndexOf(item));
+            Event(player.GetComponent<FPWeaponChanger>(), "ChangeWeapon");
+            Engine.Frame();
+            return player.GetComponentInChildren<T>();
+        }
+
+        [Fact]
+        public void J20_AnAggressiveMobSpawnsAtTheFarthestPointAttacksAndFallsToMeleeAndRangedHits()
+        {
+            var logic = Play.Start().SharedLogic;
+            logic.Get<TutorialModule>().SetStep(TutorialStep.Completed);
+            Play.SceneContents("ReefIsland");
+            var scene = Engine.SceneContents["ReefIsland"];
+            Engine.SceneContents["ReefIsland"] = () =>
+            {
+                scene();
+                new GameObject("Near") { tag = "AggroMobPoint" }.transform.position = new Vector3(0, 0, 1);
+                new GameObject("Far") { tag = "AggroMobPoint" }.transform.position = new Vector3(0, 0, 2);
+            };
+            Assert.Empty(Exceptions(() =>
+            {
+                Core.SceneLoader.Load("ReefIsland");
+                Assert.True(Engine.RunUntil(() => GameObject.FindObjectOfType<AggroIslandMob>() != null, 6000));
+                var mob = GameObject.FindObjectOfType<AggroIslandMob>();
+                var player = GameObject.FindWithTag("Player");
+                Assert.Equal(new Vector3(0, 0, 2), mob.transform.position);
+                var stats = logic.Get<PlayerStatsModule>();
+                var health = stats.GetHealth();
+                // The player walks up to the mob (no ground here: he would fall past it).
+                Assert.True(Engine.RunUntil(() => { player.transform.position = new Vector3(0, 0, 0.5f); return Field<bool>(mob.GetComponent<CharacterAttacker>(), "_isAttack"); }, 100));
+                Event(mob.GetComponent<Core.Character.AI.HumanoidInput>(), "MobAttackEvent");
+                Assert.Equal(health - 10, stats.GetHealth());
+
+                var machete = Wield<Core.Weapons.MeleeWeapon>(logic, player, "weapon_machete_iron");
+                CustomButton.AllButtons1["Fire1"].OnPointerDown(null);
+                Engine.Frame();
+                Event(player.GetComponent<FPCharacterAttacker>(), "SendEvent");
+                Assert.Equal(80, mob.Health);
+                Field<RaycastHit[]>(machete, "_hits")[0] = new RaycastHit { collider = mob.GetComponent<CharacterController>() };
+                Event(machete, "Hit", 1, machete.OverridedDamage, player);
+                Assert.Equal(60, mob.Health);
+                Assert.Equal(149, logic.Get<EquipmentModule>().GetInfo().GetEquip(EquipType.weapon).Durability);
+
+                player.transform.position = new Vector3(0, 0, 0.5f);
+                var pistol = Wield<Core.Weapons.RangedWeapon>(logic, player, "firearm_handmade_pistol_iron");
+                var target = Field<Transform>(pistol, "_closestTarget");
+                Assert.Same(mob.GetRangedAimPoint(), target);
+                var xp = logic.Get<ExperienceModule>().GetXP();
+                Event(pistol, "Hit", target, pistol.OverridedDamage, pistol.gameObject);
+                Event(pistol, "Hit", target, pistol.OverridedDamage, pistol.gameObject);
+                Assert.True(mob.IsDead);
+                Assert.Equal(xp + 40, logic.Get<ExperienceModule>().GetXP());
+                Assert.Equal(1, logic.Get<StatisticModule>().GetStatisticCount(ActionType.Kill, "mob_pirate"));
+            }));
+        }
+
         [Fact]
         public void ADropTableRollsByItsWeightsAndRepeatsForTheSameSeedAndStep()
         {
