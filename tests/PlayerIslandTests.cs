@@ -113,6 +113,36 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J14_ABlackMarkBringsTheDeadPlayerBackOnHisIslandWithHisThingsAndIsRefusedWithoutOne()
+        {
+            var logic = OnHomeIsland();
+            var marks = logic.Get<BlackMarkModule>();
+            marks.SpendMarks(marks.GetMarksAmount());
+            logic.Get<PlayerInventoryModule>().Add("res_wood", 5);
+            GameObject.FindWithTag("Player").GetComponent<DamageReceiver>().Damage(200, new GameObject("Pirate") { tag = "Enemy" });
+            Engine.Frame();
+            var popUp = SimpleUI.SimpleUI.Instance.GetOrCreate<DeadPopUp>();
+            popUp.Show();
+            var resurrect = Field<Button>(popUp, "_ressurectButton");
+
+            resurrect.onClick.Invoke();
+            Assert.True(SimpleUI.SimpleUI.Instance.Get<BlackMarkPanel>().gameObject.activeSelf);
+            Assert.True(logic.Get<IslandObjectsModule>().GetDieInfo().NotFinished);
+
+            marks.AddMark(1);
+            resurrect.onClick.Invoke();
+            Assert.True(Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "HomeLocation" && GameObject.FindWithTag("Player")?.GetComponent<SharedLogicPlayerStats>().IsDied() == false, 3000));
+            Assert.Equal(0, marks.GetMarksAmount());
+            Assert.Null(logic.Get<IslandObjectsModule>().GetDieInfo());
+            Assert.Null(GameObject.FindObjectOfType<DeadPlayer>());
+            Assert.Equal(5, logic.Get<PlayerInventoryModule>().Count("res_wood"));
+            Assert.Equal(100, logic.Get<PlayerStatsModule>().GetHealth());
+            logic = Play.Restart().SharedLogic;
+            Assert.Null(logic.Get<IslandObjectsModule>().GetDieInfo());
+            Assert.Equal(0, logic.Get<BlackMarkModule>().GetMarksAmount());
+        }
+
+        [Fact]
         public void J15_ExperienceRaisesTheLevelGrantsASkillPointAndTheHudFollows()
         {
             var logic = OnHomeIsland();
