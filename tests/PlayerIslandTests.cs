@@ -276,6 +276,28 @@ namespace Game.Tests
             Assert.Equal(1, logic.Get<StatisticModule>().GetStatisticCount(ActionType.Kill, "mob_crab"));
         }
 
+        [Fact]
+        public void J19_AnObjectPickedUpByHandReachesTheInventoryAndStaysGone()
+        {
+            var logic = OnHomeIsland();
+            var player = GameObject.FindWithTag("Player");
+            var inventory = logic.Get<PlayerInventoryModule>();
+            Func<int> drops = () => new[] { "res_grass", "food_berries", "res_seeds" }.Sum(inventory.Count);
+            var before = drops();
+            var pickup = GameObject.FindObjectOfType<Core.Interactions.Concrete.PickupInteraction>();
+
+            // What the interaction detector runs on the object under the crosshair when Interact is down.
+            pickup.Run(player);
+            Assert.True(player.GetComponent<Animator>().GetBool(AnimatorHashes.PickUp));
+            Event(player.GetComponent<FPCharacterAttacker>(), "PickUp");
+            Engine.Frame();
+
+            Assert.Null(GameObject.FindObjectOfType<Core.Interactions.Concrete.PickupInteraction>());
+            Assert.True(drops() > before);
+            logic = Play.Restart().SharedLogic;
+            Assert.False(logic.Get<IslandObjectsModule>().GetIslandObjectInfo("HomeLocation", 6).IsAlive);
+        }
+
         // An animation event: the engine calls the method the event names.
         private static object Event(object target, string method, params object[] args)
         {
