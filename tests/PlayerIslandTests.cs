@@ -185,13 +185,29 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J17_TheHudControlsLookAttackSitAndStartAutoHarvest()
+        public void J17_TheHudControlsMoveLookAttackSitAndStartAutoHarvest()
         {
             OnHomeIsland();
             var player = GameObject.FindWithTag("Player");
             var control = player.GetComponent<Core.Character.FirstPersonHands.FirstPersonControl>();
             var hud = SimpleUI.SimpleUI.Instance.Get<UI.PlayerControls.HUDView>();
             var yaw = player.transform.eulerAngles.y;
+            var stick = hud.GetComponentInChildren<CustomJoyStick>();
+            Func<Vector2> at = () => new Vector2(player.transform.position.x, player.transform.position.z);
+            var start = at();
+
+            // The captain's quest dialog holds the player still until it is closed.
+            SimpleUI.Dialog.Instance.GetCloseButton().onClick.Invoke();
+            Input.Touches.Add(new Touch());
+            stick.OnPointerDown(new PointerEventData(null) { position = new Vector2(100, 100) });
+            stick.OnDrag(new PointerEventData(null) { position = new Vector2(100, 180) });
+            Engine.RunUntil(() => false, 30);
+            Assert.InRange((at() - start).magnitude, 1, 10);
+            Input.Touches.Clear();
+            Engine.Frame();
+            start = at();
+            Engine.RunUntil(() => false, 10);
+            Assert.Equal(start, at());
 
             hud.GetComponentInChildren<CustomTouchPad>().OnPointerDown(new PointerEventData(null) { delta = new Vector2(40, 0) });
             Engine.Frame();

@@ -1,7 +1,7 @@
 // Stand-in for Unity's runtime services: Time, Application, Debug (printed to the console with its
 // level), PlayerPrefs (a file in persistentDataPath), Screen/SystemInfo/QualitySettings (fixed device
-// values), Input (no device: nothing is down), the yield instructions and AsyncOperation, and the
-// editor attributes the game's classes carry.
+// values), Input (no device: nothing is down; a test may put a finger in Input.Touches), the yield
+// instructions and AsyncOperation, and the editor attributes the game's classes carry.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -298,10 +298,13 @@ namespace UnityEngine
         public TouchPhase phase;
     }
 
-    // No device: no key, button or touch is ever down.
+    // No device: no key or button is ever down. No finger is on the screen unless a test puts one in
+    // Touches, as a device would report it.
     public static class Input
     {
         public static bool multiTouchEnabled = true;
+
+        public static readonly List<Touch> Touches = new List<Touch>();
 
         public static bool anyKey
         {
@@ -310,7 +313,7 @@ namespace UnityEngine
 
         public static int touchCount
         {
-            get { return 0; }
+            get { return Touches.Count; }
         }
 
         public static Vector3 mousePosition
@@ -320,7 +323,11 @@ namespace UnityEngine
 
         public static Touch GetTouch(int index)
         {
-            throw new ArgumentException("Index out of bounds.");
+            if (index < 0 || index >= Touches.Count)
+            {
+                throw new ArgumentException("Index out of bounds.");
+            }
+            return Touches[index];
         }
 
         public static float GetAxis(string axisName)
