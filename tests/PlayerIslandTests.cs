@@ -149,9 +149,14 @@ namespace Game.Tests
             var points = logic.Get<SkillpointsModule>().GetPoints();
             var hud = SimpleUI.SimpleUI.Instance.Get<UI.PlayerControls.HUDView>();
             var indicator = hud.GetComponentInChildren<XPIndicator>();
+            Field<Button>(hud, "_inventoryButton").onClick.Invoke();
+            var view = SimpleUI.SimpleUI.Instance.Get<InventoryView>().GetComponentInChildren<LevelAndNameView>();
 
             logic.Get<ExperienceModule>().AddXPByReason(120);
+            logic.Get<PlayerStatsModule>().ChangeName("Crusoe");
             Engine.Frame();
+            Assert.Equal("2", Field<TextMeshProUGUI>(view, "_level").text);
+            Assert.Equal("Crusoe", Field<TextMeshProUGUI>(view, "_playerName").text);
 
             Assert.Equal(2, logic.Get<ExperienceModule>().GetLvl());
             Assert.Equal(points + 1, logic.Get<SkillpointsModule>().GetPoints());
