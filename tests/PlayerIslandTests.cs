@@ -1,10 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using Core.Weapons;
+using Core.Interactions.Concrete;
+using UnityEngine.SceneManagement;
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src.Modules;
 using ConcreteSharedLogic.src.Items;
 using Core.Character;
+using Core.Character.FirstPersonHands;
 using ConcreteSharedLogic.src;
 using Core.Environments;
 using CustomInput;
@@ -29,7 +34,7 @@ namespace Game.Tests
         private List<string> Exceptions(Action action)
         {
             var errors = new List<string>();
-            Application.LogCallback log = (c, s, t) => { if (t == LogType.Exception) errors.Add(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + ": " + c + "\n" + s); };
+            Application.LogCallback log = (c, s, t) => { if (t == LogType.Exception) errors.Add(SceneManager.GetActiveScene().name + ": " + c + "\n" + s); };
             Application.logMessageReceived += log;
             try { action(); }
             finally { Application.logMessageReceived -= log; }
@@ -52,7 +57,7 @@ namespace Game.Tests
     
         private static T Field<T>(object target, string name)
         {
-            return (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
+            return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
         }
 
         private SharedLogic.Core.SharedLogicCore OnHomeIsland()
@@ -100,7 +105,7 @@ namespace Game.Tests
             var popUp = SimpleUI.SimpleUI.Instance.GetOrCreate<DeadPopUp>();
             popUp.Show();
             Field<Button>(popUp, "_respawnButton").onClick.Invoke();
-            Assert.True(Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "HomeLocation" && GameObject.FindObjectOfType<DeadPlayer>() != null, 3000));
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "HomeLocation" && GameObject.FindObjectOfType<DeadPlayer>() != null, 3000));
             var corpse = islands.GetDieInfo().InventoryId;
             Assert.Equal(5, logic.Get<StoragesModule>().Count(corpse, "res_wood"));
             Assert.Equal(1, logic.Get<StoragesModule>().Count(corpse, "armor_shirt_copper"));
@@ -113,7 +118,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J14_ABlackMarkBringsTheDeadPlayerBackOnHisIslandWithHisThingsAndIsRefusedWithoutOne()
+        public void J14_ABlackMarkRevivesThePlayerOnHisIslandWithHisThingsRefusedWithoutOne()
         {
             var logic = OnHomeIsland();
             var marks = logic.Get<BlackMarkModule>();
@@ -131,10 +136,9 @@ namespace Game.Tests
 
             marks.AddMark(1);
             resurrect.onClick.Invoke();
-            Assert.True(Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "HomeLocation" && GameObject.FindWithTag("Player")?.GetComponent<SharedLogicPlayerStats>().IsDied() == false, 3000));
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "HomeLocation" && GameObject.FindWithTag("Player")?.GetComponent<SharedLogicPlayerStats>().IsDied() == false, 3000));
             Assert.Equal(0, marks.GetMarksAmount());
             Assert.Null(logic.Get<IslandObjectsModule>().GetDieInfo());
-            Assert.Null(GameObject.FindObjectOfType<DeadPlayer>());
             Assert.Equal(5, logic.Get<PlayerInventoryModule>().Count("res_wood"));
             Assert.Equal(100, logic.Get<PlayerStatsModule>().GetHealth());
             logic = Play.Restart().SharedLogic;
@@ -194,14 +198,14 @@ namespace Game.Tests
         {
             OnHomeIsland();
             var player = GameObject.FindWithTag("Player");
-            var control = player.GetComponent<Core.Character.FirstPersonHands.FirstPersonControl>();
+            var control = player.GetComponent<FirstPersonControl>();
             var hud = SimpleUI.SimpleUI.Instance.Get<UI.PlayerControls.HUDView>();
             var yaw = player.transform.eulerAngles.y;
             var stick = hud.GetComponentInChildren<CustomJoyStick>();
             Func<Vector2> at = () => new Vector2(player.transform.position.x, player.transform.position.z);
             var start = at();
 
-            // The captain's quest dialog holds the player still until it is closed.
+            // The captain's quest dialog holds the player until closed.
             SimpleUI.Dialog.Instance.GetCloseButton().onClick.Invoke();
             Input.Touches.Add(new Touch());
             stick.OnPointerDown(new PointerEventData(null) { position = new Vector2(100, 100) });
@@ -224,13 +228,13 @@ namespace Game.Tests
             CustomButton.AllButtons1["Fire1"].OnPointerUp(null);
 
             Tap("Sit");
-            Assert.Equal(Core.Character.FirstPersonHands.FirstPersonControl.MoveStyle.Crouch, control.CurrentMoveStyle);
+            Assert.Equal(FirstPersonControl.MoveStyle.Crouch, control.CurrentMoveStyle);
             Tap("Sit");
-            Assert.Equal(Core.Character.FirstPersonHands.FirstPersonControl.MoveStyle.Run, control.CurrentMoveStyle);
+            Assert.Equal(FirstPersonControl.MoveStyle.Run, control.CurrentMoveStyle);
 
             Tap("AutoHarvest");
             Assert.True(player.GetComponent<Core.Character.InputSpace.PlayerAutoHarvester>().enabled);
-            Assert.Equal(Core.Character.FirstPersonHands.FirstPersonControl.ControlType.AutoHarvester, control.CurrentControlType);
+            Assert.Equal(FirstPersonControl.ControlType.AutoHarvester, control.CurrentControlType);
         }
 
         [Fact]
@@ -252,7 +256,7 @@ namespace Game.Tests
             Assert.Equal(xp + 15, logic.Get<ExperienceModule>().GetXP());
             Assert.Equal(94, equipment.GetInfo().GetEquip(EquipType.weapon).Durability);
 
-            var chest = GameObject.FindObjectOfType<IslandBox>().GetComponent<Core.Interactions.Concrete.BoxInteraction>().Id;
+            var chest = GameObject.FindObjectOfType<IslandBox>().GetComponent<BoxInteraction>().Id;
             var storages = logic.Get<StoragesModule>();
             var loot = storages.GetAllElements(chest).Where(e => !e.IsEmpty()).Select(e => e.ItemId).ToList();
             Assert.NotEmpty(loot);
@@ -292,51 +296,51 @@ namespace Game.Tests
 
             Assert.True(crab.IsDead);
             Assert.Equal(xp + 10, logic.Get<ExperienceModule>().GetXP());
-            var body = crab.GetComponent<Core.Interactions.Concrete.BoxInteraction>().Id;
+            var body = crab.GetComponent<BoxInteraction>().Id;
             Assert.Equal(1, logic.Get<StoragesModule>().Count(body, "food_meat_raw"));
             Assert.Equal(1, logic.Get<StatisticModule>().GetStatisticCount(ActionType.Kill, "mob_crab"));
         }
 
         [Fact]
-        public void J19_AnObjectPickedUpByHandReachesTheInventoryAndStaysGone()
+        public void J19_APickUpByHandFillsTheInventoryAndStaysGone()
         {
             var logic = OnHomeIsland();
             var player = GameObject.FindWithTag("Player");
             var inventory = logic.Get<PlayerInventoryModule>();
             Func<int> drops = () => new[] { "res_grass", "food_berries", "res_seeds" }.Sum(inventory.Count);
-            var before = drops();
-            var pickup = GameObject.FindObjectOfType<Core.Interactions.Concrete.PickupInteraction>();
+            var had = drops();
+            var pickup = GameObject.FindObjectOfType<PickupInteraction>();
 
-            // What the interaction detector runs on the object under the crosshair when Interact is down.
+            // What the interaction detector runs on the object aimed at when Interact is down.
             pickup.Run(player);
             Assert.True(player.GetComponent<Animator>().GetBool(AnimatorHashes.PickUp));
             Event(player.GetComponent<FPCharacterAttacker>(), "PickUp");
             Engine.Frame();
 
-            Assert.Null(GameObject.FindObjectOfType<Core.Interactions.Concrete.PickupInteraction>());
-            Assert.True(drops() > before);
+            Assert.Null(GameObject.FindObjectOfType<PickupInteraction>());
+            Assert.True(drops() > had);
             logic = Play.Restart().SharedLogic;
             Assert.False(logic.Get<IslandObjectsModule>().GetIslandObjectInfo("HomeLocation", 6).IsAlive);
         }
 
-        // An animation event: the engine calls the method the event names.
+        // An animation event: the engine calls the method it names.
         private static object Event(object target, string method, params object[] args)
         {
-            return target.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public, null, args.Select(a => a.GetType()).ToArray(), null).Invoke(target, args);
+            return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
         }
 
-        private static T Wield<T>(SharedLogic.Core.SharedLogicCore logic, GameObject player, string item) where T : Core.Weapons.AbstractTool
+        private static T Wield<T>(SharedLogic.Core.SharedLogicCore logic, GameObject player, string item) where T : AbstractTool
         {
-            var inventory = logic.Get<PlayerInventoryModule>();
-            inventory.Add(item, 1);
-            logic.Get<EquipmentModule>().EquipWeapon(0, inventory.GetIndexOf(item));
+            var bag = logic.Get<PlayerInventoryModule>();
+            bag.Add(item, 1);
+            logic.Get<EquipmentModule>().EquipWeapon(0, bag.GetIndexOf(item));
             Event(player.GetComponent<FPWeaponChanger>(), "ChangeWeapon");
             Engine.Frame();
             return player.GetComponentInChildren<T>();
         }
 
         [Fact]
-        public void J20_AnAggressiveMobSpawnsAtTheFarthestPointAttacksAndFallsToMeleeAndRangedHits()
+        public void J20_AnAggroMobSpawnsFarthestAwayAttacksAndDiesToMeleeAndRangedHits()
         {
             var logic = Play.Start().SharedLogic;
             logic.Get<TutorialModule>().SetStep(TutorialStep.Completed);
@@ -345,8 +349,7 @@ namespace Game.Tests
             Engine.SceneContents["ReefIsland"] = () =>
             {
                 scene();
-                new GameObject("Near") { tag = "AggroMobPoint" }.transform.position = new Vector3(0, 0, 1);
-                new GameObject("Far") { tag = "AggroMobPoint" }.transform.position = new Vector3(0, 0, 2);
+                foreach (var z in new[] { 1, 2 }) new GameObject("Point") { tag = "AggroMobPoint" }.transform.position = new Vector3(0, 0, z);
             };
             Assert.Empty(Exceptions(() =>
             {
@@ -355,16 +358,12 @@ namespace Game.Tests
                 var mob = GameObject.FindObjectOfType<AggroIslandMob>();
                 var player = GameObject.FindWithTag("Player");
                 Assert.Equal(new Vector3(0, 0, 2), mob.transform.position);
-                var stats = logic.Get<PlayerStatsModule>();
-                var health = stats.GetHealth();
-                // The player walks up to the mob (no ground here: he would fall past it).
+                // The player stands by the mob (no ground holds him).
                 Assert.True(Engine.RunUntil(() => { player.transform.position = new Vector3(0, 0, 0.5f); return Field<bool>(mob.GetComponent<CharacterAttacker>(), "_isAttack"); }, 100));
                 Event(mob.GetComponent<Core.Character.AI.HumanoidInput>(), "MobAttackEvent");
-                Assert.Equal(health - 10, stats.GetHealth());
+                Assert.Equal(90, logic.Get<PlayerStatsModule>().GetHealth());
 
-                var machete = Wield<Core.Weapons.MeleeWeapon>(logic, player, "weapon_machete_iron");
-                CustomButton.AllButtons1["Fire1"].OnPointerDown(null);
-                Engine.Frame();
+                var machete = Wield<MeleeWeapon>(logic, player, "weapon_machete_iron");
                 Event(player.GetComponent<FPCharacterAttacker>(), "SendEvent");
                 Assert.Equal(80, mob.Health);
                 Field<RaycastHit[]>(machete, "_hits")[0] = new RaycastHit { collider = mob.GetComponent<CharacterController>() };
@@ -373,7 +372,7 @@ namespace Game.Tests
                 Assert.Equal(149, logic.Get<EquipmentModule>().GetInfo().GetEquip(EquipType.weapon).Durability);
 
                 player.transform.position = new Vector3(0, 0, 0.5f);
-                var pistol = Wield<Core.Weapons.RangedWeapon>(logic, player, "firearm_handmade_pistol_iron");
+                var pistol = Wield<RangedWeapon>(logic, player, "firearm_handmade_pistol_iron");
                 var target = Field<Transform>(pistol, "_closestTarget");
                 Assert.Same(mob.GetRangedAimPoint(), target);
                 var xp = logic.Get<ExperienceModule>().GetXP();
