@@ -1,10 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using Core.Weapons;
+using Core.Interactions.Concrete;
+using UnityEngine.SceneManagement;
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src.Modules;
 using ConcreteSharedLogic.src.Items;
 using Core.Character;
+using Core.Character.FirstPersonHands;
 using ConcreteSharedLogic.src;
 using Core.Environments;
 using CustomInput;
@@ -29,7 +34,7 @@ namespace Game.Tests
         private List<string> Exceptions(Action action)
         {
             var errors = new List<string>();
-            Application.LogCallback log = (c, s, t) => { if (t == LogType.Exception) errors.Add(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + ": " + c + "\n" + s); };
+            Application.LogCallback log = (c, s, t) => { if (t == LogType.Exception) errors.Add(SceneManager.GetActiveScene().name + ": " + c + "\n" + s); };
             Application.logMessageReceived += log;
             try { action(); }
             finally { Application.logMessageReceived -= log; }
@@ -52,7 +57,7 @@ namespace Game.Tests
     
         private static T Field<T>(object target, string name)
         {
-            return (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
+            return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
         }
 
         private SharedLogic.Core.SharedLogicCore OnHomeIsland()
@@ -100,7 +105,7 @@ namespace Game.Tests
             var popUp = SimpleUI.SimpleUI.Instance.GetOrCreate<DeadPopUp>();
             popUp.Show();
             Field<Button>(popUp, "_respawnButton").onClick.Invoke();
-            Assert.True(Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "HomeLocation" && GameObject.FindObjectOfType<DeadPlayer>() != null, 3000));
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "HomeLocation" && GameObject.FindObjectOfType<DeadPlayer>() != null, 3000));
             var corpse = islands.GetDieInfo().InventoryId;
             Assert.Equal(5, logic.Get<StoragesModule>().Count(corpse, "res_wood"));
             Assert.Equal(1, logic.Get<StoragesModule>().Count(corpse, "armor_shirt_copper"));
@@ -113,15 +118,49 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J14_ABlackMarkRevivesThePlayerOnHisIslandWithHisThingsRefusedWithoutOne()
+        {
+            var logic = OnHomeIsland();
+            var marks = logic.Get<BlackMarkModule>();
+            marks.SpendMarks(marks.GetMarksAmount());
+            logic.Get<PlayerInventoryModule>().Add("res_wood", 5);
+            GameObject.FindWithTag("Player").GetComponent<DamageReceiver>().Damage(200, new GameObject("Pirate") { tag = "Enemy" });
+            Engine.Frame();
+            var popUp = SimpleUI.SimpleUI.Instance.GetOrCreate<DeadPopUp>();
+            popUp.Show();
+            var resurrect = Field<Button>(popUp, "_ressurectButton");
+
+            resurrect.onClick.Invoke();
+            Assert.True(SimpleUI.SimpleUI.Instance.Get<BlackMarkPanel>().gameObject.activeSelf);
+            Assert.True(logic.Get<IslandObjectsModule>().GetDieInfo().NotFinished);
+
+            marks.AddMark(1);
+            resurrect.onClick.Invoke();
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "HomeLocation" && GameObject.FindWithTag("Player")?.GetComponent<SharedLogicPlayerStats>().IsDied() == false, 3000));
+            Assert.Equal(0, marks.GetMarksAmount());
+            Assert.Null(logic.Get<IslandObjectsModule>().GetDieInfo());
+            Assert.Equal(5, logic.Get<PlayerInventoryModule>().Count("res_wood"));
+            Assert.Equal(100, logic.Get<PlayerStatsModule>().GetHealth());
+            logic = Play.Restart().SharedLogic;
+            Assert.Null(logic.Get<IslandObjectsModule>().GetDieInfo());
+            Assert.Equal(0, logic.Get<BlackMarkModule>().GetMarksAmount());
+        }
+
+        [Fact]
         public void J15_ExperienceRaisesTheLevelGrantsASkillPointAndTheHudFollows()
         {
             var logic = OnHomeIsland();
             var points = logic.Get<SkillpointsModule>().GetPoints();
             var hud = SimpleUI.SimpleUI.Instance.Get<UI.PlayerControls.HUDView>();
             var indicator = hud.GetComponentInChildren<XPIndicator>();
+            Field<Button>(hud, "_inventoryButton").onClick.Invoke();
+            var view = SimpleUI.SimpleUI.Instance.Get<InventoryView>().GetComponentInChildren<LevelAndNameView>();
 
             logic.Get<ExperienceModule>().AddXPByReason(120);
+            logic.Get<PlayerStatsModule>().ChangeName("Crusoe");
             Engine.Frame();
+            Assert.Equal("2", Field<TextMeshProUGUI>(view, "_level").text);
+            Assert.Equal("Crusoe", Field<TextMeshProUGUI>(view, "_playerName").text);
 
             Assert.Equal(2, logic.Get<ExperienceModule>().GetLvl());
             Assert.Equal(points + 1, logic.Get<SkillpointsModule>().GetPoints());
@@ -155,13 +194,29 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J17_TheHudControlsLookAttackSitAndStartAutoHarvest()
+        public void J17_TheHudControlsMoveLookAttackSitAndStartAutoHarvest()
         {
             OnHomeIsland();
             var player = GameObject.FindWithTag("Player");
-            var control = player.GetComponent<Core.Character.FirstPersonHands.FirstPersonControl>();
+            var control = player.GetComponent<FirstPersonControl>();
             var hud = SimpleUI.SimpleUI.Instance.Get<UI.PlayerControls.HUDView>();
             var yaw = player.transform.eulerAngles.y;
+            var stick = hud.GetComponentInChildren<CustomJoyStick>();
+            Func<Vector2> at = () => new Vector2(player.transform.position.x, player.transform.position.z);
+            var start = at();
+
+            // The captain's quest dialog holds the player until closed.
+            SimpleUI.Dialog.Instance.GetCloseButton().onClick.Invoke();
+            Input.Touches.Add(new Touch());
+            stick.OnPointerDown(new PointerEventData(null) { position = new Vector2(100, 100) });
+            stick.OnDrag(new PointerEventData(null) { position = new Vector2(100, 180) });
+            Engine.RunUntil(() => false, 30);
+            Assert.InRange((at() - start).magnitude, 1, 10);
+            Input.Touches.Clear();
+            Engine.Frame();
+            start = at();
+            Engine.RunUntil(() => false, 10);
+            Assert.Equal(start, at());
 
             hud.GetComponentInChildren<CustomTouchPad>().OnPointerDown(new PointerEventData(null) { delta = new Vector2(40, 0) });
             Engine.Frame();
@@ -173,13 +228,13 @@ namespace Game.Tests
             CustomButton.AllButtons1["Fire1"].OnPointerUp(null);
 
             Tap("Sit");
-            Assert.Equal(Core.Character.FirstPersonHands.FirstPersonControl.MoveStyle.Crouch, control.CurrentMoveStyle);
+            Assert.Equal(FirstPersonControl.MoveStyle.Crouch, control.CurrentMoveStyle);
             Tap("Sit");
-            Assert.Equal(Core.Character.FirstPersonHands.FirstPersonControl.MoveStyle.Run, control.CurrentMoveStyle);
+            Assert.Equal(FirstPersonControl.MoveStyle.Run, control.CurrentMoveStyle);
 
             Tap("AutoHarvest");
             Assert.True(player.GetComponent<Core.Character.InputSpace.PlayerAutoHarvester>().enabled);
-            Assert.Equal(Core.Character.FirstPersonHands.FirstPersonControl.ControlType.AutoHarvester, control.CurrentControlType);
+            Assert.Equal(FirstPersonControl.ControlType.AutoHarvester, control.CurrentControlType);
         }
 
         [Fact]
@@ -201,7 +256,7 @@ namespace Game.Tests
             Assert.Equal(xp + 15, logic.Get<ExperienceModule>().GetXP());
             Assert.Equal(94, equipment.GetInfo().GetEquip(EquipType.weapon).Durability);
 
-            var chest = GameObject.FindObjectOfType<IslandBox>().GetComponent<Core.Interactions.Concrete.BoxInteraction>().Id;
+            var chest = GameObject.FindObjectOfType<IslandBox>().GetComponent<BoxInteraction>().Id;
             var storages = logic.Get<StoragesModule>();
             var loot = storages.GetAllElements(chest).Where(e => !e.IsEmpty()).Select(e => e.ItemId).ToList();
             Assert.NotEmpty(loot);
@@ -241,9 +296,92 @@ namespace Game.Tests
 
             Assert.True(crab.IsDead);
             Assert.Equal(xp + 10, logic.Get<ExperienceModule>().GetXP());
-            var body = crab.GetComponent<Core.Interactions.Concrete.BoxInteraction>().Id;
+            var body = crab.GetComponent<BoxInteraction>().Id;
             Assert.Equal(1, logic.Get<StoragesModule>().Count(body, "food_meat_raw"));
             Assert.Equal(1, logic.Get<StatisticModule>().GetStatisticCount(ActionType.Kill, "mob_crab"));
+        }
+
+        [Fact]
+        public void J19_APickUpByHandFillsTheInventoryAndStaysGone()
+        {
+            var logic = OnHomeIsland();
+            var player = GameObject.FindWithTag("Player");
+            var inventory = logic.Get<PlayerInventoryModule>();
+            Func<int> drops = () => new[] { "res_grass", "food_berries", "res_seeds" }.Sum(inventory.Count);
+            var had = drops();
+            var pickup = GameObject.FindObjectOfType<PickupInteraction>();
+
+            // What the interaction detector runs on the object aimed at when Interact is down.
+            pickup.Run(player);
+            Assert.True(player.GetComponent<Animator>().GetBool(AnimatorHashes.PickUp));
+            Event(player.GetComponent<FPCharacterAttacker>(), "PickUp");
+            Engine.Frame();
+
+            Assert.Null(GameObject.FindObjectOfType<PickupInteraction>());
+            Assert.True(drops() > had);
+            logic = Play.Restart().SharedLogic;
+            Assert.False(logic.Get<IslandObjectsModule>().GetIslandObjectInfo("HomeLocation", 6).IsAlive);
+        }
+
+        // An animation event: the engine calls the method it names.
+        private static object Event(object target, string method, params object[] args)
+        {
+            return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
+        }
+
+        private static T Wield<T>(SharedLogic.Core.SharedLogicCore logic, GameObject player, string item) where T : AbstractTool
+        {
+            var bag = logic.Get<PlayerInventoryModule>();
+            bag.Add(item, 1);
+            logic.Get<EquipmentModule>().EquipWeapon(0, bag.GetIndexOf(item));
+            Event(player.GetComponent<FPWeaponChanger>(), "ChangeWeapon");
+            Engine.Frame();
+            return player.GetComponentInChildren<T>();
+        }
+
+        [Fact]
+        public void J20_AnAggroMobSpawnsFarthestAwayAttacksAndDiesToMeleeAndRangedHits()
+        {
+            var logic = Play.Start().SharedLogic;
+            logic.Get<TutorialModule>().SetStep(TutorialStep.Completed);
+            Play.SceneContents("ReefIsland");
+            var scene = Engine.SceneContents["ReefIsland"];
+            Engine.SceneContents["ReefIsland"] = () =>
+            {
+                scene();
+                foreach (var z in new[] { 1, 2 }) new GameObject("Point") { tag = "AggroMobPoint" }.transform.position = new Vector3(0, 0, z);
+            };
+            Assert.Empty(Exceptions(() =>
+            {
+                Core.SceneLoader.Load("ReefIsland");
+                Assert.True(Engine.RunUntil(() => GameObject.FindObjectOfType<AggroIslandMob>() != null, 6000));
+                var mob = GameObject.FindObjectOfType<AggroIslandMob>();
+                var player = GameObject.FindWithTag("Player");
+                Assert.Equal(new Vector3(0, 0, 2), mob.transform.position);
+                // The player stands by the mob (no ground holds him).
+                Assert.True(Engine.RunUntil(() => { player.transform.position = new Vector3(0, 0, 0.5f); return Field<bool>(mob.GetComponent<CharacterAttacker>(), "_isAttack"); }, 100));
+                Event(mob.GetComponent<Core.Character.AI.HumanoidInput>(), "MobAttackEvent");
+                Assert.Equal(90, logic.Get<PlayerStatsModule>().GetHealth());
+
+                var machete = Wield<MeleeWeapon>(logic, player, "weapon_machete_iron");
+                Event(player.GetComponent<FPCharacterAttacker>(), "SendEvent");
+                Assert.Equal(80, mob.Health);
+                Field<RaycastHit[]>(machete, "_hits")[0] = new RaycastHit { collider = mob.GetComponent<CharacterController>() };
+                Event(machete, "Hit", 1, machete.OverridedDamage, player);
+                Assert.Equal(60, mob.Health);
+                Assert.Equal(149, logic.Get<EquipmentModule>().GetInfo().GetEquip(EquipType.weapon).Durability);
+
+                player.transform.position = new Vector3(0, 0, 0.5f);
+                var pistol = Wield<RangedWeapon>(logic, player, "firearm_handmade_pistol_iron");
+                var target = Field<Transform>(pistol, "_closestTarget");
+                Assert.Same(mob.GetRangedAimPoint(), target);
+                var xp = logic.Get<ExperienceModule>().GetXP();
+                Event(pistol, "Hit", target, pistol.OverridedDamage, pistol.gameObject);
+                Event(pistol, "Hit", target, pistol.OverridedDamage, pistol.gameObject);
+                Assert.True(mob.IsDead);
+                Assert.Equal(xp + 40, logic.Get<ExperienceModule>().GetXP());
+                Assert.Equal(1, logic.Get<StatisticModule>().GetStatisticCount(ActionType.Kill, "mob_pirate"));
+            }));
         }
 
         [Fact]
