@@ -110,27 +110,44 @@ namespace Game.Tests
             Assert.True(daily.TimeToNextReward() > 0);
         }
 
-        // The tutorial is an object of the HomeLocation scene (the engine's part); its StartChest is a place in that scene.
+        // The tutorial is an object of the HomeLocation scene (the engine's part), with its named places;
+        // the player starts by the start chest (the raft's copper box).
         private static Tutorial.TutorialManager EnterHomeWithTutorial()
         {
-            Play.Island("HomeLocation");
-            var tutorial = Object.Instantiate(Resources.Load<GameObject>("TutorialManager")).GetComponent<Tutorial.TutorialManager>();
-            tutorial.GetTargetManager().AddUnit("StartChest", new GameObject("StartChest"));
+            Play.SceneContents("HomeLocation");
+            var scene = Engine.SceneContents["HomeLocation"];
+            Engine.SceneContents["HomeLocation"] = () =>
+            {
+                scene();
+                GameObject.FindWithTag("PlayerSpawn").transform.position = new Vector3(196, 12.5f, 104);
+                var manager = Object.Instantiate(Resources.Load<GameObject>("TutorialManager")).GetComponent<Tutorial.TutorialManager>();
+                foreach (var place in new[] { "StartChest:199.66,12.56,107.98", "EnemySpawnPlace:192,12.5,100", "BuildingPlace_0:190,12.5,108",
+                    "BuildingPlace_1:191,12.5,108", "BuildingPlace_2:190,12.5,109", "BuildingPlace_3:189,12.5,108", "BuildingPlace_4:190,12.5,107", "BuildingPlace_Chest:190,12.5,110" })
+                {
+                    var at = System.Array.ConvertAll(place.Split(':')[1].Split(','), float.Parse);
+                    manager.GetTargetManager().AddUnit(place.Split(':')[0], new GameObject(place.Split(':')[0]) { transform = { position = new Vector3(at[0], at[1], at[2]) } });
+                }
+            };
+            Core.SceneLoader.Load("HomeLocation");
+            Assert.True(Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "HomeLocation" && GameObject.FindWithTag("Player") != null, 3000));
             Engine.RunUntil(() => false, 3);
-            return tutorial;
+            return Object.FindObjectOfType<Tutorial.TutorialManager>();
         }
 
         [Fact]
-        public void TheTutorialStartsOnHomeLocationAndALookAroundEndsItsFirstStep()
+        public void TheTutorialRunsItsStepsOnThePlayersActionsToCompletedAndResumesFromItsSave()
         {
             var game = Play.Start();
             var tutorial = EnterHomeWithTutorial();
             var steps = game.SharedLogic.Get<TutorialModule>();
             var hud = SimpleUI.SimpleUI.Instance.Get<HUDView>();
+            var player = GameObject.FindWithTag("Player");
+            System.Func<TutorialStep, bool> reached = step => Engine.RunUntil(() => steps.GetStep() == step, 600);
             Assert.Equal(TutorialStep.EyeСontrol, steps.GetStep());
             Assert.False(hud.transform.Find("Inventory").GetComponent<CanvasGroup>().interactable);
             Assert.False(hud.Joystick.activeSelf);
 
+            // EyeControl: the player looks around.
             var pad = hud.Touchpad.GetComponent<CustomInput.CustomTouchPad>();
             Assert.True(Engine.RunUntil(() =>
             {
@@ -140,6 +157,38 @@ namespace Game.Tests
             Assert.True(hud.Joystick.activeSelf);
             Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
             Assert.Equal(TutorialStep.MoveControl, Play.Restart().SharedLogic.Get<TutorialModule>().GetStep());
+            tutorial = EnterHomeWithTutorial();
+            game = ConcreteSharedLogic.src.UnitySharedLogic.Instance;
+            steps = game.SharedLogic.Get<TutorialModule>();
+            hud = SimpleUI.SimpleUI.Instance.Get<HUDView>();
+            player = GameObject.FindWithTag("Player");
+            Assert.Equal(TutorialStep.MoveControl, steps.GetStep());
+
+            // MoveControl, MoveControlToChest: the joystick held forward walks the player (turned to the chest) up to it.
+            // (A new joystick type takes a new press; the ground holds the player at its height.)
+            var stick = hud.GetComponentInChildren<CustomInput.CustomJoyStick>();
+            Input.Touches.Add(new Touch());
+            foreach (var step in new[] { TutorialStep.MoveControlToChest, TutorialStep.OpenContainer })
+            {
+                stick.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(100, 100) });
+                stick.OnDrag(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(100, 180) });
+                Assert.True(Engine.RunUntil(() =>
+                {
+                    player.transform.position = new Vector3(player.transform.position.x, 12.5f, player.transform.position.z);
+                    return steps.GetStep() == step;
+                }, 600), steps.GetStep() + " " + player.transform.position + string.Join("\n----\n", _errors));
+            }
+            Input.Touches.Clear();
+            stick.OnPointerUp(new UnityEngine.EventSystems.PointerEventData(null));
+
+            // OpenContainer, GetItemsFromContainer: the chest is opened (what Interact on it runs) and emptied with Take All.
+            var chest = System.Array.Find(Object.FindObjectsOfType<Core.Interactions.Concrete.BoxInteraction>(), b => b.name.StartsWith("furniture_box_copper"));
+            chest.Run(player);
+            Assert.True(reached(TutorialStep.GetItemsFromContainer), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+            var inventory = SimpleUI.SimpleUI.Instance.Get<SimpleUI.Inventory.InventoryView>();
+            Click(inventory, "_otherInventory/_takeAllButton");
+            Assert.True(reached(TutorialStep.ItemsEquiping), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+            Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
         }
 
         [Fact]
