@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using ConcreteSharedLogic;
 using ConcreteSharedLogic.Modules;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
@@ -31,6 +32,17 @@ namespace Game.Tests
         {
             if (type == LogType.Exception)
                 _errors.Add(condition + "\n" + stackTrace);
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(owner);
+        }
+
+        // An animation event: the engine calls the method it names.
+        private static void Event(object target, string method, params object[] args)
+        {
+            target.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).Invoke(target, args);
         }
 
         private static void Click(Component view, string path)
@@ -142,7 +154,12 @@ namespace Game.Tests
             var steps = game.SharedLogic.Get<TutorialModule>();
             var hud = SimpleUI.SimpleUI.Instance.Get<HUDView>();
             var player = GameObject.FindWithTag("Player");
-            System.Func<TutorialStep, bool> reached = step => Engine.RunUntil(() => steps.GetStep() == step, 600);
+            // The ground holds the player at its height (no physics here).
+            System.Func<TutorialStep, bool> reached = step => Engine.RunUntil(() =>
+            {
+                player.transform.position = new Vector3(player.transform.position.x, 12.5f, player.transform.position.z);
+                return steps.GetStep() == step;
+            }, 600);
             Assert.Equal(TutorialStep.EyeСontrol, steps.GetStep());
             Assert.False(hud.transform.Find("Inventory").GetComponent<CanvasGroup>().interactable);
             Assert.False(hud.Joystick.activeSelf);
@@ -165,18 +182,14 @@ namespace Game.Tests
             Assert.Equal(TutorialStep.MoveControl, steps.GetStep());
 
             // MoveControl, MoveControlToChest: the joystick held forward walks the player (turned to the chest) up to it.
-            // (A new joystick type takes a new press; the ground holds the player at its height.)
+            // (A new joystick type takes a new press.)
             var stick = hud.GetComponentInChildren<CustomInput.CustomJoyStick>();
             Input.Touches.Add(new Touch());
             foreach (var step in new[] { TutorialStep.MoveControlToChest, TutorialStep.OpenContainer })
             {
                 stick.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(100, 100) });
                 stick.OnDrag(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(100, 180) });
-                Assert.True(Engine.RunUntil(() =>
-                {
-                    player.transform.position = new Vector3(player.transform.position.x, 12.5f, player.transform.position.z);
-                    return steps.GetStep() == step;
-                }, 600), steps.GetStep() + " " + player.transform.position + string.Join("\n----\n", _errors));
+                Assert.True(reached(step), steps.GetStep() + " " + player.transform.position + string.Join("\n----\n", _errors));
             }
             Input.Touches.Clear();
             stick.OnPointerUp(new UnityEngine.EventSystems.PointerEventData(null));
@@ -188,6 +201,44 @@ namespace Game.Tests
             var inventory = SimpleUI.SimpleUI.Instance.Get<SimpleUI.Inventory.InventoryView>();
             Click(inventory, "_otherInventory/_takeAllButton");
             Assert.True(reached(TutorialStep.ItemsEquiping), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+
+            // ItemsEquiping, CloseInventory: the pistol from the chest is worn (a double tap on it), the inventory closed.
+            var e = new UnityEngine.EventSystems.PointerEventData(null);
+            var pistol = inventory.GetComponentsInChildren<SimpleUI.Inventory.InventoryElement>().First(c => !c.IsEmpty && c.Item.Id == "firearm_handmade_pistol_iron");
+            pistol.GetTouchHandler().OnPointerDown(e);
+            pistol.GetTouchHandler().OnPointerDown(e);
+            pistol.GetTouchHandler().OnPointerUp(e);
+            Assert.True(reached(TutorialStep.CloseInventory), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+            Click(inventory, "_closeButton");
+            Assert.True(reached(TutorialStep.OpenCraftForAxe), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+
+            // OpenCraftForAxe, CraftAxe, CloseCraftAfterAxe: the Craft button, the axe's recipe and its craft button, the close button.
+            Click(hud, "Craft");
+            Assert.True(reached(TutorialStep.CraftAxe), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+            var craft = SimpleUI.SimpleUI.Instance.Get<SimpleUI.Craft.CraftView>();
+            Field<Toggle>(craft.GetRectOf("tool_axe_stone").GetComponent<SimpleUI.Craft.CraftElement>(), "_toggle").isOn = true;
+            Click(Field<Component>(craft, "_recipeView"), "_craftButton");
+            Assert.True(reached(TutorialStep.CloseCraftAfterAxe), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+            Click(craft, "_closeButton");
+            Assert.True(reached(TutorialStep.Chop), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+
+            // Chop: Interact held on the nearest tree (what the detector runs on it) takes up the axe; each swing's
+            // animation event extracts from the tree the cast hits, until it falls.
+            var tree = Object.FindObjectsOfType<Core.Interactions.Concrete.ChopInteraction>().OrderBy(t => Vector3.Distance(t.transform.position, player.transform.position)).First();
+            CustomInput.CustomButton.AllButtons1["Interact"].OnPointerDown(null);
+            tree.Run(player);
+            Engine.RunUntil(() => false, 5);
+            Event(player.GetComponent<FPWeaponChanger>(), "ChangeWeapon");
+            Engine.RunUntil(() => false, 5);
+            var axe = player.GetComponentInChildren<Core.Weapons.MeleeWeapon>();
+            Field<RaycastHit[]>(axe, "_hits")[0] = new RaycastHit { collider = tree.GetComponent<Collider>() };
+            while (tree != null && steps.GetStep() == TutorialStep.Chop)
+            {
+                Event(axe, "Extract", 1);
+                reached(TutorialStep.War);
+            }
+            CustomInput.CustomButton.AllButtons1["Interact"].OnPointerUp(null);
+            Assert.True(reached(TutorialStep.War), steps.GetStep() + " " + string.Join("\n----\n", _errors));
             Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
         }
 
