@@ -175,6 +175,7 @@ namespace Game.Tests
             Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
             Assert.Equal(TutorialStep.MoveControl, Play.Restart().SharedLogic.Get<TutorialModule>().GetStep());
             tutorial = EnterHomeWithTutorial();
+            pad = SimpleUI.SimpleUI.Instance.Get<HUDView>().Touchpad.GetComponent<CustomInput.CustomTouchPad>();
             game = ConcreteSharedLogic.src.UnitySharedLogic.Instance;
             steps = game.SharedLogic.Get<TutorialModule>();
             hud = SimpleUI.SimpleUI.Instance.Get<HUDView>();
@@ -239,6 +240,28 @@ namespace Game.Tests
             }
             CustomInput.CustomButton.AllButtons1["Interact"].OnPointerUp(null);
             Assert.True(reached(TutorialStep.War), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+            Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
+
+            // War: the pistol is back in hand (its change animation's event); each shot's event hits the tutorial pirate.
+            Event(player.GetComponent<FPWeaponChanger>(), "ChangeWeapon");
+            Engine.RunUntil(() => false, 5);
+            var gun = player.GetComponentInChildren<Core.Weapons.RangedWeapon>();
+            var pirate = Object.FindObjectOfType<Tutorial.TutorIslandMob>();
+            // The player turns until the pirate is in his sights.
+            Assert.True(Engine.RunUntil(() =>
+            {
+                pad.OnDrag(new UnityEngine.EventSystems.PointerEventData(null) { delta = new Vector2(20, 0) });
+                return !reached(TutorialStep.War) || Field<Transform>(gun, "_closestTarget") == pirate.GetRangedAimPoint();
+            }, 300));
+            while (pirate.Health > 0)
+                Event(gun, "Hit", pirate.GetRangedAimPoint(), gun.OverridedDamage, gun.gameObject);
+            Assert.True(reached(TutorialStep.OpenPirateContainer), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+
+            // OpenPirateContainer, GetPirateLoot: the pirate's body is opened and emptied.
+            pirate.GetComponent<Core.Interactions.Concrete.BoxInteraction>().Run(player);
+            Assert.True(reached(TutorialStep.GetPirateLoot), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+            Click(inventory, "_otherInventory/_takeAllButton");
+            Assert.True(reached(TutorialStep.Build), steps.GetStep() + " " + string.Join("\n----\n", _errors));
             Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
         }
 
