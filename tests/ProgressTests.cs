@@ -143,7 +143,16 @@ namespace Game.Tests
             Core.SceneLoader.Load("HomeLocation");
             Assert.True(Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "HomeLocation" && GameObject.FindWithTag("Player") != null, 3000));
             Engine.RunUntil(() => false, 3);
-            return Object.FindObjectOfType<Tutorial.TutorialManager>();
+            var tutorial = Object.FindObjectOfType<Tutorial.TutorialManager>();
+            // The scene's references into the HUD's building panel.
+            var panel = SimpleUI.SimpleUI.Instance.Get<HUDView>().transform.Find("Building/Panel");
+            if (tutorial != null)
+            {
+                tutorial.BuildingScrollViewRect = (RectTransform)panel.Find("BuildsView");
+                tutorial.FurnScrollViewRect = (RectTransform)panel.Find("FurnsView");
+                tutorial.FurnRect = (RectTransform)panel.Find("FurnsTab");
+            }
+            return tutorial;
         }
 
         [Fact]
@@ -203,12 +212,15 @@ namespace Game.Tests
             Click(inventory, "_otherInventory/_takeAllButton");
             Assert.True(reached(TutorialStep.ItemsEquiping), steps.GetStep() + " " + string.Join("\n----\n", _errors));
 
-            // ItemsEquiping, CloseInventory: the pistol from the chest is worn (a double tap on it), the inventory closed.
+            // ItemsEquiping, CloseInventory: the armour and the pistol from the chest are worn (a double tap on each), the inventory closed.
             var e = new UnityEngine.EventSystems.PointerEventData(null);
-            var pistol = inventory.GetComponentsInChildren<SimpleUI.Inventory.InventoryElement>().First(c => !c.IsEmpty && c.Item.Id == "firearm_handmade_pistol_iron");
-            pistol.GetTouchHandler().OnPointerDown(e);
-            pistol.GetTouchHandler().OnPointerDown(e);
-            pistol.GetTouchHandler().OnPointerUp(e);
+            foreach (var id in new[] { "armor_hat_copper", "armor_shirt_copper", "armor_pants_copper", "armor_boots_copper", "firearm_handmade_pistol_iron" })
+            {
+                var cell = inventory.GetComponentsInChildren<SimpleUI.Inventory.InventoryElement>().First(c => !c.IsEmpty && c.Item.Id == id);
+                cell.GetTouchHandler().OnPointerDown(e);
+                cell.GetTouchHandler().OnPointerDown(e);
+                cell.GetTouchHandler().OnPointerUp(e);
+            }
             Assert.True(reached(TutorialStep.CloseInventory), steps.GetStep() + " " + string.Join("\n----\n", _errors));
             Click(inventory, "_closeButton");
             Assert.True(reached(TutorialStep.OpenCraftForAxe), steps.GetStep() + " " + string.Join("\n----\n", _errors));
@@ -262,6 +274,39 @@ namespace Game.Tests
             Assert.True(reached(TutorialStep.GetPirateLoot), steps.GetStep() + " " + string.Join("\n----\n", _errors));
             Click(inventory, "_otherInventory/_takeAllButton");
             Assert.True(reached(TutorialStep.Build), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+
+            // Build: the player walks to the building place (it holds him there), opens the building panel (its button),
+            // takes the highlighted foundation and places four of them (the physics casts give what a foundation beside gives).
+            Input.Touches.Add(new Touch());
+            stick.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(100, 100) });
+            stick.OnDrag(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(100, 180) });
+            Assert.True(Engine.RunUntil(() => !reached(TutorialStep.Build) || Core.Character.FirstPersonHands.FirstPersonControl.IsLockMove, 600), player.transform.position.ToString());
+            Input.Touches.Clear();
+            stick.OnPointerUp(new UnityEngine.EventSystems.PointerEventData(null));
+            var panel = hud.transform.Find("Building/Panel").gameObject;
+            panel.SetActive(true);
+            Engine.RunUntil(() => false, 3);
+            panel.transform.Find("BuildsView/Viewport/Builds").GetChild(1).GetComponent<Toggle>().isOn = true;
+            var saver = Object.FindObjectOfType<Core.Building.BuildSaver>();
+            var found = saver.GetComponentsInChildren<Core.Building.BuildUnit>().First(u => u.transform.parent == saver.transform && u.GetLevel() == 1);
+            for (var i = 0; i < 4; i++)
+            {
+                Engine.RunUntil(() => false, 2);
+                var preview = Object.FindObjectsOfType<Core.Building.BuildUnit>().First(u => u.GetLevel() == 0);
+                System.Action support = () =>
+                {
+                    preview.SetStability(found.GetStability() * 0.5f);
+                    preview.GetStabilityUnit().GetType().GetField("_parentTrans", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(preview.GetStabilityUnit(), found.transform);
+                };
+                support();
+                CustomInput.CustomButton.AllButtons1["Build"].Release();
+                Engine.Frame();
+                support();
+                Engine.RunUntil(() => false, 3);
+            }
+            Assert.Equal(4, steps.GetTutorialStepCounter(TutorialStep.Build));
+            panel.SetActive(false);
+            Assert.True(reached(TutorialStep.OpenCraftForBox), steps.GetStep() + " " + string.Join("\n----\n", _errors));
             Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
         }
 
