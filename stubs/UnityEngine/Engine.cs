@@ -368,9 +368,11 @@ namespace UnityEngine
         private static void ProcessDestroyQueue()
         {
             var due = DestroyQueue.Where(p => p.Value <= Time.time).ToArray();
+            // Removed by time, not by equality: an object queued twice is destroyed by its first entry,
+            // and a destroyed object equals nothing, so its second entry would never leave the queue.
+            DestroyQueue.RemoveAll(p => p.Value <= Time.time);
             foreach (var pair in due)
             {
-                DestroyQueue.Remove(pair);
                 DestroyNow(pair.Key);
             }
         }
