@@ -307,6 +307,30 @@ namespace Game.Tests
             Assert.Equal(4, steps.GetTutorialStepCounter(TutorialStep.Build));
             panel.SetActive(false);
             Assert.True(reached(TutorialStep.OpenCraftForBox), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+
+            // OpenCraftForBox, CraftBox, CloseCraftAfterBox: as for the axe, with the wooden chest.
+            Click(hud, "Craft");
+            Assert.True(reached(TutorialStep.CraftBox), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+            Field<Toggle>(craft.GetRectOf("furniture_box_wood").GetComponent<SimpleUI.Craft.CraftElement>(), "_toggle").isOn = true;
+            Click(Field<Component>(craft, "_recipeView"), "_craftButton");
+            Assert.True(reached(TutorialStep.CloseCraftAfterBox), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+            Click(craft, "_closeButton");
+            Assert.True(reached(TutorialStep.BuildChest), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+
+            // BuildChest: the building panel, the chest, its place (a free anchor, as the casts would find), the panel closed.
+            panel.SetActive(true);
+            Engine.RunUntil(() => false, 3);
+            panel.GetComponentsInChildren<FurnUnitUI>().First(w => w.GetID() == "furniture_box_wood").GetToggle().isOn = true;
+            var chestPreview = Object.FindObjectsOfType<Core.Building.FurnUnit>().First(f => f.enabled);
+            foreach (var frames in new[] { 1, 3 })
+            {
+                chestPreview.GetType().GetField("_correct", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(chestPreview, true);
+                if (frames == 1)
+                    CustomInput.CustomButton.AllButtons1["Build"].Release();
+                Engine.RunUntil(() => false, frames);
+            }
+            panel.SetActive(false);
+            Assert.True(reached(TutorialStep.AutoHarvest), steps.GetStep() + " " + string.Join("\n----\n", _errors));
             Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
         }
 
