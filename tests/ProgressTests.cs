@@ -331,7 +331,22 @@ namespace Game.Tests
             }
             panel.SetActive(false);
             Assert.True(reached(TutorialStep.AutoHarvest), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+
+            // AutoHarvest: the mentor's two notes are closed; the auto harvest button's tap (the step takes its release as
+            // the player's say) brings the closing note, whose close ends the tutorial.
+            System.Action closeNote = () => { SimpleUI.Dialog.Instance.GetCloseButton().onClick.Invoke(); reached(TutorialStep.AutoHarvest); };
+            closeNote();
+            closeNote();
+            CustomInput.CustomButton.AllButtons1["AutoHarvest"].OnPointerDown(null);
+            CustomInput.CustomButton.AllButtons1["AutoHarvest"].OnPointerUp(null);
+            Engine.RunUntil(() => false, 3);
+            SimpleUI.Dialog.Instance.GetCloseButton().onClick.Invoke();
+            Assert.True(reached(TutorialStep.Completed), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+            Engine.Frame();
+            Assert.True(tutorial == null);
+            Assert.True(game.SharedLogic.Get<QuestModule>().GetQuestState(Quests.IsTaken, "home_island_start_quest"));
             Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
+            Assert.True(Play.Restart().SharedLogic.Get<TutorialModule>().IsTutorialCompleted());
         }
 
         [Fact]
