@@ -1,12 +1,20 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using ConcreteSharedLogic;
 using ConcreteSharedLogic.Modules;
+using ConcreteSharedLogic.src;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using ConcreteSharedLogic.src.Modules;
+using Core.Building;
+using Core.Interactions.Concrete;
+using CustomInput;
 using SimpleUI;
+using SimpleUI.Craft;
+using SimpleUI.Inventory;
 using UI.PlayerControls;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using Quests = ConcreteSharedLogic.Modules.QuestModule.QuestParameterType;
@@ -34,15 +42,21 @@ namespace Game.Tests
                 _errors.Add(condition + "\n" + stackTrace);
         }
 
-        private static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(owner);
-        }
+        private const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
+        private static T Field<T>(object owner, string name) => (T)owner.GetType().GetField(name, Any).GetValue(owner);
+
+        private static void Set(object owner, string name, object value) => owner.GetType().GetField(name, Any).SetValue(owner, value);
 
         // An animation event: the engine calls the method it names.
-        private static void Event(object target, string method, params object[] args)
+        private static void Event(object target, string method, params object[] args) => target.GetType().GetMethod(method, Any).Invoke(target, args);
+
+        // A finger on the screen holds the joystick forward.
+        private static void Push(CustomJoyStick stick)
         {
-            target.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).Invoke(target, args);
+            Input.Touches.Add(new Touch());
+            stick.OnPointerDown(new PointerEventData(null) { position = new Vector2(100, 100) });
+            stick.OnDrag(new PointerEventData(null) { position = new Vector2(100, 180) });
         }
 
         private static void Click(Component view, string path)
@@ -122,8 +136,8 @@ namespace Game.Tests
             Assert.True(daily.TimeToNextReward() > 0);
         }
 
-        // The tutorial is an object of the HomeLocation scene (the engine's part), with its named places;
-        // the player starts by the start chest (the raft's copper box).
+        // The tutorial is an object of the HomeLocation scene (the engine's part) with its named places and its
+        // references into the HUD's building panel; the player starts by the start chest (the raft's copper box).
         private static Tutorial.TutorialManager EnterHomeWithTutorial()
         {
             Play.SceneContents("HomeLocation");
@@ -132,19 +146,17 @@ namespace Game.Tests
             {
                 scene();
                 GameObject.FindWithTag("PlayerSpawn").transform.position = new Vector3(196, 12.5f, 104);
-                var manager = Object.Instantiate(Resources.Load<GameObject>("TutorialManager")).GetComponent<Tutorial.TutorialManager>();
-                foreach (var place in new[] { "StartChest:199.66,12.56,107.98", "EnemySpawnPlace:192,12.5,100", "BuildingPlace_0:190,12.5,108",
-                    "BuildingPlace_1:191,12.5,108", "BuildingPlace_2:190,12.5,109", "BuildingPlace_3:189,12.5,108", "BuildingPlace_4:190,12.5,107", "BuildingPlace_Chest:190,12.5,110" })
+                var places = Object.Instantiate(Resources.Load<GameObject>("TutorialManager")).GetComponent<Tutorial.TutorialManager>().GetTargetManager();
+                foreach (var place in "StartChest 199.66 107.98,EnemySpawnPlace 192 100,BuildingPlace_0 190 108,BuildingPlace_1 191 108,BuildingPlace_2 190 109,BuildingPlace_3 189 108,BuildingPlace_4 190 107,BuildingPlace_Chest 190 110".Split(','))
                 {
-                    var at = System.Array.ConvertAll(place.Split(':')[1].Split(','), float.Parse);
-                    manager.GetTargetManager().AddUnit(place.Split(':')[0], new GameObject(place.Split(':')[0]) { transform = { position = new Vector3(at[0], at[1], at[2]) } });
+                    var at = place.Split(' ');
+                    places.AddUnit(at[0], new GameObject(at[0]) { transform = { position = new Vector3(float.Parse(at[1]), 12.5f, float.Parse(at[2])) } });
                 }
             };
             Core.SceneLoader.Load("HomeLocation");
             Assert.True(Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "HomeLocation" && GameObject.FindWithTag("Player") != null, 3000));
             Engine.RunUntil(() => false, 3);
             var tutorial = Object.FindObjectOfType<Tutorial.TutorialManager>();
-            // The scene's references into the HUD's building panel.
             var panel = SimpleUI.SimpleUI.Instance.Get<HUDView>().transform.Find("Building/Panel");
             if (tutorial != null)
             {
@@ -156,214 +168,192 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheTutorialRunsItsStepsOnThePlayersActionsToCompletedAndResumesFromItsSave()
+        public void TheTutorialRunsItsStepsOnThePlayersActionsToCompletedResumesFromItsSaveAndIsNotEnteredAgain()
         {
-            var game = Play.Start();
-            var tutorial = EnterHomeWithTutorial();
-            var steps = game.SharedLogic.Get<TutorialModule>();
-            var hud = SimpleUI.SimpleUI.Instance.Get<HUDView>();
-            var player = GameObject.FindWithTag("Player");
-            // The ground holds the player at its height (no physics here).
+            Play.Start();
+            EnterHomeWithTutorial();
+            TutorialModule steps = null;
+            GameObject player = null;
+            // Frames until the step is reached; the ground holds the player at its height (no physics here).
             System.Func<TutorialStep, bool> reached = step => Engine.RunUntil(() =>
             {
                 player.transform.position = new Vector3(player.transform.position.x, 12.5f, player.transform.position.z);
                 return steps.GetStep() == step;
             }, 600);
-            Assert.Equal(TutorialStep.EyeСontrol, steps.GetStep());
-            Assert.False(hud.transform.Find("Inventory").GetComponent<CanvasGroup>().interactable);
-            Assert.False(hud.Joystick.activeSelf);
-
-            // EyeControl: the player looks around.
-            var pad = hud.Touchpad.GetComponent<CustomInput.CustomTouchPad>();
-            Assert.True(Engine.RunUntil(() =>
+            System.Action<TutorialStep> reach = step => Assert.True(reached(step), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+            for (var run = 0; run < 2; run++)
             {
-                pad.OnDrag(new UnityEngine.EventSystems.PointerEventData(null) { delta = new Vector2(20, 0) });
-                return steps.GetStep() == TutorialStep.MoveControl;
-            }, 60));
-            Assert.True(hud.Joystick.activeSelf);
-            Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
-            Assert.Equal(TutorialStep.MoveControl, Play.Restart().SharedLogic.Get<TutorialModule>().GetStep());
-            tutorial = EnterHomeWithTutorial();
-            pad = SimpleUI.SimpleUI.Instance.Get<HUDView>().Touchpad.GetComponent<CustomInput.CustomTouchPad>();
-            game = ConcreteSharedLogic.src.UnitySharedLogic.Instance;
-            steps = game.SharedLogic.Get<TutorialModule>();
-            hud = SimpleUI.SimpleUI.Instance.Get<HUDView>();
-            player = GameObject.FindWithTag("Player");
-            Assert.Equal(TutorialStep.MoveControl, steps.GetStep());
+                steps = UnitySharedLogic.Instance.SharedLogic.Get<TutorialModule>();
+                player = GameObject.FindWithTag("Player");
+                Assert.Equal(run == 0 ? TutorialStep.EyeСontrol : TutorialStep.MoveControl, steps.GetStep());
+                if (run == 0)
+                {
+                    var eyeHud = SimpleUI.SimpleUI.Instance.Get<HUDView>();
+                    Assert.False(eyeHud.transform.Find("Inventory").GetComponent<CanvasGroup>().interactable);
+                    Assert.False(eyeHud.Joystick.activeSelf);
+                    // EyeControl: the player looks around (the touchpad); the step is saved.
+                    Assert.True(Engine.RunUntil(() =>
+                    {
+                        eyeHud.Touchpad.GetComponent<CustomTouchPad>().OnDrag(new PointerEventData(null) { delta = new Vector2(20, 0) });
+                        return steps.GetStep() == TutorialStep.MoveControl;
+                    }, 60));
+                    Assert.True(eyeHud.Joystick.activeSelf);
+                    Play.Restart();
+                    EnterHomeWithTutorial();
+                }
+            }
+            var tutorial = Object.FindObjectOfType<Tutorial.TutorialManager>();
+            var hud = SimpleUI.SimpleUI.Instance.Get<HUDView>();
+            var pad = hud.Touchpad.GetComponent<CustomTouchPad>();
 
-            // MoveControl, MoveControlToChest: the joystick held forward walks the player (turned to the chest) up to it.
-            // (A new joystick type takes a new press.)
-            var stick = hud.GetComponentInChildren<CustomInput.CustomJoyStick>();
-            Input.Touches.Add(new Touch());
+            // MoveControl, MoveControlToChest: the joystick held forward walks the player, turned to the chest, up to it
+            // (a new joystick type takes a new press).
+            var stick = hud.GetComponentInChildren<CustomJoyStick>();
             foreach (var step in new[] { TutorialStep.MoveControlToChest, TutorialStep.OpenContainer })
             {
-                stick.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(100, 100) });
-                stick.OnDrag(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(100, 180) });
-                Assert.True(reached(step), steps.GetStep() + " " + player.transform.position + string.Join("\n----\n", _errors));
+                Push(stick);
+                reach(step);
             }
             Input.Touches.Clear();
-            stick.OnPointerUp(new UnityEngine.EventSystems.PointerEventData(null));
 
             // OpenContainer, GetItemsFromContainer: the chest is opened (what Interact on it runs) and emptied with Take All.
-            var chest = System.Array.Find(Object.FindObjectsOfType<Core.Interactions.Concrete.BoxInteraction>(), b => b.name.StartsWith("furniture_box_copper"));
-            chest.Run(player);
-            Assert.True(reached(TutorialStep.GetItemsFromContainer), steps.GetStep() + " " + string.Join("\n----\n", _errors));
-            var inventory = SimpleUI.SimpleUI.Instance.Get<SimpleUI.Inventory.InventoryView>();
+            System.Array.Find(Object.FindObjectsOfType<BoxInteraction>(), b => b.name.StartsWith("furniture_box_copper")).Run(player);
+            reach(TutorialStep.GetItemsFromContainer);
+            var inventory = SimpleUI.SimpleUI.Instance.Get<InventoryView>();
             Click(inventory, "_otherInventory/_takeAllButton");
-            Assert.True(reached(TutorialStep.ItemsEquiping), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+            reach(TutorialStep.ItemsEquiping);
 
             // ItemsEquiping, CloseInventory: the armour and the pistol from the chest are worn (a double tap on each), the inventory closed.
-            var e = new UnityEngine.EventSystems.PointerEventData(null);
+            var e = new PointerEventData(null);
             foreach (var id in new[] { "armor_hat_copper", "armor_shirt_copper", "armor_pants_copper", "armor_boots_copper", "firearm_handmade_pistol_iron" })
             {
-                var cell = inventory.GetComponentsInChildren<SimpleUI.Inventory.InventoryElement>().First(c => !c.IsEmpty && c.Item.Id == id);
+                var cell = inventory.GetComponentsInChildren<InventoryElement>().First(c => !c.IsEmpty && c.Item.Id == id);
                 cell.GetTouchHandler().OnPointerDown(e);
                 cell.GetTouchHandler().OnPointerDown(e);
                 cell.GetTouchHandler().OnPointerUp(e);
             }
-            Assert.True(reached(TutorialStep.CloseInventory), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+            reach(TutorialStep.CloseInventory);
             Click(inventory, "_closeButton");
-            Assert.True(reached(TutorialStep.OpenCraftForAxe), steps.GetStep() + " " + string.Join("\n----\n", _errors));
 
-            // OpenCraftForAxe, CraftAxe, CloseCraftAfterAxe: the Craft button, the axe's recipe and its craft button, the close button.
-            Click(hud, "Craft");
-            Assert.True(reached(TutorialStep.CraftAxe), steps.GetStep() + " " + string.Join("\n----\n", _errors));
-            var craft = SimpleUI.SimpleUI.Instance.Get<SimpleUI.Craft.CraftView>();
-            Field<Toggle>(craft.GetRectOf("tool_axe_stone").GetComponent<SimpleUI.Craft.CraftElement>(), "_toggle").isOn = true;
-            Click(Field<Component>(craft, "_recipeView"), "_craftButton");
-            Assert.True(reached(TutorialStep.CloseCraftAfterAxe), steps.GetStep() + " " + string.Join("\n----\n", _errors));
-            Click(craft, "_closeButton");
-            Assert.True(reached(TutorialStep.Chop), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+            // OpenCraftForAxe, CraftAxe, CloseCraftAfterAxe (and for the chest later): the Craft button, the recipe, its craft
+            // button, the close button.
+            var craft = (CraftView)null;
+            System.Action<string, TutorialStep> make = (item, open) =>
+            {
+                reach(open);
+                Click(hud, "Craft");
+                reach(open + 1);
+                craft = SimpleUI.SimpleUI.Instance.Get<CraftView>();
+                Field<Toggle>(craft.GetRectOf(item).GetComponent<CraftElement>(), "_toggle").isOn = true;
+                Click(Field<Component>(craft, "_recipeView"), "_craftButton");
+                reach(open + 2);
+                Click(craft, "_closeButton");
+            };
+            make("tool_axe_stone", TutorialStep.OpenCraftForAxe);
+            reach(TutorialStep.Chop);
 
-            // Chop: Interact held on the nearest tree (what the detector runs on it) takes up the axe; each swing's
-            // animation event extracts from the tree the cast hits, until it falls.
-            var tree = Object.FindObjectsOfType<Core.Interactions.Concrete.ChopInteraction>().OrderBy(t => Vector3.Distance(t.transform.position, player.transform.position)).First();
-            CustomInput.CustomButton.AllButtons1["Interact"].OnPointerDown(null);
+            // Chop: Interact held on the nearest tree (what the detector runs on it) takes up the axe (its change animation's
+            // event); each swing's animation event extracts from the tree the cast hits, until it falls.
+            var tree = Object.FindObjectsOfType<ChopInteraction>().OrderBy(t => Vector3.Distance(t.transform.position, player.transform.position)).First();
+            CustomButton.AllButtons1["Interact"].OnPointerDown(null);
             tree.Run(player);
             Engine.RunUntil(() => false, 5);
             Event(player.GetComponent<FPWeaponChanger>(), "ChangeWeapon");
-            Engine.RunUntil(() => false, 5);
             var axe = player.GetComponentInChildren<Core.Weapons.MeleeWeapon>();
             Field<RaycastHit[]>(axe, "_hits")[0] = new RaycastHit { collider = tree.GetComponent<Collider>() };
-            while (tree != null && steps.GetStep() == TutorialStep.Chop)
-            {
+            while (!reached(TutorialStep.War))
                 Event(axe, "Extract", 1);
-                reached(TutorialStep.War);
-            }
-            CustomInput.CustomButton.AllButtons1["Interact"].OnPointerUp(null);
-            Assert.True(reached(TutorialStep.War), steps.GetStep() + " " + string.Join("\n----\n", _errors));
-            Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
+            CustomButton.AllButtons1["Interact"].OnPointerUp(null);
 
-            // War: the pistol is back in hand (its change animation's event); each shot's event hits the tutorial pirate.
+            // War: the pistol is back in hand; the player turns until the pirate is in his sights, each shot's event hits it.
             Event(player.GetComponent<FPWeaponChanger>(), "ChangeWeapon");
-            Engine.RunUntil(() => false, 5);
+            Engine.Frame();
             var gun = player.GetComponentInChildren<Core.Weapons.RangedWeapon>();
             var pirate = Object.FindObjectOfType<Tutorial.TutorIslandMob>();
-            // The player turns until the pirate is in his sights.
             Assert.True(Engine.RunUntil(() =>
             {
-                pad.OnDrag(new UnityEngine.EventSystems.PointerEventData(null) { delta = new Vector2(20, 0) });
-                return !reached(TutorialStep.War) || Field<Transform>(gun, "_closestTarget") == pirate.GetRangedAimPoint();
+                pad.OnDrag(new PointerEventData(null) { delta = new Vector2(20, 0) });
+                return reached(TutorialStep.War) && Field<Transform>(gun, "_closestTarget") == pirate.GetRangedAimPoint();
             }, 300));
             while (pirate.Health > 0)
                 Event(gun, "Hit", pirate.GetRangedAimPoint(), gun.OverridedDamage, gun.gameObject);
-            Assert.True(reached(TutorialStep.OpenPirateContainer), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+            reach(TutorialStep.OpenPirateContainer);
 
             // OpenPirateContainer, GetPirateLoot: the pirate's body is opened and emptied.
-            pirate.GetComponent<Core.Interactions.Concrete.BoxInteraction>().Run(player);
-            Assert.True(reached(TutorialStep.GetPirateLoot), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+            pirate.GetComponent<BoxInteraction>().Run(player);
+            reach(TutorialStep.GetPirateLoot);
             Click(inventory, "_otherInventory/_takeAllButton");
-            Assert.True(reached(TutorialStep.Build), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+            reach(TutorialStep.Build);
 
             // Build: the player walks to the building place (it holds him there), opens the building panel (its button),
-            // takes the highlighted foundation and places four of them (the physics casts give what a foundation beside gives).
-            Input.Touches.Add(new Touch());
-            stick.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(100, 100) });
-            stick.OnDrag(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(100, 180) });
-            Assert.True(Engine.RunUntil(() => !reached(TutorialStep.Build) || Core.Character.FirstPersonHands.FirstPersonControl.IsLockMove, 600), player.transform.position.ToString());
+            // takes the highlighted foundation and places four (the casts give what the foundation beside gives).
+            Push(stick);
+            Assert.True(Engine.RunUntil(() => !reached(TutorialStep.Build) || Core.Character.FirstPersonHands.FirstPersonControl.IsLockMove, 600));
             Input.Touches.Clear();
-            stick.OnPointerUp(new UnityEngine.EventSystems.PointerEventData(null));
             var panel = hud.transform.Find("Building/Panel").gameObject;
             panel.SetActive(true);
             Engine.RunUntil(() => false, 3);
             panel.transform.Find("BuildsView/Viewport/Builds").GetChild(1).GetComponent<Toggle>().isOn = true;
-            var saver = Object.FindObjectOfType<Core.Building.BuildSaver>();
-            var found = saver.GetComponentsInChildren<Core.Building.BuildUnit>().First(u => u.transform.parent == saver.transform && u.GetLevel() == 1);
+            var saver = Object.FindObjectOfType<BuildSaver>();
+            var found = saver.GetComponentsInChildren<BuildUnit>().First(u => u.transform.parent == saver.transform && u.GetLevel() == 1);
             for (var i = 0; i < 4; i++)
             {
                 Engine.RunUntil(() => false, 2);
-                var preview = Object.FindObjectsOfType<Core.Building.BuildUnit>().First(u => u.GetLevel() == 0);
+                var preview = Object.FindObjectsOfType<BuildUnit>().First(u => u.GetLevel() == 0);
                 System.Action support = () =>
                 {
                     preview.SetStability(found.GetStability() * 0.5f);
-                    preview.GetStabilityUnit().GetType().GetField("_parentTrans", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(preview.GetStabilityUnit(), found.transform);
+                    Set(preview.GetStabilityUnit(), "_parentTrans", found.transform);
                 };
                 support();
-                CustomInput.CustomButton.AllButtons1["Build"].Release();
+                CustomButton.AllButtons1["Build"].Release();
                 Engine.Frame();
                 support();
                 Engine.RunUntil(() => false, 3);
             }
             Assert.Equal(4, steps.GetTutorialStepCounter(TutorialStep.Build));
             panel.SetActive(false);
-            Assert.True(reached(TutorialStep.OpenCraftForBox), steps.GetStep() + " " + string.Join("\n----\n", _errors));
 
-            // OpenCraftForBox, CraftBox, CloseCraftAfterBox: as for the axe, with the wooden chest.
-            Click(hud, "Craft");
-            Assert.True(reached(TutorialStep.CraftBox), steps.GetStep() + " " + string.Join("\n----\n", _errors));
-            Field<Toggle>(craft.GetRectOf("furniture_box_wood").GetComponent<SimpleUI.Craft.CraftElement>(), "_toggle").isOn = true;
-            Click(Field<Component>(craft, "_recipeView"), "_craftButton");
-            Assert.True(reached(TutorialStep.CloseCraftAfterBox), steps.GetStep() + " " + string.Join("\n----\n", _errors));
-            Click(craft, "_closeButton");
-            Assert.True(reached(TutorialStep.BuildChest), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+            make("furniture_box_wood", TutorialStep.OpenCraftForBox);
+            reach(TutorialStep.BuildChest);
 
-            // BuildChest: the building panel, the chest, its place (a free anchor, as the casts would find), the panel closed.
+            // BuildChest: the building panel, the chest, its place (a free anchor, as the casts find), the panel closed.
             panel.SetActive(true);
             Engine.RunUntil(() => false, 3);
             panel.GetComponentsInChildren<FurnUnitUI>().First(w => w.GetID() == "furniture_box_wood").GetToggle().isOn = true;
-            var chestPreview = Object.FindObjectsOfType<Core.Building.FurnUnit>().First(f => f.enabled);
-            foreach (var frames in new[] { 1, 3 })
+            var chest = Object.FindObjectsOfType<FurnUnit>().First(f => f.enabled);
+            for (var i = 0; i < 4; i++)
             {
-                chestPreview.GetType().GetField("_correct", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(chestPreview, true);
-                if (frames == 1)
-                    CustomInput.CustomButton.AllButtons1["Build"].Release();
-                Engine.RunUntil(() => false, frames);
+                Set(chest, "_correct", true);
+                if (i == 0)
+                    CustomButton.AllButtons1["Build"].Release();
+                Engine.Frame();
             }
             panel.SetActive(false);
-            Assert.True(reached(TutorialStep.AutoHarvest), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+            reach(TutorialStep.AutoHarvest);
 
             // AutoHarvest: the mentor's two notes are closed; the auto harvest button's tap (the step takes its release as
-            // the player's say) brings the closing note, whose close ends the tutorial.
-            System.Action closeNote = () => { SimpleUI.Dialog.Instance.GetCloseButton().onClick.Invoke(); reached(TutorialStep.AutoHarvest); };
-            closeNote();
-            closeNote();
-            CustomInput.CustomButton.AllButtons1["AutoHarvest"].OnPointerDown(null);
-            CustomInput.CustomButton.AllButtons1["AutoHarvest"].OnPointerUp(null);
-            Engine.RunUntil(() => false, 3);
-            SimpleUI.Dialog.Instance.GetCloseButton().onClick.Invoke();
-            Assert.True(reached(TutorialStep.Completed), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+            // the player's say) brings the closing note, whose close completes the tutorial.
+            for (var i = 0; i < 3; i++)
+            {
+                if (i == 2)
+                {
+                    CustomButton.AllButtons1["AutoHarvest"].OnPointerDown(null);
+                    CustomButton.AllButtons1["AutoHarvest"].OnPointerUp(null);
+                    Engine.RunUntil(() => false, 3);
+                }
+                SimpleUI.Dialog.Instance.GetCloseButton().onClick.Invoke();
+                Engine.Frame();
+            }
+            reach(TutorialStep.Completed);
             Engine.Frame();
             Assert.True(tutorial == null);
-            Assert.True(game.SharedLogic.Get<QuestModule>().GetQuestState(Quests.IsTaken, "home_island_start_quest"));
+            Assert.True(UnitySharedLogic.Instance.SharedLogic.Get<QuestModule>().GetQuestState(Quests.IsTaken, "home_island_start_quest"));
+            Assert.True(hud.transform.Find("Quest").GetComponent<CanvasGroup>().interactable);
             Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
-            Assert.True(Play.Restart().SharedLogic.Get<TutorialModule>().IsTutorialCompleted());
-        }
-
-        [Fact]
-        public void ACompletedTutorialHandsOutTheFirstQuestAndIsNotEnteredAgain()
-        {
-            var game = Play.Start();
-            var tutorial = EnterHomeWithTutorial();
-            tutorial.ChangeStep(TutorialStep.Completed);
-            Engine.Frame();
-            Assert.True(tutorial == null);
-            Assert.True(game.SharedLogic.Get<QuestModule>().GetQuestState(Quests.IsTaken, "home_island_start_quest"));
-            Assert.True(SimpleUI.SimpleUI.Instance.Get<HUDView>().transform.Find("Quest").GetComponent<CanvasGroup>().interactable);
 
             Assert.True(Play.Restart().SharedLogic.Get<TutorialModule>().IsTutorialCompleted());
-            tutorial = EnterHomeWithTutorial();
-            Assert.True(tutorial == null);
-            Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
+            Assert.Null(EnterHomeWithTutorial());
         }
 
         [Fact]
