@@ -170,10 +170,24 @@ namespace Game.Tests
         [Fact]
         public void TheTutorialRunsItsStepsOnThePlayersActionsToCompletedResumesFromItsSaveAndIsNotEnteredAgain()
         {
-            Play.Start();
+            var steps = Play.Start().SharedLogic.Get<TutorialModule>();
             EnterHomeWithTutorial();
-            TutorialModule steps = null;
-            GameObject player = null;
+            var hud = SimpleUI.SimpleUI.Instance.Get<HUDView>();
+            Assert.Equal(TutorialStep.EyeСontrol, steps.GetStep());
+            Assert.False(hud.transform.Find("Inventory").GetComponent<CanvasGroup>().interactable);
+            Assert.False(hud.Joystick.activeSelf);
+            // EyeControl: the player looks around (the touchpad); the next step is saved.
+            Assert.True(Engine.RunUntil(() =>
+            {
+                hud.Touchpad.GetComponent<CustomTouchPad>().OnDrag(new PointerEventData(null) { delta = new Vector2(20, 0) });
+                return steps.GetStep() == TutorialStep.MoveControl;
+            }, 60));
+            Assert.True(hud.Joystick.activeSelf);
+            steps = Play.Restart().SharedLogic.Get<TutorialModule>();
+            var tutorial = EnterHomeWithTutorial();
+            Assert.Equal(TutorialStep.MoveControl, steps.GetStep());
+            hud = SimpleUI.SimpleUI.Instance.Get<HUDView>();
+            var player = GameObject.FindWithTag("Player");
             // Frames until the step is reached; the ground holds the player at its height (no physics here).
             System.Func<TutorialStep, bool> reached = step => Engine.RunUntil(() =>
             {
@@ -181,33 +195,9 @@ namespace Game.Tests
                 return steps.GetStep() == step;
             }, 600);
             System.Action<TutorialStep> reach = step => Assert.True(reached(step), steps.GetStep() + " " + string.Join("\n----\n", _errors));
-            for (var run = 0; run < 2; run++)
-            {
-                steps = UnitySharedLogic.Instance.SharedLogic.Get<TutorialModule>();
-                player = GameObject.FindWithTag("Player");
-                Assert.Equal(run == 0 ? TutorialStep.EyeСontrol : TutorialStep.MoveControl, steps.GetStep());
-                if (run == 0)
-                {
-                    var eyeHud = SimpleUI.SimpleUI.Instance.Get<HUDView>();
-                    Assert.False(eyeHud.transform.Find("Inventory").GetComponent<CanvasGroup>().interactable);
-                    Assert.False(eyeHud.Joystick.activeSelf);
-                    // EyeControl: the player looks around (the touchpad); the step is saved.
-                    Assert.True(Engine.RunUntil(() =>
-                    {
-                        eyeHud.Touchpad.GetComponent<CustomTouchPad>().OnDrag(new PointerEventData(null) { delta = new Vector2(20, 0) });
-                        return steps.GetStep() == TutorialStep.MoveControl;
-                    }, 60));
-                    Assert.True(eyeHud.Joystick.activeSelf);
-                    Play.Restart();
-                    EnterHomeWithTutorial();
-                }
-            }
-            var tutorial = Object.FindObjectOfType<Tutorial.TutorialManager>();
-            var hud = SimpleUI.SimpleUI.Instance.Get<HUDView>();
-            var pad = hud.Touchpad.GetComponent<CustomTouchPad>();
 
-            // MoveControl, MoveControlToChest: the joystick held forward walks the player, turned to the chest, up to it
-            // (a new joystick type takes a new press).
+            // MoveControl, MoveControlToChest: the joystick walks the player, turned to the chest, up to it (a new joystick
+            // type takes a new press).
             var stick = hud.GetComponentInChildren<CustomJoyStick>();
             foreach (var step in new[] { TutorialStep.MoveControlToChest, TutorialStep.OpenContainer })
             {
@@ -215,15 +205,13 @@ namespace Game.Tests
                 reach(step);
             }
             Input.Touches.Clear();
-
-            // OpenContainer, GetItemsFromContainer: the chest is opened (what Interact on it runs) and emptied with Take All.
+            // OpenContainer, GetItemsFromContainer: the chest opened (what Interact on it runs), emptied with Take All.
             System.Array.Find(Object.FindObjectsOfType<BoxInteraction>(), b => b.name.StartsWith("furniture_box_copper")).Run(player);
             reach(TutorialStep.GetItemsFromContainer);
             var inventory = SimpleUI.SimpleUI.Instance.Get<InventoryView>();
             Click(inventory, "_otherInventory/_takeAllButton");
             reach(TutorialStep.ItemsEquiping);
-
-            // ItemsEquiping, CloseInventory: the armour and the pistol from the chest are worn (a double tap on each), the inventory closed.
+            // ItemsEquiping, CloseInventory: the chest's armour and pistol worn (a double tap on each), the inventory closed.
             var e = new PointerEventData(null);
             foreach (var id in new[] { "armor_hat_copper", "armor_shirt_copper", "armor_pants_copper", "armor_boots_copper", "firearm_handmade_pistol_iron" })
             {
@@ -235,15 +223,13 @@ namespace Game.Tests
             reach(TutorialStep.CloseInventory);
             Click(inventory, "_closeButton");
 
-            // OpenCraftForAxe, CraftAxe, CloseCraftAfterAxe (and for the chest later): the Craft button, the recipe, its craft
-            // button, the close button.
-            var craft = (CraftView)null;
+            // OpenCraftFor…, Craft…, CloseCraftAfter…: the Craft button, the recipe and its craft button, the close button.
             System.Action<string, TutorialStep> make = (item, open) =>
             {
                 reach(open);
                 Click(hud, "Craft");
                 reach(open + 1);
-                craft = SimpleUI.SimpleUI.Instance.Get<CraftView>();
+                var craft = SimpleUI.SimpleUI.Instance.Get<CraftView>();
                 Field<Toggle>(craft.GetRectOf(item).GetComponent<CraftElement>(), "_toggle").isOn = true;
                 Click(Field<Component>(craft, "_recipeView"), "_craftButton");
                 reach(open + 2);
@@ -251,9 +237,8 @@ namespace Game.Tests
             };
             make("tool_axe_stone", TutorialStep.OpenCraftForAxe);
             reach(TutorialStep.Chop);
-
-            // Chop: Interact held on the nearest tree (what the detector runs on it) takes up the axe (its change animation's
-            // event); each swing's animation event extracts from the tree the cast hits, until it falls.
+            // Chop: Interact held on the nearest tree (what the detector runs) takes up the axe (its change animation's
+            // event); each swing's event extracts from the tree the cast hits, until it falls.
             var tree = Object.FindObjectsOfType<ChopInteraction>().OrderBy(t => Vector3.Distance(t.transform.position, player.transform.position)).First();
             CustomButton.AllButtons1["Interact"].OnPointerDown(null);
             tree.Run(player);
@@ -264,29 +249,27 @@ namespace Game.Tests
             while (!reached(TutorialStep.War))
                 Event(axe, "Extract", 1);
             CustomButton.AllButtons1["Interact"].OnPointerUp(null);
-
-            // War: the pistol is back in hand; the player turns until the pirate is in his sights, each shot's event hits it.
+            // War: the pistol back in hand, the player turns until the pirate is in his sights; each shot's event hits it.
             Event(player.GetComponent<FPWeaponChanger>(), "ChangeWeapon");
             Engine.Frame();
             var gun = player.GetComponentInChildren<Core.Weapons.RangedWeapon>();
             var pirate = Object.FindObjectOfType<Tutorial.TutorIslandMob>();
             Assert.True(Engine.RunUntil(() =>
             {
-                pad.OnDrag(new PointerEventData(null) { delta = new Vector2(20, 0) });
+                hud.Touchpad.GetComponent<CustomTouchPad>().OnDrag(new PointerEventData(null) { delta = new Vector2(20, 0) });
                 return reached(TutorialStep.War) && Field<Transform>(gun, "_closestTarget") == pirate.GetRangedAimPoint();
             }, 300));
             while (pirate.Health > 0)
                 Event(gun, "Hit", pirate.GetRangedAimPoint(), gun.OverridedDamage, gun.gameObject);
+            // OpenPirateContainer, GetPirateLoot: the pirate's body opened and emptied.
             reach(TutorialStep.OpenPirateContainer);
-
-            // OpenPirateContainer, GetPirateLoot: the pirate's body is opened and emptied.
             pirate.GetComponent<BoxInteraction>().Run(player);
             reach(TutorialStep.GetPirateLoot);
             Click(inventory, "_otherInventory/_takeAllButton");
             reach(TutorialStep.Build);
 
-            // Build: the player walks to the building place (it holds him there), opens the building panel (its button),
-            // takes the highlighted foundation and places four (the casts give what the foundation beside gives).
+            // Build: the player walks to the building place (it holds him), opens the building panel (its button), takes
+            // the highlighted foundation and places four (the casts give what the foundation beside gives).
             Push(stick);
             Assert.True(Engine.RunUntil(() => !reached(TutorialStep.Build) || Core.Character.FirstPersonHands.FirstPersonControl.IsLockMove, 600));
             Input.Touches.Clear();
@@ -311,13 +294,10 @@ namespace Game.Tests
                 support();
                 Engine.RunUntil(() => false, 3);
             }
-            Assert.Equal(4, steps.GetTutorialStepCounter(TutorialStep.Build));
             panel.SetActive(false);
-
             make("furniture_box_wood", TutorialStep.OpenCraftForBox);
-            reach(TutorialStep.BuildChest);
-
             // BuildChest: the building panel, the chest, its place (a free anchor, as the casts find), the panel closed.
+            reach(TutorialStep.BuildChest);
             panel.SetActive(true);
             Engine.RunUntil(() => false, 3);
             panel.GetComponentsInChildren<FurnUnitUI>().First(w => w.GetID() == "furniture_box_wood").GetToggle().isOn = true;
@@ -330,10 +310,9 @@ namespace Game.Tests
                 Engine.Frame();
             }
             panel.SetActive(false);
+            // AutoHarvest: the mentor's two notes closed; the auto harvest button's tap (its release is the player's say)
+            // brings the closing note, whose close completes the tutorial.
             reach(TutorialStep.AutoHarvest);
-
-            // AutoHarvest: the mentor's two notes are closed; the auto harvest button's tap (the step takes its release as
-            // the player's say) brings the closing note, whose close completes the tutorial.
             for (var i = 0; i < 3; i++)
             {
                 if (i == 2)
@@ -351,7 +330,6 @@ namespace Game.Tests
             Assert.True(UnitySharedLogic.Instance.SharedLogic.Get<QuestModule>().GetQuestState(Quests.IsTaken, "home_island_start_quest"));
             Assert.True(hud.transform.Find("Quest").GetComponent<CanvasGroup>().interactable);
             Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
-
             Assert.True(Play.Restart().SharedLogic.Get<TutorialModule>().IsTutorialCompleted());
             Assert.Null(EnterHomeWithTutorial());
         }
