@@ -222,10 +222,10 @@ namespace Game.Tests
             Engine.Frame();
             Assert.NotEqual(yaw, player.transform.eulerAngles.y);
 
-            CustomButton.AllButtons1["Fire1"].OnPointerDown(null);
+            CustomButton.AllButtons1["Attack"].OnPointerDown(null);
             Engine.Frame();
             Assert.True(player.GetComponent<Animator>().GetBool(AnimatorHashes.isAttack));
-            CustomButton.AllButtons1["Fire1"].OnPointerUp(null);
+            CustomButton.AllButtons1["Attack"].OnPointerUp(null);
 
             Tap("Sit");
             Assert.Equal(FirstPersonControl.MoveStyle.Crouch, control.CurrentMoveStyle);
