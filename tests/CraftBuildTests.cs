@@ -19,42 +19,12 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 using Views = SimpleUI.SimpleUI;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
-    public class CraftBuildTests : IDisposable
+    public class CraftBuildTests : GameTest
     {
-        // Logged exceptions.
-        private readonly List<string> _exceptions = new List<string>();
-
-        public CraftBuildTests()
-        {
-            Application.logMessageReceived += Log;
-        }
-
-        public void Dispose()
-        {
-            Application.logMessageReceived -= Log;
-        }
-
-        private void Log(string condition, string stackTrace, LogType type)
-        {
-            if (type == LogType.Exception)
-            {
-                _exceptions.Add(condition + "\n" + stackTrace);
-            }
-        }
-
-        private static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-        }
-
-        private static void Set(object owner, string name, object value)
-        {
-            owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(owner, value);
-        }
-
         private static void Click(object owner, string button)
         {
             Field<Button>(owner, button).onClick.Invoke();
@@ -103,7 +73,7 @@ namespace Game.Tests
             Assert.False(sl.Get<CraftModule>().IsRecipeOpened("tool_pickaxe_stone"));
             Assert.Equal(1u, sl.Get<SkillpointsModule>().GetPoints());
             Assert.Equal(coins - 5, sl.Get<MoneyModule>().GetMoneyAmount());
-            Assert.Empty(_exceptions);
+            Assert.Empty(Exceptions);
         }
 
         // A start may already land on the island (SceneLoader keeps its last scene): then Play.Island
@@ -165,7 +135,7 @@ namespace Game.Tests
             sl = Play.Restart().SharedLogic;
             Assert.Equal(FabriqueState.Normal, sl.Get<FabriquesModule>().GetConcreteFabriqueinfo(smelter.Id).StateOfFabrique);
             Assert.Equal(1, sl.Get<PlayerInventoryModule>().Count("res_ingot_copper"));
-            Assert.Empty(_exceptions);
+            Assert.Empty(Exceptions);
         }
 
         [Fact]
@@ -208,7 +178,7 @@ namespace Game.Tests
             Assert.Equal(1, sl.Get<PlayerInventoryModule>().Count("furniture_box_wood"));
             Assert.False(storages.Contains(chest));
             Assert.Equal(5, sl.Get<FurnitureModule>().GetContainers().Length);
-            Assert.Empty(_exceptions);
+            Assert.Empty(Exceptions);
         }
 
         [Fact]
@@ -263,7 +233,7 @@ namespace Game.Tests
             units = Object.FindObjectOfType<BuildSaver>().GetComponentsInChildren<BuildUnit>();
             Assert.Equal(41, units.Length);
             Assert.Equal(Array.FindAll(containers.GetContainers(), c => c.Level == 2).Length, Array.FindAll(units, u => u.GetLevel() == 2).Length);
-            Assert.Empty(_exceptions);
+            Assert.Empty(Exceptions);
         }
 
         [Fact]
@@ -283,7 +253,7 @@ namespace Game.Tests
             Click(recipe, "_craftButton");
             sl.Get<CraftModule>().Craft("tool_axe_stone");
             Assert.Null(sl.Get<CraftModule>().GetState().ActiveProcess);
-            Assert.Empty(_exceptions);
+            Assert.Empty(Exceptions);
         }
 
         [Fact]

@@ -16,25 +16,13 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 using ShopType = ShopManagerUI.ShopType;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
     /// <summary>Shop, special offers, trader islands, store and ads (J29–J32).</summary>
     public class EconomyTests
     {
-        private static T Field<T>(object owner, string name) where T : class
-        {
-            for (var type = owner.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (field != null)
-                {
-                    return field.GetValue(owner) as T;
-                }
-            }
-            return null;
-        }
-
         private static void Click(object owner, string button)
         {
             Field<Button>(owner, button).onClick.Invoke();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using ConcreteSharedLogic.src;
@@ -57,6 +58,47 @@ namespace Game.Tests
                 new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
                 new GameObject("IslandMapTool", typeof(IslandMapTool));
             };
+        }
+
+        /// <summary>A private or serialized field of an object, its own or its base type's, as the engine fills it.</summary>
+        public static FieldInfo FieldOf(object owner, string name)
+        {
+            for (var type = owner.GetType(); ; type = type.BaseType)
+            {
+                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (field != null)
+                {
+                    return field;
+                }
+            }
+        }
+
+        public static T Field<T>(object owner, string name) => (T)FieldOf(owner, name).GetValue(owner);
+
+        public static void Set(object owner, string name, object value) => FieldOf(owner, name).SetValue(owner, value);
+    }
+
+    /// <summary>A test class that collects the exceptions the game logs while one of its tests runs.</summary>
+    public abstract class GameTest : IDisposable
+    {
+        protected readonly List<string> Exceptions = new List<string>();
+
+        protected GameTest()
+        {
+            Application.logMessageReceived += Log;
+        }
+
+        public virtual void Dispose()
+        {
+            Application.logMessageReceived -= Log;
+        }
+
+        private void Log(string condition, string stackTrace, LogType type)
+        {
+            if (type == LogType.Exception)
+            {
+                Exceptions.Add(condition + "\n" + stackTrace);
+            }
         }
     }
 }

@@ -23,6 +23,7 @@ using SharedLogic.ConcreteSharedLogic.src.Modules;
 using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -55,11 +56,6 @@ namespace Game.Tests
             }
         }
     
-        private static T Field<T>(object target, string name)
-        {
-            return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-        }
-
         private SharedLogic.Core.SharedLogicCore OnHomeIsland()
         {
             var logic = Play.Start().SharedLogic;

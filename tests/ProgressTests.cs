@@ -18,38 +18,14 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using Quests = ConcreteSharedLogic.Modules.QuestModule.QuestParameterType;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
-    public class ProgressTests : System.IDisposable
+    public class ProgressTests : GameTest
     {
-        // Exceptions logged while a test runs.
-        private readonly List<string> _errors = new List<string>();
-
-        public ProgressTests()
-        {
-            Application.logMessageReceived += OnLog;
-        }
-
-        public void Dispose()
-        {
-            Application.logMessageReceived -= OnLog;
-        }
-
-        private void OnLog(string condition, string stackTrace, LogType type)
-        {
-            if (type == LogType.Exception)
-                _errors.Add(condition + "\n" + stackTrace);
-        }
-
-        private const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-
-        private static T Field<T>(object owner, string name) => (T)owner.GetType().GetField(name, Any).GetValue(owner);
-
-        private static void Set(object owner, string name, object value) => owner.GetType().GetField(name, Any).SetValue(owner, value);
-
         // An animation event: the engine calls the method it names.
-        private static void Event(object target, string method, params object[] args) => target.GetType().GetMethod(method, Any).Invoke(target, args);
+        private static void Event(object target, string method, params object[] args) => target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
 
         // A finger on the screen holds the joystick forward.
         private static void Push(CustomJoyStick stick)
@@ -96,9 +72,9 @@ namespace Game.Tests
             Assert.Equal(2, game.SharedLogic.Get<PlayerInventoryModule>().Count("res_rope"));
             var shown = UI.NotificationsManager.Instance.transform.Find("Controllers/QuestCompleted/Root").GetComponentInChildren<QuestNotification>(true);
             var name = GameLocalization.Localize(quests.GetQuestByID("home_island_start_quest").QuestKeyName);
-            Assert.True(Engine.RunUntil(() => shown.transform.Find("_questName").GetComponent<Text>().text == name, 150), string.Join("\n----\n", _errors));
+            Assert.True(Engine.RunUntil(() => shown.transform.Find("_questName").GetComponent<Text>().text == name, 150), string.Join("\n----\n", Exceptions));
             Assert.True(quests.GetQuestState(Quests.IsTaken, "quest_craft_axe"));
-            Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
+            Assert.True(Exceptions.Count == 0, string.Join("\n----\n", Exceptions));
             quests = Play.Restart().SharedLogic.Get<QuestModule>();
             Assert.True(quests.GetQuestState(Quests.IsRewardTaken, "home_island_start_quest"));
             Assert.True(quests.GetQuestState(Quests.IsTaken, "quest_craft_axe"));
@@ -114,7 +90,7 @@ namespace Game.Tests
             var view = SimpleUI.SimpleUI.Instance.Get<QuestManagerUI>();
             Click(view, "_dailyToggleButton");
             var days = view.transform.Find("Daily/Days");
-            Assert.True(System.DateTime.DaysInMonth(System.DateTime.UtcNow.Year, System.DateTime.UtcNow.Month) == days.childCount, string.Join("\n----\n", _errors));
+            Assert.True(System.DateTime.DaysInMonth(System.DateTime.UtcNow.Year, System.DateTime.UtcNow.Month) == days.childCount, string.Join("\n----\n", Exceptions));
             var claim = view.transform.Find("Daily/_claimRewardButton").gameObject;
             var money = game.SharedLogic.Get<MoneyModule>();
             var coins = money.GetMoneyAmount();
@@ -127,7 +103,7 @@ namespace Game.Tests
             Click(days.GetChild(1), "_getRewardButton");
             Assert.False(claim.activeSelf);
             Assert.NotEqual("", view.transform.Find("Daily/_resultStatusText").GetComponent<Text>().text);
-            Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
+            Assert.True(Exceptions.Count == 0, string.Join("\n----\n", Exceptions));
 
             var daily = Play.Restart().SharedLogic.Get<DailyRewardsModule>();
             Assert.True(daily.IsRewardGetted(1));
@@ -194,7 +170,7 @@ namespace Game.Tests
                 player.transform.position = new Vector3(player.transform.position.x, 12.5f, player.transform.position.z);
                 return steps.GetStep() == step;
             }, 600);
-            System.Action<TutorialStep> reach = step => Assert.True(reached(step), steps.GetStep() + " " + string.Join("\n----\n", _errors));
+            System.Action<TutorialStep> reach = step => Assert.True(reached(step), steps.GetStep() + " " + string.Join("\n----\n", Exceptions));
 
             // MoveControl, MoveControlToChest: the joystick walks the player, turned to the chest, up to it (a new joystick
             // type takes a new press).
@@ -329,7 +305,7 @@ namespace Game.Tests
             Assert.True(tutorial == null);
             Assert.True(UnitySharedLogic.Instance.SharedLogic.Get<QuestModule>().GetQuestState(Quests.IsTaken, "home_island_start_quest"));
             Assert.True(hud.transform.Find("Quest").GetComponent<CanvasGroup>().interactable);
-            Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors));
+            Assert.True(Exceptions.Count == 0, string.Join("\n----\n", Exceptions));
             Assert.True(Play.Restart().SharedLogic.Get<TutorialModule>().IsTutorialCompleted());
             Assert.Null(EnterHomeWithTutorial());
         }

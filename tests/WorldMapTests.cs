@@ -12,21 +12,20 @@ using Object = UnityEngine.Object;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
     /// <summary>J22 travel, J23 energy, J24 regions and random islands, on the world map scene.</summary>
-    public class WorldMapTests : IDisposable
+    public class WorldMapTests : GameTest
     {
-        private readonly List<string> _exceptions = new List<string>();
-
         /// <summary>The engine's part: globalMap_1's authored objects, one map island per Island row.</summary>
         private static void MapScene()
         {
             new GameObject("Main Camera", typeof(Camera), typeof(CameraMover)) { tag = "MainCamera" };
             new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
             var ui = Place<GlobalMapUI>();
-            Set(Get(ui, "_startTripUi"), "_islandRequirementPrefab", Resources.Load<GameObject>("ResourceUIElement"));
+            Set(Field<object>(ui, "_startTripUi"), "_islandRequirementPrefab", Resources.Load<GameObject>("ResourceUIElement"));
             var travel = new GameObject("TravelManager").AddComponent<TravelManager>();
             travel.AllIslands = new List<AreaIsland>();
             // A prefab the scene refers to: under an inactive holder, so only its copies run.
@@ -58,7 +57,7 @@ namespace Game.Tests
                 travel.AllIslands.Add(island);
                 go.SetActive(true);
             }
-            Get<LineRenderer>(Place<RaftMover>(), "_renderer").materials = new[] { new Material() };
+            Field<LineRenderer>(Place<RaftMover>(), "_renderer").materials = new[] { new Material() };
             Place<EnergyManager>();
             Place<EnergyUI>();
             Place<DestinationTitleUI>();
@@ -77,23 +76,6 @@ namespace Game.Tests
             return Object.Instantiate(Resources.Load<GameObject>(typeof(T).Name)).GetComponent<T>();
         }
 
-        private static FieldInfo Field(object target, string name)
-        {
-            for (var type = target.GetType(); ; type = type.BaseType)
-            {
-                if (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) is FieldInfo field)
-                {
-                    return field;
-                }
-            }
-        }
-
-        private static object Get(object target, string field) => Field(target, field).GetValue(target);
-
-        private static T Get<T>(object target, string field) => (T)Get(target, field);
-
-        private static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
-
         private static T Module<T>() where T : class, SharedLogic.ISharedModule => UnitySharedLogic.Instance.SharedLogic.Get<T>();
 
         private static RaftTravelModule Travel => Module<RaftTravelModule>();
@@ -101,7 +83,6 @@ namespace Game.Tests
         /// <summary>Starts a new game on the world map, running its objects' Start.</summary>
         private void StartOnMap()
         {
-            Application.logMessageReceived += Log;
             Engine.SceneContents["globalMap_1"] = MapScene;
             Play.SceneContents("Lighthouse");
             Play.Start();
@@ -113,12 +94,12 @@ namespace Game.Tests
         private static void Tap(string island)
         {
             Object.FindObjectsOfType<MonoBehaviour>().Where(b => b is OnIslandIcon || b is OnIslandTimer)
-                .First(i => Get<AreaIsland>(i, "_currentIsland").nameKey == island).GetComponent<Button>().onClick.Invoke();
+                .First(i => Field<AreaIsland>(i, "_currentIsland").nameKey == island).GetComponent<Button>().onClick.Invoke();
         }
 
         private static void Click(object view, string button)
         {
-            var b = Get<Button>(view, button);
+            var b = Field<Button>(view, button);
             Assert.True(b.gameObject.activeInHierarchy);
             b.onClick.Invoke();
         }
@@ -133,23 +114,15 @@ namespace Game.Tests
         /// <summary>Time passes: a module's saved timestamp moves back by the given seconds.</summary>
         private static void Ago(object state, string field, long seconds)
         {
-            Set(state, field, (long)Get(state, field) - seconds * 1000);
+            Set(state, field, (long)Field<object>(state, field) - seconds * 1000);
         }
 
-        private void Log(string message, string stack, LogType type)
+        public override void Dispose()
         {
-            if (type == LogType.Exception)
-            {
-                _exceptions.Add(message + stack);
-            }
-        }
-
-        public void Dispose()
-        {
-            Application.logMessageReceived -= Log;
+            base.Dispose();
             Engine.SceneContents.Remove("globalMap_1");
             Engine.SceneContents.Remove("Lighthouse");
-            Assert.Empty(_exceptions);
+            Assert.Empty(Exceptions);
         }
 
         private static StartTripUI Trip => Object.FindObjectOfType<StartTripUI>();
@@ -159,14 +132,14 @@ namespace Game.Tests
         {
             StartOnMap();
             Tap("region1_lighthouse");
-            Assert.True(Get<GameObject>(Trip, "_startTripPanel").activeSelf);
-            Assert.Equal("Lighthouse", Get<Text>(Trip, "_islandName").text);
-            Assert.Equal("1m 0s", Get<TMPro.TextMeshProUGUI>(Trip, "_travelTime").text);
+            Assert.True(Field<GameObject>(Trip, "_startTripPanel").activeSelf);
+            Assert.Equal("Lighthouse", Field<Text>(Trip, "_islandName").text);
+            Assert.Equal("1m 0s", Field<TMPro.TextMeshProUGUI>(Trip, "_travelTime").text);
             Click(Trip, "_startTripButton");
             Assert.True(Travel.GetIsTravel());
             Assert.Equal("region1_lighthouse", Travel.GetToTravel());
             Assert.InRange(Travel.GetTimeLeft(), 59, 60);
-            Ago(Get(Travel, "State"), "StartTime", 30);
+            Ago(Field<object>(Travel, "State"), "StartTime", 30);
             Assert.InRange(Travel.GetTimeLeft(), 29, 30);
 
             Play.Restart();
@@ -192,7 +165,7 @@ namespace Game.Tests
             Module<ConcreteSharedLogic.src.Modules.PlayerInventoryModule>().Add("res_rope", 2);
             Tap("region1_reef");
             Click(Trip, "_startTripButton");
-            Ago(Get(Travel, "State"), "StartTime", 60);
+            Ago(Field<object>(Travel, "State"), "StartTime", 60);
             Engine.Frame();
             IslandButton();
             Assert.True(Travel.GetIsFastTravel());
@@ -214,7 +187,7 @@ namespace Game.Tests
 
             Energy.SpendEnergy(45);
             Click(Trip, "_startFastTripButton");
-            Assert.True(Get<Component>(Trip, "_energyRecoveryPanel").gameObject.activeSelf);
+            Assert.True(Field<Component>(Trip, "_energyRecoveryPanel").gameObject.activeSelf);
             Assert.Equal(5, Energy.GetCurrentEnergy());
 
             inventory.Add("res_rope", 3);
@@ -229,12 +202,12 @@ namespace Game.Tests
             StartOnMap();
             var money = Module<SharedLogic.ConcreteSharedLogic.src.Modules.MoneyModule>();
             Energy.SpendEnergy(40);
-            Ago(Get(Energy, "State"), "StartEnergyRefreshTime", 601);
+            Ago(Field<object>(Energy, "State"), "StartEnergyRefreshTime", 601);
             Assert.Equal(12, EnergyManager.instance.GetEnergyCount());
             Engine.RunUntil(() => false, 5);
-            Assert.Equal("12/50", Get<TMPro.TextMeshProUGUI>(Object.FindObjectOfType<EnergyUI>(), "_counter").text);
+            Assert.Equal("12/50", Field<TMPro.TextMeshProUGUI>(Object.FindObjectOfType<EnergyUI>(), "_counter").text);
 
-            var recovery = Get<EnergyRecovery>(Trip, "_energyRecoveryPanel");
+            var recovery = Field<EnergyRecovery>(Trip, "_energyRecoveryPanel");
             recovery.Show();
             Click(recovery, "_buyButton");
             Assert.Equal(50, Energy.GetCurrentEnergy());
@@ -250,7 +223,7 @@ namespace Game.Tests
 
             Play.Restart();
             Assert.Equal(30, Energy.GetCurrentEnergy());
-            Assert.Equal(1, Get<int>(Get(Energy, "State"), "EnergyRewardCount"));
+            Assert.Equal(1, Field<int>(Field<object>(Energy, "State"), "EnergyRewardCount"));
         }
 
         [Fact]
@@ -270,20 +243,20 @@ namespace Game.Tests
             Play.Restart();
             Engine.RunUntil(() => false, 3);
             Assert.True(regions.IsRegionActive("SecondRegion"));
-            Assert.Contains(Object.FindObjectsOfType<OnIslandIcon>(), i => Get<AreaIsland>(i, "_currentIsland").nameKey == "region2_volcano");
+            Assert.Contains(Object.FindObjectsOfType<OnIslandIcon>(), i => Field<AreaIsland>(i, "_currentIsland").nameKey == "region2_volcano");
             Assert.True(Random.GetIslandActive("region1_wreck"));
             Assert.NotNull(Object.FindObjectOfType<EventIslandShow>());
             var wreck = TravelManager.instance.GetIslandByName("region1_wreck");
             Assert.True(wreck._islandModel.activeSelf);
             Assert.InRange(Random.GetTimeLeft("region1_wreck"), 71, 72);
-            Assert.Matches("00:01:1[12]", Get<TMPro.TextMeshProUGUI>(Object.FindObjectOfType<OnIslandTimer>(), "_text").text);
+            Assert.Matches("00:01:1[12]", Field<TMPro.TextMeshProUGUI>(Object.FindObjectOfType<OnIslandTimer>(), "_text").text);
 
             // Its time is shorter than the normal trip: only fast travel reaches it.
             Tap("region1_wreck");
             Click(Trip, "_startTripButton");
             Assert.False(Travel.GetIsTravel());
 
-            var state = Get<Dictionary<int, RandomGenIsland>>(Get(Random, "State"), "AllRandomIslands").Values.First(i => i.Name == "region1_wreck");
+            var state = Field<Dictionary<int, RandomGenIsland>>(Field<object>(Random, "State"), "AllRandomIslands").Values.First(i => i.Name == "region1_wreck");
             state.StartTime -= 73000;
             Assert.True(Engine.RunUntil(() => !wreck._islandModel.activeSelf, 300));
             Assert.False(Random.GetIslandActive("region1_wreck"));
