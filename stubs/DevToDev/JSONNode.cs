@@ -1,5 +1,5 @@
 // Plain stand-in for the DevToDev SDK's JSON node (DevToDev.Core.Utils.JSONNode): a small read-only
-// node over Newtonsoft's JToken. A missing key gives null; a node holding JSON null equals null.
+// node over Newtonsoft's JToken. A missing key gives null; a JSON null reads as a null string.
 using System.Globalization;
 using Newtonsoft.Json.Linq;
 
@@ -43,39 +43,9 @@ namespace DevToDev.Core.Utils
             }
         }
 
-        private static bool IsNull(JSONNode node)
-        {
-            return ReferenceEquals(node, null) || node._token == null || node._token.Type == JTokenType.Null;
-        }
-
         public static implicit operator string(JSONNode node)
         {
-            return IsNull(node) ? null : node.Value;
-        }
-
-        public static bool operator ==(JSONNode a, JSONNode b)
-        {
-            return ReferenceEquals(a, b) || IsNull(a) && IsNull(b);
-        }
-
-        public static bool operator !=(JSONNode a, JSONNode b)
-        {
-            return !(a == b);
-        }
-
-        public override bool Equals(object obj)
-        {
-            return (obj == null || obj is JSONNode) && this == (JSONNode)obj;
-        }
-
-        public override int GetHashCode()
-        {
-            return _token == null ? 0 : _token.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return _token == null ? "null" : _token.ToString();
+            return ReferenceEquals(node, null) ? null : node.Value;
         }
     }
 }

@@ -30,7 +30,6 @@ namespace LiteNetLib
     public struct DisconnectInfo
     {
         public DisconnectReason Reason;
-        public int SocketErrorCode;
     }
 
     public enum UnconnectedMessageType

@@ -1,6 +1,8 @@
-// Stand-in for A* Pathfinding Project's AstarPath and AstarData: there is no scene graph here, so the
-// walkable space is everywhere. The pathfinder is made on first use and the nearest walkable point to
-// any position is the position itself.
+// Stand-in for A* Pathfinding Project's AstarPath and AstarData, with the GraphNode, NavmeshCut and
+// RVOController types the game names: there is no scene graph here, so the walkable space is
+// everywhere. The pathfinder is made on first use and the nearest walkable point to any position is
+// the position itself. A GraphNode holds nothing; a NavmeshCut cuts nothing and an RVOController
+// steers nothing: they are bare behaviours the game only finds and switches on and off.
 using Pathfinding;
 using UnityEngine;
 

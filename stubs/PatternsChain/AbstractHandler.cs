@@ -1,20 +1,8 @@
-// Stand-in for PG.Patterns.Chain: the base of a chain of responsibility, each handler passing the
-// request on to the next one.
+// Stand-in for PG.Patterns.Chain: the base of a chain of responsibility. The game's handlers only
+// derive from it and never chain, so it holds nothing.
 namespace PG.Patterns.Chain
 {
     public abstract class AbstractHandler<T>
     {
-        private AbstractHandler<T> _next;
-
-        public AbstractHandler<T> SetNext(AbstractHandler<T> handler)
-        {
-            _next = handler;
-            return handler;
-        }
-
-        public virtual void Handle(T request)
-        {
-            _next?.Handle(request);
-        }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for TextMesh Pro's text and input widgets: they hold their text; nothing is drawn, so the
-// rendered size is estimated from the text's length.
+// rendered size is estimated from the text: its longest line's length by its number of lines.
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -20,7 +21,7 @@ namespace TMPro
 
         public float renderedWidth
         {
-            get { return m_text.Length * fontSize * 0.5f; }
+            get { return m_text.Split('\n').Max(line => line.Length) * fontSize * 0.5f; }
         }
 
         public float renderedHeight

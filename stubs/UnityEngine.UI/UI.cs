@@ -48,7 +48,6 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         [SerializeField] private string m_Text = string.Empty;
-        public int fontSize = 14;
 
         public virtual string text
         {
@@ -227,23 +226,12 @@ namespace UnityEngine.UI
     {
         public class OptionData
         {
-            public OptionData()
-            {
-            }
-
             public OptionData(string text)
             {
                 this.text = text;
             }
 
-            public OptionData(string text, Sprite image)
-            {
-                this.text = text;
-                this.image = image;
-            }
-
             public string text { get; set; }
-            public Sprite image { get; set; }
         }
 
         [Serializable]
@@ -277,7 +265,6 @@ namespace UnityEngine.UI
         }
 
         public void AddOptions(List<OptionData> options) => _options.AddRange(options);
-        public void AddOptions(List<string> options) => _options.AddRange(options.Select(o => new OptionData(o)));
     }
 
     public class InputField : Selectable

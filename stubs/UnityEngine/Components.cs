@@ -1,6 +1,8 @@
-// Stand-in for Unity's built-in components and assets: rendering, physics, animation, audio and
-// navigation. There is no device and no scene content here: the components hold the values the game
-// sets, casts hit nothing, sounds and draws do nothing. Textures and meshes keep their data.
+// Stand-in for Unity's built-in components and assets: rendering, physics, animation, audio,
+// navigation, Canvas and RectTransformUtility, Gizmos, GUI, WWW and U2D.SpriteAtlas. There is no
+// device, network or scene content here: the components hold the values the game sets, casts hit
+// nothing, sounds and draws do nothing, a WWW request reaches no server and an atlas holds no
+// sprites. Textures and meshes keep their data.
 using System;
 using System.Collections.Generic;
 
@@ -32,22 +34,15 @@ namespace UnityEngine
 
         public Shader shader;
         public Vector2 mainTextureOffset;
-        public Color color = Color.white;
 
         public Material()
         {
-        }
-
-        public Material(Shader shader)
-        {
-            this.shader = shader;
         }
 
         public Material(Material source)
         {
             shader = source.shader;
             mainTextureOffset = source.mainTextureOffset;
-            color = source.color;
             foreach (var pair in source._properties)
             {
                 _properties[pair.Key] = pair.Value;
@@ -55,17 +50,13 @@ namespace UnityEngine
         }
 
         public bool HasProperty(string name) => _properties.ContainsKey(Shader.PropertyToID(name));
-        public bool HasProperty(int id) => _properties.ContainsKey(id);
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
         public void SetFloat(int id, float value) => _properties[id] = value;
         public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
         public float GetFloat(int id) => _properties.TryGetValue(id, out var v) && v is float f ? f : 0f;
         public void SetColor(string name, Color value) => _properties[Shader.PropertyToID(name)] = value;
-        public void SetColor(int id, Color value) => _properties[id] = value;
         public void SetVector(string name, Vector4 value) => _properties[Shader.PropertyToID(name)] = value;
-        public void SetVector(int id, Vector4 value) => _properties[id] = value;
         public void SetTexture(string name, Texture value) => _properties[Shader.PropertyToID(name)] = value;
-        public void SetTexture(int id, Texture value) => _properties[id] = value;
     }
 
     public enum TextureWrapMode
@@ -202,11 +193,6 @@ namespace UnityEngine
             bounds = new Bounds((min + max) * 0.5f, max - min);
         }
 
-        public void CombineMeshes(CombineInstance[] combine)
-        {
-            CombineMeshes(combine, true, true);
-        }
-
         // Sub-meshes are not kept apart here: there is one vertex and index list.
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
         {
@@ -277,11 +263,6 @@ namespace UnityEngine
             get { return sharedMaterials; }
             set { sharedMaterials = value; }
         }
-
-        public Bounds bounds
-        {
-            get { return new Bounds(transform.position, Vector3.zero); }
-        }
     }
 
     public class MeshRenderer : Renderer
@@ -315,13 +296,6 @@ namespace UnityEngine
         public float screenRelativeTransitionHeight;
         public float fadeTransitionWidth;
         public Renderer[] renderers;
-
-        public LOD(float screenRelativeTransitionHeight, Renderer[] renderers)
-        {
-            this.screenRelativeTransitionHeight = screenRelativeTransitionHeight;
-            this.renderers = renderers;
-            fadeTransitionWidth = 0f;
-        }
     }
 
     public class LODGroup : Component
@@ -414,13 +388,11 @@ namespace UnityEngine
         public float stepOffset = 0.3f;
         public float skinWidth = 0.08f;
         public float minMoveDistance = 0.001f;
-        public Vector3 velocity;
 
         // Nothing to collide with: the character moves the whole way.
         public CollisionFlags Move(Vector3 motion)
         {
             transform.position += motion;
-            velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
             return CollisionFlags.None;
         }
     }
@@ -440,7 +412,6 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public Vector3 velocity;
         public Vector3 angularVelocity;
         public float maxAngularVelocity = 7f;
 
@@ -459,7 +430,6 @@ namespace UnityEngine
     {
         public Vector3 point;
         public Vector3 normal;
-        public float distance;
         public Collider collider;
 
         public Transform transform
@@ -601,15 +571,12 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) => _values[StringToHash(name)] = value;
         public void SetBool(int id, bool value) => _values[id] = value;
-        public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => _values.TryGetValue(id, out var v) && v is bool b && b;
         public void SetFloat(string name, float value) => _values[StringToHash(name)] = value;
         public void SetFloat(string name, float value, float dampTime, float deltaTime) => _values[StringToHash(name)] = value;
         public void SetFloat(int id, float value) => _values[id] = value;
         public void SetFloat(int id, float value, float dampTime, float deltaTime) => _values[id] = value;
-        public float GetFloat(string name) => GetFloat(StringToHash(name));
         public float GetFloat(int id) => _values.TryGetValue(id, out var v) && v is float f ? f : 0f;
-        public void SetInteger(string name, int value) => _values[StringToHash(name)] = value;
         public void SetInteger(int id, int value) => _values[id] = value;
         public void SetTrigger(string name) => _values[StringToHash(name)] = true;
         public void SetTrigger(int id) => _values[id] = true;
@@ -646,10 +613,6 @@ namespace UnityEngine
         {
         }
 
-        public void SetLookAtWeight(float weight)
-        {
-        }
-
         public void SetLookAtWeight(float weight, float bodyWeight, float headWeight, float eyesWeight, float clampWeight)
         {
         }
@@ -669,23 +632,12 @@ namespace UnityEngine
         public bool loop;
         public bool playOnAwake = true;
         public float spatialBlend;
-        public float volume = 1f;
-
-        public bool isPlaying => false;
 
         public void Play()
         {
         }
 
-        public void Stop()
-        {
-        }
-
         public void PlayOneShot(AudioClip clip)
-        {
-        }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
         {
         }
     }
@@ -693,10 +645,6 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public void Play()
-        {
-        }
-
-        public void Stop()
         {
         }
     }
@@ -715,9 +663,29 @@ namespace UnityEngine
 
     public static class RectTransformUtility
     {
+        // With a camera the screen point's ray meets the rect's plane (false when it runs parallel to it
+        // or the plane is behind); without one (an overlay canvas) the screen point is the world point.
         public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
         {
-            worldPoint = new Vector3(screenPoint.x, screenPoint.y, rect.position.z);
+            if (cam == null)
+            {
+                worldPoint = new Vector3(screenPoint.x, screenPoint.y, rect.position.z);
+                return true;
+            }
+            worldPoint = Vector3.zero;
+            var ray = cam.ScreenPointToRay(screenPoint);
+            var normal = rect.forward;
+            var along = Vector3.Dot(ray.direction, normal);
+            if (Mathf.Abs(along) < 1E-06f)
+            {
+                return false;
+            }
+            var distance = Vector3.Dot(rect.position - ray.origin, normal) / along;
+            if (distance < 0f)
+            {
+                return false;
+            }
+            worldPoint = ray.origin + ray.direction * distance;
             return true;
         }
     }
@@ -770,15 +738,11 @@ namespace UnityEngine
     {
         public WWW(string url)
         {
-            this.url = url;
         }
-
-        public string url { get; }
 
         // This machine reaches no web server.
         public string error => "Cannot connect to destination host";
         public string text => string.Empty;
-        public bool isDone => true;
 
         public void Dispose()
         {
@@ -803,7 +767,6 @@ namespace UnityEngine.AI
 
     public struct NavMeshHit
     {
-        public Vector3 position;
     }
 }
 

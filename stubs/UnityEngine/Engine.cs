@@ -165,19 +165,6 @@ namespace UnityEngine
             QuitRequested = true;
         }
 
-        /// <summary>Sends OnApplicationPause(paused) as the player does when the app goes to the background.</summary>
-        public static void Pause(bool paused)
-        {
-            foreach (var b in Behaviours().ToArray())
-            {
-                var method = FindMessage(b.GetType(), "OnApplicationPause");
-                if (method != null)
-                {
-                    Call(() => method.Invoke(b, new object[] { paused }));
-                }
-            }
-        }
-
         /// <summary>Destroys every live object and clears the frame's queues (a new player).</summary>
         public static void DestroyAll()
         {
@@ -697,8 +684,6 @@ namespace UnityEngine
                     return !_endOfFrame && other.Done;
                 case AsyncOperation operation:
                     return !_endOfFrame && operation.isDone;
-                case CustomYieldInstruction custom:
-                    return !_endOfFrame && !custom.keepWaiting;
                 default:
                     return !_endOfFrame && c.WaitFrame < Time.frameCount;
             }
@@ -743,15 +728,15 @@ namespace UnityEngine
             Invokes.RemoveAll(i => i.Owner == (object)owner && (method == null || i.Method == method));
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return Invokes.Any(i => i.Owner == (object)owner && i.Method == method);
-        }
-
         private static void RunInvokes()
         {
             foreach (var entry in Invokes.Where(i => i.Due <= Time.time).ToArray())
             {
+                if (entry.Owner == null)
+                {
+                    Invokes.Remove(entry);
+                    continue;
+                }
                 if (entry.Repeat > 0f)
                 {
                     entry.Due += entry.Repeat;
@@ -759,11 +744,6 @@ namespace UnityEngine
                 else
                 {
                     Invokes.Remove(entry);
-                }
-                if (entry.Owner == null)
-                {
-                    Invokes.Remove(entry);
-                    continue;
                 }
                 var method = FindMessage(entry.Owner.GetType(), entry.Method);
                 if (method == null)

@@ -22,11 +22,6 @@ namespace UnityEngine
             set { _name = value ?? string.Empty; }
         }
 
-        public int GetInstanceID()
-        {
-            return _id;
-        }
-
         internal bool IsAlive
         {
             get { return !Destroyed; }
@@ -95,11 +90,6 @@ namespace UnityEngine
             Engine.DestroyNow(obj);
         }
 
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-        {
-            Engine.DestroyNow(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
@@ -124,11 +114,6 @@ namespace UnityEngine
             return (T)Engine.Clone(original, parent, worldPositionStays, null, null);
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Engine.Clone(original, null, false, position, rotation);
-        }
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
             return (T)Engine.Clone(original, parent, true, position, rotation);
@@ -137,11 +122,6 @@ namespace UnityEngine
         public static Object Instantiate(Object original)
         {
             return Engine.Clone(original, null, false, null, null);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Engine.Clone(original, parent, false, null, null);
         }
 
         public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
@@ -167,11 +147,6 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             return Engine.FindObjects(typeof(T)).Cast<T>().ToArray();
-        }
-
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            return Engine.FindObjects(type).ToArray();
         }
     }
 
@@ -307,16 +282,6 @@ namespace UnityEngine
             return AliveComponents.FirstOrDefault(type.IsInstanceOfType);
         }
 
-        public T[] GetComponents<T>()
-        {
-            return AliveComponents.OfType<T>().ToArray();
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            return AliveComponents.Where(type.IsInstanceOfType).ToArray();
-        }
-
         internal IEnumerable<GameObject> SelfAndDescendants(bool includeInactive)
         {
             if (!includeInactive && !activeInHierarchy)
@@ -364,11 +329,6 @@ namespace UnityEngine
                 }
             }
             return default(T);
-        }
-
-        public static GameObject Find(string name)
-        {
-            return Engine.LiveObjects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
 
         public static GameObject FindWithTag(string tag)
@@ -421,16 +381,6 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return _gameObject.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return _gameObject.GetComponent(type);
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return _gameObject.GetComponents<T>();
         }
 
         public T GetComponentInChildren<T>()
@@ -490,20 +440,9 @@ namespace UnityEngine
             return Engine.StartCoroutine(this, routine);
         }
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            var method = Engine.FindMessage(GetType(), methodName);
-            return StartCoroutine((IEnumerator)method.Invoke(this, null));
-        }
-
         public void StopCoroutine(IEnumerator routine)
         {
             Engine.StopCoroutines(this, c => c.Routine == routine);
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            Engine.StopCoroutines(this, c => c == routine);
         }
 
         public void StopAllCoroutines()
@@ -521,32 +460,13 @@ namespace UnityEngine
             Engine.AddInvoke(this, methodName, time, repeatRate);
         }
 
-        public void CancelInvoke()
-        {
-            Engine.CancelInvokes(this, null);
-        }
-
         public void CancelInvoke(string methodName)
         {
             Engine.CancelInvokes(this, methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Engine.IsInvoking(this, methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject
-        {
-            return (T)Activator.CreateInstance(typeof(T), true);
-        }
     }
 }

@@ -85,7 +85,7 @@ namespace UnityEngine
             var asset = LoadAsset(path, systemTypeInstance);
             if (asset != null)
             {
-                asset.name = Path.GetFileName(path.TrimEnd('/'));
+                asset.name = AssetName(path);
                 Cache[key] = asset;
             }
             return asset;
@@ -114,13 +114,19 @@ namespace UnityEngine
             }
             if (type == typeof(Object) || type == typeof(GameObject))
             {
-                return Placeholders.Prefab(Path.GetFileName(path.TrimEnd('/')), ComponentType(path));
+                return Placeholders.Prefab(AssetName(path), ComponentType(path));
             }
             if (typeof(Component).IsAssignableFrom(type))
             {
-                return Placeholders.Prefab(Path.GetFileName(path), type).GetComponent(type);
+                return Placeholders.Prefab(AssetName(path), type).GetComponent(type);
             }
             return Placeholders.Asset(type);
+        }
+
+        // An asset is named by its path's last segment.
+        private static string AssetName(string path)
+        {
+            return Path.GetFileName(path.TrimEnd('/'));
         }
 
         internal static Type ComponentType(string path)
@@ -149,7 +155,7 @@ namespace UnityEngine
                     }
                 }
             }
-            _componentTypes.TryGetValue(Path.GetFileName(path.TrimEnd('/')), out var type);
+            _componentTypes.TryGetValue(AssetName(path), out var type);
             return type;
         }
 
@@ -302,11 +308,6 @@ namespace UnityEngine.SceneManagement
         public string name
         {
             get { return _name ?? string.Empty; }
-        }
-
-        public bool IsValid()
-        {
-            return !string.IsNullOrEmpty(_name);
         }
     }
 

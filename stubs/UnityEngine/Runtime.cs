@@ -13,7 +13,8 @@ namespace UnityEngine
     {
         public static float time;
         public static float deltaTime = Engine.FrameStep;
-        public static float fixedDeltaTime = 0.02f;
+        // FixedUpdate runs once per frame here, so its step is the frame's.
+        public static float fixedDeltaTime = Engine.FrameStep;
         public static float timeScale = 1f;
         public static float realtimeSinceStartup;
         public static int frameCount;
@@ -99,27 +100,12 @@ namespace UnityEngine
             Write(LogType.Log, message, null);
         }
 
-        public static void Log(object message, Object context)
-        {
-            Write(LogType.Log, message, null);
-        }
-
         public static void LogWarning(object message)
         {
             Write(LogType.Warning, message, null);
         }
 
-        public static void LogWarning(object message, Object context)
-        {
-            Write(LogType.Warning, message, null);
-        }
-
         public static void LogError(object message)
-        {
-            Write(LogType.Error, message, null);
-        }
-
-        public static void LogError(object message, Object context)
         {
             Write(LogType.Error, message, null);
         }
@@ -130,20 +116,7 @@ namespace UnityEngine
             Console.WriteLine(exception.StackTrace);
         }
 
-        public static void LogException(Exception exception, Object context)
-        {
-            LogException(exception);
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end)
-        {
-        }
-
         public static void DrawLine(Vector3 start, Vector3 end, Color color)
-        {
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration)
         {
         }
     }
@@ -184,11 +157,6 @@ namespace UnityEngine
         public static void DeleteKey(string key)
         {
             Values.Remove(key);
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
         }
 
         public static int GetInt(string key, int defaultValue = 0)
@@ -234,7 +202,6 @@ namespace UnityEngine
     {
         public int width;
         public int height;
-        public int refreshRate;
     }
 
     public static class Screen
@@ -245,7 +212,7 @@ namespace UnityEngine
 
         public static Resolution currentResolution
         {
-            get { return new Resolution { width = width, height = height, refreshRate = 60 }; }
+            get { return new Resolution { width = width, height = height }; }
         }
     }
 
@@ -261,16 +228,8 @@ namespace UnityEngine
 
     public static class QualitySettings
     {
-        public static int level;
-
         public static void SetQualityLevel(int index)
         {
-            level = index;
-        }
-
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges)
-        {
-            level = index;
         }
     }
 
@@ -398,25 +357,6 @@ namespace UnityEngine
     {
     }
 
-    public abstract class CustomYieldInstruction : System.Collections.IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-
-        public object Current
-        {
-            get { return null; }
-        }
-
-        public bool MoveNext()
-        {
-            return keepWaiting;
-        }
-
-        public void Reset()
-        {
-        }
-    }
-
     public class WaitForSecondsRealtime : YieldInstruction
     {
         public float waitTime;
@@ -441,13 +381,10 @@ namespace UnityEngine
             get { return _isDone; }
         }
 
-        public event Action<AsyncOperation> completed;
-
         internal void Finish()
         {
             progress = 1f;
             _isDone = true;
-            completed?.Invoke(this);
         }
     }
 
@@ -460,10 +397,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Method)]
     public class RuntimeInitializeOnLoadMethodAttribute : Attribute
     {
-        public RuntimeInitializeOnLoadMethodAttribute()
-        {
-        }
-
         public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType)
         {
             this.loadType = loadType;

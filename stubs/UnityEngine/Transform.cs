@@ -231,11 +231,6 @@ namespace UnityEngine
             LookAt(worldPosition, Vector3.up);
         }
 
-        public void LookAt(Transform target, Vector3 worldUp)
-        {
-            LookAt(target.position, worldUp);
-        }
-
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {
             var direction = worldPosition - position;
@@ -256,9 +251,6 @@ namespace UnityEngine
 
         [SerializeField] private Vector2 m_SizeDelta = new Vector2(100f, 100f);
         [SerializeField] private Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
-
-        public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
 
         public Vector2 anchoredPosition
         {
