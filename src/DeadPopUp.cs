@@ -17,8 +17,6 @@ public class DeadPopUp : PopUp
 
     public void Show()
     {
-        gameObject.SetActive(true);
-
         _ressurectButton.onClick.RemoveAllListeners();
         _ressurectButton.onClick.AddListener(RessurectByBlackMark);
 

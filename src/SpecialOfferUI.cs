@@ -209,7 +209,7 @@ public class SpecialOfferUI : PopUp
 
         propList.Add(lootboxConfig.ResID, lootboxConfig.Counter);
 
-        mailStorageModule.AddLootbox(lootboxConfig.ResID, lootboxConfig.Counter, "LootboxFromShop", true);
+        mailStorageModule.AddLootbox(lootboxConfig.ResID, lootboxConfig.Counter, "LootboxFromShop", isLootbox: true);
 
 
         AnalManager.LootboxGet("SpecialOffer", lootboxConfig.Id, lootboxConfig.Counter, mailStorageModule.GetItemCountByID(lootboxConfig.ResID));

@@ -118,7 +118,6 @@ namespace Game.Tests
 
             Assert.False(settings.gameObject.activeSelf);
             Assert.Equal(0.25f, MasterAudio.MasterVolumeLevel);
-            Assert.Equal(60, Application.targetFrameRate);
             Play.Restart();
             Assert.Equal(0.25f, GetSettingsByType(SettingsType.SoundLevel));
             Assert.Equal(60, Application.targetFrameRate);

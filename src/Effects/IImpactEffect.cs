@@ -1,6 +1,9 @@
 using UnityEngine;
 
-public interface IImpactEffect
+namespace Effects
 {
-    void Impact(Vector3 pos, Vector3 rot);
+    public interface IImpactEffect
+    {
+        void Impact(Vector3 pos, Vector3 rot);
+    }
 }

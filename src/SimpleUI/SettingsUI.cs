@@ -36,9 +36,6 @@ namespace SimpleUI
         private void Close()
         {
             SettingsController.ApplySettings();
-            // The same frame cap SceneLoader sets at start.
-            Application.targetFrameRate = SettingsController.GetSettingsByTypeAsBool(SettingsController.SettingsType.FpsLock) ? 60 : 30;
-            Time.fixedDeltaTime = 1F / Application.targetFrameRate;
             SimpleUI.Instance.Hide<SettingsUI>();
         }
 

@@ -39,7 +39,7 @@ namespace Tutorial
             if (sender.CompareTag(IslandMob.IgnoredTag))
                 return;
             Health = Mathf.Clamp(Health - value, 0, float.MaxValue);
-            DamageShower.Notify(GameLocalization.Localize(_def.GetNameKey()), Health, _def.HP, value, EnemyType.Mob);
+            DamageShower.Notify(GameLocalization.Localize(_def.GetNameKey()), Health, _def.HP, value, EnemyType.Aggressive);
             if (Health <= 0 && !_isDead)
             {
                 _isDead = true;

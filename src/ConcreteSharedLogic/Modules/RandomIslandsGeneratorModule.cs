@@ -4,6 +4,7 @@ using SharedLogic.SharedLogic.src.Core;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using static StartTripUI;
+using CompareType = ConfigUtils.CompareType;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -236,7 +237,7 @@ namespace ConcreteSharedLogic.Modules
         {
             // Never overrides every condition type, including the types that would otherwise
             // throw.
-            if (cond.CompareType == ConfigUtils.CompareType.Never)
+            if (cond.CompareType == CompareType.Never)
                 return false;
 
             switch (cond.ConditionType)

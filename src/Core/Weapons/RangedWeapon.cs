@@ -11,6 +11,7 @@ using UnityEngine;
 using Core.Audio;
 using Core.Character.FirstPersonHands;
 using DarkTonic.MasterAudio;
+using Effects;
 using Object = UnityEngine.Object;
 
 namespace Core.Weapons
