@@ -1,8 +1,8 @@
 // Stand-in for the Unity player loop: not part of Unity's API but the host's side of it. It keeps the
 // live objects, runs the behaviours' messages (Awake, OnEnable, Start, Update, LateUpdate, OnDisable,
-// OnDestroy, OnApplicationQuit), coroutines, Invoke, delayed Destroy and scene switches, one frame
-// per Frame() call, with Time advancing by a fixed step. A program that plays the engine's part
-// (example/, the tests) calls Boot, then Frame, then Quit.
+// OnDestroy, OnApplicationPause, OnApplicationQuit), coroutines, Invoke, delayed Destroy and scene
+// switches, one frame per Frame() call, with Time advancing by a fixed step. A program that plays the
+// engine's part (example/, the tests) calls Boot, then Frame, then Quit.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -165,6 +165,15 @@ namespace UnityEngine
             QuitRequested = true;
         }
 
+        /// <summary>The player sends the app to the background (true) or brings it back (false): OnApplicationPause.</summary>
+        public static void Pause(bool paused)
+        {
+            foreach (var b in Behaviours().ToArray())
+            {
+                SendMessage(b, "OnApplicationPause", paused);
+            }
+        }
+
         /// <summary>Destroys every live object and clears the frame's queues (a new player).</summary>
         public static void DestroyAll()
         {
@@ -220,7 +229,7 @@ namespace UnityEngine
             return found;
         }
 
-        private static void SendMessage(Component target, string name)
+        private static void SendMessage(Component target, string name, bool argument = false)
         {
             var method = FindMessage(target.GetType(), name);
             if (method == null || target.Destroyed)
@@ -229,7 +238,7 @@ namespace UnityEngine
             }
             Call(() =>
             {
-                var result = method.Invoke(target, method.GetParameters().Length == 0 ? null : new object[] { false });
+                var result = method.Invoke(target, method.GetParameters().Length == 0 ? null : new object[] { argument });
                 if (result is IEnumerator routine && target is MonoBehaviour mono)
                 {
                     StartCoroutine(mono, routine);
