@@ -72,9 +72,10 @@ public class NotifyController : SingletonMonoBehaviour<NotifyController>
 
     private void SendAllEventNotifs()
     {
-        // The module fields are null until Init runs, and the times are not valid before the
-        // server clock is synced. Either case skips the whole method.
-        if (!SingletonMonoBehaviour<UnitySharedLogic>.Instance.IsInitialized || !SharedTime.Synced) return;
+        // The module fields are null until Init runs, and online the times are not valid before
+        // the server clock is synced (local play uses the device clock). Either case skips the
+        // whole method.
+        if (!SingletonMonoBehaviour<UnitySharedLogic>.Instance.IsInitialized || (!UnitySharedLogic.UseLocalState && !SharedTime.Synced)) return;
 
         // The offset is in seconds and the timestamps are in milliseconds, hence the × 1000. Event
         // reminders start only once that much time has passed since the start time.
@@ -97,6 +98,8 @@ public class NotifyController : SingletonMonoBehaviour<NotifyController>
         }
 
         IslandState islandState = SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.Get<IslandObjectsModule>().GetIslandInfo("HomeLocation");
+        // A player who has never been on the home island has no state for it.
+        if (islandState == null) return;
         // One notice is enough. It fires at a random 4 to 6 hours (14400 to 21599 s, since the max
         // is exclusive) when any renewable object on the home island is depleted.
         foreach (var item in islandState.RenewableObjectsTimestamps)

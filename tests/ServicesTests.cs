@@ -33,7 +33,7 @@ using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
-    public class ServicesTests
+    public class ServicesTests : GameTest
     {
         private static T Child<T>(Component parent, string name) where T : Component
         {
@@ -47,9 +47,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void NotificationsShowOneAtATimeByTheirControllersAndEventNotificationsAreKept()
+        public void NotificationsShowOneAtATimeByTheirControllersAndThePauseSchedulesEventNotifications()
         {
-            Play.Start();
+            var game = Play.Start();
             Notifications.Queue.Clear();
             Notifications.Add(new NotifSettings("big", null, NotifType.Big));
             HUDView.Notify("small");
@@ -57,18 +57,25 @@ namespace Game.Tests
 
             Assert.True(Engine.RunUntil(() => Shown("Big", "big") != null, 100));
             for (var i = 0; i < 30; i++) Engine.Frame();
+            var big = Shown("Big", "big");
+            Assert.Equal(1f, Child<Text>(big, "_label").color.a);
+            Assert.Equal(1f, Child<Image>(big, "_bgImage").color.a);
             Assert.Null(Shown("Small", "small"));
             Assert.True(Engine.RunUntil(() => Shown("Small", "small") != null, 200));
             Assert.Null(Shown("Big", "big"));
             Assert.True(Engine.RunUntil(() => Shown("Default", "default") != null, 200));
 
-            new GameObject("NotifyController", typeof(NotifyController));
-            Engine.Frame();
-            NotifyController.Instance.SendEventNotif(EventNotificationType.EndTravel, 300);
-            Play.Restart();
-            var sent = EventNotifications.Get(EventNotificationType.EndTravel);
+            // An hour and more since the start, energy spent, the player has never been home.
+            var time = Play.Field<object>(game.SharedLogic.Get<TimeModule>(), "State");
+            Play.Set(time, "StartTime", Play.Field<long>(time, "StartTime") - 3601 * 1000L);
+            game.SharedLogic.Get<EnergyModule>().SpendEnergy(10);
+            Engine.Pause(true);
+            Assert.True(Exceptions.Count == 0, string.Join("\n----\n", Exceptions));
+            var sent = EventNotifications.Get(EventNotificationType.EnergyRecovery);
             Assert.True(sent.IsSended);
-            Assert.InRange(sent.GetSecondsRemaining(), 290, 300);
+            Assert.InRange(sent.GetSecondsRemaining(), 2990, 3000);
+            Engine.Pause(false);
+            Assert.False(EventNotifications.Get(EventNotificationType.EnergyRecovery).IsSended);
         }
 
         [Fact]
@@ -84,8 +91,7 @@ namespace Game.Tests
             ui.Hide<SettingsUI>();
             Assert.True(Engine.RunUntil(() => Shown("Small", "later") != null, 60));
 
-            var controller = new GameObject("NotifyController", typeof(NotifyController)).GetComponent<NotifyController>();
-            Engine.Frame();
+            var controller = NotifyController.Instance;
             var food = EventNotificationType.FoodChest;
             controller.SendEventNotif(food, 100);
             controller.SendEventNotif(food, 5000);

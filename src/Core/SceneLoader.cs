@@ -142,6 +142,8 @@ namespace Core {
 				AggroMobManager.Instance.Setup();
 			}
 
+			var notifyController = NotifyController.Instance; // starts the event notifications
+
 			Settings.SettingsController.SetDeafultOptions();
 			
 			// Empty means a cold start or FullReload. Players who have left the first island go
