@@ -106,11 +106,13 @@ namespace Game.Tests
         public void SettingsChangeSoundFpsLockAndLanguageAndAreKept()
         {
             Play.Start();
+            Play.Island("HomeLocation");
             var label = new GameObject("Label", typeof(Text)).GetComponent<Text>();
             label.text = "ok_key";
             label.gameObject.AddComponent<Localization.LocalizedLabel>();
-            var settings = SimpleUI.SimpleUI.Instance.GetOrCreate<SettingsUI>();
-            SimpleUI.SimpleUI.Instance.Show<SettingsUI>();
+            Child<Button>(SimpleUI.SimpleUI.Instance.Get<HUDView>(), "Settings").OnPointerClick(null);
+            var settings = SimpleUI.SimpleUI.Instance.Get<SettingsUI>();
+            Assert.True(settings.gameObject.activeInHierarchy);
             Engine.Frame();
             Assert.Equal("OK", label.text);
 
@@ -118,7 +120,8 @@ namespace Game.Tests
             Child<Toggle>(settings, "FpsLock").isOn = true;
             Assert.Equal(1f, GetSettingsByType(SettingsType.SoundLevel));
             label.text = "stale";
-            Child<Dropdown>(settings, "Language").onValueChanged.Invoke((int)GameLocalization.LanguageType.ru);
+            var language = Child<Dropdown>(settings, "Language");
+            language.value = language.options.FindIndex(o => o.text == "Русский");
             Assert.Equal("OK", label.text);
             Child<Button>(settings, "Close").OnPointerClick(null);
 

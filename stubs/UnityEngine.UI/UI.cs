@@ -224,14 +224,25 @@ namespace UnityEngine.UI
 
     public class Dropdown : Selectable
     {
+        [Serializable]
         public class OptionData
         {
-            public OptionData(string text)
+            [SerializeField] private string m_Text;
+
+            public OptionData()
             {
-                this.text = text;
             }
 
-            public string text { get; set; }
+            public OptionData(string text)
+            {
+                m_Text = text;
+            }
+
+            public string text
+            {
+                get { return m_Text; }
+                set { m_Text = value; }
+            }
         }
 
         [Serializable]
@@ -239,7 +250,7 @@ namespace UnityEngine.UI
         {
         }
 
-        private List<OptionData> _options = new List<OptionData>();
+        [SerializeField] private List<OptionData> _options = new List<OptionData>();
         [SerializeField] private int m_Value;
         public DropdownEvent onValueChanged = new DropdownEvent();
 

@@ -38,6 +38,8 @@ namespace UI.PlayerControls
         [SerializeField]
         private Button _inventoryButton;
         [SerializeField]
+        private Button _settingsButton;
+        [SerializeField]
         public GameObject TutorMoveHole;
         [SerializeField]
         public GameObject TutorEyeHole;
@@ -64,6 +66,8 @@ namespace UI.PlayerControls
             // analytics, then the sound.
             _inventoryButton.onClick.AddListener(OnInventoryOpenSendAnalitick);
             _inventoryButton.onClick.AddListener(PlayGUISound);
+            _settingsButton.onClick.AddListener(SimpleUI.SimpleUI.Instance.Show<SimpleUI.SettingsUI>);
+            _settingsButton.onClick.AddListener(PlayGUISound);
         }
         
         private void Chaping()
