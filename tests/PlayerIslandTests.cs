@@ -190,9 +190,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J17_TheHudControlsMoveLookAttackSitAndStartAutoHarvest()
+        public void J17_TheHudControlsMoveLookAttackSitAndAutoHarvestRunsToATreeAndChopsIt()
         {
-            OnHomeIsland();
+            var logic = OnHomeIsland();
+            logic.Get<PlayerInventoryModule>().Add("tool_axe_stone", 1);
             var player = GameObject.FindWithTag("Player");
             var control = player.GetComponent<FirstPersonControl>();
             var hud = SimpleUI.SimpleUI.Instance.Get<UI.PlayerControls.HUDView>();
@@ -231,6 +232,13 @@ namespace Game.Tests
             Tap("AutoHarvest");
             Assert.True(player.GetComponent<Core.Character.InputSpace.PlayerAutoHarvester>().enabled);
             Assert.Equal(FirstPersonControl.ControlType.AutoHarvester, control.CurrentControlType);
+            // The harvester runs the player to the nearest tree and chops it with the axe he carries.
+            var tree = GameObject.FindObjectsOfType<ChopInteraction>().First(c => c.transform.position.x == 186);
+            Assert.True(Engine.RunUntil(() => tree.IsChopping(), 1200));
+            Assert.InRange(Vector3.Distance(player.transform.position, tree.transform.position), 0, 2.5f);
+            Assert.Equal("tool_axe_stone", logic.Get<EquipmentModule>().GetWeaponInfo().Id);
+            Assert.True(CustomButton.AllButtons1["Interact"].GetButton());
+            Assert.True(Engine.RunUntil(() => Field<bool>(player.GetComponent<FPCharacterAttacker>(), "_isUse"), 120));
         }
 
         [Fact]

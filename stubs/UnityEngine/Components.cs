@@ -389,9 +389,13 @@ namespace UnityEngine
         public float skinWidth = 0.08f;
         public float minMoveDistance = 0.001f;
 
-        // Nothing to collide with: the character moves the whole way.
+        // Nothing to collide with: the character moves the whole way, unless the controller is off.
         public CollisionFlags Move(Vector3 motion)
         {
+            if (!enabled)
+            {
+                return CollisionFlags.None;
+            }
             transform.position += motion;
             return CollisionFlags.None;
         }
