@@ -98,8 +98,10 @@ namespace Game.Tests
             Assert.True(islands.GetDieInfo().NotFinished);
             Assert.Equal("HomeLocation", islands.GetDieInfo().IslandName);
 
-            var popUp = SimpleUI.SimpleUI.Instance.GetOrCreate<DeadPopUp>();
-            popUp.Show();
+            // The death animation's state is entered, the screen fades and the game opens the pop-up.
+            Assert.True(Engine.RunUntil(() => SimpleUI.SimpleUI.Instance.Get<DeadPopUp>()?.gameObject.activeSelf == true, 600));
+            Assert.False(player.GetComponent<StatsTicker>().enabled);
+            var popUp = SimpleUI.SimpleUI.Instance.Get<DeadPopUp>();
             Field<Button>(popUp, "_respawnButton").onClick.Invoke();
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "HomeLocation" && GameObject.FindObjectOfType<DeadPlayer>() != null, 3000));
             var corpse = islands.GetDieInfo().InventoryId;
@@ -121,9 +123,8 @@ namespace Game.Tests
             marks.SpendMarks(marks.GetMarksAmount());
             logic.Get<PlayerInventoryModule>().Add("res_wood", 5);
             GameObject.FindWithTag("Player").GetComponent<DamageReceiver>().Damage(200, new GameObject("Pirate") { tag = "Enemy" });
-            Engine.Frame();
-            var popUp = SimpleUI.SimpleUI.Instance.GetOrCreate<DeadPopUp>();
-            popUp.Show();
+            Assert.True(Engine.RunUntil(() => SimpleUI.SimpleUI.Instance.Get<DeadPopUp>()?.gameObject.activeSelf == true, 600));
+            var popUp = SimpleUI.SimpleUI.Instance.Get<DeadPopUp>();
             var resurrect = Field<Button>(popUp, "_ressurectButton");
 
             resurrect.onClick.Invoke();
@@ -296,6 +297,7 @@ namespace Game.Tests
             crab.Damage(10, player);
             Engine.Frame();
             Assert.True(crab.GetComponent<Core.Character.AI.SafetyInput>().GetFleed());
+            Assert.Equal(1f, crab.GetComponent<Pathfinding.AIPath>().maxSpeed);
             crab.Damage(30, player);
 
             Assert.True(crab.IsDead);
@@ -344,7 +346,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J20_AnAggroMobSpawnsFarthestAwayAttacksAndDiesToMeleeAndRangedHits()
+        public void J20_AnAggroMobSpawnsFarthestAwayRunsAtThePlayerAttacksAndDiesToMeleeAndRangedHits()
         {
             var logic = Play.Start().SharedLogic;
             logic.Get<TutorialModule>().SetStep(TutorialStep.Completed);
@@ -353,7 +355,7 @@ namespace Game.Tests
             Engine.SceneContents["ReefIsland"] = () =>
             {
                 scene();
-                foreach (var z in new[] { 1, 2 }) new GameObject("Point") { tag = "AggroMobPoint" }.transform.position = new Vector3(0, 0, z);
+                foreach (var z in new[] { 1, 8 }) new GameObject("Point") { tag = "AggroMobPoint" }.transform.position = new Vector3(0, 0, z);
             };
             Assert.Empty(Exceptions(() =>
             {
@@ -361,9 +363,12 @@ namespace Game.Tests
                 Assert.True(Engine.RunUntil(() => GameObject.FindObjectOfType<AggroIslandMob>() != null, 6000));
                 var mob = GameObject.FindObjectOfType<AggroIslandMob>();
                 var player = GameObject.FindWithTag("Player");
-                Assert.Equal(new Vector3(0, 0, 2), mob.transform.position);
-                // The player stands by the mob (no ground holds him).
-                Assert.True(Engine.RunUntil(() => { player.transform.position = new Vector3(0, 0, 0.5f); return Field<bool>(mob.GetComponent<CharacterAttacker>(), "_isAttack"); }, 100));
+                Assert.Equal(new Vector3(0, 0, 8), mob.transform.position);
+                // The player stands still (no ground holds him); the pirate runs at him at its run speed
+                // and attacks once within reach.
+                Assert.True(Engine.RunUntil(() => { player.transform.position = new Vector3(0, 0, 0.5f); return Field<bool>(mob.GetComponent<CharacterAttacker>(), "_isAttack"); }, 300));
+                Assert.InRange(Vector3.Distance(player.transform.position, mob.transform.position), 2, 2.5f);
+                Assert.Equal(1.2f, mob.GetComponent<Pathfinding.AIPath>().velocity.magnitude, 3);
                 Event(mob.GetComponent<Core.Character.AI.HumanoidInput>(), "MobAttackEvent");
                 Assert.Equal(90, logic.Get<PlayerStatsModule>().GetHealth());
 

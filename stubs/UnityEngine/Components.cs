@@ -551,14 +551,18 @@ namespace UnityEngine
         public int nameHash;
     }
 
-    // Holds its parameters; there is no animation, so no state is ever entered and no bone moves.
+    // Holds its parameters' values and enters the state a trigger names; there is no animation, so
+    // no clip plays and no bone moves. Its controller has the parameters its prefab names.
     public class Animator : Behaviour
     {
         private readonly Dictionary<int, object> _values = new Dictionary<int, object>();
+        [SerializeField] private string[] m_Parameters = new string[0];
+        private AnimatorStateInfo _state;
 
         public Quaternion deltaRotation => Quaternion.identity;
 
-        public AnimatorControllerParameter[] parameters => new AnimatorControllerParameter[0];
+        public AnimatorControllerParameter[] parameters =>
+            Array.ConvertAll(m_Parameters, n => new AnimatorControllerParameter { name = n, nameHash = StringToHash(n) });
 
         public static int StringToHash(string name)
         {
@@ -582,10 +586,16 @@ namespace UnityEngine
         public void SetFloat(int id, float value, float dampTime, float deltaTime) => _values[id] = value;
         public float GetFloat(int id) => _values.TryGetValue(id, out var v) && v is float f ? f : 0f;
         public void SetInteger(int id, int value) => _values[id] = value;
-        public void SetTrigger(string name) => _values[StringToHash(name)] = true;
-        public void SetTrigger(int id) => _values[id] = true;
+        public void SetTrigger(string name) => SetTrigger(StringToHash(name));
+
+        public void SetTrigger(int id)
+        {
+            _values[id] = true;
+            _state.NameHash = id;
+        }
+
         public int GetLayerIndex(string layerName) => -1;
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo();
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => _state;
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo();
         public Transform GetBoneTransform(HumanBodyBones humanBoneId) => null;
 
