@@ -8,6 +8,7 @@ using ConcreteSharedLogic.src.Modules;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SimpleUI;
 using SimpleUI.Craft;
+using SimpleUI.Inventory;
 using CustomInput;
 using SimpleUI.Inventory.Fabriques;
 using SimpleUI.Inventory.Trading;
@@ -118,18 +119,27 @@ namespace Game.Tests
             Assert.Equal(2, Views.Instance.Get<SimpleUI.Recipies.ReciepesView>().transform.Find("Content").childCount);
             var storages = sl.Get<StoragesModule>();
             var oven = fabriques.GetConcreteFabriqueinfo(smelter.Id);
-            storages.Swap(0, oven.InventoryId, inventory.GetIndexOf("res_scrap_copper"), 0);
+            var screen = Views.Instance.Get<InventoryView>();
+            ItemsTests.Press(ItemsTests.Cell(screen, "res_scrap_copper"), 2);
             Engine.Frame();
+            Assert.Equal(2, storages.Count(oven.InventoryId, "res_scrap_copper"));
             Assert.Null(oven.CurrentReciepeInProgress);
             inventory.Add("res_wood", 1);
-            storages.Swap(0, oven.InventoryId, inventory.GetIndexOf("res_wood"), 1);
+            Engine.Frame();
+            // The wood is dragged from its cell and dropped on the fire slot.
+            var fire = Field<FabriqueSlot>(view, "_fireSlot");
+            var wood = ItemsTests.Cell(screen, "res_wood");
+            Assert.True(fire.CanRecieve(wood));
+            fire.RecieveGameItem(wood);
             Engine.Frame();
             Assert.Equal("smelt_ingot_copper", oven.CurrentReciepeInProgress);
+            Assert.Matches("^0m [23][0-9]s$", Field<Text>(view, "_remainingTimeText").text);
+            Assert.Equal("Speed up for 1", Field<Text>(view, "_speedUpText").text);
             var coins = sl.Get<MoneyModule>().GetMoneyAmount();
             Click(view, "_speedUpButton");
             Assert.Equal(coins - 1, sl.Get<MoneyModule>().GetMoneyAmount());
             Assert.Equal(1, storages.Count(oven.InventoryId, "res_ingot_copper"));
-            storages.TakeAllFromConcreteStackToPlayerInventory(oven.InventoryId, 2);
+            ItemsTests.Press(Field<FabriqueSlot>(view, "_resultSlot"), 2);
             Assert.Equal(1, inventory.Count("res_ingot_copper"));
 
             sl = Play.Restart().SharedLogic;

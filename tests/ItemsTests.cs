@@ -18,7 +18,7 @@ namespace Game.Tests
     public class ItemsTests
     {
         // A press on a slot: the pointer goes down `times` times (twice quickly is a double click), then up.
-        private static void Press(IGameItemReciever slot, int times = 1)
+        internal static void Press(IGameItemReciever slot, int times = 1)
         {
             var e = new PointerEventData(EventSystem.current);
             for (var i = 0; i < times; i++)
@@ -31,7 +31,7 @@ namespace Game.Tests
         private static List<InventoryElement> Cells(Component view, string grid = "_pocketInventory") =>
             view.transform.Find(grid).GetComponentsInChildren<InventoryElement>().Where(e => e.transform.parent.name == "_content").ToList();
 
-        private static InventoryElement Cell(Component view, string id) => Cells(view).First(c => !c.IsEmpty && c.Item.Id == id);
+        internal static InventoryElement Cell(Component view, string id) => Cells(view).First(c => !c.IsEmpty && c.Item.Id == id);
 
         private static EquipmentSlot Slot(Component view, EquipType type) =>
             view.GetComponentsInChildren<EquipmentSlot>().Single(s => s.GetEquipTypeOfSlot() == type);
