@@ -169,15 +169,15 @@ namespace Game.Tests
         [Fact]
         public void J16_TheNameTypedInTheFieldIsSavedAndShownByTheViews()
         {
-            var logic = Play.Start().SharedLogic;
-            var field = new GameObject("NameField", typeof(TMP_InputField), typeof(ChangeName));
-            var label = new GameObject("NameLabel", typeof(TextMeshProUGUI), typeof(ChangeName));
-            Engine.Frame();
+            var logic = OnHomeIsland();
+            var hud = SimpleUI.SimpleUI.Instance.Get<UI.PlayerControls.HUDView>();
+            Field<Button>(hud, "_inventoryButton").onClick.Invoke();
+            var name = SimpleUI.SimpleUI.Instance.Get<InventoryView>().transform.Find("LevelAndName/Name");
 
-            field.GetComponent<TMP_InputField>().text = "Robinson";
+            name.GetComponent<TMP_InputField>().text = "Robinson";
 
             Assert.Equal("Robinson", logic.Get<PlayerStatsModule>().GetName());
-            Assert.Equal("Robinson", label.GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("Robinson", name.GetComponent<TextMeshProUGUI>().text);
             Assert.Equal("Robinson", Play.Restart().SharedLogic.Get<PlayerStatsModule>().GetName());
         }
     
