@@ -50,11 +50,16 @@ namespace Game.Tests
             var hud = SimpleUI.SimpleUI.Instance.Get<HUDView>();
             Engine.RunUntil(() => false, 100);
             Assert.True(quests.GetQuestState(Quests.IsTracked, "home_island_start_quest"));
-            Assert.True(hud.transform.Find("QuestPanel/Conditions").childCount > 0);
+            Assert.Single(hud.transform.Find("QuestPanel/Conditions").GetComponentsInChildren<QuestConditionHUD>());
 
             Click(hud, "Quest");
             var view = SimpleUI.SimpleUI.Instance.Get<QuestManagerUI>();
             Assert.True(view.gameObject.activeSelf);
+            Assert.Single(view.transform.Find("Quests/List").GetComponentsInChildren<QuestItem>());
+            var info = view.transform.Find("Quests/Info");
+            Assert.Single(info.GetComponentsInChildren<QuestConditionUI>());
+            // Experience, coins and the ropes.
+            Assert.Equal(3, info.GetComponentsInChildren<QuestRewardItem>().Length);
             Assert.True(quests.GetQuestState(Quests.IsSeen, "home_island_start_quest"));
             Assert.False(view.transform.Find("_collectRewardButton").gameObject.activeSelf);
             game.SharedLogic.Get<IslandObjectsInteractionResolver>().OnFinishInteractWith("tree_palm");
