@@ -251,6 +251,18 @@ namespace Game.Tests
             Assert.InRange(Random.GetTimeLeft("region1_wreck"), 71, 72);
             Assert.Matches("00:01:1[12]", Field<TMPro.TextMeshProUGUI>(Object.FindObjectOfType<OnIslandTimer>(), "_text").text);
 
+            // The player closes the pop-up and, once the scene's fade is over, drags the map again.
+            var shown = Object.FindObjectOfType<EventIslandShow>();
+            Click(shown, "_closeWindow");
+            Assert.True(Engine.RunUntil(() => !SimpleUI.SimpleUI.Instance.IsActiveAny(), 90));
+            Assert.False(shown.gameObject.activeSelf);
+            var camera = Camera.allCameras[0].transform;
+            var from = camera.position;
+            Input.Touches.Add(new Touch { deltaPosition = new Vector2(40, 0), phase = TouchPhase.Moved });
+            Engine.Frame();
+            Input.Touches.Clear();
+            Assert.True(camera.position.x < from.x);
+
             // Its time is shorter than the normal trip: only fast travel reaches it.
             Tap("region1_wreck");
             Click(Trip, "_startTripButton");
