@@ -1,7 +1,10 @@
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using ConcreteSharedLogic;
 using ConcreteSharedLogic.Modules;
+using Microsoft.CodeAnalysis;
+using Microsoft.CodeAnalysis.CSharp;
 using SharedLogic;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SharedLogic.Core;
@@ -26,6 +29,21 @@ namespace Game.Tests
             Assert.Equal(5, result);
             Assert.Equal(new[] { 5 }, core.Get<ExampleModule>().GetSums());
             Assert.Equal(core.HashMaps.MethodNameToMethdoCode["ExampleModule.Sum"], commandCode);
+        }
+
+        [Fact]
+        public void TheGeneratedQuestModuleWrappersCompile()
+        {
+            var wrapper = new ConcreteSLCreater().GenerateCodeForSharedCommands()[nameof(QuestModule)];
+            // The wrappers join the game's assembly (named as the one its internals are visible to), whose Commands holds SL.
+            var sl = "namespace ConcreteSharedLogic { public static partial class Commands { static SharedLogic.Core.SharedLogicCore SL; } }";
+            var game = typeof(QuestModule).Assembly;
+            var references = game.GetReferencedAssemblies().Select(Assembly.Load).Append(game).Append(typeof(object).Assembly);
+            var compilation = CSharpCompilation.Create("Game.Tests", new[] { CSharpSyntaxTree.ParseText(wrapper), CSharpSyntaxTree.ParseText(sl) },
+                references.Select(a => MetadataReference.CreateFromFile(a.Location)), new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary));
+
+            Assert.Contains("(ConcreteSharedLogic.Modules.QuestModule.Quest arg0)", wrapper);
+            Assert.Empty(compilation.GetDiagnostics().Where(d => d.Severity == DiagnosticSeverity.Error));
         }
 
         [Fact]

@@ -112,7 +112,7 @@ namespace SharedLogic.CodeGenerator
             {
                 // The generic arity suffix is cut off, so "System.Collections.Generic.List`1"
                 // becomes "System.Collections.Generic.List<int>".
-                prettyName = $"{ToProperName(type.FullName.Split('`')[0])}<";
+                prettyName = $"{ToProperName(type.FullName.Replace('+', '.').Split('`')[0])}<";
 
                 for (int i = 0; i < type.GenericTypeArguments.Length; i++)
                 {
@@ -132,7 +132,7 @@ namespace SharedLogic.CodeGenerator
             }
             else
             {
-                prettyName = ToProperName(type.FullName);
+                prettyName = ToProperName(type.FullName.Replace('+', '.'));
             }
 
             return prettyName;
