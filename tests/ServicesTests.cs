@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -295,6 +296,18 @@ namespace Game.Tests
             Assert.Equal(new byte[] { 1, 5, (byte)'a' }, requests[0].Take(3));
             Assert.Equal(new byte[] { (byte)REQUEST_COMMAND.VERIFY_PRODUCT }.Concat(ConversionRules.LongToBytes(42)), requests[1].Take(9));
             Assert.Equal((VerificationResult.Error, 42L), (result, paymentId));
+        }
+
+        [Fact]
+        public void APendingPurchaseSurvivesARestart()
+        {
+            Play.Start();
+            new GameObject("Billing").AddComponent<BillingVerificator>()
+                .WritePurchaseData(new VerificationData("raft.shopappchest", "token-1", "GPA.1", "a@b.c", true, PurchaseType.Consumable, StoreType.GooglePlay));
+            Play.Restart();
+
+            var pending = (VerificationData)Play.Field<Queue<IPurchaseData>>(new GameObject("Billing").AddComponent<BillingVerificator>(), "_writeQueue").Single();
+            Assert.Equal(("raft.shopappchest", "token-1", "a@b.c", PurchaseType.Consumable), (pending.ProductID, pending.Token, pending.Email, pending.Type));
         }
 
         private static readonly IValueConverter Converter = new CompositeConverter(new BoolConverter(), new EnumConverter(),

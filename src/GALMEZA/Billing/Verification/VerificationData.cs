@@ -9,17 +9,17 @@ namespace GALMEZA.Billing.Verification
     public class VerificationData : IPurchaseData
     {
         #region IPurchaseData Implementation
-        public string Email { get; private set; }
+        public string Email { get; set; }
 
-        public string ProductID { get; private set; }
+        public string ProductID { get; set; }
 
-        public string Token { get; private set; }
+        public string Token { get; set; }
 
-        public bool IsPurchasedByStore { get; private set; }
+        public bool IsPurchasedByStore { get; set; }
 
-        public PurchaseType Type { get; private set; }
+        public PurchaseType Type { get; set; }
 
-        public StoreType Store { get; private set; }
+        public StoreType Store { get; set; }
 
         public Int64 PaymentID { get; set; }
 
