@@ -1,9 +1,10 @@
 // Stand-in for Unity's Resources folder and scene manager. Resources.Load reads the game's
-// src/Resources copied beside the binaries: .json/.txt/.bytes files load as TextAssets; art that is
-// not shipped (sprites, textures, clips, materials, atlases) loads as a blank placeholder; a prefab
-// that is not shipped loads as a blank placeholder GameObject carrying the component named by the
-// path's last segment (where such a type exists), its serialized engine references filled with blank
-// placeholders and its serialized arrays and lists empty, as Unity's deserializer leaves them.
+// src/Resources copied beside the binaries: .json/.txt/.bytes files load as TextAssets, .png files as
+// Texture2Ds; art that is not shipped (sprites, textures, clips, materials, atlases) loads as a blank
+// placeholder; a prefab that is not shipped loads as a blank placeholder GameObject carrying the
+// component named by the path's last segment (where such a type exists), its serialized engine
+// references filled with blank placeholders and its serialized arrays and lists empty, as Unity's
+// deserializer leaves them.
 // A view that is shipped (path.prefab, see Prefabs.cs) loads as the hierarchy it describes.
 // Scenes are not written: a scene holds what Engine.SceneContents makes for it, else nothing.
 using System;
@@ -107,6 +108,13 @@ namespace UnityEngine
                     return null;
                 }
                 return new TextAsset(File.ReadAllBytes(file));
+            }
+            var image = Path.Combine(Root, path + ".png");
+            if (File.Exists(image) && type.IsAssignableFrom(typeof(Texture2D)))
+            {
+                var texture = new Texture2D();
+                texture.LoadImage(File.ReadAllBytes(image));
+                return texture;
             }
             if (type == typeof(TextAsset))
             {
