@@ -17,6 +17,7 @@ namespace Game.Tests
             var grass = island.GetComponent<IslandTexturesGenerator>().GetGrassMap();
             Assert.Contains(grass.Cast<float>(), g => g == 0f);
             Assert.Contains(grass.Cast<float>(), g => g == 1f);
+            Assert.All(palms.Find("Palms").Cast<Transform>(), p => Assert.True(p.gameObject.activeInHierarchy));
             return (island.GetComponent<IslandHeightsGenerator>().GetHeights(), island.GetComponent<MeshFilter>().sharedMesh,
                 palms.Find("Palms").Cast<Transform>().Select(t => t.position).ToArray());
         }
@@ -28,6 +29,8 @@ namespace Game.Tests
             var first = Generate();
             Assert.Equal(256, first.heights.GetLength(0));
             Assert.Contains(first.heights.Cast<float>(), h => h > 0.5f);
+            // The island form's rim is sea.
+            Assert.All(Enumerable.Range(0, 256), i => Assert.Equal((0f, 0f), (first.heights[i, 0], first.heights[0, i])));
             Assert.Equal(256 * 256, first.mesh.vertices.Length);
             Assert.NotEmpty(first.mesh.triangles);
             Assert.NotEmpty(first.palms);
