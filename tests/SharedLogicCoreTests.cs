@@ -35,7 +35,8 @@ namespace Game.Tests
         public void TheGeneratedQuestModuleWrappersCompile()
         {
             var wrapper = new ConcreteSLCreater().GenerateCodeForSharedCommands()[nameof(QuestModule)];
-            // The wrappers join the game's assembly (named as the one its internals are visible to), whose Commands holds SL.
+            // The wrappers belong in the game's assembly, whose Commands holds SL: the compilation takes the name the game
+            // shows its internals to.
             var sl = "namespace ConcreteSharedLogic { public static partial class Commands { static SharedLogic.Core.SharedLogicCore SL; } }";
             var game = typeof(QuestModule).Assembly;
             var references = game.GetReferencedAssemblies().Select(Assembly.Load).Append(game).Append(typeof(object).Assembly);
