@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src;
@@ -25,7 +26,7 @@ public class TravelManager : MonoBehaviour
         instance = this;
     }
 
-    private void Start()
+    private IEnumerator Start()
     {
         foreach (var island in AllIslands)
         {
@@ -38,7 +39,7 @@ public class TravelManager : MonoBehaviour
         RaftMover.instance.SetRaftNearIsland(from.GetSwimToPoint());
         if (from == GetCurrentIsland())
         {
-            return;
+            yield break;
         }
 
         if (_travelModule.GetIsTravel())
@@ -48,6 +49,8 @@ public class TravelManager : MonoBehaviour
         }
         else
         {
+            // The arrival waits until every Start in this frame has run, so AreaManager hears it.
+            yield return new WaitForEndOfFrame();
             RaftMover.instance.OnPathEnd();
             RaftMover.instance.SetRaftNearIsland(GetCurrentIsland().GetSwimToPoint());
         }

@@ -263,5 +263,17 @@ namespace Game.Tests
             Play.Restart();
             Assert.False(Random.GetIslandActive("region1_wreck"));
         }
+
+        [Fact]
+        public void ARegionOpensOnAnArrivalWhileTheGameWasClosed()
+        {
+            StartOnMap();
+            Tap("region1_lighthouse");
+            Click(Trip, "_startTripButton");
+            Ago(Field<object>(Travel, "State"), "StartTime", 60);
+
+            Play.Restart();
+            Assert.True(Engine.RunUntil(() => Module<GlobalMapRegionModule>().IsRegionActive("SecondRegion"), 100));
+        }
     }
 }
