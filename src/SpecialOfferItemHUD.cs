@@ -60,7 +60,7 @@ public class SpecialOfferItemHUD : MonoBehaviour
         _specialOfferButton.onClick.RemoveAllListeners();
         _specialOfferButton.onClick.AddListener(() =>
         {
-            
+            SingletonMonoBehaviour<SimpleUI.SimpleUI>.Instance.GetOrCreate<SpecialOfferUI>().Show(offerId);
         });
         
         // Update does nothing until this flag is set, so the module lookup above must come first.

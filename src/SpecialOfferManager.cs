@@ -65,6 +65,14 @@ public class SpecialOfferManager : MonoBehaviour
                 if (config.First(x => x.Id == offerId).Timer != 0)
                 {
                     var tempTimer = _specialOfferModule.GetDelayTimerLeft(offerId);
+                    if (tempTimer <= 0)
+                    {
+                        Instantiate(_specialOfferObject, _specialOfferContent).GetComponent<SpecialOfferItemHUD>().StartOnHUDOffer(offerId, () => { });
+                        if (_specialOfferModule.CanShowOffer(offerId))
+                        {
+                            ShowOffer(offerId);
+                        }
+                    }
                 }
             }
         }
@@ -86,6 +94,11 @@ public class SpecialOfferManager : MonoBehaviour
         foreach (var offer in _specialOfferConditions)
         {
             var okValue = 0;
+            // An offer whose time ran out with no badge to stop it (the game was closed) stops here.
+            if (_specialOfferModule.IsOfferActive(offer.Key) && _specialOfferModule.GetShowTimeLeft(offer.Key) <= 0)
+            {
+                _specialOfferModule.StopOffer(offer.Key);
+            }
             if (!_specialOfferModule.IsOfferActive(offer.Key))
             {
                 foreach (var cond in offer.Value.Conditions)
@@ -117,6 +130,8 @@ public class SpecialOfferManager : MonoBehaviour
 
     private void ShowOffer(string offerId)
     {
+        _specialOfferModule.FirstShowOffer(offerId);
+        SingletonMonoBehaviour<SimpleUI.SimpleUI>.Instance.GetOrCreate<SpecialOfferUI>().Show(offerId);
     }
 
     private void GetAllModules()

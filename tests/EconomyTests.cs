@@ -133,7 +133,6 @@ namespace Game.Tests
             SimpleUI.SimpleUI.Instance.Show<ShopManagerUI>();
             Engine.Frame();
             Assert.NotNull(Card("SpecialOfferStarterPack"));
-            SimpleUI.SimpleUI.Instance.GetOrCreate<SpecialOfferUI>().Show("SpecialOfferStarterPack");
             Assert.Equal(1, logic.Get<StatisticModule>().GetStatisticCount(ActionType.OfferShow, "SpecialOfferStarterPack"));
 
             offers.GetOffer("SpecialOfferStarterPack").StartTime -= 86400 * 1000L;       // its Timer runs out
@@ -152,6 +151,25 @@ namespace Game.Tests
             Assert.False(offers.IsOfferActive("SpecialOfferStarterPack"));
             offers.GetOffer("SpecialOfferStarterPack").StartTime -= (86400 + 259200) * 1000L;
             Assert.False(manager.SetSpecialOffers());
+        }
+
+        [Fact]
+        public void J30_TheOffersBadgeShowsItAndAnOfferThatRanOutWhileTheGameWasClosedComesBackAfterItsCooldown()
+        {
+            var logic = Play.Start().SharedLogic;
+            logic.Get<ExperienceModule>().AddExp(100);
+            var manager = ((GameObject)Object.Instantiate(Resources.Load("SpecialOfferManager"))).GetComponent<SpecialOfferManager>();
+            Assert.True(manager.SetSpecialOffers());                                     // its first show opens SpecialOfferUI
+            Assert.True(logic.Get<SpecialOfferModule>().GetOffer("SpecialOfferStarterPack").IsOfferShowed);
+            Click(manager.GetComponentInChildren<SpecialOfferItemHUD>(), "_specialOfferButton");
+            Assert.Equal(2, logic.Get<StatisticModule>().GetStatisticCount(ActionType.OfferShow, "SpecialOfferStarterPack"));
+
+            logic.Get<SpecialOfferModule>().GetOffer("SpecialOfferStarterPack").StartTime -= (86400 + 259200) * 1000L;
+            logic = Play.Restart().SharedLogic;
+            manager = ((GameObject)Object.Instantiate(Resources.Load("SpecialOfferManager"))).GetComponent<SpecialOfferManager>();
+            Assert.True(manager.SetSpecialOffers());
+            Assert.Equal(new[] { "SpecialOfferStarterPack" }, logic.Get<SpecialOfferModule>().GetActveOffersIds());
+            Assert.NotNull(manager.GetComponentInChildren<SpecialOfferItemHUD>());
         }
 
         private static void Trader()

@@ -68,6 +68,7 @@ namespace Game.Tests
             });
             var events = Place<GlobalMapEventsController>();
             Set(events, "_randomIslandGenerator", events.gameObject.AddComponent<RandomIslandGenerator>());
+            Set(events, "_specialOfferManager", Place<SpecialOfferManager>());
         }
 
         /// <summary>A scene object as authored: its references to other parts of it are set.</summary>
