@@ -53,7 +53,15 @@ public class BuyWindowUIBase : PopUp
         _buttonText.text = resource.Ads
             ? GameLocalization.Localize("Watch_ad")
             : ShopManagerUI.Instance.allProduct.ToList().Find(x => x.definition.id == (resource.InappID ?? "").ToLower()).metadata.localizedPriceString;
-        _button.onClick.AddListener(() => ShopManagerUI.Instance.Purchase(resource, () => Buy(resource)));
+        // A lootbox pack sold in the store lets the player choose how many lootboxes to buy.
+        if (resource.IsLootbox && !resource.Ads)
+        {
+            _button.onClick.AddListener(() => SimpleUI.SimpleUI.Instance.GetOrCreate<LootboxShopUI>().InitWindow(resource, DisableWindow));
+        }
+        else
+        {
+            _button.onClick.AddListener(() => ShopManagerUI.Instance.Purchase(resource, () => Buy(resource)));
+        }
         _button.onClick.AddListener(PlayGUISound);
         ShowWindow();
     }

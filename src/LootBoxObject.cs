@@ -1,12 +1,16 @@
 using System;
 using System.Linq;
+using Anal;
+using ConcreteSharedLogic.Modules;
+using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Items;
 using DarkTonic.MasterAudio;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Card of one lootbox bundle: its icon, how many lootboxes it holds and its price.
+/// Card of one lootbox bundle: its icon, how many lootboxes it holds and its price. Its button
+/// closes the window (onBuy) and buys the bundle's product; a paid bundle's lootboxes go to the mail.
 /// </summary>
 public class LootBoxObject : MonoBehaviour
 {
@@ -23,6 +27,13 @@ public class LootBoxObject : MonoBehaviour
 
         _buyButton.onClick.RemoveAllListeners();
         _buyButton.onClick.AddListener(() => onBuy());
+        _buyButton.onClick.AddListener(() => ShopManagerUI.Instance.Purchase(new ShopResource { InappID = config.InappID }, () =>
+        {
+            var mailStorageModule = UnitySharedLogic.Instance.SharedLogic.Get<MailStorageModule>();
+            mailStorageModule.AddLootbox(config.ResID, config.Counter, "LootboxFromShop", true);
+            AnalManager.LootboxGet("Shop", config.Id, config.Counter, mailStorageModule.GetItemCountByID(config.ResID));
+            ShopManagerUI.Instance.UpdateShop();
+        }));
         _buyButton.onClick.AddListener(PlayGUISound);
     }
 

@@ -145,11 +145,26 @@ public class ShopManagerUI : MonoBehaviour
     }
 
     /// <summary>
-    /// An ad resource is paid with a rewarded ad, any other with its in-app product through the
-    /// store; onSuccess runs only when the store or the ad reports success.
+    /// The chest tiles are paid with the coins their label names (ShopContentObject), refused when
+    /// short; an ad resource is paid with a rewarded ad, any other with its in-app product through
+    /// the store; onSuccess runs only when the coins, the store or the ad report success.
     /// </summary>
     public void Purchase(ShopResource resource, Action onSuccess)
     {
+        if (resource.id == "ShopAppChest" || resource.id == "ShopAppChestFood")
+        {
+            if (UnitySharedLogic.Instance.SharedLogic.Get<MoneyModule>().SpendMoney(resource.id == "ShopAppChest" ? 1u : 10u))
+            {
+                onSuccess();
+            }
+            else
+            {
+                DialogMgr._Instance.ShowDialog("金币不足！");
+            }
+
+            return;
+        }
+
         if (resource.Ads)
         {
             AdsManager.Instance.ShowRewardedAd(AdsManager.VideoReward.Shop, "shop", onSuccess, resource.id);

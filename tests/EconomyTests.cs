@@ -99,7 +99,12 @@ namespace Game.Tests
 
             Shop.ShowContent(ShopType.Best);
             Click(Card("ShopAppChest"), "_watchAdButton");
+            Click(Field<BuyWindowUIBase>(Shop, "_buyWindowUI"), "_button");                // 1 coin of 0
+            Assert.Equal(10, Mail(logic, "res_wood"));
+            logic.Get<MoneyModule>().AddMoney(1);
+            Click(Card("ShopAppChest"), "_watchAdButton");
             Click(Field<BuyWindowUIBase>(Shop, "_buyWindowUI"), "_button");
+            Assert.Equal(0, logic.Get<MoneyModule>().GetMoneyAmount());
             var chest = Definitions.GetAll<ShopResource>().Single(r => r.id == "ShopAppChest");
             Assert.True(Mail(logic, "res_wood") > 10);
             Assert.InRange(logic.Get<ShopModule>().GetTimeLeft(chest), 3590, 3600);
@@ -242,6 +247,9 @@ namespace Game.Tests
 
             Click(Card("ShopLootboxWood"), "_buyButton");
             Click(Shop.LootboxBuyWindowUI, "_button");
+            var five = SimpleUI.SimpleUI.Instance.Get<LootboxShopUI>().GetComponentsInChildren<LootBoxObject>()[1];
+            Assert.Equal("5", Field<Text>(five, "_counter").text);
+            Click(five, "_buyButton");
             store.OnPurchaseComplete += () => completed++;
             UnityPurchasing.TestApproveNextPurchase(true);                              // paid, but no receipt verifies
             store.Purchase("raft.shopappchest");
@@ -251,7 +259,7 @@ namespace Game.Tests
             offerUI.Show("SpecialOfferStarterPack");
             Click(offerUI, "_buyButton");
 
-            Assert.Equal(new[] { "raft.shoplootboxwood", "raft.specialofferstarterpack" }, failed);
+            Assert.Equal(new[] { "raft.shoplootboxwood5", "raft.specialofferstarterpack" }, failed);
             Assert.Equal(0, completed);
             Assert.Equal(0, Mail(logic, "lootbox_wood"));
             Assert.Equal(0, Mail(logic, "coins"));
