@@ -79,7 +79,7 @@ public class OnIslandButtonUI : MonoBehaviour
         ButtonState(islandName == CURRENT_HOME_ISLAND ? false : true);
     }
 
-    const string CURRENT_HOME_ISLAND = "region1_home";
+    const string CURRENT_HOME_ISLAND = "region1_lighthouse";
     bool _stateButton = true;
     private void ButtonState(bool state)
     {

@@ -85,7 +85,7 @@ namespace Game.Tests
         private void StartOnMap()
         {
             Engine.SceneContents["globalMap_1"] = MapScene;
-            Play.SceneContents("Lighthouse");
+            Play.SceneContents("ReefIsland");
             Play.Start();
             Assert.Equal("globalMap_1", SceneManager.GetActiveScene().name);
             Engine.RunUntil(() => false, 3);
@@ -122,7 +122,7 @@ namespace Game.Tests
         {
             base.Dispose();
             Engine.SceneContents.Remove("globalMap_1");
-            Engine.SceneContents.Remove("Lighthouse");
+            Engine.SceneContents.Remove("ReefIsland");
             Assert.Empty(Exceptions);
         }
 
@@ -132,25 +132,26 @@ namespace Game.Tests
         public void ChooseAnIslandSailThereAndLand()
         {
             StartOnMap();
-            Tap("region1_lighthouse");
+            Module<ConcreteSharedLogic.src.Modules.PlayerInventoryModule>().Add("res_rope", 2);
+            Tap("region1_reef");
             Assert.True(Field<GameObject>(Trip, "_startTripPanel").activeSelf);
-            Assert.Equal("Lighthouse", Field<Text>(Trip, "_islandName").text);
-            Assert.Equal("1m 0s", Field<TMPro.TextMeshProUGUI>(Trip, "_travelTime").text);
+            Assert.Equal("Pirate reef", Field<Text>(Trip, "_islandName").text);
+            Assert.Equal("3m 0s", Field<TMPro.TextMeshProUGUI>(Trip, "_travelTime").text);
             Click(Trip, "_startTripButton");
             Assert.True(Travel.GetIsTravel());
-            Assert.Equal("region1_lighthouse", Travel.GetToTravel());
-            Assert.InRange(Travel.GetTimeLeft(), 59, 60);
-            Ago(Field<object>(Travel, "State"), "StartTime", 30);
+            Assert.Equal("region1_reef", Travel.GetToTravel());
+            Assert.InRange(Travel.GetTimeLeft(), 179, 180);
+            Ago(Field<object>(Travel, "State"), "StartTime", 150);
             Assert.InRange(Travel.GetTimeLeft(), 29, 30);
 
             Play.Restart();
             Assert.True(Travel.GetIsTravel());
-            Assert.True(Engine.RunUntil(() => Travel.GetFromTravel() == "region1_lighthouse", 1000));
+            Assert.True(Engine.RunUntil(() => Travel.GetFromTravel() == "region1_reef", 1000));
             Assert.False(Travel.GetIsTravel());
             Assert.Equal(50, Energy.GetCurrentEnergy());
             Engine.Frame();
             IslandButton();
-            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Lighthouse", 3000));
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "ReefIsland", 3000));
         }
 
         [Fact]
@@ -237,10 +238,17 @@ namespace Game.Tests
             Click(Trip, "_startFastTripButton");
             Assert.True(Engine.RunUntil(() => regions.IsRegionActive("SecondRegion"), 100));
             Engine.Frame();
+            // The lighthouse is reached, not landed on: Enter hides there.
+            Assert.False(Field<Button>(Object.FindObjectOfType<OnIslandButtonUI>(), "_button").gameObject.activeSelf);
+            Module<ConcreteSharedLogic.src.Modules.PlayerInventoryModule>().Add("res_rope", 2);
+            Tap("region1_reef");
+            Click(Trip, "_startFastTripButton");
+            Assert.True(Engine.RunUntil(() => Travel.GetFromTravel() == "region1_reef", 100));
+            Engine.Frame();
             IslandButton();
-            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Lighthouse", 3000));
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "ReefIsland", 3000));
 
-            // Back on the map, having visited the lighthouse with energy to spare: the wreck appears.
+            // Back on the map, having landed on the reef with energy to spare: the wreck appears.
             Play.Restart();
             Engine.RunUntil(() => false, 3);
             Assert.True(regions.IsRegionActive("SecondRegion"));
