@@ -99,7 +99,12 @@ namespace Game.Tests
 
             Shop.ShowContent(ShopType.Best);
             Click(Card("ShopAppChest"), "_watchAdButton");
+            Click(Field<BuyWindowUIBase>(Shop, "_buyWindowUI"), "_button");                // 1 coin of 0
+            Assert.Equal(10, Mail(logic, "res_wood"));
+            logic.Get<MoneyModule>().AddMoney(1);
+            Click(Card("ShopAppChest"), "_watchAdButton");
             Click(Field<BuyWindowUIBase>(Shop, "_buyWindowUI"), "_button");
+            Assert.Equal(0, logic.Get<MoneyModule>().GetMoneyAmount());
             var chest = Definitions.GetAll<ShopResource>().Single(r => r.id == "ShopAppChest");
             Assert.True(Mail(logic, "res_wood") > 10);
             Assert.InRange(logic.Get<ShopModule>().GetTimeLeft(chest), 3590, 3600);
@@ -133,7 +138,6 @@ namespace Game.Tests
             SimpleUI.SimpleUI.Instance.Show<ShopManagerUI>();
             Engine.Frame();
             Assert.NotNull(Card("SpecialOfferStarterPack"));
-            SimpleUI.SimpleUI.Instance.GetOrCreate<SpecialOfferUI>().Show("SpecialOfferStarterPack");
             Assert.Equal(1, logic.Get<StatisticModule>().GetStatisticCount(ActionType.OfferShow, "SpecialOfferStarterPack"));
 
             offers.GetOffer("SpecialOfferStarterPack").StartTime -= 86400 * 1000L;       // its Timer runs out
@@ -152,6 +156,25 @@ namespace Game.Tests
             Assert.False(offers.IsOfferActive("SpecialOfferStarterPack"));
             offers.GetOffer("SpecialOfferStarterPack").StartTime -= (86400 + 259200) * 1000L;
             Assert.False(manager.SetSpecialOffers());
+        }
+
+        [Fact]
+        public void J30_TheOffersBadgeShowsItAndAnOfferThatRanOutWhileTheGameWasClosedComesBackAfterItsCooldown()
+        {
+            var logic = Play.Start().SharedLogic;
+            logic.Get<ExperienceModule>().AddExp(100);
+            var manager = ((GameObject)Object.Instantiate(Resources.Load("SpecialOfferManager"))).GetComponent<SpecialOfferManager>();
+            Assert.True(manager.SetSpecialOffers());                                     // its first show opens SpecialOfferUI
+            Assert.True(logic.Get<SpecialOfferModule>().GetOffer("SpecialOfferStarterPack").IsOfferShowed);
+            Click(manager.GetComponentInChildren<SpecialOfferItemHUD>(), "_specialOfferButton");
+            Assert.Equal(2, logic.Get<StatisticModule>().GetStatisticCount(ActionType.OfferShow, "SpecialOfferStarterPack"));
+
+            logic.Get<SpecialOfferModule>().GetOffer("SpecialOfferStarterPack").StartTime -= (86400 + 259200) * 1000L;
+            logic = Play.Restart().SharedLogic;
+            manager = ((GameObject)Object.Instantiate(Resources.Load("SpecialOfferManager"))).GetComponent<SpecialOfferManager>();
+            Assert.True(manager.SetSpecialOffers());
+            Assert.Equal(new[] { "SpecialOfferStarterPack" }, logic.Get<SpecialOfferModule>().GetActveOffersIds());
+            Assert.NotNull(manager.GetComponentInChildren<SpecialOfferItemHUD>());
         }
 
         private static void Trader()
@@ -224,6 +247,9 @@ namespace Game.Tests
 
             Click(Card("ShopLootboxWood"), "_buyButton");
             Click(Shop.LootboxBuyWindowUI, "_button");
+            var five = SimpleUI.SimpleUI.Instance.Get<LootboxShopUI>().GetComponentsInChildren<LootBoxObject>()[1];
+            Assert.Equal("5", Field<Text>(five, "_counter").text);
+            Click(five, "_buyButton");
             store.OnPurchaseComplete += () => completed++;
             UnityPurchasing.TestApproveNextPurchase(true);                              // paid, but no receipt verifies
             store.Purchase("raft.shopappchest");
@@ -233,7 +259,7 @@ namespace Game.Tests
             offerUI.Show("SpecialOfferStarterPack");
             Click(offerUI, "_buyButton");
 
-            Assert.Equal(new[] { "raft.shoplootboxwood", "raft.specialofferstarterpack" }, failed);
+            Assert.Equal(new[] { "raft.shoplootboxwood5", "raft.specialofferstarterpack" }, failed);
             Assert.Equal(0, completed);
             Assert.Equal(0, Mail(logic, "lootbox_wood"));
             Assert.Equal(0, Mail(logic, "coins"));
