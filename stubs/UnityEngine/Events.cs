@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvents that hold their listeners
-// and call them in order when invoked.
+// and call them in order when invoked, after the calls set in the editor (m_PersistentCalls, as Unity
+// serializes them: a target object, a method and its argument by m_Mode).
 using System;
 using System.Collections.Generic;
 
@@ -15,10 +16,64 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         protected readonly List<Delegate> Listeners = new List<Delegate>();
+        [SerializeField] private PersistentCallGroup m_PersistentCalls = new PersistentCallGroup();
 
         public void RemoveAllListeners()
         {
             Listeners.Clear();
+        }
+
+        protected void InvokePersistentCalls()
+        {
+            foreach (var call in m_PersistentCalls.m_Calls)
+            {
+                call.Invoke();
+            }
+        }
+    }
+
+    public enum PersistentListenerMode
+    {
+        EventDefined,
+        Void,
+        Object,
+        Int,
+        Float,
+        String,
+        Bool
+    }
+
+    [Serializable]
+    internal class PersistentCallGroup
+    {
+        [SerializeField] internal List<PersistentCall> m_Calls = new List<PersistentCall>();
+    }
+
+    [Serializable]
+    internal class ArgumentCache
+    {
+        [SerializeField] internal int m_IntArgument;
+        [SerializeField] internal float m_FloatArgument;
+        [SerializeField] internal string m_StringArgument = string.Empty;
+        [SerializeField] internal bool m_BoolArgument;
+    }
+
+    [Serializable]
+    internal class PersistentCall
+    {
+        [SerializeField] internal Object m_Target;
+        [SerializeField] internal string m_MethodName;
+        [SerializeField] internal PersistentListenerMode m_Mode;
+        [SerializeField] internal ArgumentCache m_Arguments = new ArgumentCache();
+
+        internal void Invoke()
+        {
+            var arguments = m_Mode == PersistentListenerMode.Int ? new object[] { m_Arguments.m_IntArgument }
+                : m_Mode == PersistentListenerMode.Float ? new object[] { m_Arguments.m_FloatArgument }
+                : m_Mode == PersistentListenerMode.String ? new object[] { m_Arguments.m_StringArgument }
+                : m_Mode == PersistentListenerMode.Bool ? new object[] { m_Arguments.m_BoolArgument }
+                : new object[0];
+            m_Target.GetType().GetMethod(m_MethodName, Array.ConvertAll(arguments, a => a.GetType())).Invoke(m_Target, arguments);
         }
     }
 
@@ -30,6 +85,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            InvokePersistentCalls();
             foreach (var listener in Listeners.ToArray())
             {
                 ((UnityAction)listener)();
@@ -45,6 +101,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
+            InvokePersistentCalls();
             foreach (var listener in Listeners.ToArray())
             {
                 ((UnityAction<T0>)listener)(arg0);
@@ -60,6 +117,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0, T1 arg1)
         {
+            InvokePersistentCalls();
             foreach (var listener in Listeners.ToArray())
             {
                 ((UnityAction<T0, T1>)listener)(arg0, arg1);

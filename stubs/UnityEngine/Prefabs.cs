@@ -4,7 +4,9 @@
 // the prefab ("" is the root, "A/B" a descendant) and gets that GameObject, its transform or its
 // component of the field's type (added when missing); a field that holds an asset (a TextAsset, …)
 // takes its Resources path; a list takes an array; a serializable class an object. Fields the file
-// doesn't name are filled as a blank placeholder's are.
+// doesn't name are filled as a blank placeholder's are. A Button's persistent OnClick calls are named as
+// Unity serializes them: "m_OnClick": { "m_PersistentCalls": { "m_Calls": [ { "m_Target": path of a
+// GameObject, "m_MethodName", "m_Mode" (6 = Bool, …), "m_Arguments": { "m_BoolArgument", … } } ] } }.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -62,12 +64,12 @@ namespace UnityEngine
             if (typeof(Object).IsAssignableFrom(type))
             {
                 var path = (string)value;
-                if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
+                if (type != typeof(GameObject) && type != typeof(Object) && !typeof(Component).IsAssignableFrom(type))
                 {
                     return Resources.Load(path, type);
                 }
                 var target = path.Length == 0 ? root.transform : root.transform.Find(path) ?? throw new ArgumentException("No object " + path);
-                if (type == typeof(GameObject))
+                if (type == typeof(GameObject) || type == typeof(Object))
                 {
                     return target.gameObject;
                 }
