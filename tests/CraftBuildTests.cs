@@ -39,6 +39,13 @@ namespace Game.Tests
             }
         }
 
+        // A tap on a button of the HUD.
+        private static void Tap(string path)
+        {
+            Views.Instance.Get<UI.PlayerControls.HUDView>().transform.Find(path).GetComponent<Button>().onClick.Invoke();
+            Frames(1);
+        }
+
         [Fact]
         public void J8_OpenARecipeForASkillPointCraftItAndResetForCoins()
         {
@@ -145,9 +152,10 @@ namespace Game.Tests
             EnterHome();
             var inventory = sl.Get<PlayerInventoryModule>();
             inventory.Add("furniture_box_wood", 1);
-            var panel = Field<GameObject>(Object.FindObjectOfType<BuildingShower>(), "_buildingPanel");
-            panel.SetActive(true);
-            Engine.Frame();
+            var shower = Object.FindObjectOfType<BuildingShower>();
+            var panel = Field<GameObject>(shower, "_buildingPanel");
+            Tap("Build");
+            Assert.Equal(BuildingUIState.Show, shower.GetBuildingUIState());
             Array.Find(panel.GetComponentsInChildren<FurnUnitUI>(), w => w.GetID() == "furniture_box_wood").GetToggle().isOn = true;
             var preview = Array.Find(Object.FindObjectsOfType<FurnUnit>(), f => f.enabled);
             // Physics casts hit nothing here: the test gives what a free anchor gives.
@@ -156,6 +164,8 @@ namespace Game.Tests
             Engine.Frame();
             Set(preview, "_correct", true);
             Frames(3);
+            Tap("Building/Panel/Close");
+            Assert.Equal(BuildingUIState.Hide, shower.GetBuildingUIState());
             Assert.Equal(0, inventory.Count("furniture_box_wood"));
             Assert.Equal(6, sl.Get<FurnitureModule>().GetContainers().Length);
             var chest = preview.FurnitureId;
@@ -208,8 +218,7 @@ namespace Game.Tests
             Assert.Equal(40, containers.GetContainers().Length);
 
             var panel = Field<GameObject>(Object.FindObjectOfType<BuildingShower>(), "_buildingPanel");
-            panel.SetActive(true);
-            Engine.Frame();
+            Tap("Build");
             panel.GetComponentInChildren<BuildManager>().GetFound(true);
             Frames(2);
             var preview = Array.Find(Object.FindObjectsOfType<BuildUnit>(), u => u.GetLevel() == 0);

@@ -112,8 +112,8 @@ namespace Game.Tests
             Assert.True(daily.TimeToNextReward() > 0);
         }
 
-        // The tutorial is an object of the HomeLocation scene (the engine's part) with its named places and its
-        // references into the HUD's building panel; the player starts by the start chest (the raft's copper box).
+        // The tutorial is an object of the HomeLocation scene (the engine's part) with its named places; the player
+        // starts by the start chest (the raft's copper box).
         private static Tutorial.TutorialManager EnterHomeWithTutorial()
         {
             Play.SceneContents("HomeLocation");
@@ -132,15 +132,7 @@ namespace Game.Tests
             Core.SceneLoader.Load("HomeLocation");
             Assert.True(Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "HomeLocation" && GameObject.FindWithTag("Player") != null, 3000));
             Engine.RunUntil(() => false, 3);
-            var tutorial = Object.FindObjectOfType<Tutorial.TutorialManager>();
-            var panel = SimpleUI.SimpleUI.Instance.Get<HUDView>().transform.Find("Building/Panel");
-            if (tutorial != null)
-            {
-                tutorial.BuildingScrollViewRect = (RectTransform)panel.Find("BuildsView");
-                tutorial.FurnScrollViewRect = (RectTransform)panel.Find("FurnsView");
-                tutorial.FurnRect = (RectTransform)panel.Find("FurnsTab");
-            }
-            return tutorial;
+            return Object.FindObjectOfType<Tutorial.TutorialManager>();
         }
 
         [Fact]
@@ -250,8 +242,7 @@ namespace Game.Tests
             Assert.True(Engine.RunUntil(() => !reached(TutorialStep.Build) || Core.Character.FirstPersonHands.FirstPersonControl.IsLockMove, 600));
             Input.Touches.Clear();
             var panel = hud.transform.Find("Building/Panel").gameObject;
-            panel.SetActive(true);
-            Engine.RunUntil(() => false, 3);
+            Click(hud, "Build");
             panel.transform.Find("BuildsView/Viewport/Builds").GetChild(1).GetComponent<Toggle>().isOn = true;
             var saver = Object.FindObjectOfType<BuildSaver>();
             var found = saver.GetComponentsInChildren<BuildUnit>().First(u => u.transform.parent == saver.transform && u.GetLevel() == 1);
@@ -270,12 +261,12 @@ namespace Game.Tests
                 support();
                 Engine.RunUntil(() => false, 3);
             }
-            panel.SetActive(false);
+            Click(panel.transform, "Close");
             make("furniture_box_wood", TutorialStep.OpenCraftForBox);
-            // BuildChest: the building panel, the chest, its place (a free anchor, as the casts find), the panel closed.
+            // BuildChest: the building panel, the chest, its place (a free anchor, as the casts find), the panel closed
+            // (its close button).
             reach(TutorialStep.BuildChest);
-            panel.SetActive(true);
-            Engine.RunUntil(() => false, 3);
+            Click(hud, "Build");
             panel.GetComponentsInChildren<FurnUnitUI>().First(w => w.GetID() == "furniture_box_wood").GetToggle().isOn = true;
             var chest = Object.FindObjectsOfType<FurnUnit>().First(f => f.enabled);
             for (var i = 0; i < 4; i++)
@@ -285,7 +276,7 @@ namespace Game.Tests
                     CustomButton.AllButtons1["Build"].Release();
                 Engine.Frame();
             }
-            panel.SetActive(false);
+            Click(panel.transform, "Close");
             // AutoHarvest: the mentor's two notes closed; the auto harvest button's tap (its release is the player's say)
             // brings the closing note, whose close completes the tutorial.
             reach(TutorialStep.AutoHarvest);

@@ -177,7 +177,16 @@ namespace Tutorial
                 return;
             }
 
-            _buttonsManager = new ButtonsManager(SimpleUI.SimpleUI.Instance.GetOrCreate<HUDView>().transform);
+            var hud = SimpleUI.SimpleUI.Instance.GetOrCreate<HUDView>().transform;
+            _buttonsManager = new ButtonsManager(hud);
+            // The HUD is made at run time, so the parts of it the steps highlight are found in it here.
+            FurnRect = (RectTransform)hud.Find("Building/Panel/FurnsTab");
+            FurnScrollViewRect = (RectTransform)hud.Find("Building/Panel/FurnsView");
+            BuildingScrollViewRect = (RectTransform)hud.Find("Building/Panel/BuildsView");
+            AccessBuildButtonRect = (RectTransform)hud.Find("Building/Panel/Place");
+            CloseBuildButtonRect = (RectTransform)hud.Find("Building/Panel/Close");
+            BuildButtonRect = (RectTransform)hud.Find("Build");
+            AttackButtonRect = (RectTransform)hud.Find("Action");
 
             _fsm = new FiniteStateMachine<TutorialManager, TutorialStep>(this);
             _fsm.RegisterState(new EyeControl());
