@@ -52,11 +52,13 @@ namespace Game.Tests
         public void J29_TheShopSellsCoinsMarksResourcesExperienceAndLootboxesForAdsAndCoins()
         {
             var logic = Play.Start().SharedLogic;
-            var shopButton = ((GameObject)Object.Instantiate(Resources.Load("ShopButton"))).GetComponent<SimpleUI.ShopButton>();
-            var moneyShower = ((GameObject)Object.Instantiate(Resources.Load("MoneyShower"))).GetComponent<SimpleUI.Money.MoneyShower>();
-            Engine.Frame();
-            Click(shopButton, "_button");
+            logic.Get<TutorialModule>().SetStep(TutorialStep.Completed);                 // the HUD's add-money button shows after it
+            Play.Island("HomeLocation");
+            var hud = SimpleUI.SimpleUI.Instance.Get<UI.PlayerControls.HUDView>();
+            var moneyShower = hud.GetComponentInChildren<SimpleUI.Money.MoneyShower>();
+            Click(hud.GetComponentInChildren<SimpleUI.ShopButton>(), "_button");
             Assert.True(Shop.gameObject.activeInHierarchy);
+            Assert.True(Field<Button>(moneyShower, "_addMoney").gameObject.activeInHierarchy);
             Click(moneyShower, "_addMoney");
             Assert.True(Field<ShopContents>(Shop, "_shopContents").GetShopContent(ShopType.Gold).gameObject.activeInHierarchy);
 

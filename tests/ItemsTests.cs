@@ -7,6 +7,7 @@ using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SharedLogic.Core;
 using SimpleUI.Inventory;
 using SimpleUI.YesNoDialog;
+using UI.PlayerControls;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -45,15 +46,14 @@ namespace Game.Tests
             return view;
         }
 
-        // A HUD widget as the engine deserializes its prefab, under the UI root.
-        private static GameObject Widget(string name) =>
-            UnityEngine.Object.Instantiate(Resources.Load<GameObject>(name), SimpleUI.SimpleUI.Instance.transform, false);
+        private static Transform Hud => SimpleUI.SimpleUI.Instance.Get<HUDView>().transform;
 
-        // The shop's mail tab, as its button opens it.
+        // The shop's mail tab, as the HUD's Shop button and the tab's toggle open it.
         private static List<MailShopObject> MailRows()
         {
-            SimpleUI.SimpleUI.Instance.Show<ShopManagerUI>();
-            SimpleUI.SimpleUI.Instance.Get<ShopManagerUI>().ShowContent(ShopManagerUI.ShopType.Mail);
+            Button(Hud, "Shop").onClick.Invoke();
+            Engine.Frame();
+            SimpleUI.SimpleUI.Instance.Get<ShopManagerUI>().transform.Find("Contents/MailTab").GetComponent<Toggle>().isOn = true;
             Engine.Frame();
             return SimpleUI.SimpleUI.Instance.Get<ShopManagerUI>().GetComponentsInChildren<MailShopObject>()
                 .Where(r => r.transform.parent.name == "Content").ToList();
@@ -103,6 +103,7 @@ namespace Game.Tests
         public void J6_TheDollEquipsWeaponArmorBagAndFastSlotAndWornItemsBreak()
         {
             var sl = Play.Start().SharedLogic;
+            Play.Island("HomeLocation");
             var inv = sl.Get<PlayerInventoryModule>();
             var equip = sl.Get<EquipmentModule>();
             foreach (var id in new[] { "weapon_machete_iron", "armor_shirt_copper", "food_meat_fried" })
@@ -128,12 +129,14 @@ namespace Game.Tests
             Assert.Equal(149, equip.GetInfo().GetEquip(EquipType.weapon).Durability);
             Assert.Equal(110, equip.GetInfo().GetEquip(EquipType.shirt).Durability);
 
-            var fast = Widget("FastUsageButton");
-            Engine.Frame();
-            fast.GetComponentInChildren<Button>().onClick.Invoke();
+            // The HUD's fast slot shows the food; a tap eats it.
+            Assert.Equal("1", Hud.Find("FastSlot/Count").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Button(Hud, "FastSlot").onClick.Invoke();
             Assert.True(equip.GetInfo().GetEquip(EquipType.fastslot).IsEmpty());
+            Assert.False(Button(Hud, "FastSlot").enabled);
 
             sl = Play.Restart().SharedLogic;
+            Play.Island("HomeLocation");
             equip = sl.Get<EquipmentModule>();
             Assert.Equal(16, sl.Get<PlayerInventoryModule>().GetMaxCapacity());
             Assert.Equal(149, equip.GetInfo().GetEquip(EquipType.weapon).Durability);
@@ -144,7 +147,12 @@ namespace Game.Tests
             Assert.Equal(1, sl.Get<PlayerInventoryModule>().Count("armor_shirt_copper"));
             var broken = new List<string>();
             sl.EventManager.SubscribeTo<SomethingBrokenEvent>(e => broken.Add(e.ID));
-            equip.ProceedInteract(149);
+            // Worn to 9 of 150, the weapon shows on the HUD: its ring 9/150 full, the body status warning; then it breaks.
+            equip.ProceedInteract(140);
+            Engine.Frame();
+            Assert.Equal(9 / 150f, Hud.Find("MainWeapon/Circle").GetComponent<Image>().fillAmount);
+            Assert.True(Hud.Find("BodyStatus/Images").gameObject.activeSelf);
+            equip.ProceedInteract(9);
             Assert.Equal(new[] { "weapon_machete_iron" }, broken);
             Assert.Null(Slot(view, EquipType.weapon).Item);
         }
@@ -188,6 +196,7 @@ namespace Game.Tests
         public void J10_TheMailboxReceivesItemsLootboxesCoinsAndMarksAndGivesItemsOut()
         {
             var sl = Play.Start().SharedLogic;
+            Play.Island("HomeLocation");
             var inv = sl.Get<PlayerInventoryModule>();
             Assert.Equal("res_woodx10,res_grassx4", Mail(sl));
             inv.Add("lootbox_wood", 2);
@@ -199,6 +208,7 @@ namespace Game.Tests
             Assert.Equal("res_woodx10,res_grassx4,lootbox_woodx2L", Mail(sl));
             Assert.Equal(50, sl.Get<MoneyModule>().GetMoneyAmount());
             Assert.Equal(3, sl.Get<BlackMarkModule>().GetMarksAmount());
+            Assert.Equal("3", Hud.Find("Shop/Count").GetComponent<TMPro.TextMeshProUGUI>().text);
 
             var rows = MailRows();
             Assert.Equal(3, rows.Count);
@@ -207,6 +217,7 @@ namespace Game.Tests
             rows[0].GetButton.onClick.Invoke();
             Assert.Equal(10, inv.Count("res_wood"));
             Assert.Equal("res_grassx4,lootbox_woodx2L", Mail(sl));
+            Assert.Equal("2", Hud.Find("Shop/Count").GetComponent<TMPro.TextMeshProUGUI>().text);
 
             sl = Play.Restart().SharedLogic;
             Assert.Equal("res_grassx4,lootbox_woodx2L", Mail(sl));
@@ -226,17 +237,17 @@ namespace Game.Tests
             for (var i = 0; i < 5; i++)
                 sl.Get<ItemsUsingModule>().UseItem(0, inv.GetIndexOf("coins"));
             sl.Get<ItemsUsingModule>().UseItem(0, inv.GetIndexOf("blackMark"));
-            var shower = Widget("MoneyShower");
-            Engine.Frame();
-            Assert.Equal("35", shower.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
-            Assert.Equal(2, marks.GetMarksAmount());
+            Play.Island("HomeLocation");
+            Assert.Equal("35", Hud.Find("Money/Count").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.Equal("2", Hud.Find("BlackMarks/Count").GetComponent<TMPro.TextMeshProUGUI>().text);
 
             Assert.True(money.SpendMoney(25));
             Assert.True(marks.SpendMarks(2));
             Assert.False(money.SpendMoney(11));
             Assert.False(marks.SpendMarks(1));
-            Assert.Equal(10, money.GetMoneyAmount());
-            Assert.Equal(0, marks.GetMarksAmount());
+            Engine.Frame();
+            Assert.Equal("10", Hud.Find("Money/Count").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.Equal("0", Hud.Find("BlackMarks/Count").GetComponent<TMPro.TextMeshProUGUI>().text);
             var coinsShop = SimpleUI.SimpleUI.Instance.Get<CoinsShopUI>();
             Assert.True(coinsShop.gameObject.activeSelf);
             Assert.Contains("You have 10 coins", coinsShop.GetComponentsInChildren<Text>().Select(t => t.text).First(t => t.Length > 0));
@@ -250,6 +261,7 @@ namespace Game.Tests
         public void WhatDoesNotFitIsRefused()
         {
             var sl = Play.Start().SharedLogic;
+            Play.Island("HomeLocation");
             var inv = sl.Get<PlayerInventoryModule>();
             var equip = sl.Get<EquipmentModule>();
             Assert.Equal(9, inv.Add("armor_hat_copper", 9));
