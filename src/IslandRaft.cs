@@ -41,7 +41,7 @@ public class IslandRaft : MonoBehaviour
         yield return new WaitForSeconds(1);
         var questModule = SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.Get<QuestModule>();
         var waitForSecond = new WaitForSeconds(1);
-        var questId = "start_quest";
+        var questId = "home_island_start_quest";
         // The guide only starts on the home location, before the first island exit, and while the
         // start quest is not completed; it then waits, checking once a second, until the quest is
         // taken.

@@ -233,6 +233,20 @@ namespace Game.Tests
             Assert.Equal(FirstPersonControl.ControlType.AutoHarvester, control.CurrentControlType);
         }
 
+        // The player leaves the island by its raft: the HUD's Raft button shows the way to it; as he walks onto it the
+        // engine sends its trigger OnTriggerEnter with his collider, and the dialog's Yes takes him to the world map.
+        private static void LeaveByRaft()
+        {
+            var raft = GameObject.FindObjectOfType<IslandRaft>();
+            Tap("Raft");
+            var way = GameObject.FindObjectsOfType<ConcreteClient.Logic.UI.WayNotifier>().Single();
+            Assert.Equal(raft.transform.position + Vector3.up * 0.25f, Field<List<Vector3>>(way, "_path").Last());
+            Assert.True(raft.GetComponent<Collider>().isTrigger);
+            typeof(IslandRaft).GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(raft, new object[] { GameObject.FindWithTag("Player").GetComponent<Collider>() });
+            Field<Button>(GameObject.FindObjectOfType<SimpleUI.YesNoDialog.YesNoDialog>(), "_yesButton").onClick.Invoke();
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "globalMap_1", 3000));
+        }
+
         [Fact]
         public void J18_J19_ChoppedTreesAndOpenedChestsKeepTheirStateAndTreesRenewOnlyAfterTheirTime()
         {
@@ -259,9 +273,9 @@ namespace Game.Tests
             storages.TakeAllFromToPlayerInventory(chest);
             Assert.True(storages.IsEmpty(chest));
 
-            Play.Island("Lighthouse");
-            Play.Island("HomeLocation");
+            LeaveByRaft();
             logic = Play.Restart().SharedLogic;
+            Assert.Equal("HomeLocation", SceneManager.GetActiveScene().name);
             var islands = logic.Get<IslandObjectsModule>();
             Assert.False(islands.GetIslandObjectInfo("HomeLocation", 1).IsAlive);
             Assert.Equal(chest, islands.GetIslandObjectInfo("HomeLocation", 5).InventoryId);
@@ -269,7 +283,7 @@ namespace Game.Tests
             Assert.Null(GameObject.FindObjectsOfType<InteractableIslandObject>().FirstOrDefault(o => o.transform.position.x == 186));
 
             islands.GetIslandInfo("HomeLocation").RenewableObjectsTimestamps[1] -= 600000;
-            Play.Island("Lighthouse");
+            LeaveByRaft();
             Play.Island("HomeLocation");
             Assert.True(islands.GetIslandObjectInfo("HomeLocation", 1).IsAlive);
             Assert.NotNull(GameObject.FindObjectsOfType<InteractableIslandObject>().FirstOrDefault(o => o.transform.position.x == 186));
