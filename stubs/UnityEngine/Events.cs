@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvents that hold their listeners
 // and call them in order when invoked, after the calls set in the editor (m_PersistentCalls, as Unity
-// serializes them: a target object, a method and its argument by m_Mode).
+// serializes them: a target object, a method and its argument by m_Mode, Void or Bool).
 using System;
 using System.Collections.Generic;
 
@@ -52,9 +52,6 @@ namespace UnityEngine.Events
     [Serializable]
     internal class ArgumentCache
     {
-        [SerializeField] internal int m_IntArgument;
-        [SerializeField] internal float m_FloatArgument;
-        [SerializeField] internal string m_StringArgument = string.Empty;
         [SerializeField] internal bool m_BoolArgument;
     }
 
@@ -68,11 +65,8 @@ namespace UnityEngine.Events
 
         internal void Invoke()
         {
-            var arguments = m_Mode == PersistentListenerMode.Int ? new object[] { m_Arguments.m_IntArgument }
-                : m_Mode == PersistentListenerMode.Float ? new object[] { m_Arguments.m_FloatArgument }
-                : m_Mode == PersistentListenerMode.String ? new object[] { m_Arguments.m_StringArgument }
-                : m_Mode == PersistentListenerMode.Bool ? new object[] { m_Arguments.m_BoolArgument }
-                : new object[0];
+            // A Void call takes no argument; the shipped views name no Int, Float, String or Object call.
+            var arguments = m_Mode == PersistentListenerMode.Bool ? new object[] { m_Arguments.m_BoolArgument } : new object[0];
             m_Target.GetType().GetMethod(m_MethodName, Array.ConvertAll(arguments, a => a.GetType())).Invoke(m_Target, arguments);
         }
     }

@@ -6,7 +6,7 @@
 // takes its Resources path; a list takes an array; a serializable class an object. Fields the file
 // doesn't name are filled as a blank placeholder's are. A Button's persistent OnClick calls are named as
 // Unity serializes them: "m_OnClick": { "m_PersistentCalls": { "m_Calls": [ { "m_Target": path of a
-// GameObject, "m_MethodName", "m_Mode" (6 = Bool, …), "m_Arguments": { "m_BoolArgument", … } } ] } }.
+// GameObject, "m_MethodName", "m_Mode" (1 = Void, 6 = Bool), "m_Arguments": { "m_BoolArgument" } } ] } }.
 using System;
 using System.Collections;
 using System.Collections.Generic;
