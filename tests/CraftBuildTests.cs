@@ -53,9 +53,8 @@ namespace Game.Tests
             var sl = Play.Start().SharedLogic;
             sl.Get<ExperienceModule>().AddExp(sl.Get<ExperienceModule>().XpForLevel(2));
             Assert.Equal(1u, sl.Get<SkillpointsModule>().GetPoints());
-            var button = Object.Instantiate(Resources.Load<GameObject>("CraftButton")).GetComponent<CraftButton>();
-            Engine.Frame();
-            Click(button, "_button");
+            Play.Island("HomeLocation");
+            Tap("Craft");
             var view = Views.Instance.Get<CraftView>();
             Field<Toggle>(view.GetRectOf("tool_pickaxe_stone").GetComponent<CraftElement>(), "_toggle").isOn = true;
             var recipe = Field<RecipeView>(view, "_recipeView");

@@ -208,9 +208,7 @@ namespace Game.Tests
             player.Add("res_ingot_copper", 2);
             foreach (var id in new[] { "res_plank", "res_ingot_copper" })
             {
-                var stacks = logic.Get<StoragesModule>().GetAllElements(PlayerInventoryModule.PlayerInventoryId);
-                var element = ((GameObject)Object.Instantiate(Resources.Load("InventoryElement"))).GetComponent<InventoryElement>();
-                element.SetStorage(stacks.Find(s => s.ItemId == id), stacks.FindIndex(s => s.ItemId == id), null);
+                var element = ItemsTests.Cell(inventory, id);
                 inventory.ProccedDoubleClick(element, element.Item);
             }
             Click(trading, "_completeButton");                                          // one ingot short
