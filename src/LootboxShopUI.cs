@@ -35,6 +35,11 @@ public class LootboxShopUI : PopUp
 
         foreach (LootboxConfig config in resources)
         {
+            // Only configs with a Counter of exactly 1 get a card, so each matching lootbox id
+            // appears once.
+            if (config.Counter != 1)
+                continue;
+
             LootBoxObject lootBoxObject = Instantiate(_lootboxGameObject, _lootboxContent)
                 .GetComponent<LootBoxObject>();
 

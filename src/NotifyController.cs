@@ -79,7 +79,7 @@ public class NotifyController : SingletonMonoBehaviour<NotifyController>
 
         // The offset is in seconds and the timestamps are in milliseconds, hence the × 1000. Event
         // reminders start only once that much time has passed since the start time.
-        if (SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.Get<TimeModule>().GetTimeSinceStart() + (TIME_SINCE_START_TO_SHOW_EVENT_NOTIF * 1000) <= SharedTime.GetTimestamp(true))
+        if (SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.Get<TimeModule>().GetStartTime() + (TIME_SINCE_START_TO_SHOW_EVENT_NOTIF * 1000) <= SharedTime.GetTimestamp(true))
         {
             int timeToRefreshAllEnergy = (int)_energyModule.GetTimeToRefreshAllEnergy();
             if (timeToRefreshAllEnergy > 0)

@@ -247,9 +247,9 @@ namespace Game.Tests
 
             Click(Card("ShopLootboxWood"), "_buyButton");
             Click(Shop.LootboxBuyWindowUI, "_button");
-            var five = SimpleUI.SimpleUI.Instance.Get<LootboxShopUI>().GetComponentsInChildren<LootBoxObject>()[1];
-            Assert.Equal("5", Field<Text>(five, "_counter").text);
-            Click(five, "_buyButton");
+            var card = SimpleUI.SimpleUI.Instance.Get<LootboxShopUI>().GetComponentsInChildren<LootBoxObject>().Single();
+            Assert.Equal("1", Field<Text>(card, "_counter").text);
+            Click(card, "_buyButton");
             store.OnPurchaseComplete += () => completed++;
             UnityPurchasing.TestApproveNextPurchase(true);                              // paid, but no receipt verifies
             store.Purchase("raft.shopappchest");
@@ -259,7 +259,7 @@ namespace Game.Tests
             offerUI.Show("SpecialOfferStarterPack");
             Click(offerUI, "_buyButton");
 
-            Assert.Equal(new[] { "raft.shoplootboxwood5", "raft.specialofferstarterpack" }, failed);
+            Assert.Equal(new[] { "raft.shoplootboxwood", "raft.specialofferstarterpack" }, failed);
             Assert.Equal(0, completed);
             Assert.Equal(0, Mail(logic, "lootbox_wood"));
             Assert.Equal(0, Mail(logic, "coins"));

@@ -66,10 +66,13 @@ namespace Game.Tests
             Assert.Null(Shown("Big", "big"));
             Assert.True(Engine.RunUntil(() => Shown("Default", "default") != null, 200));
 
-            // An hour and more since the start, energy spent, the player has never been home.
+            // Energy spent, the player has never been home: no reminder in the first hour, one after it.
+            game.SharedLogic.Get<EnergyModule>().SpendEnergy(10);
+            Engine.Pause(true);
+            Assert.False(EventNotifications.Get(EventNotificationType.EnergyRecovery).IsSended);
+            Engine.Pause(false);
             var time = Play.Field<object>(game.SharedLogic.Get<TimeModule>(), "State");
             Play.Set(time, "StartTime", Play.Field<long>(time, "StartTime") - 3601 * 1000L);
-            game.SharedLogic.Get<EnergyModule>().SpendEnergy(10);
             Engine.Pause(true);
             Assert.True(Exceptions.Count == 0, string.Join("\n----\n", Exceptions));
             var sent = EventNotifications.Get(EventNotificationType.EnergyRecovery);
