@@ -111,13 +111,11 @@ namespace Game.Tests
         {
             Play.Start();
             Play.Island("HomeLocation");
-            var label = new GameObject("Label", typeof(Text)).GetComponent<Text>();
-            label.text = "ok_key";
-            label.gameObject.AddComponent<Localization.LocalizedLabel>();
             Child<Button>(SimpleUI.SimpleUI.Instance.Get<HUDView>(), "Settings").OnPointerClick(null);
             var settings = SimpleUI.SimpleUI.Instance.Get<SettingsUI>();
             Assert.True(settings.gameObject.activeInHierarchy);
             Engine.Frame();
+            var label = Child<Text>(settings, "Close/Text");
             Assert.Equal("OK", label.text);
 
             Child<Slider>(settings, "Sound").value = 0.25f;
