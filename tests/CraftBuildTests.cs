@@ -12,7 +12,9 @@ using SimpleUI.Inventory;
 using CustomInput;
 using SimpleUI.Inventory.Fabriques;
 using SimpleUI.Inventory.Trading;
+using TMPro;
 using Core.Building;
+using Core.Interactions;
 using Core.Interactions.Concrete;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -154,6 +156,15 @@ namespace Game.Tests
             Assert.Empty(Exceptions);
         }
 
+        // What the detector does on a hit (casts hit nothing here): it selects the interaction its type
+        // registers there; the button of that type runs it.
+        private static AbstractInteraction Hit(InteractionDetector detector, Transform hit)
+        {
+            var interaction = AbstractInteraction.Interactions[(int)Field<InteractionType>(detector, "_interactionType")][hit];
+            interaction.SetSelected(true);
+            return interaction;
+        }
+
         [Fact]
         public void J12_PlaceAChestFromTheInventoryAndRemoveItOnlyWhenEmpty()
         {
@@ -173,10 +184,23 @@ namespace Game.Tests
             Engine.Frame();
             Set(preview, "_correct", true);
             Frames(3);
-            Tap("Building/Panel/Close");
-            Assert.Equal(BuildingUIState.Hide, shower.GetBuildingUIState());
             Assert.Equal(0, inventory.Count("furniture_box_wood"));
             Assert.Equal(6, sl.Get<FurnitureModule>().GetContainers().Length);
+
+            shower.transform.Find("Panel/DeleteTab/Toggle").GetComponent<Toggle>().isOn = true;
+            Engine.Frame();
+            var detector = GameObject.FindGameObjectWithTag("Player").GetComponent<InteractionDetector>();
+            Assert.Equal(InteractionType.Destroy, Field<InteractionType>(detector, "_interactionType"));
+            var garden = Hit(detector, Furniture("furniture_garden").transform);
+            Assert.Equal("Garden bed", Field<TextMeshProUGUI>(shower.DeleteUI, "_textLabel").text);
+            garden.Run(detector.gameObject);
+            Frames(3);
+            Assert.Null(Furniture("furniture_garden"));
+            Assert.Equal(1, inventory.Count("furniture_garden"));
+            Assert.Equal(5, sl.Get<FurnitureModule>().GetContainers().Length);
+            Tap("Building/Panel/Close");
+            Assert.Equal(BuildingUIState.Hide, shower.GetBuildingUIState());
+            Assert.Equal(InteractionType.Default, Field<InteractionType>(detector, "_interactionType"));
             var chest = preview.FurnitureId;
             Assert.True(sl.Get<StoragesModule>().Contains(chest));
 
@@ -196,7 +220,7 @@ namespace Game.Tests
             Assert.Null(Furniture("furniture_box_wood"));
             Assert.Equal(1, sl.Get<PlayerInventoryModule>().Count("furniture_box_wood"));
             Assert.False(storages.Contains(chest));
-            Assert.Equal(5, sl.Get<FurnitureModule>().GetContainers().Length);
+            Assert.Equal(4, sl.Get<FurnitureModule>().GetContainers().Length);
             Assert.Empty(Exceptions);
         }
 
@@ -214,20 +238,42 @@ namespace Game.Tests
             inventory.Add("res_rope", 1);
             var containers = sl.Get<BuildModule>();
 
-            var found = Array.Find(units, u => u.transform.parent == saver.transform && u.GetLevel() == 1);
-            found.GetComponent<BuildUpgradeInteraction>().Run(null);
+            var shower = Object.FindObjectOfType<BuildingShower>();
+            var detector = GameObject.FindGameObjectWithTag("Player").GetComponent<InteractionDetector>();
+            Tap("Build");
+            Assert.Equal(InteractionType.Upgrade, Field<InteractionType>(detector, "_interactionType"));
+            Assert.True(shower.UpgradeUI.gameObject.activeInHierarchy);
+            Assert.False(shower.DeleteUI.gameObject.activeInHierarchy);
+            var wall = Array.Find(units, u => u.GetPath() == "HalfWallWoodNew" && u.GetLevel() == 1);
+            var upgrade = Hit(detector, wall.transform);
+            Assert.Equal("Half wall (level 2)", Field<TextMeshProUGUI>(shower.UpgradeUI, "_textLabel").text);
+            upgrade.Run(detector.gameObject);
             Frames(3);
-            Assert.Equal(2, found.GetLevel());
+            Assert.Equal("Half wall (level 3)", Field<TextMeshProUGUI>(shower.UpgradeUI, "_textLabel").text);
+            Assert.Equal(2, wall.GetLevel());
             Assert.Equal(0, inventory.Count("res_rope"));
-            Assert.Equal(2, Array.Find(containers.GetContainers(), c => c.BuildID == found.GetBuildID()).Level);
+            Assert.Equal(0, inventory.Count("res_plank"));
+            Assert.Equal(2, Array.Find(containers.GetContainers(), c => c.BuildID == wall.GetBuildID()).Level);
 
+            var delete = shower.transform.Find("Panel/DeleteTab/Toggle").GetComponent<Toggle>();
+            delete.isOn = true;
+            Engine.Frame();
+            Assert.Equal(InteractionType.Destroy, Field<InteractionType>(detector, "_interactionType"));
+            Assert.True(shower.DeleteUI.gameObject.activeInHierarchy);
+            Assert.False(shower.UpgradeUI.gameObject.activeInHierarchy);
+            Assert.True(CustomButton.AllButtons1["Delete"].gameObject.activeInHierarchy);
+            Assert.False(CustomButton.AllButtons1["Build"].gameObject.activeInHierarchy);
             var leaf = Array.Find(units, u => u.GetComponentsInChildren<BuildUnit>().Length == 1 && u.transform.parent != saver.transform);
-            leaf.GetComponent<BuildRemoveInteraction>().Run(null);
+            var remove = Hit(detector, leaf.transform);
+            Assert.Equal("Foundation (level 2)", Field<TextMeshProUGUI>(shower.DeleteUI, "_textLabel").text);
+            remove.Run(detector.gameObject);
             Frames(3);
+            Assert.True(leaf == null);
             Assert.Equal(40, containers.GetContainers().Length);
 
-            var panel = Field<GameObject>(Object.FindObjectOfType<BuildingShower>(), "_buildingPanel");
-            Tap("Build");
+            delete.isOn = false;
+            var found = Array.Find(units, u => u.transform.parent == saver.transform && u.GetLevel() == 1);
+            var panel = Field<GameObject>(shower, "_buildingPanel");
             panel.GetComponentInChildren<BuildManager>().GetFound(true);
             Frames(2);
             var preview = Array.Find(Object.FindObjectsOfType<BuildUnit>(), u => u.GetLevel() == 0);
@@ -245,6 +291,8 @@ namespace Game.Tests
             Assert.Equal(1, preview.GetLevel());
             Assert.Equal(4, inventory.Count("res_wood"));
             Assert.Equal(41, containers.GetContainers().Length);
+            Tap("Building/Panel/Close");
+            Assert.Equal(InteractionType.Default, Field<InteractionType>(detector, "_interactionType"));
 
             sl = Play.Restart().SharedLogic;
             EnterHome();
