@@ -76,6 +76,19 @@ namespace Game.Tests
             Click(Shop.LootboxBuyWindowUI, "_button");
             Assert.Equal(1, Mail(logic, "lootbox_wood"));
             Assert.True(logic.Get<MailStorageModule>().GetAllItems().Single(m => m.ItemId == "lootbox_wood").IsLootBox);
+            // The store pack opens LootboxShopUI: a card's tap closes it and the buy window (the store leaves it unpaid).
+            Click(Card("ShopLootboxWood"), "_buyButton");
+            Click(Shop.LootboxBuyWindowUI, "_button");
+            var lootboxes = SimpleUI.SimpleUI.Instance.Get<LootboxShopUI>();
+            Assert.True(lootboxes.gameObject.activeSelf);
+            Click(lootboxes.GetComponentsInChildren<LootBoxObject>()[0], "_buyButton");
+            Assert.True(Engine.RunUntil(() => !lootboxes.gameObject.activeSelf && !Shop.LootboxBuyWindowUI.gameObject.activeSelf, 90));
+            Click(Card("ShopAppChest"), "_watchAdButton");
+            var buyWindow = Field<BuyWindowUIBase>(Shop, "_buyWindowUI");
+            Click(buyWindow, "_closeButton");
+            Assert.True(Engine.RunUntil(() => !buyWindow.gameObject.activeSelf, 90));
+            Click(Shop, "_closeButton");
+            Assert.True(SimpleUI.SimpleUI.Instance.IsLastActiveSibling<UI.PlayerControls.HUDView>());
 
             logic = Play.Restart().SharedLogic;
             Assert.Equal(50, logic.Get<MoneyModule>().GetMoneyAmount());
@@ -170,6 +183,8 @@ namespace Game.Tests
             Assert.True(logic.Get<SpecialOfferModule>().GetOffer("SpecialOfferStarterPack").IsOfferShowed);
             Click(manager.GetComponentInChildren<SpecialOfferItemHUD>(), "_specialOfferButton");
             Assert.Equal(2, logic.Get<StatisticModule>().GetStatisticCount(ActionType.OfferShow, "SpecialOfferStarterPack"));
+            Click(SimpleUI.SimpleUI.Instance.Get<SpecialOfferUI>(), "_closeButton");
+            Assert.True(Engine.RunUntil(() => !SimpleUI.SimpleUI.Instance.IsActiveAny(), 90));
 
             logic.Get<SpecialOfferModule>().GetOffer("SpecialOfferStarterPack").StartTime -= (86400 + 259200) * 1000L;
             logic = Play.Restart().SharedLogic;

@@ -79,7 +79,7 @@ namespace Game.Tests
             Assert.Equal(2, inv.GetAt(9).Count);
             Press(Cells(view)[9]);
             Button(view, "_deleteButton").onClick.Invoke();
-            Button(UnityEngine.Object.FindObjectOfType<YesNoDialog>(), "_yesButton").onClick.Invoke();
+            Play.Field<Button>(UnityEngine.Object.FindObjectOfType<YesNoDialog>(), "_yesButton").onClick.Invoke();
             Assert.Equal(3, inv.Count("food_berries"));
 
             var chest = sl.Get<FurnitureModule>().GetContainers().First(c => c.ID == 0).IntID;

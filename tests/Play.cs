@@ -27,8 +27,9 @@ namespace Game.Tests
         public static UnitySharedLogic Restart()
         {
             Engine.Quit();
-            // A new process starts with no scene chosen yet.
+            // A new process starts with no scene chosen yet and no notification queued.
             typeof(SceneLoader).GetField("_sceneToLoad", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            UI.Notifications.Queue.Clear();
             SingletonMonoBehaviours.DestroyAll();
             Engine.DestroyAll();
             Assert.True(Program.Start(Folder));

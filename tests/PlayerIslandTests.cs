@@ -128,10 +128,14 @@ namespace Game.Tests
             var resurrect = Field<Button>(popUp, "_ressurectButton");
 
             resurrect.onClick.Invoke();
-            Assert.True(SimpleUI.SimpleUI.Instance.Get<BlackMarkPanel>().gameObject.activeSelf);
+            var panel = SimpleUI.SimpleUI.Instance.Get<BlackMarkPanel>();
+            Assert.True(panel.gameObject.activeSelf);
             Assert.True(logic.Get<IslandObjectsModule>().GetDieInfo().NotFinished);
 
-            marks.AddMark(1);
+            // The player buys a mark for 10 coins in the panel, which closes.
+            Field<Button>(panel.GetComponentsInChildren<BlackMarkObject>()[0], "_buyButton").onClick.Invoke();
+            Assert.True(Engine.RunUntil(() => !panel.gameObject.activeSelf, 90));
+            Assert.Equal(1, marks.GetMarksAmount());
             resurrect.onClick.Invoke();
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "HomeLocation" && GameObject.FindWithTag("Player")?.GetComponent<SharedLogicPlayerStats>().IsDied() == false, 3000));
             Assert.Equal(0, marks.GetMarksAmount());

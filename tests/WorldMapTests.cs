@@ -152,6 +152,29 @@ namespace Game.Tests
             Engine.Frame();
             IslandButton();
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "ReefIsland", 3000));
+
+            // Back on the map the landing brings up the wreck; at the next start it starts the lootbox offer, which the
+            // game shows. The player closes it and drags the map.
+            Core.SceneLoader.Load("globalMap_1");
+            Assert.True(Engine.RunUntil(() => Random.GetIslandActive("region1_wreck"), 3000));
+            Play.Restart();
+            Assert.True(Engine.RunUntil(() => SimpleUI.SimpleUI.Instance.Get<SpecialOfferUI>()?.gameObject.activeSelf == true, 3));
+            var offer = SimpleUI.SimpleUI.Instance.Get<SpecialOfferUI>();
+            Assert.Equal("SpecialOfferLootbox", Field<string>(offer, "_specialOfferId"));
+            Click(offer, "_closeButton");
+            Assert.True(Engine.RunUntil(() => !SimpleUI.SimpleUI.Instance.IsActiveAny(), 90));
+            Assert.True(MapDrags());
+        }
+
+        /// <summary>A one-finger drag: whether the map camera follows it.</summary>
+        private static bool MapDrags()
+        {
+            var camera = Camera.allCameras[0].transform;
+            var from = camera.position;
+            Input.Touches.Add(new Touch { deltaPosition = new Vector2(40, 0), phase = TouchPhase.Moved });
+            Engine.Frame();
+            Input.Touches.Clear();
+            return camera.position.x < from.x;
         }
 
         [Fact]
@@ -265,12 +288,7 @@ namespace Game.Tests
             Click(shown, "_closeWindow");
             Assert.True(Engine.RunUntil(() => !SimpleUI.SimpleUI.Instance.IsActiveAny(), 90));
             Assert.False(shown.gameObject.activeSelf);
-            var camera = Camera.allCameras[0].transform;
-            var from = camera.position;
-            Input.Touches.Add(new Touch { deltaPosition = new Vector2(40, 0), phase = TouchPhase.Moved });
-            Engine.Frame();
-            Input.Touches.Clear();
-            Assert.True(camera.position.x < from.x);
+            Assert.True(MapDrags());
 
             // Its time is shorter than the normal trip: only fast travel reaches it.
             Tap("region1_wreck");
