@@ -277,16 +277,7 @@ namespace Game.Tests
             panel.GetComponentInChildren<BuildManager>().GetFound(true);
             Frames(2);
             var preview = Array.Find(Object.FindObjectsOfType<BuildUnit>(), u => u.GetLevel() == 0);
-            // Physics casts hit nothing here: the test gives what the foundation beside it gives.
-            Action support = () =>
-            {
-                preview.SetStability(found.GetStability() * 0.5f);
-                Set(preview.GetStabilityUnit(), "_parentTrans", found.transform);
-            };
-            support();
-            CustomButton.AllButtons1["Build"].Release();
-            Engine.Frame();
-            support();
+            Play.PlaceBeside(preview, found);
             Frames(3);
             Assert.Equal(1, preview.GetLevel());
             Assert.Equal(4, inventory.Count("res_wood"));

@@ -77,6 +77,21 @@ namespace Game.Tests
         public static T Field<T>(object owner, string name) => (T)FieldOf(owner, name).GetValue(owner);
 
         public static void Set(object owner, string name, object value) => FieldOf(owner, name).SetValue(owner, value);
+
+        /// <summary>Places the building preview with the panel's Place. Physics casts hit nothing here: the test gives
+        /// what the foundation beside it gives, before the press and again after it.</summary>
+        public static void PlaceBeside(Core.Building.BuildUnit preview, Core.Building.BuildUnit found)
+        {
+            Action support = () =>
+            {
+                preview.SetStability(found.GetStability() * 0.5f);
+                Set(preview.GetStabilityUnit(), "_parentTrans", found.transform);
+            };
+            support();
+            CustomInput.CustomButton.AllButtons1["Build"].Release();
+            Engine.Frame();
+            support();
+        }
     }
 
     /// <summary>A test class that collects the exceptions the game logs while one of its tests runs.</summary>

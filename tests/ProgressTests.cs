@@ -255,15 +255,7 @@ namespace Game.Tests
             {
                 Engine.RunUntil(() => false, 2);
                 var preview = Object.FindObjectsOfType<BuildUnit>().First(u => u.GetLevel() == 0);
-                System.Action support = () =>
-                {
-                    preview.SetStability(found.GetStability() * 0.5f);
-                    Set(preview.GetStabilityUnit(), "_parentTrans", found.transform);
-                };
-                support();
-                CustomButton.AllButtons1["Build"].Release();
-                Engine.Frame();
-                support();
+                Play.PlaceBeside(preview, found);
                 Engine.RunUntil(() => false, 3);
             }
             Click(panel.transform, "Close");
