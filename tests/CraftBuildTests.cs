@@ -172,6 +172,7 @@ namespace Game.Tests
             EnterHome();
             var inventory = sl.Get<PlayerInventoryModule>();
             inventory.Add("furniture_box_wood", 1);
+            inventory.Add("furniture_box_copper", 1);
             var shower = Object.FindObjectOfType<BuildingShower>();
             var panel = Field<GameObject>(shower, "_buildingPanel");
             Tap("Build");
@@ -187,8 +188,14 @@ namespace Game.Tests
             Assert.Equal(0, inventory.Count("furniture_box_wood"));
             Assert.Equal(6, sl.Get<FurnitureModule>().GetContainers().Length);
 
+            // A copper chest picked, then delete turned on: the panel drops its preview, which the
+            // removal's save would take for placed furniture.
+            Array.Find(panel.GetComponentsInChildren<FurnUnitUI>(), w => w.GetID() == "furniture_box_copper").GetToggle().isOn = true;
+            var copper = Array.Find(Object.FindObjectsOfType<FurnUnit>(), f => f.enabled);
+            Assert.Equal("furniture_box_copper", copper.GetID());
             shower.transform.Find("Panel/DeleteTab/Toggle").GetComponent<Toggle>().isOn = true;
             Engine.Frame();
+            Assert.True(copper == null);
             var detector = GameObject.FindGameObjectWithTag("Player").GetComponent<InteractionDetector>();
             Assert.Equal(InteractionType.Destroy, Field<InteractionType>(detector, "_interactionType"));
             var garden = Hit(detector, Furniture("furniture_garden").transform);
@@ -206,6 +213,8 @@ namespace Game.Tests
 
             sl = Play.Restart().SharedLogic;
             EnterHome();
+            Assert.Equal(5, GameObject.FindGameObjectsWithTag("Furniture").Length);
+            Assert.Equal(1, sl.Get<PlayerInventoryModule>().Count("furniture_box_copper"));
             var placed = Furniture("furniture_box_wood");
             Assert.Equal(chest, placed.GetComponent<BoxInteraction>().Id);
             var storages = sl.Get<StoragesModule>();
@@ -272,6 +281,7 @@ namespace Game.Tests
             Assert.Equal(40, containers.GetContainers().Length);
 
             delete.isOn = false;
+            Engine.Frame();
             var found = Array.Find(units, u => u.transform.parent == saver.transform && u.GetLevel() == 1);
             var panel = Field<GameObject>(shower, "_buildingPanel");
             panel.GetComponentInChildren<BuildManager>().GetFound(true);

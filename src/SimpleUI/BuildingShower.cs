@@ -18,6 +18,8 @@ namespace SimpleUI
         [SerializeField] private Toggle _deleteToggle;
         [SerializeField] private GameObject _placeButton;
         [SerializeField] private GameObject _deleteButton;
+        [SerializeField] private GameObject _buildsView;
+        [SerializeField] private GameObject _furnsView;
 
         private InteractionDetector _detector;
 
@@ -34,6 +36,10 @@ namespace SimpleUI
             DeleteUI.gameObject.SetActive(type == InteractionType.Destroy);
             _placeButton.SetActive(type != InteractionType.Destroy);
             _deleteButton.SetActive(type == InteractionType.Destroy);
+            // Hidden, the lists drop their preview (as closing the panel does), so a removal's save
+            // does not take it for placed furniture.
+            _buildsView.SetActive(!_deleteToggle.isOn);
+            _furnsView.SetActive(!_deleteToggle.isOn);
 
             // The player may spawn after this HUD, and again in each scene.
             if (_detector == null)
