@@ -105,12 +105,22 @@ namespace Game.Tests
             SimpleUI.SimpleUI.Instance.Show<ShopManagerUI>();
             Engine.Frame();
             Click(Tile<BlackMarkContentObject>(ShopType.BlackMark, 3), "_button");       // ShopBlackMark10: 59 coins of 30
+            // The refusal opens CoinsShopUI, which the shop's Close leaves; its own Close leaves SimpleUI with nothing open.
+            var coinsShop = SimpleUI.SimpleUI.Instance.Get<CoinsShopUI>();
+            Click(Shop, "_closeButton");
+            for (var i = 0; i < 240; i++)
+                Engine.Frame();
+            Assert.True(coinsShop.gameObject.activeSelf);
+            coinsShop.transform.Find("Panel/Close").GetComponent<Button>().onClick.Invoke();
+            Assert.False(SimpleUI.SimpleUI.Instance.IsActiveAny());
+            SimpleUI.SimpleUI.Instance.Show<ShopManagerUI>();
             Click(Tile<ShopResourceItem>(ShopType.Resources, 3), "_button");             // ShopResMedkit: 15 coins
             Click(Tile<ShopResourceItem>(ShopType.Resources, 3), "_button");
             Assert.Equal(0, logic.Get<MoneyModule>().GetMoneyAmount());
             Assert.Equal(1, logic.Get<BlackMarkModule>().GetMarksAmount());
             Click(Tile<ShopResourceItem>(ShopType.Resources, 3), "_button");
             Assert.Equal(6, Mail(logic, "med_medkit"));
+            Assert.True(coinsShop.gameObject.activeSelf);                                // the next refusal opens it again
 
             Shop.ShowContent(ShopType.Best);
             Click(Card("ShopAppChest"), "_watchAdButton");

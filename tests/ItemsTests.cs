@@ -251,6 +251,18 @@ namespace Game.Tests
             var coinsShop = SimpleUI.SimpleUI.Instance.Get<CoinsShopUI>();
             Assert.True(coinsShop.gameObject.activeSelf);
             Assert.Contains("You have 10 coins", coinsShop.GetComponentsInChildren<Text>().Select(t => t.text).First(t => t.Length > 0));
+            // A level-up's notice waits under the window; its Close hides it, the HUD is on top and the notice shows.
+            sl.Get<ExperienceModule>().AddXPByReason(120);
+            for (var i = 0; i < 120; i++)
+                Engine.Frame();
+            Assert.Equal("New level!", UI.Notifications.Queue.Single().Text);
+            Button(coinsShop, "Panel/Close").onClick.Invoke();
+            Assert.False(coinsShop.gameObject.activeSelf);
+            Assert.True(SimpleUI.SimpleUI.Instance.IsLastActiveSibling<HUDView>());
+            Assert.True(Engine.RunUntil(() => UI.NotificationsManager.Instance.GetComponentsInChildren<SimpleUI.NotificationView>()
+                .Any(v => v.IsShowing && Play.Field<Text>(v, "_label").text == "New level!"), 60));
+            Assert.False(money.SpendMoney(11));
+            Assert.True(coinsShop.gameObject.activeSelf);
 
             sl = Play.Restart().SharedLogic;
             Assert.Equal(10, sl.Get<MoneyModule>().GetMoneyAmount());

@@ -131,6 +131,12 @@ namespace Game.Tests
             var panel = SimpleUI.SimpleUI.Instance.Get<BlackMarkPanel>();
             Assert.True(panel.gameObject.activeSelf);
             Assert.True(logic.Get<IslandObjectsModule>().GetDieInfo().NotFinished);
+            // The panel's Close gives DeadPopUp back its buttons; Resurrect opens the panel again.
+            panel.transform.Find("Panel/Close").GetComponent<Button>().onClick.Invoke();
+            Assert.False(panel.gameObject.activeSelf);
+            Assert.True(SimpleUI.SimpleUI.Instance.IsLastActiveSibling<DeadPopUp>());
+            resurrect.onClick.Invoke();
+            Assert.True(panel.gameObject.activeSelf);
 
             // The player buys a mark for 10 coins in the panel, which closes.
             Field<Button>(panel.GetComponentsInChildren<BlackMarkObject>()[0], "_buyButton").onClick.Invoke();
