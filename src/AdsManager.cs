@@ -54,8 +54,7 @@ public class AdsManager : SingletonMonoBehaviour<AdsManager>
                 break;
 
             case VideoReward.Shop:
-                // Stored so HandleShowResultShop can invoke it; a null afterAction makes that call
-                // throw.
+                // Stored so HandleShowResultShop can invoke it; a null afterAction is skipped.
                 _actionAfterAd = afterAction;
                 HandleShowResultShop();
                 break;
@@ -88,7 +87,7 @@ public class AdsManager : SingletonMonoBehaviour<AdsManager>
 
     private void HandleShowResultShop()
     {
-        _actionAfterAd();
+        _actionAfterAd?.Invoke();
     }
 
     public enum VideoReward
