@@ -95,8 +95,6 @@ public class AreaManager : MonoBehaviour
 
         CalculateMoveArea();
         _globalMapRegionModule.ActivateDeactivateRegion(area.AreaName.ToString(), area.AreaEnabled);
-        // Also stops other regions' fades if several unlock at once.
-        StopAllCoroutines();
     }
 
     [ContextMenu("Calculate Area")]
