@@ -114,6 +114,7 @@ namespace ConcreteSharedLogic.Modules
                         SharedLogic.Get<TradeIslandModule>().CreateNew();
 
                     keyValuePair.Value.IsActive = true;
+                    keyValuePair.Value.ForceDeactivate = false;
                     keyValuePair.Value.RefreshTimer = refreshTimer;
 
                     SharedLogic.EventManager.PushEvent(new IslandShowEvent(name));
