@@ -58,11 +58,13 @@ namespace ConcreteSharedLogic.src.Items {
         /// Меняет длину массива
         /// </summary>
         public void Resize(int newSize) {
-            // Shrinking drops the stacks past the new size along with their items; growing only
-            // raises MaxCapacity and adds no stacks.
+            // Shrinking drops the stacks past the new size along with their items; growing adds
+            // empty stacks up to the new size.
             MaxCapacity = newSize;
             if (Stacks.Count > newSize)
                 Stacks.RemoveRange(newSize, Stacks.Count - newSize);
+            while (Stacks.Count < newSize)
+                Stacks.Add(new GameItemsStack());
         }
 
         /// <summary>
@@ -92,14 +94,13 @@ namespace ConcreteSharedLogic.src.Items {
             // The stack is edited in place through the internal interface, so the list slot keeps
             // the same object.
             IGameItemStackInternal stack = Stacks[index];
-
+            stack.Clear();
 
             stack.Item = Definitions.Get<GameItem>(item);
             stack.ItemId = item;
             stack.Durability = durability;
             
-            // Count is added on top of whatever the stack already holds; SetAt does not clear it
-            // first.
+            // The stack was cleared above, so the given count replaces whatever it held.
             stack.Add(count, collectedCount);
             InvokeChange();
         }
