@@ -391,10 +391,11 @@ namespace ConcreteSharedLogic.src
         public void Save()
         {
             
-            // In local mode the file is written even when CanSave is false.
+            // In local mode the file is written only while CanSave is true.
             if (UseLocalState)
             {
-                SaveLocal();
+                if (CanSave)
+                    SaveLocal();
                 return;
             }
 
