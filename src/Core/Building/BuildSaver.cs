@@ -123,7 +123,7 @@ namespace Core.Building
             for (int i = 0; i < stabs.Length; i++)
             {
                 // Slots of skipped level-0 entries are null here.
-                if (stabs[i].GetBuildID() == ID)
+                if (stabs[i] != null && stabs[i].GetBuildID() == ID)
                 {
                     return stabs[i];
                 }
