@@ -283,9 +283,9 @@ namespace Core.Building
                         boxInteraction.Id = FurnitureId;
                     }
 
-                    if (gameObject.GetComponent<FabriqueStateSwitcher>())
+                    if (gameObject.GetComponentInChildren<FabriqueStateSwitcher>(true))
                     {
-                        gameObject.GetComponent<FabriqueStateSwitcher>().Setup(FurnitureId);
+                        gameObject.GetComponentInChildren<FabriqueStateSwitcher>(true).Setup(FurnitureId);
                     }
 
                     _placer.enabled = true;
