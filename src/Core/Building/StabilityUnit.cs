@@ -89,14 +89,14 @@ namespace Core.Building {
 			for (int i = 0; i < allStabilityUnits.Length; i++) {
 				for (int j = 0; j < allStabilityUnits.Length; j++) {
 					if (allStabilityUnits[j] != this) {
-						allStabilityUnits[j].CalculateStability (selfStability, buildElement);
+						allStabilityUnits[j].CalculateStability (selfStability, allBuildUnits[j].transform);
 					}
 				}
 			}
 
 			for (int i = 0; i < allStabilityUnits.Length; i++) {
-				if (allStabilityUnits[i] != this && _stability < _minStability) { 
-					UnityEngine.Object.Destroy (buildElement.gameObject);
+				if (allStabilityUnits[i] != this && allStabilityUnits[i]._stability < allStabilityUnits[i]._minStability) { 
+					UnityEngine.Object.Destroy (allBuildUnits[i].gameObject);
 				}
 			}
             UnityEngine.Object.Destroy (buildElement.gameObject);
