@@ -59,7 +59,7 @@ namespace Core.Character.AI
                 var currentY = currentRotation.y;
                 var needY = _selfTrans.eulerAngles.y;
                 currentRotation.y =
-                    Mathf.Lerp(currentY, needY, Time.deltaTime * _entity.GetAIPath().rotationSpeed);
+                    Mathf.LerpAngle(currentY, needY, Time.deltaTime * _entity.GetAIPath().rotationSpeed);
                 _selfTrans.eulerAngles = currentRotation;
             }
         }
