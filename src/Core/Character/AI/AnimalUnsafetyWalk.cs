@@ -86,7 +86,9 @@ namespace Core.Character.AI
 
         public override void Exit()
         {
-            UnityEngine.Object.Destroy(_destTrans.gameObject);
+            if (_destTrans != null)
+                UnityEngine.Object.Destroy(_destTrans.gameObject);
+            _destTrans = null;
         }
     }
 }
