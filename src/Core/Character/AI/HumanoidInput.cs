@@ -243,7 +243,7 @@ namespace Core.Character.AI
 
             // The animator runs only while active, and maxSpeed 0 freezes a humanoid that is out
             // of range.
-            _anim.enabled = false;
+            _anim.enabled = activateToggle;
             if (!activateToggle)
             {
                 _aiPath.maxSpeed = 0;
