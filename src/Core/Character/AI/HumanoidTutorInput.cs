@@ -79,10 +79,12 @@ namespace Core.Character.AI
             _aiPath = GetComponent<Pathfinding.AIPath>();
 
             // Keeps looking for the player each frame. FindGameObjectWithTag returns null if no
-            // object has the tag, so the .transform call throws in that case.
+            // object has the tag, so the search repeats on the next frame in that case.
             while (_playerTrans == null)
             {
-                _playerTrans = GameObject.FindGameObjectWithTag("Player").transform;
+                GameObject player = GameObject.FindGameObjectWithTag("Player");
+                if (player != null)
+                    _playerTrans = player.transform;
                 yield return null;
             }
 
