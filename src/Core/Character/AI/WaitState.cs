@@ -108,9 +108,12 @@ namespace Core.Character.AI
 
         public override void Exit()
         {
-            // Enter can return early without creating _destTrans, so this assumes Enter reached
-            // its end.
-            GameObject.Destroy(_destTrans.gameObject);
+            // Enter can return early without creating _destTrans, so it may be missing here.
+            if (_destTrans != null)
+            {
+                GameObject.Destroy(_destTrans.gameObject);
+                _destTrans = null;
+            }
         }
     }
 }
