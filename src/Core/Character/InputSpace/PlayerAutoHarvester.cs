@@ -67,7 +67,8 @@ namespace Core.Character.InputSpace
             {
                 Singleton<UnityCallSDK>.Instance.Diamon_Free(() =>
                 {
-                    AIFindGameObject();
+                    if (this != null && isActiveAndEnabled)
+                        AIFindGameObject();
                     PlayerPrefs.SetInt("AutoHarvesterAI", 0);
                 });
             }
@@ -134,6 +135,8 @@ namespace Core.Character.InputSpace
                 enabled = false;
                 return;
             }
+            if (_lookAtTransform == null || _moveToTransform == null)
+                return;
             _anim.SetFloat(AnimatorHashes.AttackSpeed, _equipmentModule.GetAttackSpeedStat());
             _currentMoveSpeed = _firstPersonControl.GetResultSpeed();
             // The path speed copies the player's current speed, so auto-walking matches manual run
