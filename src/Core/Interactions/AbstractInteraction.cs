@@ -80,9 +80,11 @@ namespace Core.Interactions
                 material.SetColor("_outlineColor", isSelected ? new Color(0.30859375f, 0.96875f, 0.375f, 0.0f) : Color.black);
             }
 
-            // Deselecting any object clears CurrentSelected, even if another object was the
-            // selected one.
-            CurrentSelected = isSelected ? this : null;
+            // Deselecting clears CurrentSelected only if this object was the selected one.
+            if (isSelected)
+                CurrentSelected = this;
+            else if (CurrentSelected == this)
+                CurrentSelected = null;
         }
 
         public virtual bool CanInteract(InteractionType interactionType) 
