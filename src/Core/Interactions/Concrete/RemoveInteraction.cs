@@ -8,9 +8,9 @@ namespace Core.Interactions.Concrete
     /// </summary>
     public class RemoveInteraction : AbstractInteraction
     {
-        private void Start()
+        private void Awake()
         {
-            // Set in Start, so the type is only Destroy from the first frame on.
+            // Set in Awake, so the type is already Destroy when OnEnable registers it.
             _interactionType = InteractionType.Destroy;
         }
 
