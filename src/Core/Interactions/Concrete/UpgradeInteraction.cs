@@ -21,9 +21,9 @@ namespace Core.Interactions.Concrete
         {
             Debug.Log(interactionType + "_" + InteractionType.Upgrade);
             Debug.Log(InteractionType.Upgrade.HasFlag(interactionType));
-            // True only when interactionType has no bit in common with Upgrade, e.g. Upgrade
-            // itself returns false.
-            return ((~((int) InteractionType.Upgrade)) & ((int) interactionType)) == ((int) interactionType);
+            // True when every bit of interactionType is part of Upgrade, e.g. Upgrade
+            // itself returns true.
+            return (((int) InteractionType.Upgrade) & ((int) interactionType)) == ((int) interactionType);
         }
 
         public override void Run(GameObject interactor)
