@@ -77,9 +77,8 @@ namespace Core.Stats
         {
             if (!_isDied)
             {
-                // The sender is dereferenced here before the null check below, so a null sender
-                // throws at this line.
-                var soundController = sender.GetComponent<IslandObjectSoundController>();
+                // A null sender has no sound controller, so no attack sound plays for it.
+                var soundController = sender != null ? sender.GetComponent<IslandObjectSoundController>() : null;
                 if (soundController != null && soundController.enabled)
                 {
                     soundController.PlaySingle(SoundType.Attack);
