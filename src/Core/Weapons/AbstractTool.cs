@@ -226,7 +226,7 @@ namespace Core.Weapons
 
         public virtual void OnDisable()
         {
-            if (IsPlayer)
+            if (IsPlayer && _fpCharacterAttacker != null)
             {
                 _fpCharacterAttacker.SetAttackID(-1);
             }
