@@ -25,9 +25,7 @@ namespace Core.Weapons.Bullets
         private void Start()
         {
             _selfTrans = transform;
-            // Scaled once by the first frame's delta, so this becomes a per-frame distance. After
-            // that it is recomputed from the actual step taken.
-            _speed *= Time.deltaTime;
+            // Kept in units per second; each frame's step is scaled by that frame's delta.
         }
 
         private void LateUpdate()
@@ -35,7 +33,9 @@ namespace Core.Weapons.Bullets
             _ray.origin = _selfTrans.position;
             _ray.direction = _selfTrans.forward;
 
-            if (Physics.Raycast(_ray, out _hit, _speed, _attackLayers, QueryTriggerInteraction.Ignore))
+            var step = _speed * Time.deltaTime;
+
+            if (Physics.Raycast(_ray, out _hit, step, _attackLayers, QueryTriggerInteraction.Ignore))
             {
                 var damageable = _hit.collider.GetComponentInParent<IDamageable>();
                 if (damageable != null)
@@ -51,14 +51,14 @@ namespace Core.Weapons.Bullets
             }
             else
             {
-                var forward = _selfTrans.forward * _speed;
+                var forward = _selfTrans.forward * step;
                 var gravity = _gravityForce * Time.deltaTime;
                 var fullDirection = _selfTrans.position + forward + gravity;
 
                 // Turns the bolt to face along its bent path, so gravity slowly pitches its nose
                 // down.
                 _selfTrans.LookAt(fullDirection);
-                _speed = Vector3.Distance(_selfTrans.position, fullDirection);
+                _speed = Vector3.Distance(_selfTrans.position, fullDirection) / Time.deltaTime;
                 _selfTrans.position = fullDirection;
             }
 
