@@ -84,7 +84,7 @@ namespace CustomInput
             
             Vector3 localPos = stickWorldPos - _joystickBase.position;
             float actualLength = localPos.magnitude;
-            Vector3 dir = localPos / actualLength;
+            Vector3 dir = actualLength > 0f ? localPos / actualLength : Vector3.zero;
             float scaleFactor = SimpleUI.SimpleUI.Instance.GetCanvas().scaleFactor;
             // The range is in canvas units, so it is scaled to match world positions. For example,
             // range 80 with scale factor 2 clamps the offset at 160.
