@@ -31,6 +31,17 @@ public class DestinationTitleUI : MonoBehaviour
         ShowDestination(_travelModule.GetIsTravel());
     }
 
+    private void OnEnable()
+    {
+        // On the first enable Start has not run yet and does the subscribing itself.
+        if (_travelModule != null)
+        {
+            UnitySharedLogic.Instance.SharedLogic.EventManager.SubscribeTo<RaftTravelStateChangedEvent>(this.TravelModuleStateChangedHandler);
+            GameLocalization.OnLocalizationChanged += Localize;
+            ShowDestination(_travelModule.GetIsTravel());
+        }
+    }
+
     private void OnDisable()
     {
         // _travelModule is only set after Start passes its wait, so this skips unsubscribing if
