@@ -49,7 +49,7 @@ public class ExpContentObject : MonoBehaviour
 
         // product is used only for the price text, so it is needed only when resource.Ads is
         // false.
-        var product = ShopManagerUI.Instance.allProduct.ToList().Find(x => x.definition.id == (resource.InappID.ToLower() ?? ""));
+        var product = ShopManagerUI.Instance.allProduct.ToList().Find(x => x.definition.id == (resource.InappID?.ToLower() ?? ""));
         // Throws if SpecialOffer is not the exact name of an enum member.
         var spo = (ShopContentObject.SpecialOffer) Enum.Parse(typeof(ShopContentObject.SpecialOffer), resource.SpecialOffer);
         switch (spo)

@@ -29,7 +29,7 @@ public class ShopResourceItem : MonoBehaviour
         _nameKey2.text = GameLocalization.Localize(resource.id  + "_nameKey");
         _descriptionKey2.text = GameLocalization.Localize(resource.id  + "_descriptionKey");
         _resImage.sprite = GameItem.LoadIcon(resource.ImageName + "_icon");
-        var product = ShopManagerUI.Instance.allProduct.ToList().Find(x => x.definition.id == (resource.InappID.ToLower() ?? ""));
+        var product = ShopManagerUI.Instance.allProduct.ToList().Find(x => x.definition.id == (resource.InappID?.ToLower() ?? ""));
         var dropObjects = UnitySharedLogic.Instance.SharedLogic.Get<DropModule>()
             .GetAllPossibleDrop(resource.DropId[0]);
         _counter.text = $"{dropObjects[0].Count}";
