@@ -31,7 +31,7 @@ namespace ExportLib.ConversionHandlers
                 var proxyObjInfo = proxy.GetType().GetField("obj");
                 var str = array[i];
                 _composite.Convert(str, proxyObjInfo, proxy);
-                result.SetValue(System.Convert.ChangeType(proxy.obj, elemType), i);
+                result.SetValue(System.Convert.ChangeType(proxy.obj, elemType, System.Globalization.CultureInfo.InvariantCulture), i);
             }
                 
             fieldInfo.SetValue(targetObject, result);

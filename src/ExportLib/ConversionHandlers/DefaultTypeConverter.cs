@@ -22,7 +22,7 @@ namespace ExportLib.ConversionHandlers
                 fieldInfo.SetValue(targetObject, null);
                 return;
             }
-            fieldInfo.SetValue(targetObject, System.Convert.ChangeType(value, fieldType));
+            fieldInfo.SetValue(targetObject, System.Convert.ChangeType(value, Nullable.GetUnderlyingType(fieldType) ?? fieldType, System.Globalization.CultureInfo.InvariantCulture));
         }
     }
 }

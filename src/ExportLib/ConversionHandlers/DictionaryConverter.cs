@@ -53,8 +53,8 @@ namespace ExportLib.ConversionHandlers
 
                 var genTypes = fieldInfo.FieldType.GetGenericArguments();
                 // Key and value are coerced to the dictionary's generic argument types.
-                dict.Add(System.Convert.ChangeType(proxy.key, genTypes[0]),
-                    System.Convert.ChangeType(proxy.value, genTypes[1]));
+                dict.Add(System.Convert.ChangeType(proxy.key, genTypes[0], System.Globalization.CultureInfo.InvariantCulture),
+                    System.Convert.ChangeType(proxy.value, genTypes[1], System.Globalization.CultureInfo.InvariantCulture));
             }
             fieldInfo.SetValue(targetObject, dict);
         }
