@@ -33,15 +33,15 @@ namespace ExportLib.ConversionHandlers
         }
 
         /// <summary>
-        /// This overload turns '.' into ',' and parses with the current culture, so its result
-        /// depends on the device locale.
+        /// This overload turns ',' into '.' and parses with the invariant culture, so its result
+        /// does not depend on the device locale.
         /// </summary>
         public void Convert(object value, PropertyInfo propertyInfo, object targetObject)
         {
             var type = propertyInfo.PropertyType;
             var replacedVal = value.ToString();
-            replacedVal = replacedVal.Replace('.', ',');
-            propertyInfo.SetValue(targetObject, System.Convert.ChangeType(replacedVal, type), null);
+            replacedVal = replacedVal.Replace(',', '.');
+            propertyInfo.SetValue(targetObject, System.Convert.ChangeType(replacedVal, type, CultureInfo.InvariantCulture), null);
         }
     }
 }
