@@ -160,8 +160,8 @@ public class FPTargetFinder : MonoBehaviour
     {
         _ray.origin = _cameraPoint.position;
         _ray.direction = heading / distanceToTarget;
-        // True when a non-trigger collider on _borderLayers lies within the target distance along
+        // False when a non-trigger collider on _borderLayers lies within the target distance along
         // the heading.
-        return Physics.Raycast(_ray, out _raycastHit, distanceToTarget, _borderLayers, QueryTriggerInteraction.Ignore);
+        return !Physics.Raycast(_ray, out _raycastHit, distanceToTarget, _borderLayers, QueryTriggerInteraction.Ignore);
     }
 }
