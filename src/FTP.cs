@@ -147,8 +147,8 @@ public class Ftp
     }
 
     /// <summary>
-    /// Returns the response text, null when the stream is empty, and string.Empty when the request
-    /// fails.
+    /// Returns the response text, the reported content length when the stream is empty, and
+    /// string.Empty when the request fails.
     /// </summary>
     public string GetFileSize(string fileName)
     {
@@ -163,7 +163,7 @@ public class Ftp
             _ftpResponse = (FtpWebResponse)_ftpRequest.GetResponse();
             _ftpStream = _ftpResponse.GetResponseStream();
             StreamReader streamReader = new StreamReader(_ftpStream);
-            string result = null;
+            string result = _ftpResponse.ContentLength.ToString();
             try
             {
                 while (streamReader.Peek() != -1)
