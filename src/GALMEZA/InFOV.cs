@@ -6,10 +6,7 @@ namespace GALMEZA
 	{
 		public static bool IsInFOVInAngles(Vector3 unitPos, Vector3 unitForward, Vector3 targetPos, float angle)
 		{
-			var fov = angle / 360;
-			fov *= 2;
-			fov -= 1;
-			fov *= -1;
+			var fov = Mathf.Cos(angle * 0.5f * Mathf.Deg2Rad);
 
 			return IsInFOV(unitPos, unitForward, targetPos, fov);
 		}
