@@ -21,10 +21,11 @@ public class GlobalMapUI : MonoBehaviour
     [SerializeField] private RectTransform _onMapUi;
 
     private bool isShowAd = true;
+    private bool _started;
 
     /// <summary>
-    /// Unsubscribes here but subscribes in Start, which runs only once, so after disable and
-    /// re-enable the trip panel no longer appears.
+    /// Unsubscribes here; Start subscribes the first time and OnEnable subscribes again after
+    /// each later re-enable.
     /// </summary>
     private void OnDisable()
     {
@@ -39,6 +40,10 @@ public class GlobalMapUI : MonoBehaviour
     private void OnEnable()
     {
         Instance = this;
+        if (_started)
+        {
+            TravelManager.instance.onTripCanStart += ShowTripPanel;
+        }
     }
 
 
@@ -50,6 +55,7 @@ public class GlobalMapUI : MonoBehaviour
     void Start()
     {
         TravelManager.instance.onTripCanStart += ShowTripPanel;
+        _started = true;
         _backpackButton.onClick.AddListener(() =>
         {
             SimpleUI.SimpleUI.Instance.GetOrCreate<InventoryView>().ShowWtihPlayerDoll();

@@ -43,12 +43,21 @@ public class OnIslandButtonUI : MonoBehaviour
         _button.onClick.AddListener(PlayGUISound);
         _ourTransform = GetComponent<RectTransform>();
 
-        // Subscribed in Start but unsubscribed in OnDisable, so an object that is enabled again
-        // after being disabled stays unsubscribed.
+        // Subscribed here the first time; OnEnable subscribes again after each later re-enable.
         SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.EventManager.SubscribeTo<IslandReachedEvent>(IslandReachedHandler);
         SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.EventManager.SubscribeTo<RaftTravelStateChangedEvent>(TravelModuleStateChangedHandler);
 
         _travelModule = SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.Get<RaftTravelModule>();
+    }
+
+    void OnEnable()
+    {
+        // On the first enable Start has not run yet and does the subscribing itself.
+        if (_travelModule != null)
+        {
+            SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.EventManager.SubscribeTo<IslandReachedEvent>(IslandReachedHandler);
+            SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.EventManager.SubscribeTo<RaftTravelStateChangedEvent>(TravelModuleStateChangedHandler);
+        }
     }
 
     void OnDisable()
