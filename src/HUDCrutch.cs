@@ -49,9 +49,18 @@ public class HUDCrutch : MonoBehaviour
         }
     }
 
+    private void OnEnable()
+    {
+        if (_detector == null)
+            return;
+
+        _detector.OnInterectionCatch.AddListener(ActiveUse);
+        _detector.OnInterectionLost.AddListener(UnActiveUse);
+    }
+
     /// <summary>
-    /// Listeners are added only in Start, so after disable and re-enable the buttons stop reacting
-    /// to interaction events.
+    /// Listeners are added in Start and again in OnEnable after a disable and re-enable, so the
+    /// buttons keep reacting to interaction events.
     /// </summary>
     private void OnDisable()
     {
