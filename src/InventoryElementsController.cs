@@ -47,6 +47,8 @@ public class InventoryElementsController : MonoBehaviour
     {
         this._inventoryView = inventoryView;
         this._proxyTransform = proxyTransform;
+        if (this._storage != null)
+            this._storage.OnUpdate -= this.Refresh;
         this._storage = storage;
         this._currentObjs = new List<InventoryElement>();
         this._lockedSize = lockedSize;
@@ -249,6 +251,8 @@ public class InventoryElementsController : MonoBehaviour
     public void Clear()
     {
         DestroyAllElements();
+        if (_storage != null)
+            _storage.OnUpdate -= this.Refresh;
         _storage = null;
     }
 
