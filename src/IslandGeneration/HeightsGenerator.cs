@@ -50,9 +50,8 @@ namespace IslandGeneration
             calculateInThread.Priority = System.Threading.ThreadPriority.Lowest;
             calculateInThread.Start();
             
-            // Polls each frame; a thread still Unstarted right after Start also ends the wait
-            // early.
-            while (calculateInThread.ThreadState == ThreadState.Running)
+            // Polls each frame until the thread has terminated.
+            while (!calculateInThread.Join(0))
             {
                 yield return null;    
             }
@@ -67,7 +66,7 @@ namespace IslandGeneration
             multiplyInThread.Priority = System.Threading.ThreadPriority.Lowest;
             multiplyInThread.Start();
 
-            while (multiplyInThread.ThreadState == ThreadState.Running)
+            while (!multiplyInThread.Join(0))
             {
                 yield return null;
             }
