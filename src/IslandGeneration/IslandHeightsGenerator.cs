@@ -44,12 +44,12 @@ namespace IslandGeneration
 
             calculateInThread.Priority = System.Threading.ThreadPriority.Lowest;
             calculateInThread.Start();
-            // Stops waiting once the thread leaves Running; a thread not yet running also ends the
-            // loop.
-            while (calculateInThread.ThreadState == ThreadState.Running)
+            // Waits until the thread has finished.
+            while (calculateInThread.IsAlive)
             {
                 yield return null;    
             }
+            calculateInThread.Join();
 
             // Multiply needs the finished noise grid, so it follows the wait.
             heights = Multiply(heights, forms);
