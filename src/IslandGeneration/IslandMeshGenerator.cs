@@ -27,12 +27,13 @@ namespace IslandGeneration
             Thread calculateInThread = new Thread(() => { GenerateMeshParams(_islandWidth, _spacing, heights, _maxHeight, out meshVerts, out meshUVs, out meshTris); });
             calculateInThread.Priority = System.Threading.ThreadPriority.Lowest;
             calculateInThread.Start();
-            // This polls once per frame until the worker leaves the Running state. The out lists
+            // This polls once per frame until the worker has finished. The out lists
             // are read only after that.
-            while (calculateInThread.ThreadState == ThreadState.Running)
+            while (calculateInThread.IsAlive)
             {
                 yield return null;
             }
+            calculateInThread.Join();
             // Each row array is copied into one flat buffer at offset row * width, so vertex (x,
             // y) ends up at index x + y * width. The triangle indices rely on that layout.
             Vector3[] vertsArr = new Vector3[_islandWidth * _islandWidth];
