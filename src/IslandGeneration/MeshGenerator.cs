@@ -31,7 +31,7 @@ namespace IslandGeneration
             Thread calculateInThread = new Thread(() => { GenerateMeshParams(_islandWidth, _spacing, heights, _maxHeight, out meshVerts, out meshUVs, out meshTris); });
             calculateInThread.Priority = System.Threading.ThreadPriority.Lowest;
             calculateInThread.Start();
-            while (calculateInThread.ThreadState == ThreadState.Running)
+            while (calculateInThread.IsAlive)
             {
                 yield return null;
             }
