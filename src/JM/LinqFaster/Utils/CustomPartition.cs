@@ -27,9 +27,9 @@ namespace JM.LinqFaster.Utils
 
             if (!batchSize.HasValue)
             {
-                // With fewer chunks than processors the range size comes out 0, which
-                // Partitioner.Create rejects.
-                return Partitioner.Create(0, chunkCount, chunkCount / Environment.ProcessorCount);
+                // With fewer chunks than processors the quotient is 0, so the range size
+                // is kept at least 1.
+                return Partitioner.Create(0, chunkCount, Math.Max(1, chunkCount / Environment.ProcessorCount));
             }
 
             return Partitioner.Create(0, chunkCount, batchSize.Value);
