@@ -72,9 +72,6 @@ public class LodCombiner : MonoBehaviour
             for (int i = 0; i < allMeshFilters.Count; i++)
             {
                 combines[i].mesh = allMeshFilters[i].sharedMesh;
-                // This sets colors on the shared mesh asset, so it strips vertex colors from that
-                // mesh for every user of it.
-                combines[i].mesh.colors = null;
                 
                 combines[i].transform = allMeshFilters[i].transform.localToWorldMatrix;
                 
@@ -87,6 +84,9 @@ public class LodCombiner : MonoBehaviour
             // this transform, this assumes the root is at the world origin with no rotation or
             // scale.
             mesh.CombineMeshes(combines, true, true);
+            // Vertex colors are stripped from the combined result only; the shared source meshes
+            // keep theirs.
+            mesh.colors = null;
 
             var go = new GameObject("LOD" + levelOfDetailIndex) { transform = { parent = transform } };
 
