@@ -74,7 +74,6 @@ public class LodOptimizer : MonoBehaviour
             for (var i = 0; i < allMeshFilters.Count; i++)
             {
                 combines[i].mesh = allMeshFilters[i].sharedMesh;
-                combines[i].mesh.colors = null;
 
                 combines[i].transform = allMeshFilters[i].transform.localToWorldMatrix;
 
@@ -84,6 +83,7 @@ public class LodOptimizer : MonoBehaviour
             }
 
             mesh.CombineMeshes(combines, true, true);
+            mesh.colors = null;
 
             var go = new GameObject("LOD" + levelOfDetailIndex) {transform = {parent = transform}};
 
