@@ -20,11 +20,34 @@ namespace MiniMap
 
         private static Dictionary<string, Sprite> _minimapAtlas;
 
+        private bool _started;
+
         /// <summary>
         /// Registers with MiniMapMain.Instance, so the map's Awake must have run before this Start.
         /// </summary>
         void Start()
         {
+            _mapUnit.CreateRectTrans(_mapMain.transform, _mapMain._materialForMiniMapUnit, _mapMain.Center, _mapMain.Radius);
+
+            _mapUnit.SetTrans(transform);
+
+            if (_isOrigin)
+            {
+                _mapMain.SetNewOrigin(_mapUnit);
+            }
+
+            _mapMain.AddToMarkersList(_mapUnit);
+
+            _started = true;
+        }
+
+        void OnEnable()
+        {
+            if (!_started)
+            {
+                return;
+            }
+
             _mapUnit.CreateRectTrans(_mapMain.transform, _mapMain._materialForMiniMapUnit, _mapMain.Center, _mapMain.Radius);
 
             _mapUnit.SetTrans(transform);
