@@ -144,7 +144,7 @@ namespace MiniMap
                     // Offsets the pointer from the icon along the line from the map center
                     // outwards, by the scaled pointer radius minus the icon's current distance.
                     Vector2 pos = normal * (scale * _pointerRadius - mag);
-                    _pointerTrans.anchoredPosition = pos;
+                    _pointerTrans.anchoredPosition = Quaternion.Inverse(_rectTrans.localRotation) * pos;
                 }
 
 
