@@ -16,8 +16,8 @@ namespace Networking
 
         public static void Process(CmdResponse resp)
         {
-            // On failure the default dialogs run and the error handler is called, but the success
-            // callback below still runs if one is registered.
+            // On failure the default dialogs run and the error handler is called, and the success
+            // callback is dropped without running.
             if (resp.Status != ResponseStatus.Success)
             {
                 CheckDefaultErrors(resp);
@@ -27,6 +27,9 @@ namespace Networking
                     _errorHandlers[resp.Time](resp.Status);
                     _errorHandlers.Remove(resp.Time);
                 }
+
+                _callbacks.Remove(resp.Time);
+                return;
             }
 
             if (_callbacks.ContainsKey(resp.Time))
@@ -36,7 +39,7 @@ namespace Networking
             }
             else
             {
-                // A reply with no callback throws even if its error handler has already run.
+                // A successful reply with no callback throws.
                 throw new Exception("Recieve unhandled message");
             }
         }
@@ -106,12 +109,13 @@ namespace Networking
         {
             _callbacks = new Dictionary<long, Action<byte[]>>();
 
-            foreach (var errorItem in _errorHandlers)
+            var errorHandlers = _errorHandlers;
+            _errorHandlers = new Dictionary<long, Action<ResponseStatus>>();
+
+            foreach (var errorItem in errorHandlers)
             {
                 errorItem.Value((ResponseStatus)255);
             }
-
-            _errorHandlers = new Dictionary<long, Action<ResponseStatus>>();
         }
 
         public static void AddCallBack(long dataTime, Action<byte[]> callback)
