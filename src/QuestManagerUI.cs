@@ -148,8 +148,10 @@ public class QuestManagerUI : MonoBehaviour
 
         _noQuestPanel.SetActive(_allQuestsList.Count == 0);
 
-        // With no active quests the info panel and both buttons are hidden and _initialized stays
-        // false, so OnEnable will not rebuild until Start runs again.
+        _initialized = true;
+
+        // With no active quests the info panel and both buttons are hidden; OnEnable still
+        // rebuilds the list when the screen is shown again.
         if (_allQuestsList.Count == 0)
         {
             _questInfo.DisableInfoPanel();
@@ -157,8 +159,6 @@ public class QuestManagerUI : MonoBehaviour
             _collectRewardButton.gameObject.SetActive(false);
             return;
         }
-
-        _initialized = true;
 
         // Opens on the tracked quest if there is one, otherwise on the first quest added.
         QuestModule.Quest tempQuestStart = _questModule.GetTrackedQuest() != null ? _questModule.GetTrackedQuest() : _allQuestsList.First().Key;
