@@ -116,9 +116,8 @@ namespace SharedLogic.CodeGenerator
 
                 for (int i = 0; i < type.GenericTypeArguments.Length; i++)
                 {
-                    // Type.GetType on the full name only resolves types from mscorlib or the
-                    // calling assembly; for other types it returns null.
-                    var prettName = ToPrettyName(System.Type.GetType(type.GenericTypeArguments[i].FullName));
+                    // The argument type is used as is, so types from any assembly are named.
+                    var prettName = ToPrettyName(type.GenericTypeArguments[i]);
                     prettyName += prettName;
 
                     prettyName = i != type.GenericTypeArguments.Length - 1 ? $"{prettyName}," : $"{prettyName}>";
@@ -128,7 +127,7 @@ namespace SharedLogic.CodeGenerator
             {
                 // The element type comes before the bracket: "System.Int32[]" becomes "int[]".
                 var blockStartIndex = type.FullName.IndexOf("[");
-                prettyName = $"{ToPrettyName(System.Type.GetType(type.FullName.Substring(0, blockStartIndex)))}{type.FullName.Substring(blockStartIndex, type.FullName.Length - blockStartIndex)}";
+                prettyName = $"{ToPrettyName(type.Assembly.GetType(type.FullName.Substring(0, blockStartIndex)))}{type.FullName.Substring(blockStartIndex, type.FullName.Length - blockStartIndex)}";
             }
             else
             {
