@@ -128,7 +128,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
             // The active craft is cleared before items move, so an exception below still leaves no
             // active craft.
             var active = State.ActiveProcess;
-            if(active != null)
+            if(active != null && SharedTime.GetTimestamp() >= active.EndTimestamp)
             {
                 State.ActiveProcess = null;
                 // Looked up by ResultId, which holds the product id used as the recipe key.
