@@ -26,8 +26,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
         }
 
         /// <summary>
-        /// Shared unseeded generator used only for durability, so durability multipliers are not
-        /// reproduced by seed and step.
+        /// Shared unseeded generator; durability multipliers are rolled from seed and step instead.
         /// </summary>
         static Random _random = new Random();
         private Dictionary<string, RootDiceTable> _rootCache;
@@ -386,6 +385,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
         internal List<DropResultItem> GetItems(BlockDiceTable[] tables)
         {
             var resultList = new List<DropResultItem>();
+            var durabilityRandom = new Random(unchecked((int)State.Seed ^ (int)_step));
 
             for (int i = 0; i != tables.Length; i++)
             {
@@ -403,7 +403,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
                     {
                         resultList.Add(
                             new DropResultItem(item.Definition.Id, 1,
-                            _random.NextFloat(item.Definition.DurabilityMinMult, item.Definition.DurabilityMaxMult)));
+                            durabilityRandom.NextFloat(item.Definition.DurabilityMinMult, item.Definition.DurabilityMaxMult)));
                     }
                 }
                 else 
