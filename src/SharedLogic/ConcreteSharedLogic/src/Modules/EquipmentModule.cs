@@ -63,14 +63,13 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
         [SharedLogicCommand]
         internal void EquipWeapon(int inventorySource, int slotIndex)
         {
-            // The swap happens first, so the read below returns what was in the weapon slot
-            // before, now moved back into the source slot. The statistic is recorded for that
-            // item, not the newly equipped one.
+            // The source item is read before the swap, so the statistic is recorded for the
+            // newly equipped weapon.
             var d = SharedLogic.Get<StoragesModule>();
-            d.Swap(inventorySource, EquipModuleStorageIndex, slotIndex, (byte)EquipType.weapon);
-
             var item = d.GetAt(inventorySource, slotIndex);
             string equipedItem = !item.IsEmpty() ? item.ItemId : string.Empty;
+
+            d.Swap(inventorySource, EquipModuleStorageIndex, slotIndex, (byte)EquipType.weapon);
 
             RecalcStats();
 
@@ -84,7 +83,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
         internal void EquipArmor(int inventorySource, int slotIndex, EquipType type)
         {
             var d = SharedLogic.Get<StoragesModule>();
-            // Unlike EquipWeapon, the source item is read before the swap, so the statistic names
+            // As in EquipWeapon, the source item is read before the swap, so the statistic names
             // the armor being equipped.
             var item = d.GetAt(inventorySource, slotIndex);
 
@@ -288,6 +287,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
                     // With nothing in the fast slot, the weapon is moved into it and the weapon
                     // slot is left empty.
                     d.Swap(EquipModuleStorageIndex, EquipModuleStorageIndex, (byte)EquipType.weapon, (byte)EquipType.fastslot);
+                    RecalcStats();
 
                     SharedLogic.EventManager.PushEvent(new FastUsageSlotChangeEvent());
                     SharedLogic.EventManager.PushEvent(new WeaponChangeEvent());
