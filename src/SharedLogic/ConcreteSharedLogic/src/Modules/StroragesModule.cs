@@ -97,6 +97,8 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
 		[SharedLogicCommand]
 		internal void Swap(int storageindexFrom, int storageIndexTo, int from, int to)
 		{
+			if (storageindexFrom == storageIndexTo && from == to)
+				return;
 			var fromStorage = GetById(storageindexFrom);
 			var toStorage = GetById(storageIndexTo);
 			var fromStack = fromStorage.GetAt(from);
