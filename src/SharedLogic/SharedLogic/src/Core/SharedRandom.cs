@@ -25,9 +25,11 @@ namespace SharedLogic.SharedLogic.src.Core {
 
 
         public override int Next(int minValue, int maxValue) {
-            // Each public call may also call Sample inside, so Step can grow by more than one per
-            // call.
-            Step++;
+            // Sample counts the step for ordinary ranges; a large range draws two raw samples
+            // without calling Sample.
+            if ((long)maxValue - minValue > int.MaxValue) {
+                Step += 2;
+            }
             return base.Next(minValue, maxValue);
         }
 
@@ -37,7 +39,6 @@ namespace SharedLogic.SharedLogic.src.Core {
         }
 
         public override int Next(int maxValue) {
-            Step++;
             return base.Next(maxValue);
         }
 
@@ -52,7 +53,6 @@ namespace SharedLogic.SharedLogic.src.Core {
         }
 
         public override double NextDouble() {
-            Step++;
             return base.NextDouble();
         }
     }
