@@ -22,7 +22,8 @@ namespace SharedLogic.SharedLogic.src.Core {
             // The result is milliseconds since 0001-01-01 UTC, not the Unix epoch.
             var now = DateTime.UtcNow;
 
-            return now.Ticks / TimeSpan.TicksPerMillisecond;
+            var ms = now.Ticks / TimeSpan.TicksPerMillisecond;
+            return synced && Synced ? ms - _diff : ms;
         }
 
         public static long GetTicks() {
