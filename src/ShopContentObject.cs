@@ -134,7 +134,7 @@ public class ShopContentObject : MonoBehaviour
             PlayGUISound();
             
         });
-        if (!resource.Ads)
+        if (!resource.Ads && myProduct != null)
         {
             _costText.text = myProduct.metadata.localizedPriceString;
         }
