@@ -77,8 +77,16 @@ namespace SimpleUI.Craft
             _craftModule.OnReset += UpdateAllViews;
         }
 
+        private void OnDestroy()
+        {
+            _craftModule.OnOpenRecipe -= OpenRecepieHandler;
+            _craftModule.OnWatch -= UpdateView;
+            _craftModule.OnReset -= UpdateAllViews;
+        }
+
         private void LevelUpHandler(LevelUpEvent eventData)
         {
+            if (this == null) return;
             UpdateAllViews();
         }
 
@@ -103,6 +111,7 @@ namespace SimpleUI.Craft
 
         private void OnPointsUpdate(SkillPointsUpdateEvent eventData)
         {
+            if (this == null) return;
             DrawSkillpoints();
         }
 
@@ -155,7 +164,7 @@ namespace SimpleUI.Craft
         {
             foreach (var state in _craftModule.GetState().RecipeStates)
             {
-                var recipe = GetRecipe(state.RecipeId);
+                _recipeCache.TryGetValue(state.RecipeId, out var recipe);
                 if (recipe == null)
                 {
                     Debug.LogError("Not found def:" + state.RecipeId);
