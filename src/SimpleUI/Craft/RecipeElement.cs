@@ -31,9 +31,12 @@ namespace SimpleUI.Craft
 
             if (_model != null)
             {
-                // A new HintTouchHandler is added on every draw with a model, so repeated SetModel
-                // calls stack them.
-                gameObject.AddComponent<HintTouchHandler>().Setup(_model.Item);
+                // One HintTouchHandler is added on the first draw with a model and reused by later
+                // SetModel calls.
+                var hintHandler = GetComponent<HintTouchHandler>();
+                if (hintHandler == null)
+                    hintHandler = gameObject.AddComponent<HintTouchHandler>();
+                hintHandler.Setup(_model.Item);
                 // Owned equal to needed counts as enough: 3/3 uses the default color.
                 var textColor = _model.OwnedCount >= _model.NeededCount ? _defaultColor : _errorColor;
                 _countLabel.text = $"<color=#{ColorUtility.ToHtmlStringRGBA(textColor)}>{_model.OwnedCount}<color=#{ColorUtility.ToHtmlStringRGBA(_defaultColor)}>/{_model.NeededCount}";
