@@ -172,11 +172,14 @@ namespace Game.Tests
             // MoveControl, MoveControlToChest: the joystick walks the player, turned to the chest, up to it (a new joystick
             // type takes a new press).
             var stick = hud.GetComponentInChildren<CustomJoyStick>();
-            foreach (var step in new[] { TutorialStep.MoveControlToChest, TutorialStep.OpenContainer })
-            {
-                Push(stick);
-                reach(step);
-            }
+            Push(stick);
+            reach(TutorialStep.MoveControlToChest);
+            // The chest step's dialog replaces the open one a frame later and holds the player until it is closed.
+            Engine.RunUntil(() => false, 2);
+            Assert.True(Core.Character.FirstPersonHands.FirstPersonControl.IsLockMove);
+            SimpleUI.Dialog.Instance.GetCloseButton().onClick.Invoke();
+            Push(stick);
+            reach(TutorialStep.OpenContainer);
             Input.Touches.Clear();
             // OpenContainer, GetItemsFromContainer: the chest opened (what Interact on it runs), emptied with Take All.
             System.Array.Find(Object.FindObjectsOfType<BoxInteraction>(), b => b.name.StartsWith("furniture_box_copper")).Run(player);

@@ -77,6 +77,7 @@ namespace SimpleUI
         {
             if (_instance != null)
             {
+                _instance.gameObject.SetActive(false);
                 Destroy(_instance.gameObject);
                 _instance = null;
                 Instance = null;
