@@ -58,6 +58,7 @@ namespace SimpleUI.HintShower
             _instance._titleText.ForceMeshUpdate();
             _instance._descriptionText.ForceMeshUpdate();
             _instance._titleText2.text = GameLocalization.Localize(item.GetNameKey()).ToUpperInvariant();
+            _instance._titleText.text = _instance._titleText2.text;
             
             var titleRect = _instance._titleText.GetComponent<RectTransform>();
             
@@ -151,6 +152,7 @@ namespace SimpleUI.HintShower
                 _instance._descriptionText2.text += sbc.ToString();
             }
 
+            _instance._descriptionText.text = _instance._descriptionText2.text;
             _instance._descriptionText.ForceMeshUpdate();
 
             var fromTop = Mathf.Abs(descriptionRect.offsetMin.y);
