@@ -423,11 +423,11 @@ namespace SimpleUI.Inventory
                     }
                 }
 
-                // An empty quick-use slot takes from any equipment slot. In every other case it
+                // An empty quick-use slot takes from the weapon slot. In every other case it
                 // takes only when this slot holds a tool and the sender is the weapon slot.
                 if (!(GetEquipTypeOfSlot() == EquipType.fastslot && Item == null))
                     return Item is ToolsGameItem && slot.GetEquipTypeOfSlot() == EquipType.weapon;
-                return true;
+                return slot.GetEquipTypeOfSlot() == EquipType.weapon;
             }
 
             // Apart from equipment slots, only inventory cells may drop here.
