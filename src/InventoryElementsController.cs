@@ -203,9 +203,10 @@ public class InventoryElementsController : MonoBehaviour
 
     private void ProceedOneClick(IGameItemReciever sender, GameItem item)
     {
-        // A click on the slot already clicked last turns selection off; the pointer-up handler
-        // then clears _sender so the next click selects again.
-        _canSelect = _sender != sender;
+        // A click on the slot already clicked last turns selection off, unless a click elsewhere
+        // has deselected it since; the pointer-up handler then clears _sender so the next click
+        // selects again.
+        _canSelect = _sender != sender || !((InventoryElement)sender).GetSelected();
         _sender = sender;
 
         _inventoryView.DeselectAll();

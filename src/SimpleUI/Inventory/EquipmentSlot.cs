@@ -276,9 +276,9 @@ namespace SimpleUI.Inventory
 
         private void ProceedOneClick(IGameItemReciever sender, GameItem item)
         {
-            // A second click on the same sender turns off selection, so the pointer-up that
-            // follows clears _sender instead of selecting again.
-            _canSelect = !ReferenceEquals(_sender, sender);
+            // A second click on the same, still selected sender turns off selection, so the
+            // pointer-up that follows clears _sender instead of selecting again.
+            _canSelect = !ReferenceEquals(_sender, sender) || !_setSelectedImage.enabled;
             _sender = sender;
             _inventoryView.DeselectAll(false);
 

@@ -167,13 +167,13 @@ namespace SimpleUI.Inventory.Fabriques
         bool _canSelect;
 
         /// <summary>
-        /// A first tap from a new sender arms selection on pointer up; a repeated tap from the same
-        /// sender clears it, so tapping twice toggles the selection.
+        /// A first tap from a new or deselected sender arms selection on pointer up; a repeated tap
+        /// from the same, still selected sender clears it, so tapping twice toggles the selection.
         /// </summary>
         private void ProceedOneClick(IGameItemReciever sender, ConcreteSharedLogic.src.Items.GameItem item)
         {
             Debug.Log("one click slot fabrique");
-            _canSelect = _sender != sender;
+            _canSelect = _sender != sender || !_selectedImage.enabled;
             _sender = sender;
             _inventoryView.DeselectAll(false);
         }
@@ -331,6 +331,11 @@ namespace SimpleUI.Inventory.Fabriques
             }
             else
             {
+                if (string.IsNullOrEmpty(ItemId))
+                {
+                    Configure(_fabriqueState);
+                }
+
                 SetCount(StorageStack.Count);
 
                 _currItem = StorageStack.ItemId;
