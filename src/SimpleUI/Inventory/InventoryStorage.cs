@@ -24,6 +24,8 @@ namespace SimpleUI.Inventory
 
         private StoragesModule _storageModule;
 
+        private Action _onStorageChange;
+
         /// <summary>
         /// When getElements is given, it replaces the module's element list for this storage.
         /// </summary>
@@ -34,10 +36,14 @@ namespace SimpleUI.Inventory
             // Starts as a no-op so the change callback can call OnUpdate without a null check.
             OnUpdate = () => { };
 
-            _storageModule.SubscribeToChange(() =>
+            var weakSelf = new WeakReference<InventoryStorage>(this);
+            _onStorageChange = () =>
             {
-                OnUpdate();
-            },
+                InventoryStorage self;
+                if (weakSelf.TryGetTarget(out self))
+                    self.OnUpdate();
+            };
+            _storageModule.SubscribeToChange(_onStorageChange,
                 StorageId );
 
             ElementsOffset = elementsOffset;
@@ -84,8 +90,8 @@ namespace SimpleUI.Inventory
 
         ~InventoryStorage()
         {
-            // This passes a new lambda, not the one given in the constructor.
-            _storageModule.UnsubscribeToChange(() => { OnUpdate(); }, StorageId);
+            // This passes the same delegate that was given in the constructor.
+            _storageModule.UnsubscribeToChange(_onStorageChange, StorageId);
         }
     }
 }
