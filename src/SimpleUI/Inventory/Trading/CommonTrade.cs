@@ -36,7 +36,7 @@ namespace SimpleUI.Inventory.Trading
 		[SerializeField] private TextMeshProUGUI TitleTExtOfTrade;
 		[SerializeField] private TextMeshProUGUI DescriptionOfTrade;
 
-		private int _currentTradeIndex;
+		private int _currentTradeIndex = -1;
 		private string _currentTradeName;
 		
 		private void Start()
