@@ -50,6 +50,11 @@ namespace SimpleUI.Inventory.Trading
             // Slots are indexed by enumeration order, which must match the order used in OnEnable.
             if (_tradeIslandModule.IsActive())
             {
+                // Slots are rebuilt when a trade became active after the panel was enabled.
+                if (_elements.Count != _tradeIslandModule.GetInfo().Count)
+                {
+                    OnEnable();
+                }
                 int index = 0;
                 foreach (var item in _tradeIslandModule.GetInfo())
                 {
