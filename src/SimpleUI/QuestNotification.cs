@@ -51,6 +51,8 @@ namespace SimpleUI
 			// Stop any tweens still running from an earlier Show, so an old delayed fade-out or
 			// hide cannot cut short this showing.
 			DOTween.Kill(gameObject, false);
+			_canvasGroup.DOKill(false);
+			_transformToMove.DOKill(false);
 
 			// Hides every reward slot first, so slots used by a previous quest do not stay
 			// visible.
@@ -142,6 +144,7 @@ namespace SimpleUI
 			// OnComplete does the hiding.
 			DOTween.Kill(gameObject, false);
 			_canvasGroup.DOKill(false);
+			_transformToMove.DOKill(false);
 
 			_canvasGroup.DOFade(0.0f, 0.27f);
 			_transformToMove.DOLocalMove(_data.MovementStartPos, 0.27f).OnComplete(
@@ -160,6 +163,7 @@ namespace SimpleUI
 
 			DOTween.Kill(gameObject, false);
 			_canvasGroup.DOKill(false);
+			_transformToMove.DOKill(false);
 
 			_transformToMove.localPosition = _data.MovementStartPos;
 			IsShowing = false;
