@@ -62,6 +62,8 @@ public class SingletonMonoBehaviour<T> : SinglethonDestoryhandler where T : Comp
 
     protected void OnDestroy()
     {
+        if (_instance != this)
+            return;
         IsDestroyed = true;
         OnReleaseResource();
     }
