@@ -77,13 +77,14 @@ public class SpecialOfferItemHUD : MonoBehaviour
                 ((int) (_timeLeft / 60)%(60)),
                 _timeLeft%60);
 
-            // Expiry stops the offer in the module, so the active check below also sees it
-            // inactive in the same frame.
+            // Expiry stops the offer in the module and returns, so the active check below does
+            // not end it a second time.
             if (_timeLeft <= 0)
             {
                 _endAction();
                 _specialOfferModule.StopOffer(_offerId);
                 Destroy(gameObject);
+                return;
             }
 
             // This also covers offers stopped elsewhere, such as after a purchase.
