@@ -98,9 +98,9 @@ public class SpecialOfferUI : PopUp
         var product = ShopManagerUI.Instance.allProduct.ToList().Find(x => x.definition.id == (specialOffer.InappID ?? "").ToLower());
 			
         _offerNewCost.text = $"{product.metadata.localizedPrice} {product.metadata.isoCurrencyCode}";
-        // The old price is inflated from the sale price, not derived from a pre-discount price.
-        // For a 9.99 price and Discount 50 it shows 14.985.
-        _offerOldCost.text = $"<s>{(float)product.metadata.localizedPrice*((1f+specialOffer.Discount/100f))} {product.metadata.isoCurrencyCode} </s>";
+        // The old price is derived from the sale price and the discount, not from a stored pre-discount price.
+        // For a 9.99 price and Discount 50 it shows 19.98.
+        _offerOldCost.text = $"<s>{(float)product.metadata.localizedPrice/((1f-specialOffer.Discount/100f))} {product.metadata.isoCurrencyCode} </s>";
         _offerImage.sprite = GameItem.LoadShopSprite(specialOffer.IconName);
         _backgroundImage.sprite = Resources.Load<Sprite>($"ILLUSTRATIONS/{specialOffer.IllustrationName}");
 			
@@ -197,9 +197,9 @@ public class SpecialOfferUI : PopUp
             }
             foreach (var t in drop)
             {
-                // Dictionary.Add throws if two drops share an item id, which would stop delivery
-                // after some items were already mailed.
-                propList.Add(t.Id, t.Count);
+                // Counts of drops that share an item id are summed in the reward list.
+                propList.TryGetValue(t.Id, out var prevCount);
+                propList[t.Id] = prevCount + t.Count;
                 mailStorageModule.AddItem(t.Id, t.Count, offerId, false);
             }
             return propList;
