@@ -121,12 +121,12 @@ public class StartTripUI : MonoBehaviour
         // The fast trip takes a ninetieth of the normal time, using integer division, so a 5400
         // second route becomes 60 seconds and anything under 90 seconds becomes 0.
         var durationInSeconds_FastTrip = _currentRoute.Distance / 90;
-        // Minutes wrap at 60 and hours are never shown, so 3725 seconds displays as 2 minutes 5
+        // Hours are never shown and minutes count past 60, so 3725 seconds displays as 62 minutes 5
         // seconds.
         _travelTime.text =
-            $"{durationInSeconds / 60 % 60}{GameLocalization.Localize("minute")} {durationInSeconds % 60}{GameLocalization.Localize("second")}";
+            $"{durationInSeconds / 60}{GameLocalization.Localize("minute")} {durationInSeconds % 60}{GameLocalization.Localize("second")}";
         _energyTravelTime.text =
-            $"{durationInSeconds_FastTrip / 60 % 60}{GameLocalization.Localize("minute")} {durationInSeconds_FastTrip % 60}{GameLocalization.Localize("second")}";
+            $"{durationInSeconds_FastTrip / 60}{GameLocalization.Localize("minute")} {durationInSeconds_FastTrip % 60}{GameLocalization.Localize("second")}";
         _energyCounter.text = $"{_currentRoute.EnergyNeeded}";
     }
 
