@@ -64,7 +64,7 @@ namespace Tutorial
             Transform nearTransform = null;
             for (int i = 0; i < _interArray.Length; i++)
             {
-                float newDistance = Vector3.Distance(_interArray[i].transform.position, _playerObj.transform.position);
+                float newDistance = _interArray[i] == null ? 0f : Vector3.Distance(_interArray[i].transform.position, _playerObj.transform.position);
                 // Every chop target in range gets a marker 5 units above it. The closest one is
                 // kept for the path and the camera.
                 if (_interArray[i] == null || newDistance > 50)
