@@ -119,6 +119,12 @@ namespace Tutorial
 
         private void DialogOpen()
         {
+            // The step has already exited and its canvas group is gone.
+            if (_simpleUICanvasGroup == null)
+            {
+                return;
+            }
+
             _simpleUICanvasGroup.alpha = 0;
             string line1 = GameLocalization.Localize("tutorial_mentor_name2");
             string line2 = string.Empty;
@@ -129,6 +135,11 @@ namespace Tutorial
 
         private void DialogClosed()
         {
+            if (_simpleUICanvasGroup == null)
+            {
+                return;
+            }
+
             _simpleUICanvasGroup.alpha = 1;
             if (_openDialogAfterDelay != null)
             {
@@ -217,6 +228,7 @@ namespace Tutorial
             }
 
             Object.Destroy(_simpleUICanvasGroup);
+            _simpleUICanvasGroup = null;
         }
 
         private void Chop()

@@ -75,6 +75,10 @@ namespace Tutorial
 
         private void DialogClosed()
         {
+            // The step has already exited and its canvas group is gone.
+            if (_simpleUICanvasGroup == null)
+                return;
+
             _simpleUICanvasGroup.alpha = 1;
             // A running timer is stopped before a new one starts, so only one reopen coroutine is
             // ever active.
@@ -110,6 +114,7 @@ namespace Tutorial
             if (_openDialogAfterDelay != null)
                 _entity.StopCoroutine(_openDialogAfterDelay);
             UnityEngine.Object.Destroy(_simpleUICanvasGroup);
+            _simpleUICanvasGroup = null;
         }
     }
 }

@@ -114,6 +114,12 @@ namespace Tutorial
 
         private void DialogClosed()
         {
+            // The step has already exited and its canvas group is gone.
+            if (_simpleUICanvasGroup == null)
+            {
+                return;
+            }
+
             _simpleUICanvasGroup.alpha = 1;
             
             // Only one reminder coroutine is kept: any pending one is stopped before a new
@@ -183,6 +189,7 @@ namespace Tutorial
             }
             
             GameObject.Destroy(_simpleUICanvasGroup);
+            _simpleUICanvasGroup = null;
         }
     }
 }
