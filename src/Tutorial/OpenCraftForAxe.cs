@@ -17,6 +17,8 @@ namespace Tutorial
         
         private IEnumerator _openDialogAfterDelay;
 
+        private IEnumerator _initDialogsAfterFrame;
+
         public override void Enter()
         {            
             _entity.GetButtonsManager().DisableButton("Sneak");
@@ -33,7 +35,8 @@ namespace Tutorial
             // disabled.
             _entity.GetButtonsManager().ActiveButtonOn("Craft", 1f);
 
-            _entity.StartCoroutine(InitDialogsAfterFrame());
+            _initDialogsAfterFrame = InitDialogsAfterFrame();
+            _entity.StartCoroutine(_initDialogsAfterFrame);
         }
         
         private IEnumerator InitDialogsAfterFrame()
@@ -102,6 +105,11 @@ namespace Tutorial
             _entity.GetGestureManager().DeleteGesture();
             _entity.GetButtonsManager().SetToStartingStateAllButtons();
             _entity.GetButtonsManager().ActiveButtonOff();
+            
+            if (_initDialogsAfterFrame != null)
+            {
+                _entity.StopCoroutine(_initDialogsAfterFrame);
+            }
             
             if (_openDialogAfterDelay != null)
             {

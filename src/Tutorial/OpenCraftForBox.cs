@@ -17,6 +17,8 @@ namespace Tutorial
         private CanvasGroup _simpleUICanvasGroup;
         
         private IEnumerator _openDialogAfterDelay;
+        
+        private IEnumerator _initDialogsAfterFrame;
 
         public override void Enter()
         {            
@@ -32,7 +34,8 @@ namespace Tutorial
             
             FirstPersonControl.IsLockMove = true;
             
-            _entity.StartCoroutine(InitDialogsAfterFrame());
+            _initDialogsAfterFrame = InitDialogsAfterFrame();
+            _entity.StartCoroutine(_initDialogsAfterFrame);
         }
         
         private IEnumerator InitDialogsAfterFrame()
@@ -100,6 +103,11 @@ namespace Tutorial
             _entity.GetButtonsManager().SetToStartingStateAllButtons();
             _entity.GetButtonsManager().ActiveButtonOff();
             FirstPersonControl.IsLockMove = false;
+            
+            if (_initDialogsAfterFrame != null)
+            {
+                _entity.StopCoroutine(_initDialogsAfterFrame);
+            }
             
             if (_openDialogAfterDelay != null)
             {
