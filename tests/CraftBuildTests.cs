@@ -294,6 +294,10 @@ namespace Game.Tests
             Assert.Equal(1, preview.GetLevel());
             Assert.Equal(4, inventory.Count("res_wood"));
             Assert.Equal(41, containers.GetContainers().Length);
+            // A save while the next preview hangs snapped under the foundation, as the engine's cast puts
+            // it, stores it as a level-0 entry, which the next start skips.
+            Array.Find(Object.FindObjectsOfType<BuildUnit>(), u => u.GetLevel() == 0).transform.SetParent(found.transform);
+            BuildManager.SaveBuilds();
             Tap("Building/Panel/Close");
             Assert.Equal(InteractionType.Default, Field<InteractionType>(detector, "_interactionType"));
 
