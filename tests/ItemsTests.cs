@@ -134,6 +134,10 @@ namespace Game.Tests
             Button(Hud, "FastSlot").onClick.Invoke();
             Assert.True(equip.GetInfo().GetEquip(EquipType.fastslot).IsEmpty());
             Assert.False(Button(Hud, "FastSlot").enabled);
+            // Dragged onto the empty fast slot the machete leaves the hand, and the attack is bare-handed; then it goes back.
+            Slot(view, EquipType.fastslot).RecieveGameItem(Slot(view, EquipType.weapon));
+            Assert.Equal(EquipmentModule.DefaultWeapon.Damage, equip.GetAttackStat());
+            Slot(view, EquipType.weapon).RecieveGameItem(Slot(view, EquipType.fastslot));
 
             sl = Play.Restart().SharedLogic;
             Play.Island("HomeLocation");
