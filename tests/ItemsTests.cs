@@ -134,6 +134,10 @@ namespace Game.Tests
             Button(Hud, "FastSlot").onClick.Invoke();
             Assert.True(equip.GetInfo().GetEquip(EquipType.fastslot).IsEmpty());
             Assert.False(Button(Hud, "FastSlot").enabled);
+            // The shirt's drag ends on the emptied fast slot (the drop it runs): refused, the machete stays in hand.
+            var shirt = Slot(view, EquipType.shirt);
+            Play.Field<Action<ConcreteSharedLogic.src.Items.GameItem, IGameItemReciever, IGameItemReciever>>(shirt.GetTouchHandler(), "DragEndHitted")(shirt.Item, shirt, Slot(view, EquipType.fastslot));
+            Assert.True(equip.GetInfo().GetEquip(EquipType.fastslot).IsEmpty());
             // Dragged onto the empty fast slot the machete leaves the hand, and the attack is bare-handed; then it goes back.
             Slot(view, EquipType.fastslot).RecieveGameItem(Slot(view, EquipType.weapon));
             Assert.Equal(EquipmentModule.DefaultWeapon.Damage, equip.GetAttackStat());
