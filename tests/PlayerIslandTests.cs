@@ -220,6 +220,12 @@ namespace Game.Tests
             stick.OnDrag(new PointerEventData(null) { position = new Vector2(100, 180) });
             Engine.RunUntil(() => false, 30);
             Assert.InRange((at() - start).magnitude, 1, 10);
+            // The finger slides back onto the stick's center: the player stops where he is.
+            stick.OnDrag(new PointerEventData(null) { position = new Vector2(100, 100) });
+            Engine.Frame();
+            start = at();
+            Engine.RunUntil(() => false, 10);
+            Assert.InRange((at() - start).magnitude, 0, 0.01f);
             Input.Touches.Clear();
             Engine.Frame();
             start = at();
@@ -329,6 +335,23 @@ namespace Game.Tests
             var body = crab.GetComponent<BoxInteraction>().Id;
             Assert.Equal(1, logic.Get<StoragesModule>().Count(body, "food_meat_raw"));
             Assert.Equal(1, logic.Get<StatisticModule>().GetStatisticCount(ActionType.Kill, "mob_crab"));
+        }
+
+        [Fact]
+        public void J20_TheAimingButtonTurnsTheViewOntoACrabInSight()
+        {
+            var logic = Play.Start().SharedLogic;
+            logic.Get<TutorialModule>().SetStep(TutorialStep.Completed);
+            Play.Island("Lighthouse");
+            var player = GameObject.FindWithTag("Player");
+            var crab = GameObject.FindObjectsOfType<IslandMob>().OrderBy(m => Vector3.Distance(m.transform.position, player.transform.position)).First();
+            var to = crab.transform.position - player.transform.position;
+            // The player has turned to 30 degrees left of the crab; nothing stands between them.
+            player.transform.rotation = Quaternion.Euler(0, Mathf.Atan2(to.x, to.z) * Mathf.Rad2Deg - 30, 0);
+            Tap("Aiming");
+            Engine.RunUntil(() => false, 30);
+            var camera = player.GetComponent<FirstPersonControl>().CameraParent.transform;
+            Assert.InRange(Vector3.Angle(camera.forward, crab.GetRangedAimPoint().position - camera.position), 0, 5);
         }
 
         [Fact]
