@@ -47,6 +47,8 @@ public class InventoryElementsController : MonoBehaviour
     {
         this._inventoryView = inventoryView;
         this._proxyTransform = proxyTransform;
+        if (this._storage != null)
+            this._storage.OnUpdate -= this.Refresh;
         this._storage = storage;
         this._currentObjs = new List<InventoryElement>();
         this._lockedSize = lockedSize;
@@ -201,9 +203,10 @@ public class InventoryElementsController : MonoBehaviour
 
     private void ProceedOneClick(IGameItemReciever sender, GameItem item)
     {
-        // A click on the slot already clicked last turns selection off; the pointer-up handler
-        // then clears _sender so the next click selects again.
-        _canSelect = _sender != sender;
+        // A click on the slot already clicked last turns selection off, unless a click elsewhere
+        // has deselected it since; the pointer-up handler then clears _sender so the next click
+        // selects again.
+        _canSelect = _sender != sender || !((InventoryElement)sender).GetSelected();
         _sender = sender;
 
         _inventoryView.DeselectAll();
@@ -249,6 +252,8 @@ public class InventoryElementsController : MonoBehaviour
     public void Clear()
     {
         DestroyAllElements();
+        if (_storage != null)
+            _storage.OnUpdate -= this.Refresh;
         _storage = null;
     }
 

@@ -67,6 +67,8 @@ namespace Game.Tests
             inventory.Add("res_wood", 2);
             inventory.Add("res_stone", 3);
             Click(recipe, "_craftButton");
+            // The craft completes only once its time has passed on the clock.
+            System.Threading.Thread.Sleep((int)(sl.Get<CraftModule>().GetState().ActiveProcess.EndTimestamp - SharedLogic.SharedLogic.src.Core.SharedTime.GetTimestamp()));
             Assert.True(Engine.RunUntil(() => sl.Get<CraftModule>().GetState().ActiveProcess == null, 600));
             Assert.Equal(1, inventory.Count("tool_pickaxe_stone"));
             Assert.Equal(0, inventory.Count("res_stone"));
@@ -292,6 +294,10 @@ namespace Game.Tests
             Assert.Equal(1, preview.GetLevel());
             Assert.Equal(4, inventory.Count("res_wood"));
             Assert.Equal(41, containers.GetContainers().Length);
+            // A save while the next preview hangs snapped under the foundation, as the engine's cast puts
+            // it, stores it as a level-0 entry, which the next start skips.
+            Array.Find(Object.FindObjectsOfType<BuildUnit>(), u => u.GetLevel() == 0).transform.SetParent(found.transform);
+            BuildManager.SaveBuilds();
             Tap("Building/Panel/Close");
             Assert.Equal(InteractionType.Default, Field<InteractionType>(detector, "_interactionType"));
 

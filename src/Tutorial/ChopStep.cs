@@ -64,7 +64,7 @@ namespace Tutorial
             Transform nearTransform = null;
             for (int i = 0; i < _interArray.Length; i++)
             {
-                float newDistance = Vector3.Distance(_interArray[i].transform.position, _playerObj.transform.position);
+                float newDistance = _interArray[i] == null ? 0f : Vector3.Distance(_interArray[i].transform.position, _playerObj.transform.position);
                 // Every chop target in range gets a marker 5 units above it. The closest one is
                 // kept for the path and the camera.
                 if (_interArray[i] == null || newDistance > 50)
@@ -119,6 +119,12 @@ namespace Tutorial
 
         private void DialogOpen()
         {
+            // The step has already exited and its canvas group is gone.
+            if (_simpleUICanvasGroup == null)
+            {
+                return;
+            }
+
             _simpleUICanvasGroup.alpha = 0;
             string line1 = GameLocalization.Localize("tutorial_mentor_name2");
             string line2 = string.Empty;
@@ -129,6 +135,11 @@ namespace Tutorial
 
         private void DialogClosed()
         {
+            if (_simpleUICanvasGroup == null)
+            {
+                return;
+            }
+
             _simpleUICanvasGroup.alpha = 1;
             if (_openDialogAfterDelay != null)
             {
@@ -217,6 +228,7 @@ namespace Tutorial
             }
 
             Object.Destroy(_simpleUICanvasGroup);
+            _simpleUICanvasGroup = null;
         }
 
         private void Chop()
