@@ -78,7 +78,7 @@ public class FPTargetFinder : MonoBehaviour
 
     private void Update()
     {
-        if (CustomButton.AllButtons1[_aimingButtonName].GetButtonDown())
+        if (CustomButton.AllButtons[_aimingButtonName].GetButtonDown())
         {
             _isActive = !_isActive;
         }

@@ -62,7 +62,7 @@ public class IslandRaft : MonoBehaviour
     {
         // Pressing the Raft button shows the way once on demand, replacing any way currently
         // shown.
-        if (CustomInput.CustomButton.AllButtons1["Raft"].GetButtonUp())
+        if (CustomInput.CustomButton.AllButtons["Raft"].GetButtonUp())
         {
             if (_wayNotifObj != null)
                 Destroy(_wayNotifObj);

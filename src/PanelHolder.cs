@@ -11,7 +11,7 @@ public class PanelHolder : MonoBehaviour
     /// </summary>
     private void Update()
     {
-        if (CustomInput.CustomButton.AllButtons1["Build"].GetButtonUp())
+        if (CustomInput.CustomButton.AllButtons["Build"].GetButtonUp())
         {
             _panel.SetActive(!_panel.activeSelf);
         }

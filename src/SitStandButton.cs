@@ -36,7 +36,7 @@ public class SitStandButton : MonoBehaviour
         if (_firstPersonControl == null)
             return;
 
-        if (CustomInput.CustomButton.AllButtons1["Sit"].GetButtonUp())
+        if (CustomInput.CustomButton.AllButtons["Sit"].GetButtonUp())
         {
             switch (_firstPersonControl.CurrentMoveStyle)
             {

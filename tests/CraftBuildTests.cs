@@ -183,7 +183,7 @@ namespace Game.Tests
             var preview = Array.Find(Object.FindObjectsOfType<FurnUnit>(), f => f.enabled);
             // Physics casts hit nothing here: the test gives what a free anchor gives.
             Set(preview, "_correct", true);
-            CustomButton.AllButtons1["Build"].Release();
+            CustomButton.AllButtons["Build"].Release();
             Engine.Frame();
             Set(preview, "_correct", true);
             Frames(3);
@@ -272,8 +272,8 @@ namespace Game.Tests
             Assert.Equal(InteractionType.Destroy, Field<InteractionType>(detector, "_interactionType"));
             Assert.True(shower.DeleteUI.gameObject.activeInHierarchy);
             Assert.False(shower.UpgradeUI.gameObject.activeInHierarchy);
-            Assert.True(CustomButton.AllButtons1["Delete"].gameObject.activeInHierarchy);
-            Assert.False(CustomButton.AllButtons1["Build"].gameObject.activeInHierarchy);
+            Assert.True(CustomButton.AllButtons["Delete"].gameObject.activeInHierarchy);
+            Assert.False(CustomButton.AllButtons["Build"].gameObject.activeInHierarchy);
             var leaf = Array.Find(units, u => u.GetComponentsInChildren<BuildUnit>().Length == 1 && u.transform.parent != saver.transform);
             var remove = Hit(detector, leaf.transform);
             Assert.Equal("Foundation (level 2)", Field<TextMeshProUGUI>(shower.DeleteUI, "_textLabel").text);

@@ -88,7 +88,7 @@ namespace Game.Tests
                 Set(preview.GetStabilityUnit(), "_parentTrans", found.transform);
             };
             support();
-            CustomInput.CustomButton.AllButtons1["Build"].Release();
+            CustomInput.CustomButton.AllButtons["Build"].Release();
             Engine.Frame();
             support();
         }

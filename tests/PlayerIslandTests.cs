@@ -194,8 +194,8 @@ namespace Game.Tests
     
         private static void Tap(string button)
         {
-            CustomButton.AllButtons1[button].OnPointerDown(null);
-            CustomButton.AllButtons1[button].OnPointerUp(null);
+            CustomButton.AllButtons[button].OnPointerDown(null);
+            CustomButton.AllButtons[button].OnPointerUp(null);
             Engine.Frame();
             Engine.Frame();
         }
@@ -236,10 +236,10 @@ namespace Game.Tests
             Engine.Frame();
             Assert.NotEqual(yaw, player.transform.eulerAngles.y);
 
-            CustomButton.AllButtons1["Attack"].OnPointerDown(null);
+            CustomButton.AllButtons["Attack"].OnPointerDown(null);
             Engine.Frame();
             Assert.True(player.GetComponent<Animator>().GetBool(AnimatorHashes.isAttack));
-            CustomButton.AllButtons1["Attack"].OnPointerUp(null);
+            CustomButton.AllButtons["Attack"].OnPointerUp(null);
 
             Tap("Sit");
             Assert.Equal(FirstPersonControl.MoveStyle.Crouch, control.CurrentMoveStyle);
@@ -254,7 +254,7 @@ namespace Game.Tests
             Assert.True(Engine.RunUntil(() => tree.IsChopping(), 1200));
             Assert.InRange(Vector3.Distance(player.transform.position, tree.transform.position), 0, 2.5f);
             Assert.Equal("tool_axe_stone", logic.Get<EquipmentModule>().GetWeaponInfo().Id);
-            Assert.True(CustomButton.AllButtons1["Interact"].GetButton());
+            Assert.True(CustomButton.AllButtons["Interact"].GetButton());
             Assert.True(Engine.RunUntil(() => Field<bool>(player.GetComponent<FPCharacterAttacker>(), "_isUse"), 120));
         }
 

@@ -218,7 +218,7 @@ namespace Game.Tests
             // Chop: Interact held on the nearest tree (what the detector runs) takes up the axe (its change animation's
             // event); each swing's event extracts from the tree the cast hits, until it falls.
             var tree = Object.FindObjectsOfType<ChopInteraction>().OrderBy(t => Vector3.Distance(t.transform.position, player.transform.position)).First();
-            CustomButton.AllButtons1["Interact"].OnPointerDown(null);
+            CustomButton.AllButtons["Interact"].OnPointerDown(null);
             tree.Run(player);
             Engine.RunUntil(() => false, 5);
             Event(player.GetComponent<FPWeaponChanger>(), "ChangeWeapon");
@@ -226,7 +226,7 @@ namespace Game.Tests
             Field<RaycastHit[]>(axe, "_hits")[0] = new RaycastHit { collider = tree.GetComponent<Collider>() };
             while (!reached(TutorialStep.War))
                 Event(axe, "Extract", 1);
-            CustomButton.AllButtons1["Interact"].OnPointerUp(null);
+            CustomButton.AllButtons["Interact"].OnPointerUp(null);
             // War: the pistol back in hand, the player turns until the pirate is in his sights; each shot's event hits it.
             Event(player.GetComponent<FPWeaponChanger>(), "ChangeWeapon");
             Engine.Frame();
@@ -275,7 +275,7 @@ namespace Game.Tests
             {
                 Set(chest, "_correct", true);
                 if (i == 0)
-                    CustomButton.AllButtons1["Build"].Release();
+                    CustomButton.AllButtons["Build"].Release();
                 Engine.Frame();
             }
             Click(panel.transform, "Close");
@@ -286,8 +286,8 @@ namespace Game.Tests
             {
                 if (i == 2)
                 {
-                    CustomButton.AllButtons1["AutoHarvest"].OnPointerDown(null);
-                    CustomButton.AllButtons1["AutoHarvest"].OnPointerUp(null);
+                    CustomButton.AllButtons["AutoHarvest"].OnPointerDown(null);
+                    CustomButton.AllButtons["AutoHarvest"].OnPointerUp(null);
                     Engine.RunUntil(() => false, 3);
                 }
                 SimpleUI.Dialog.Instance.GetCloseButton().onClick.Invoke();

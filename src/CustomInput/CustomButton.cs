@@ -10,7 +10,7 @@ namespace CustomInput
         /// <summary>
         /// Keyed by _name. With duplicate names, the last Awake wins.
         /// </summary>
-        public static Dictionary<string, CustomButton> AllButtons1 = new Dictionary<string, CustomButton>();
+        public static Dictionary<string, CustomButton> AllButtons = new Dictionary<string, CustomButton>();
         
         [SerializeField] private string _name;
         
@@ -20,7 +20,7 @@ namespace CustomInput
         
         private void Awake()
         {
-            AllButtons1[_name] = this;
+            AllButtons[_name] = this;
         }
 
         private void OnDisable()

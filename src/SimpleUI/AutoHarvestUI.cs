@@ -66,7 +66,7 @@ namespace SimpleUI
             if (_playerHarvester != null)
             {
                 // Toggles on button release, so one press flips the harvester only once.
-                if (CustomButton.AllButtons1["AutoHarvest"].GetButtonUp())
+                if (CustomButton.AllButtons["AutoHarvest"].GetButtonUp())
                 {
                     _playerHarvester.enabled = !_playerHarvester.enabled;
                     if (PlayerPrefs.GetInt("AutoHarvesterAI") >= 2)

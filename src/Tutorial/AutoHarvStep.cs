@@ -114,7 +114,7 @@ namespace Tutorial
                 
                 // ShowLastDialog disables the harvester, so on the next frame the branch above
                 // returns first and the dialog is not shown twice.
-                if ((CustomInput.CustomButton.AllButtons1["AutoHarvest"].GetButtonUp()) ||
+                if ((CustomInput.CustomButton.AllButtons["AutoHarvest"].GetButtonUp()) ||
                     (Mathf.Abs(CustomInput.CustomAxis.AllAxis["Horizontal"].GetAxisValue()) > 0.1f) ||
                     (Mathf.Abs(CustomInput.CustomAxis.AllAxis["Vertical"].GetAxisValue()) > 0.1f))
                 {

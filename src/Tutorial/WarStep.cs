@@ -138,7 +138,7 @@ namespace Tutorial
             _playerObj.GetComponent<Core.Character.FirstPersonHands.FirstPersonControl>().SetLookAtTarget(null);
             SimpleUI.SimpleUI.Instance.Hide<ModalBlockerUI>();
 
-            CustomButton.AllButtons1["Attack"].Release();
+            CustomButton.AllButtons["Attack"].Release();
 
             Core.Character.FirstPersonHands.FirstPersonControl.IsLockMove = false;
             if (_openDialogAfterDelay != null) _entity.StopCoroutine(_openDialogAfterDelay);

@@ -272,7 +272,7 @@ namespace Core.Building
 
         private void Update()
         {
-            if (_actualObject != null && CustomButton.AllButtons1["Build"].GetButtonUp())
+            if (_actualObject != null && CustomButton.AllButtons["Build"].GetButtonUp())
             {
                 BuildUnit build = _actualObject.GetComponent<BuildUnit>();
                 // Placement needs stability strictly above the unit's minimum; equal is refused.

@@ -184,7 +184,7 @@ namespace Core.Building
 
             if (_actualObject == null)
                 return;
-            if (CustomInput.CustomButton.AllButtons1["Build"].GetButtonUp())
+            if (CustomInput.CustomButton.AllButtons["Build"].GetButtonUp())
             {
                 var furnUnit = _actualObject.GetComponent<FurnUnit>();
                 // This is the number of already placed pieces of this type, compared with the

@@ -114,7 +114,7 @@ namespace Core.Building
         {
             // Each release of Rotate adds _deltaAngle degrees of yaw, e.g. 90 gives four steps per
             // turn; the sum is never wrapped.
-            if (CustomInput.CustomButton.AllButtons1["Rotate"].GetButtonUp())
+            if (CustomInput.CustomButton.AllButtons["Rotate"].GetButtonUp())
             {
                 _rotationOffset += Vector3.up * _deltaAngle;
             }

@@ -84,7 +84,7 @@ namespace Core.Building
                         return;
                     }
 
-                    if (CustomInput.CustomButton.AllButtons1["Build"].GetButtonUp())
+                    if (CustomInput.CustomButton.AllButtons["Build"].GetButtonUp())
                     {
                         Build();
                     }

@@ -33,7 +33,7 @@ namespace Core.Character
         public void SetStyleToRun()
         {
             if(_moveStyle != MoveStyle.Run)
-                CustomInput.CustomButton.AllButtons1["Sit"].Release();
+                CustomInput.CustomButton.AllButtons["Sit"].Release();
         }
         
         public void SetMoveStyle(MoveStyle moveStyle)

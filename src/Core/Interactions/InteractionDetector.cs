@@ -94,7 +94,7 @@ namespace Core.Interactions
             {
                 case InteractionType.Default:
                     // Default interaction fires on press, Upgrade and Destroy on release.
-                    if (CustomInput.CustomButton.AllButtons1["Interact"].GetButtonDown())
+                    if (CustomInput.CustomButton.AllButtons["Interact"].GetButtonDown())
                     {
                         // Objects that cannot be dropped into the inventory only show a notice.
                         if (!interSceneObj.CanBeDroppedInInventory())
@@ -104,13 +104,13 @@ namespace Core.Interactions
                     }
                     break;
                 case InteractionType.Upgrade:
-                    if (CustomInput.CustomButton.AllButtons1["Build"].GetButtonUp()) 
+                    if (CustomInput.CustomButton.AllButtons["Build"].GetButtonUp()) 
                     {
                         interSceneObj.Run(gameObject);
                     }
                     break;
                 case InteractionType.Destroy:
-                    if (CustomInput.CustomButton.AllButtons1["Delete"].GetButtonUp()) 
+                    if (CustomInput.CustomButton.AllButtons["Delete"].GetButtonUp()) 
                     {
                         interSceneObj.Run(gameObject);
                     }

@@ -17,7 +17,7 @@ namespace Core.Character.InputSpace
         /// </summary>
         public void SetInputs(out bool isAttack)
         {
-            _isAttack = CustomInput.CustomButton.AllButtons1[_attackInput].GetButton();
+            _isAttack = CustomInput.CustomButton.AllButtons[_attackInput].GetButton();
             isAttack = _isAttack;
         }
     }

@@ -106,7 +106,7 @@ namespace Core.Character.InputSpace
         {
             // Interact may have been pressed by the chop branch. It is released here so the player
             // does not keep chopping after the mode ends.
-            CustomInput.CustomButton.AllButtons1["Interact"].Release();
+            CustomInput.CustomButton.AllButtons["Interact"].Release();
             _targetFinder.enabled = true;
             _charContr.enabled = true;
             _aiPath.enabled = false;
@@ -246,7 +246,7 @@ namespace Core.Character.InputSpace
                     _aiPath.canMove = false;
                     nearestChopInteraction.Run(gameObject);
                     // Chopping holds the Interact button. OnDisable releases it.
-                    CustomInput.CustomButton.AllButtons1["Interact"].Press();
+                    CustomInput.CustomButton.AllButtons["Interact"].Press();
                     if (nearestChopInteraction.LookAtTarget != null)
                         _lookAtTransform.position = nearestChopInteraction.LookAtTarget.position;
                 }

@@ -51,7 +51,7 @@ namespace Core.Character.InputSpace
 
         private void Update()
         {
-            if (CustomInput.CustomButton.AllButtons1[_aimingButtonName].GetButtonDown())
+            if (CustomInput.CustomButton.AllButtons[_aimingButtonName].GetButtonDown())
                 _isActive = !_isActive;
 
             // The target is cleared every frame and pushed to PlayerInput, so toggling off or

@@ -226,7 +226,7 @@ namespace Core.Interactions.Concrete
 
             // Chopping goes on while Interact is held, the target is still in focus and the tool
             // stays equipped.
-            while (CustomButton.AllButtons1["Interact"].GetButton() && !_stopping && _equipmentModule.IsWeaponEquiped(neededTool))
+            while (CustomButton.AllButtons["Interact"].GetButton() && !_stopping && _equipmentModule.IsWeaponEquiped(neededTool))
             {
                 _attacker.SetUseInputs(true);
                 if (Vector3.SqrMagnitude(LookAtTarget.position - _firstPersonControl.transform.position) > ChopDistance * ChopDistance)
