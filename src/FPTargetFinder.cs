@@ -114,30 +114,30 @@ public class FPTargetFinder : MonoBehaviour
     private AbstractMob FindNearestMob()
     {
         AbstractMob result = null;
-        bool flag = false;
-        float num = float.PositiveInfinity;
+        bool nearestIsAggressive = false;
+        float nearestDistance = float.PositiveInfinity;
         for (int i = 0; i < AbstractMob.AbstractMobs.Count; i++)
         {
             AbstractMob abstractMob = AbstractMob.AbstractMobs[i];
-            bool flag2 = abstractMob.IsAgressive();
+            bool isAggressive = abstractMob.IsAgressive();
             // Once an aggressive mob is chosen, passive mobs are skipped even if nearer. Before
             // that, distance alone decides.
-            if (flag && !flag2)
+            if (nearestIsAggressive && !isAggressive)
             {
                 continue;
             }
 
             Vector3 position = abstractMob.GetRangedAimPoint().position;
-            Vector3 vector = position - _cameraPoint.position;
+            Vector3 heading = position - _cameraPoint.position;
             if (abstractMob.CanBeDamaged())
             {
-                float magnitude = vector.magnitude;
+                float magnitude = heading.magnitude;
                 // Aggressive mobs within _notInFOVAgressiveRadius count even outside the view
                 // cone. The raycast is evaluated last because it is the costliest check.
-                if ((InFOV.IsInFOVInAngles(_cameraPoint.position, _cameraPoint.forward, position, _inFOVAngle) || (flag2 && magnitude <= _notInFOVAgressiveRadius)) && IsInRadius(magnitude) && IsTargetNearer(magnitude, num) && IsTargetAvailable(vector, magnitude))
+                if ((InFOV.IsInFOVInAngles(_cameraPoint.position, _cameraPoint.forward, position, _inFOVAngle) || (isAggressive && magnitude <= _notInFOVAgressiveRadius)) && IsInRadius(magnitude) && IsTargetNearer(magnitude, nearestDistance) && IsTargetAvailable(heading, magnitude))
                 {
-                    flag = flag2;
-                    num = magnitude;
+                    nearestIsAggressive = isAggressive;
+                    nearestDistance = magnitude;
                     result = abstractMob;
                 }
             }

@@ -55,15 +55,15 @@ public class FPWeaponChanger : MonoBehaviour
     public void SetNewWeapon(ToolsGameItem item)
     {
         _weapon = item;
-        GameObject gameObject = item.LoadPrefab();
+        GameObject weaponPrefab = item.LoadPrefab();
         // Both checks throw before the animator flag is set, so an invalid item never starts the
         // change animation.
-        if (gameObject == null)
+        if (weaponPrefab == null)
         {
             throw new System.ArgumentNullException("weaponObj " + _weapon.Id);
         }
 
-        if (gameObject.GetComponent<AbstractTool>() == null)
+        if (weaponPrefab.GetComponent<AbstractTool>() == null)
         {
             throw new System.ArgumentNullException("weapon");
         }
@@ -84,14 +84,14 @@ public class FPWeaponChanger : MonoBehaviour
 
     private void AddWeapon(ToolsGameItem item)
     {
-        GameObject gameObject = item.LoadPrefab();
-        if (!(gameObject.GetComponent<AbstractTool>() == null))
+        GameObject weaponPrefab = item.LoadPrefab();
+        if (!(weaponPrefab.GetComponent<AbstractTool>() == null))
         {
             RemoveWeapon();
-            GameObject gameObject2 = Object.Instantiate(gameObject, _weaponBoneTransform);
+            GameObject weapon = Object.Instantiate(weaponPrefab, _weaponBoneTransform);
             // A zero local pose snaps the weapon exactly onto the bone.
-            gameObject2.transform.localPosition = Vector3.zero;
-            gameObject2.transform.localRotation = Quaternion.identity;
+            weapon.transform.localPosition = Vector3.zero;
+            weapon.transform.localRotation = Quaternion.identity;
         }
     }
 

@@ -449,9 +449,9 @@ namespace ConcreteSharedLogic.Modules
                     return ConfigUtils.CompareByType(compareType, _energyModul.GetCurrentEnergy(), energyCounter);
                 case ActionType.Buildings:
 
-                    int intCouneter2 = int.Parse(counter);
+                    int buildingId = int.Parse(counter);
 
-                    return (_buildModul.GetContainers().AnyF(x => x.BuildID == intCouneter2));
+                    return (_buildModul.GetContainers().AnyF(x => x.BuildID == buildingId));
                 case ActionType.PlayerLevel:
                     int levelToReachCounter = int.Parse(counter);
                     return ConfigUtils.CompareByType(compareType, _expModul.GetLvl(), levelToReachCounter);
