@@ -65,7 +65,7 @@ public class XPIndicator : MonoBehaviour
 
         var xpDiff = _sharedLogicXP.GetXP() - _sharedLogicXP.XpForLevel(currentLevel);
         var xpRange = _sharedLogicXP.ExpToNextLvl() - _sharedLogicXP.XpForLevel(currentLevel);
-        var fillingValue = (float)xpDiff / (float)xpRange;
+        var fillingValue = xpDiff / xpRange;
         if (_filling != null)
             StopCoroutine(_filling);
         _filling = FillValue(fillingValue, 1);

@@ -53,7 +53,7 @@ namespace ExportLib
             switch (typeCode)
             {
                 case TypeCode.Single:
-                    return Range((float) float.Parse(value.ToString(), CultureInfo.InvariantCulture.NumberFormat),
+                    return Range(float.Parse(value.ToString(), CultureInfo.InvariantCulture.NumberFormat),
                         fieldInfo);
             }
 
