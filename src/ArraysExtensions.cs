@@ -8,8 +8,7 @@ public static class ArraysExtensions
         if (list.IsNullOrEmpty()) return default;
 
         // Unity's int Range excludes the max, so the index is always within 0..Count-1.
-        T elemento = list[UnityEngine.Random.Range(0, list.Count)];
-        return elemento;
+        return list[UnityEngine.Random.Range(0, list.Count)];
     }
 
     public static T PopRandomItem<T>(this List<T> list)

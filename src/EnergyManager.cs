@@ -31,20 +31,17 @@ public class EnergyManager : MonoBehaviour
     
     public int GetMaxEnergy()
     {
-        int result = _energyModel.GetMaxEnergy();
-        return result;
+        return _energyModel.GetMaxEnergy();
     }
 
     public int GetEnergyCount()
     {
-        int result = _energyModel.GetCurrentEnergy();
-        return result;
+        return _energyModel.GetCurrentEnergy();
     }
 
     public int GetTimeToEnergy()
     {
-        int result = _energyModel.GetTimeTillNextEnergy();
-        return result;
+        return _energyModel.GetTimeTillNextEnergy();
     }
 
     /// <summary>

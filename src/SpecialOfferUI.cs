@@ -171,9 +171,7 @@ public class SpecialOfferUI : PopUp
         _okButton.onClick.RemoveAllListeners();
         _okButton.onClick.AddListener(DisableWindow);
 
-        var propList = GetLoot(offerId, dropId);
-
-        return propList;
+        return GetLoot(offerId, dropId);
     }
 
     /// <summary>

@@ -70,9 +70,7 @@ namespace ExportLib
             var minVal = (T) fieldInfo.GetFieldAttributeValue((Range atr) => atr.Min);
             var maxVal = (T) fieldInfo.GetFieldAttributeValue((Range atr) => atr.Max);
 
-            var clampedValue = value.Clamp(minVal, maxVal);
-
-            return clampedValue;
+            return value.Clamp(minVal, maxVal);
         }
 
         /// <summary>

@@ -213,9 +213,7 @@ namespace IslandGeneration
             Voronoi voronoi = new Voronoi(frequency, displacements, seed, false);
             Perlin perlin = new Perlin(frequency, lacunarity, persistance, octaves, seed, QualityMode.High);
             Add voronoiAdd = new Add(perlin, voronoi);
-            Noise2D noiseMap = new Noise2D(width, width, voronoiAdd);
-
-            return noiseMap;
+            return new Noise2D(width, width, voronoiAdd);
         }
     }
 }

@@ -41,8 +41,7 @@ namespace IslandGeneration
         private float[,] Calculate()
         {
             var noizeMap = GetNoizeMap(256, _seed, _frequency, _lacunarity, _persistance, _octaves);
-            var map = ConvertNoizeToFloats(noizeMap);
-            return map;
+            return ConvertNoizeToFloats(noizeMap);
         }
 
         /// <summary>
@@ -84,8 +83,7 @@ namespace IslandGeneration
         {
             Perlin perlinGenerator = new Perlin(frequency, lacunarity, persistance, octaves, seed, LibNoise.Unity.QualityMode.High);
 
-            LibNoise.Unity.Noise2D noiseMap = new LibNoise.Unity.Noise2D(width, width, perlinGenerator);
-            return noiseMap;
+            return new LibNoise.Unity.Noise2D(width, width, perlinGenerator);
         }
 
         /// <summary>

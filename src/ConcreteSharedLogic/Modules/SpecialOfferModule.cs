@@ -55,8 +55,7 @@ namespace ConcreteSharedLogic.Modules
         [CanBeNull]
         public SpecialOffer GetTimerObject(string offerId)
         {
-            SpecialOffer offer = State.SpecialOfferObjets.First(x => x.OfferId == offerId);
-            return offer;
+            return State.SpecialOfferObjets.First(x => x.OfferId == offerId);
         }
 
         private void AddNewSpecialOffer(SpecialOfferConfig offerConfig)

@@ -212,8 +212,7 @@ namespace SharedLogic.Core
 
             var hash = HashMaps.MethodCodeToModuleHash[commandCode];
             var module = GetByHash(hash);
-            var result = HashMaps.MethodCodeToMethdoInfo[commandCode].Invoke(module, Serializer.Deserialize<object[]>(data));
-            return result;
+            return HashMaps.MethodCodeToMethdoInfo[commandCode].Invoke(module, Serializer.Deserialize<object[]>(data));
         }
 
         /// <summary>
@@ -267,8 +266,7 @@ namespace SharedLogic.Core
         public T Get<T>() where T : class, ISharedModule
         {
             var type = typeof(T);
-            var module = Get(type) as T;
-            return module;
+            return Get(type) as T;
         }
 
         internal IInternalModule Get(Type type)
@@ -283,8 +281,7 @@ namespace SharedLogic.Core
                 CreateModule(type);
             }
 
-            var module = _modules[type];
-            return module;
+            return _modules[type];
         }
 
         internal IInternalModule GetByHash(int hash)
@@ -300,8 +297,7 @@ namespace SharedLogic.Core
                 CreateModule(type);
             }
 
-            var module = _modulesByHash[hash];
-            return module;
+            return _modulesByHash[hash];
         }
     }
 }

@@ -85,8 +85,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
 		[SharedLogicCommand]
 		internal int Add(int storgeindex, string item, int count, byte collectedCount = 0, float durabilityMult = 1f)
 		{
-			var res = GetById(storgeindex).Add(item, count, collectedCount, durabilityMult);
-			return res;
+			return GetById(storgeindex).Add(item, count, collectedCount, durabilityMult);
 		}
 
 		public int GetFreeStacksCount(int storageIndex)
