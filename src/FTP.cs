@@ -61,16 +61,16 @@ public class Ftp
             _ftpStream = _ftpResponse.GetResponseStream();
             // FileMode.Create overwrites an existing local file.
             FileStream fileStream = new FileStream(localFile, FileMode.Create);
-            byte[] array = new byte[2048];
+            byte[] array = new byte[_bufferSize];
             // Copies in 2048-byte chunks until Read returns 0 at end of stream. A failure mid-copy
             // is logged, and the bytes already written stay in the file.
-            int num = _ftpStream.Read(array, 0, 2048);
+            int num = _ftpStream.Read(array, 0, _bufferSize);
             try
             {
                 while (num > 0)
                 {
                     fileStream.Write(array, 0, num);
-                    num = _ftpStream.Read(array, 0, 2048);
+                    num = _ftpStream.Read(array, 0, _bufferSize);
                 }
             }
             catch (Exception ex)
@@ -104,8 +104,8 @@ public class Ftp
         _ftpRequest.Method = "STOR";
         _ftpStream = _ftpRequest.GetRequestStream();
         FileStream fileStream = File.Open(localFile, FileMode.Open);
-        byte[] array = new byte[2048];
-        int num = fileStream.Read(array, 0, 2048);
+        byte[] array = new byte[_bufferSize];
+        int num = fileStream.Read(array, 0, _bufferSize);
         Debug.LogWarning(string.Format("$$$$$$$$$$$$$ byteBuffer.Length  {0}", array.Length));
         try
         {
@@ -113,7 +113,7 @@ public class Ftp
             while (num != 0)
             {
                 _ftpStream.Write(array, 0, num);
-                num = fileStream.Read(array, 0, 2048);
+                num = fileStream.Read(array, 0, _bufferSize);
             }
         }
         catch (Exception ex)

@@ -120,7 +120,7 @@ public class StartTripUI : MonoBehaviour
         var durationInSeconds = _currentRoute.Distance;
         // The fast trip takes a ninetieth of the normal time, using integer division, so a 5400
         // second route becomes 60 seconds and anything under 90 seconds becomes 0.
-        var durationInSeconds_FastTrip = _currentRoute.Distance / 90;
+        var durationInSeconds_FastTrip = _currentRoute.Distance / RaftTravelModule.FAST_TRAVEL_MULTIPLIER;
         // Hours are never shown and minutes count past 60, so 3725 seconds displays as 62 minutes 5
         // seconds.
         _travelTime.text =

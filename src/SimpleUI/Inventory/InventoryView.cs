@@ -114,8 +114,8 @@ namespace SimpleUI.Inventory
 				
 				// Pocket and bag are two views onto storage 0; the bag view starts at index 10, so
 				// bag slots carry stack indices from 10 upward.
-				_pocketInventory.Init(new InventoryStorage(0,0,()=>{return pocketModule.GetPocketElements();}),_proxyTransform.transform,this,-1);
-				_bugInventory.Init(new InventoryStorage(0,10,()=>{return pocketModule.GetBagElements();}),_proxyTransform.transform,this,15);
+				_pocketInventory.Init(new InventoryStorage(PlayerInventoryModule.PlayerInventoryId,0,()=>{return pocketModule.GetPocketElements();}),_proxyTransform.transform,this,-1);
+				_bugInventory.Init(new InventoryStorage(PlayerInventoryModule.PlayerInventoryId,PlayerInventoryModule.PocketSize,()=>{return pocketModule.GetBagElements();}),_proxyTransform.transform,this,15);
 				_inited = true;
 			}
 		}

@@ -141,7 +141,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
         internal void EquipBug(int inventorySource, int slotIndex)
         {
             // Slots 10 and above of storage 0 are refused as a source for the bag slot.
-            if (slotIndex >= 10 && inventorySource == 0)
+            if (slotIndex >= PlayerInventoryModule.PocketSize && inventorySource == PlayerInventoryModule.PlayerInventoryId)
                 return;
             var pl = SharedLogic.Get<PlayerInventoryModule>();
 

@@ -105,7 +105,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
                 {
                     // Storage 1 is the equipment storage; each equip key is used as its slot index
                     // there.
-                    SharedLogic.Get<StoragesModule>().Swap(1, diedInventory, (byte)key,
+                    SharedLogic.Get<StoragesModule>().Swap(EquipmentModule.EquipModuleStorageIndex, diedInventory, (byte)key,
                         itemPos++);
                 }
             }
