@@ -25,10 +25,6 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
             public int Count;
         }
 
-        /// <summary>
-        /// Shared unseeded generator; durability multipliers are rolled from seed and step instead.
-        /// </summary>
-        static Random _random = new Random();
         private Dictionary<string, RootDiceTable> _rootCache;
         private Dictionary<string, TierDiceTable> _tierCache;
         private Dictionary<string, BlockDiceTable> _blockCache;
