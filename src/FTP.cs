@@ -61,16 +61,16 @@ public class Ftp
             _ftpStream = _ftpResponse.GetResponseStream();
             // FileMode.Create overwrites an existing local file.
             FileStream fileStream = new FileStream(localFile, FileMode.Create);
-            byte[] array = new byte[_bufferSize];
+            byte[] buffer = new byte[_bufferSize];
             // Copies in 2048-byte chunks until Read returns 0 at end of stream. A failure mid-copy
             // is logged, and the bytes already written stay in the file.
-            int num = _ftpStream.Read(array, 0, _bufferSize);
+            int bytesRead = _ftpStream.Read(buffer, 0, _bufferSize);
             try
             {
-                while (num > 0)
+                while (bytesRead > 0)
                 {
-                    fileStream.Write(array, 0, num);
-                    num = _ftpStream.Read(array, 0, _bufferSize);
+                    fileStream.Write(buffer, 0, bytesRead);
+                    bytesRead = _ftpStream.Read(buffer, 0, _bufferSize);
                 }
             }
             catch (Exception ex)
@@ -83,9 +83,9 @@ public class Ftp
             _ftpResponse.Close();
             _ftpRequest = null;
         }
-        catch (Exception ex2)
+        catch (Exception ex)
         {
-            Console.WriteLine(ex2.ToString());
+            Console.WriteLine(ex.ToString());
         }
     }
 
@@ -104,16 +104,16 @@ public class Ftp
         _ftpRequest.Method = "STOR";
         _ftpStream = _ftpRequest.GetRequestStream();
         FileStream fileStream = File.Open(localFile, FileMode.Open);
-        byte[] array = new byte[_bufferSize];
-        int num = fileStream.Read(array, 0, _bufferSize);
-        Debug.LogWarning(string.Format("$$$$$$$$$$$$$ byteBuffer.Length  {0}", array.Length));
+        byte[] buffer = new byte[_bufferSize];
+        int bytesRead = fileStream.Read(buffer, 0, _bufferSize);
+        Debug.LogWarning(string.Format("$$$$$$$$$$$$$ byteBuffer.Length  {0}", buffer.Length));
         try
         {
             // A zero-byte read marks the end of the local file.
-            while (num != 0)
+            while (bytesRead != 0)
             {
-                _ftpStream.Write(array, 0, num);
-                num = fileStream.Read(array, 0, _bufferSize);
+                _ftpStream.Write(buffer, 0, bytesRead);
+                bytesRead = fileStream.Read(buffer, 0, _bufferSize);
             }
         }
         catch (Exception ex)
@@ -183,9 +183,9 @@ public class Ftp
             _ftpRequest = null;
             return result;
         }
-        catch (Exception ex2)
+        catch (Exception ex)
         {
-            Console.WriteLine(ex2.ToString());
+            Console.WriteLine(ex.ToString());
         }
 
         return string.Empty;
@@ -204,13 +204,13 @@ public class Ftp
             _ftpResponse = (FtpWebResponse)_ftpRequest.GetResponse();
             _ftpStream = _ftpResponse.GetResponseStream();
             StreamReader streamReader = new StreamReader(_ftpStream);
-            string text = null;
+            string listing = null;
             try
             {
                 while (streamReader.Peek() != -1)
                 {
                     // Each name gets a trailing '|', so "a" and "b" split into ["a", "b", ""].
-                    text = text + streamReader.ReadLine() + "|";
+                    listing = listing + streamReader.ReadLine() + "|";
                 }
             }
             catch (Exception ex)
@@ -224,21 +224,21 @@ public class Ftp
             _ftpRequest = null;
             try
             {
-                // With an empty listing, text is still null, and Split throws; that exception is
+                // An empty listing leaves it still null, and Split throws; that exception is
                 // logged and control falls through.
-                return text.Split("|".ToCharArray());
+                return listing.Split("|".ToCharArray());
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                Console.WriteLine(ex2.ToString());
+                Console.WriteLine(ex.ToString());
             }
         }
-        catch (Exception ex3)
+        catch (Exception ex)
         {
-            Console.WriteLine(ex3.ToString());
+            Console.WriteLine(ex.ToString());
         }
 
-        // Failure gives a one-element array holding an empty string, not an empty array.
+        // Failure gives a one-element buffer holding an empty string, not an empty buffer.
         return new string[1] { string.Empty };
     }
 }

@@ -18,12 +18,12 @@ public class FloatRandomizer : StateMachineBehaviour
     {
         // The float Range includes both ends. With _isStep, 0 to 3 rounds to 0, 1, 2 or 3, and the
         // two ends come up half as often.
-        float num = Random.Range(_minValue, _maxValue);
+        float value = Random.Range(_minValue, _maxValue);
         if (_isStep)
         {
-            num = Mathf.RoundToInt(num);
+            value = Mathf.RoundToInt(value);
         }
 
-        animator.SetFloat(_floatName, num);
+        animator.SetFloat(_floatName, value);
     }
 }

@@ -102,9 +102,9 @@ public class LodCombiner : MonoBehaviour
         }
 
 
-        var lodGroup2 = gameObject.AddComponent<LODGroup>();
-        lodGroup2.SetLODs(resultLodList.ToArray());
-        lodGroup2.RecalculateBounds();
+        var combinedLodGroup = gameObject.AddComponent<LODGroup>();
+        combinedLodGroup.SetLODs(resultLodList.ToArray());
+        combinedLodGroup.RecalculateBounds();
         foreach (var group in lodGroups)
         {
             group.enabled = false;

@@ -25,10 +25,10 @@ namespace GALMEZA
 		{
 			var vectorToTarget = (targetPos - unitPos).normalized;
 
-			var dot2 = Vector3.Dot(unitForward, vectorToTarget);
+			var dot = Vector3.Dot(unitForward, vectorToTarget);
 
 
-			if (dot2 < fov) return false;
+			if (dot < fov) return false;
 
 			return true;
 		}

@@ -60,8 +60,8 @@ namespace SharedLogic.Extensions {
 
         public static int ComputeHash(this MethodInfo mtd) {
             // Overloads share a name, so they hash the same.
-            var vv = mtd.DeclaringType + "." + mtd.Name;
-            return vv.ComputeHash();
+            var fullName = mtd.DeclaringType + "." + mtd.Name;
+            return fullName.ComputeHash();
         }
 
         static readonly ConcurrentDictionary<string, int> CalculatedHashses = new ConcurrentDictionary<string, int>();
@@ -81,11 +81,11 @@ namespace SharedLogic.Extensions {
         /// Sorts descending by hash, so command order depends only on names.
         /// </summary>
         public int Compare(MethodInfo x, MethodInfo y) {
-            var h1 = x.ComputeHash();
-            var y1 = y.ComputeHash();
-            if (h1 > y1)
+            var xHash = x.ComputeHash();
+            var yHash = y.ComputeHash();
+            if (xHash > yHash)
                 return -1;
-            if (y1 > h1)
+            if (yHash > xHash)
                 return 1;
             return 0;
         }
@@ -104,11 +104,11 @@ namespace SharedLogic.Extensions {
 
     public class TypeHashComparer : IComparer<Type> {
         public int Compare(Type x, Type y) {
-            var h1 = x.ComputeHash();
-            var y1 = y.ComputeHash();
-            if (h1 > y1)
+            var xHash = x.ComputeHash();
+            var yHash = y.ComputeHash();
+            if (xHash > yHash)
                 return -1;
-            if (y1 > h1)
+            if (yHash > xHash)
                 return 1;
             return 0;
         }
