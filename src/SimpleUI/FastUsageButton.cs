@@ -70,8 +70,7 @@ namespace SimpleUI
             if (gameItem.GetType() == typeof(Consumables))
             {
                 _countText.gameObject.SetActive(true);
-                // Count is truncated to an int before lookup, so 2.7 shows "2".
-                _countText.text = IntToStringCacher.GetString((int)item.Count);
+                _countText.text = IntToStringCacher.GetString(item.Count);
             }
             else
             {

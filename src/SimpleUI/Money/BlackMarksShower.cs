@@ -21,8 +21,7 @@ namespace SimpleUI.Money
       
       private void Update()
       {
-         // The amount is truncated to int for display.
-         _moneyCount.text = IntToStringCacher.GetString((int)_blackMarkModule.GetMarksAmount());
+         _moneyCount.text = IntToStringCacher.GetString(_blackMarkModule.GetMarksAmount());
       }
    }
 }

@@ -36,7 +36,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
             {
                 if (!element.IsEmpty())
                 {
-                    mailStorageModule.AddItem(element.ItemId, (int) element.Count, "Chest", false, -1L);
+                    mailStorageModule.AddItem(element.ItemId, element.Count, "Chest", false, -1L);
                     SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.Get<StatisticModule>()
                         .StoreStatitic(ActionType.Get, element.ItemId, element.Count);
                     HUDView.Notify(string.Format(GameLocalization.Localize("placed_to_mail_storage_key_format"),
