@@ -53,7 +53,7 @@ namespace ExportLib
             switch (typeCode)
             {
                 case TypeCode.Single:
-                    return Range((float) float.Parse(value.ToString(), CultureInfo.InvariantCulture.NumberFormat),
+                    return Range(float.Parse(value.ToString(), CultureInfo.InvariantCulture.NumberFormat),
                         fieldInfo);
             }
 
@@ -70,9 +70,7 @@ namespace ExportLib
             var minVal = (T) fieldInfo.GetFieldAttributeValue((Range atr) => atr.Min);
             var maxVal = (T) fieldInfo.GetFieldAttributeValue((Range atr) => atr.Max);
 
-            var clampedValue = value.Clamp(minVal, maxVal);
-
-            return clampedValue;
+            return value.Clamp(minVal, maxVal);
         }
 
         /// <summary>
