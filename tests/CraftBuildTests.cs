@@ -67,8 +67,7 @@ namespace Game.Tests
             inventory.Add("res_wood", 2);
             inventory.Add("res_stone", 3);
             Click(recipe, "_craftButton");
-            // The craft completes only once its time has passed on the clock.
-            System.Threading.Thread.Sleep((int)(sl.Get<CraftModule>().GetState().ActiveProcess.EndTimestamp - SharedLogic.SharedLogic.src.Core.SharedTime.GetTimestamp()));
+            Play.WaitForCraft();
             Assert.True(Engine.RunUntil(() => sl.Get<CraftModule>().GetState().ActiveProcess == null, 600));
             Assert.Equal(1, inventory.Count("tool_pickaxe_stone"));
             Assert.Equal(0, inventory.Count("res_stone"));

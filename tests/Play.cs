@@ -92,6 +92,13 @@ namespace Game.Tests
             Engine.Frame();
             support();
         }
+
+        /// <summary>Waits until the running craft's end on the clock: only then does the craft complete.</summary>
+        public static void WaitForCraft()
+        {
+            var craft = UnitySharedLogic.Instance.SharedLogic.Get<SharedLogic.ConcreteSharedLogic.src.Modules.CraftModule>().GetState().ActiveProcess;
+            System.Threading.Thread.Sleep((int)(craft.EndTimestamp - SharedLogic.SharedLogic.src.Core.SharedTime.GetTimestamp()));
+        }
     }
 
     /// <summary>A test class that collects the exceptions the game logs while one of its tests runs.</summary>

@@ -315,30 +315,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J20_AHitCrabFleesDiesAndLeavesItsLoot()
-        {
-            var logic = Play.Start().SharedLogic;
-            logic.Get<TutorialModule>().SetStep(TutorialStep.Completed);
-            Play.Island("Lighthouse");
-            var player = GameObject.FindWithTag("Player");
-            var crab = GameObject.FindObjectsOfType<IslandMob>().First();
-            var xp = logic.Get<ExperienceModule>().GetXP();
-
-            crab.Damage(10, player);
-            Engine.Frame();
-            Assert.True(crab.GetComponent<Core.Character.AI.SafetyInput>().GetFleed());
-            Assert.Equal(1f, crab.GetComponent<Pathfinding.AIPath>().maxSpeed);
-            crab.Damage(30, player);
-
-            Assert.True(crab.IsDead);
-            Assert.Equal(xp + 10, logic.Get<ExperienceModule>().GetXP());
-            var body = crab.GetComponent<BoxInteraction>().Id;
-            Assert.Equal(1, logic.Get<StoragesModule>().Count(body, "food_meat_raw"));
-            Assert.Equal(1, logic.Get<StatisticModule>().GetStatisticCount(ActionType.Kill, "mob_crab"));
-        }
-
-        [Fact]
-        public void J20_TheAimingButtonTurnsTheViewOntoACrabInSight()
+        public void J20_TheAimingButtonTurnsOntoACrabInSightAndAHitCrabFleesDiesAndLeavesItsLoot()
         {
             var logic = Play.Start().SharedLogic;
             logic.Get<TutorialModule>().SetStep(TutorialStep.Completed);
@@ -352,6 +329,19 @@ namespace Game.Tests
             Engine.RunUntil(() => false, 30);
             var camera = player.GetComponent<FirstPersonControl>().CameraParent.transform;
             Assert.InRange(Vector3.Angle(camera.forward, crab.GetRangedAimPoint().position - camera.position), 0, 5);
+            var xp = logic.Get<ExperienceModule>().GetXP();
+
+            crab.Damage(10, player);
+            Engine.Frame();
+            Assert.True(crab.GetComponent<Core.Character.AI.SafetyInput>().GetFleed());
+            Assert.Equal(1f, crab.GetComponent<Pathfinding.AIPath>().maxSpeed);
+            crab.Damage(30, player);
+
+            Assert.True(crab.IsDead);
+            Assert.Equal(xp + 10, logic.Get<ExperienceModule>().GetXP());
+            var body = crab.GetComponent<BoxInteraction>().Id;
+            Assert.Equal(1, logic.Get<StoragesModule>().Count(body, "food_meat_raw"));
+            Assert.Equal(1, logic.Get<StatisticModule>().GetStatisticCount(ActionType.Kill, "mob_crab"));
         }
 
         [Fact]

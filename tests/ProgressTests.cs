@@ -208,8 +208,7 @@ namespace Game.Tests
                 var craft = SimpleUI.SimpleUI.Instance.Get<CraftView>();
                 Field<Toggle>(craft.GetRectOf(item).GetComponent<CraftElement>(), "_toggle").isOn = true;
                 Click(Field<Component>(craft, "_recipeView"), "_craftButton");
-                // The craft completes only once its time has passed on the clock.
-                System.Threading.Thread.Sleep((int)(UnitySharedLogic.Instance.SharedLogic.Get<CraftModule>().GetState().ActiveProcess.EndTimestamp - SharedLogic.SharedLogic.src.Core.SharedTime.GetTimestamp()));
+                Play.WaitForCraft();
                 reach(open + 2);
                 Click(craft, "_closeButton");
             };
