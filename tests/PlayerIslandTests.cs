@@ -113,6 +113,20 @@ namespace Game.Tests
             logic = Play.Restart().SharedLogic;
             Assert.Equal(corpse, logic.Get<IslandObjectsModule>().GetDieInfo().InventoryId);
             Assert.Equal(5, logic.Get<StoragesModule>().Count(corpse, "res_wood"));
+
+            // Back on the island, the body emptied by Take all is unregistered once the view closes; opening the chest then
+            // leaves the body's InventoryStorage to the collector, whose finalizer must not throw for the gone storage.
+            Play.Island("HomeLocation");
+            player = GameObject.FindWithTag("Player");
+            GameObject.FindObjectOfType<DeadPlayer>().GetComponent<BoxInteraction>().Run(player);
+            var view = SimpleUI.SimpleUI.Instance.Get<InventoryView>();
+            view.transform.Find("_otherInventory/_takeAllButton").GetComponent<Button>().onClick.Invoke();
+            Assert.True(Engine.RunUntil(() => !logic.Get<StoragesModule>().Contains(corpse), 60));
+            Assert.Equal(5, logic.Get<PlayerInventoryModule>().Count("res_wood"));
+            GameObject.FindObjectOfType<IslandBox>().GetComponent<BoxInteraction>().Run(player);
+            Assert.True(Engine.RunUntil(() => view.gameObject.activeSelf, 600));
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
         }
 
         [Fact]

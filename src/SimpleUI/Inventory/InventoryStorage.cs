@@ -90,8 +90,11 @@ namespace SimpleUI.Inventory
 
         ~InventoryStorage()
         {
-            // This passes the same delegate that was given in the constructor.
-            _storageModule.UnsubscribeToChange(_onStorageChange, StorageId);
+            // This passes the same delegate that was given in the constructor. A registered storage
+            // may have been unregistered since; ids 0 and 1 (the player's inventory, the equipment)
+            // never are.
+            if (StorageId <= EquipmentModule.EquipModuleStorageIndex || _storageModule.Contains(StorageId))
+                _storageModule.UnsubscribeToChange(_onStorageChange, StorageId);
         }
     }
 }
