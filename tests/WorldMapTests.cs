@@ -132,6 +132,11 @@ namespace Game.Tests
         public void ChooseAnIslandSailThereAndLand()
         {
             StartOnMap();
+            // No route leads from home to the volcano: a trip there doesn't start and takes none of its water.
+            Module<ConcreteSharedLogic.src.Modules.PlayerInventoryModule>().Add("food_water", 2);
+            Object.FindObjectOfType<TravelManager>().StartNewTrip("region2_volcano", false, 0);
+            Assert.False(Travel.GetIsTravel());
+            Assert.Equal(2, Module<ConcreteSharedLogic.src.Modules.PlayerInventoryModule>().Count("food_water"));
             Module<ConcreteSharedLogic.src.Modules.PlayerInventoryModule>().Add("res_rope", 2);
             Tap("region1_reef");
             Assert.True(Field<GameObject>(Trip, "_startTripPanel").activeSelf);

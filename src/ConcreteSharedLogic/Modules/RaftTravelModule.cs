@@ -54,6 +54,12 @@ namespace ConcreteSharedLogic.Modules
                     throw new System.ArgumentException($"keyname {keyName}");
                 }
 
+                // An island with no route from here can't be sailed to, and nothing is taken for it.
+                if (GetRoute(State.To, keyName) == null)
+                {
+                    return false;
+                }
+
                 //remove custom requirements
                 foreach (var requirement in island.Requirements)
                 {
@@ -63,8 +69,7 @@ namespace ConcreteSharedLogic.Modules
 
 
                 // The previous destination becomes the origin. Its island info is dropped before
-                // State.To moves on. The island requirement items are removed before this point,
-                // even though the route is not checked.
+                // State.To moves on.
                 State.From = State.To;
                 Island isl = _allIslands.First(x => x.Id == State.From);
 
