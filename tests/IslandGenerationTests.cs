@@ -39,6 +39,17 @@ namespace Game.Tests
             Assert.Equal(first.heights.Cast<float>(), again.heights.Cast<float>());
             Assert.Equal(first.mesh.vertices, again.mesh.vertices);
             Assert.Equal(first.palms, again.palms);
+
+            // A grass map of another size than the noise leaves the peaks as they are: the palms of grass everywhere.
+            var trees = Object.FindObjectOfType<IslandObjectsGenerator>();
+            Vector3[] PalmsOn(int size)
+            {
+                var grass = new float[size, size];
+                for (var i = 0; i < grass.Length; i++) grass[i % size, i / size] = 1f;
+                for (var placing = trees.CalculateMap(grass); placing.MoveNext();) { }
+                return trees.transform.GetChild(trees.transform.childCount - 1).Cast<Transform>().Select(t => t.position).ToArray();
+            }
+            Assert.Equal(PalmsOn(256), PalmsOn(64));
         }
     }
 }

@@ -33,7 +33,7 @@ namespace IslandGeneration
             heights = GetObjectsMap(heights);
             // The island heights are applied only when their size matches the noise size.
             // Otherwise the peak map passes through unmasked.
-            heights = GetCuttedMap(heights, map);
+            heights = GetCuttedMap(map, heights);
             yield return null;
             InstantiateObjects(heights);
         }
