@@ -49,6 +49,7 @@ public class Ftp
 
     public void Download(string remoteFile, string localFile)
     {
+        FileStream fileStream = null;
         try
         {
             _ftpRequest = (FtpWebRequest)WebRequest.Create(_host + "/" + remoteFile);
@@ -60,10 +61,10 @@ public class Ftp
             _ftpResponse = (FtpWebResponse)_ftpRequest.GetResponse();
             _ftpStream = _ftpResponse.GetResponseStream();
             // FileMode.Create overwrites an existing local file.
-            FileStream fileStream = new FileStream(localFile, FileMode.Create);
+            fileStream = new FileStream(localFile, FileMode.Create);
             byte[] buffer = new byte[_bufferSize];
             // Copies in 2048-byte chunks until Read returns 0 at end of stream. A failure mid-copy
-            // is logged, and the bytes already written stay in the file.
+            // is logged and passed on to the outer catch, which removes the partial file.
             int bytesRead = _ftpStream.Read(buffer, 0, _bufferSize);
             try
             {
@@ -76,6 +77,7 @@ public class Ftp
             catch (Exception ex)
             {
                 Console.WriteLine(ex.ToString());
+                throw;
             }
 
             fileStream.Close();
@@ -86,6 +88,12 @@ public class Ftp
         catch (Exception ex)
         {
             Console.WriteLine(ex.ToString());
+            // A transfer that failed once the local file was made leaves no partial file behind.
+            if (fileStream != null)
+            {
+                fileStream.Close();
+                File.Delete(localFile);
+            }
         }
     }
 
